@@ -1,0 +1,8 @@
+using Fusion;
+using UnityEngine;
+
+public class CarAlarm : MonoBehaviour
+{
+    public CarController carScript;
+    public string requiredSkill = "hackerSkill";
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using com.cyborgAssets.inspectorButtonPro;
+
+public class GetHotItems : MonoBehaviour
+{
+    [ProButton]
+    public void GetItems()
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PlayerPosessionCollider : MonoBehaviour
+{
+    public FPP_Player player;
+}

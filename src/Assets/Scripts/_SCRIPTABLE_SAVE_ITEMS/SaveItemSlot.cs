@@ -1,0 +1,11 @@
+using UnityEngine;
+using GD.MinMaxSlider;
+
+[System.Serializable]
+public class SaveItemSlot
+{
+    public long prefabID;
+    public int amount;
+    public float[] damages;
+    public string[] properties;
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using TMPro;
+using JetBrains.Annotations;
+
+public class Note : MonoBehaviour
+{
+    [Header("Normal note")]
+    public string noteContent;
+    [Header("Keypad")]
+    public bool containKeypadCode;
+    public Keypad assignedKeypad;
+    public Safe assignedSafe;
+    public ElectronicSafe assignedElectronicSafe;
+}

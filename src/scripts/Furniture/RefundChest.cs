@@ -1,0 +1,7 @@
+using Micosmo.SensorToolkit;
+using UnityEngine;
+
+public class RefundChest : MonoBehaviour
+{
+	public TriggerSensor sensor;
+}

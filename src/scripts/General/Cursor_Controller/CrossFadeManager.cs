@@ -1,0 +1,17 @@
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class CrossFadeManager : MonoBehaviour
+{
+	void Start()
+	{
+		LODGroup.crossFadeAnimationDuration = crossfadeDuration;
+	}
+
+    public float crossfadeDuration = 1;
+
+	void OnValidate()
+	{
+		LODGroup.crossFadeAnimationDuration = crossfadeDuration;
+	}
+}

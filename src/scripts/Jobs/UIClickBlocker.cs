@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UIClickBlocker : MonoBehaviour
+{
+    public bool blockInteraction = true;
+    public bool BlockInteract() { return blockInteraction; }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using Fusion;
+
+public class MapLocationClick : MonoBehaviour
+{
+    public PinboardMap mapScript;
+    [HideInInspector]
+    public string posessionNumber;
+    void Start()
+    {
+        posessionNumber = GetComponent<TextMeshProUGUI>().text;
+    }
+    public void Click()
+    {
+        mapScript.ViewLocationInfo(this);
+    }
+    void Update()
+    {
+    }
+
+}
