@@ -5,7 +5,6 @@ using Pathfinding;
 using SensorToolkit;
 using UnityEngine;
 using UnityEngine.UI;
-using static Fusion.Sockets.NetBitBuffer;
 
 public partial class NPC : NetworkBehaviour
 {

@@ -7,7 +7,6 @@ using Fusion;
 using I2.Loc;
 using Michsky.UI.Reach;
 using Micosmo.SensorToolkit;
-using Photon.Voice.PUN;
 using Pathfinding;
 using RootMotion.FinalIK;
 using RootMotion.Solvers;

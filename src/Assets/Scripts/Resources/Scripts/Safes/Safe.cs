@@ -66,7 +66,7 @@ public class Safe : NetworkBehaviour
 		if (!isPracticeSafe)
 		{
 			DisableRelatedNotes();
-			Object.Destroy(this);
+			UnityEngine.Object.Destroy(this);
 			return;
 		}
 		values.Clear();
