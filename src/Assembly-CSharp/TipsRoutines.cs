@@ -41,8 +41,8 @@ public class TipsRoutines : MonoBehaviour
     public TipInstance tipInstance;
     public List<TipInstance> spawnedTips;
 
-    public PersonInfoPC personInfo;
-    public List<PersonInfoPC> spawnedPersonInfos;
+    public PersonInfoUI personInfo;
+    public List<PersonInfoUI> spawnedPersonInfos;
 
     private void OnEnable()
     {
@@ -72,7 +72,7 @@ public class TipsRoutines : MonoBehaviour
             player = WorldManager.Instance.localPlayer;
         }
 
-        foreach (PersonInfoPC personInfo in spawnedPersonInfos)
+        foreach (PersonInfoUI personInfo in spawnedPersonInfos)
         {
             personInfo.RefreshInfo();
         }
@@ -318,7 +318,7 @@ public class TipsRoutines : MonoBehaviour
     {
         if(spawnedPersonInfos.Count > 0)
         {
-            foreach(PersonInfoPC personInfo in spawnedPersonInfos)
+            foreach(PersonInfoUI personInfo in spawnedPersonInfos)
             {
                 Destroy(personInfo.gameObject);
             }
@@ -330,7 +330,7 @@ public class TipsRoutines : MonoBehaviour
             for (int i = 0; i < currentPosession.amountOfNPCs; i++)
             {
                 GameObject obj = Instantiate(personInfo.gameObject, personInfo.transform.parent);
-                spawnedPersonInfos.Add(obj.GetComponent<PersonInfoPC>());
+                spawnedPersonInfos.Add(obj.GetComponent<PersonInfoUI>());
 
                 obj.SetActive(true);
             }
@@ -340,8 +340,8 @@ public class TipsRoutines : MonoBehaviour
             for (int i = 0; i < currentPosession.npcs.Count; i++)
             {
                 GameObject obj = Instantiate(personInfo.gameObject, personInfo.transform.parent);
-                obj.GetComponent<PersonInfoPC>().AssignNPC(currentPosession.npcs[i]);
-                spawnedPersonInfos.Add(obj.GetComponent<PersonInfoPC>());
+                obj.GetComponent<PersonInfoUI>().AssignNPC(currentPosession.npcs[i]);
+                spawnedPersonInfos.Add(obj.GetComponent<PersonInfoUI>());
                 obj.SetActive(true);
             }
         }
