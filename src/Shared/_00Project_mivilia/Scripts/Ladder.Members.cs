@@ -1,0 +1,6 @@
+using Fusion;
+
+public partial class Ladder : NetworkBehaviour
+{
+    public bool blockUse;
+}
