@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ItemReview
+{
+    public int stars;
+    public string review;
+}
