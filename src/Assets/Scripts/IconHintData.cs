@@ -1,0 +1,7 @@
+using InsaneSystems.Radar;
+using UnityEngine;
+
+public class IconHintData : MonoBehaviour
+{
+    public RadarObject selfRadarObject;
+}
