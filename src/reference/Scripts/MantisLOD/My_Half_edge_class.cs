@@ -1,0 +1,6 @@
+namespace MantisLOD
+{
+	internal class My_Half_edge
+	{
+	}
+}
