@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using Micosmo.SensorToolkit;
 using HighlightPlus;
 using Enviro;
-using Rewired.ComponentControls;
 using Fusion;
 
 public class PoliceDrone : NetworkBehaviour

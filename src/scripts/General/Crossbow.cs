@@ -7,7 +7,6 @@ using Battlehub.MeshDeformer2;
 using Newtonsoft.Json;
 using I2.Loc;
 using Rewired;
-using Rewired.Dev;
 using EasyRoads3D;
 using Pathfinding;
 using System.Runtime.InteropServices.ComTypes;

@@ -1,6 +1,5 @@
 using Fusion;
 using Micosmo.SensorToolkit;
-using Rewired.ComponentControls.Effects;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.Networking;

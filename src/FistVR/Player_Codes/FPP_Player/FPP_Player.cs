@@ -20,7 +20,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Scripting;
 using Valve.VR.InteractionSystem;
 using MyExtensions;
-using Rewired.Utils.Classes.Data;
 using UnityEngine.EventSystems;
 using UnityEngine.Playables;
 using WebSocketSharp;

@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using UnityEngine.UI;
-using Rewired.Platforms;
 using TMPro;
 using Steamworks;
 #if UNITY_EDITOR
