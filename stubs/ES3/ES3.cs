@@ -1,5 +1,4 @@
 // Stand-in for Easy Save 3's ES3: typed values saved by key as JSON in files under Application.persistentDataPath, with an in-memory cache per file.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -181,7 +180,7 @@ public static class ES3
 	public static void StoreCachedFile()
 	{
 		string path = new ES3Settings().FullPath;
-		if (!caches.TryGetValue(path, out CachedFile cache))
+		if (!caches.TryGetValue(path, out CachedFile cache) || cache.changed.Count == 0)
 			return;
 		Dictionary<string, JsonElement> file = Read(path) ?? new Dictionary<string, JsonElement>();
 		foreach (string key in cache.changed)
