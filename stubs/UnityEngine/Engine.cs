@@ -20,7 +20,8 @@ namespace UnityEngine
 		static readonly string[] s_MessageNames = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy", "OnApplicationQuit" };
 		enum Msg { Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit }
 		static object s_PendingLoad;
-		static int s_LoadingScene;
+		const int NotLoading = int.MinValue;
+		static int s_LoadingScene = NotLoading;
 		static int s_NextScene = 1;
 
 		/// <summary>The scenes of the build, by build index.</summary>
@@ -415,7 +416,7 @@ namespace UnityEngine
 			}
 			finally
 			{
-				s_LoadingScene = 0;
+				s_LoadingScene = NotLoading;
 			}
 			WakeAll(s_Objects.Where(g => g.IsLive && g.transform.root.gameObject.m_Scene == handle));
 			SceneManager.RaiseSceneLoaded(scene);
