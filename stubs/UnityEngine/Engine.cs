@@ -428,11 +428,13 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedState.SerializedFields(target.GetType()))
 			{
 				Type t = f.FieldType;
-				if (t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || t.Assembly != typeof(Object).Assembly) continue;
+				if (t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || !IsEngineType(t)) continue;
 				if ((Object)f.GetValue(target) != null) continue;
 				f.SetValue(target, Blank(t, f.Name, target as Component));
 			}
 		}
+
+		static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
 
 		static Object Blank(Type t, string name, Component owner)
 		{
