@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: colliders with bounds, rigidbodies that hold their state, and casts answered from the live colliders. Nothing is simulated.
+// Stand-in for Unity's physics: colliders with bounds, joints and materials that hold their settings, rigidbodies that hold their state, and casts answered from the live colliders. Nothing is simulated.
 using System.Linq;
 
 namespace UnityEngine
@@ -15,6 +15,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
+		public PhysicMaterial material;
 
 		protected virtual Vector3 LocalSize => Vector3.one;
 
@@ -23,6 +24,18 @@ namespace UnityEngine
 		public Bounds bounds => new Bounds(transform.TransformPoint(LocalCenter), Vector3.Scale(transform.lossyScale, LocalSize));
 
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+	}
+
+	public class PhysicMaterial : Object { }
+
+	public struct SoftJointLimit
+	{
+		public float limit;
+	}
+
+	public class CharacterJoint : Component
+	{
+		public SoftJointLimit swing2Limit;
 	}
 
 	public class BoxCollider : Collider
@@ -74,6 +87,18 @@ namespace UnityEngine
 			Vector3 away = transform.position - explosionPosition;
 			if (explosionRadius > 0f && away.magnitude > explosionRadius) return;
 			AddForce((away.normalized + Vector3.up * upwardsModifier).normalized * explosionForce, mode);
+		}
+
+		public Vector3 position
+		{
+			get { return transform.position; }
+			set { transform.position = value; }
+		}
+
+		public Quaternion rotation
+		{
+			get { return transform.rotation; }
+			set { transform.rotation = value; }
 		}
 
 		public void MovePosition(Vector3 position) => transform.position = position;
