@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public static class GameScenes
+public static partial class GameScenes
 {
 	public static readonly string[] Build = { "Logos", "MainMenu" };
 
