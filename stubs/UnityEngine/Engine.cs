@@ -20,7 +20,8 @@ namespace UnityEngine
 		static readonly string[] s_MessageNames = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy", "OnApplicationQuit" };
 		enum Msg { Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit }
 		static object s_PendingLoad;
-		static int s_LoadingScene;
+		const int NotLoading = int.MinValue;
+		static int s_LoadingScene = NotLoading;
 		static int s_NextScene = 1;
 
 		/// <summary>The scenes of the build, by build index.</summary>
@@ -415,7 +416,7 @@ namespace UnityEngine
 			}
 			finally
 			{
-				s_LoadingScene = 0;
+				s_LoadingScene = NotLoading;
 			}
 			WakeAll(s_Objects.Where(g => g.IsLive && g.transform.root.gameObject.m_Scene == handle));
 			SceneManager.RaiseSceneLoaded(scene);
@@ -427,11 +428,13 @@ namespace UnityEngine
 			foreach (FieldInfo f in SerializedState.SerializedFields(target.GetType()))
 			{
 				Type t = f.FieldType;
-				if (t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || t.Assembly != typeof(Object).Assembly) continue;
+				if (t.IsAbstract || !typeof(Object).IsAssignableFrom(t) || !IsEngineType(t)) continue;
 				if ((Object)f.GetValue(target) != null) continue;
 				f.SetValue(target, Blank(t, f.Name, target as Component));
 			}
 		}
+
+		static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
 
 		static Object Blank(Type t, string name, Component owner)
 		{
