@@ -15,7 +15,7 @@ namespace UnityEngine.EventSystems
 	{
 		public static EventSystem current { get; set; }
 
-		public bool sendNavigationEvents = true;
+		public bool sendNavigationEvents { get; set; } = true;
 
 		public GameObject currentSelectedGameObject { get; private set; }
 

@@ -3,7 +3,8 @@ namespace UnityEngine
 {
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
-	public sealed class Canvas : Behaviour
+	/// <summary>A UIBehaviour here (a Behaviour in Unity) so that on Awake it gets its RectTransform, as a canvas has.</summary>
+	public sealed class Canvas : EventSystems.UIBehaviour
 	{
 		public RenderMode renderMode { get; set; }
 
