@@ -17,7 +17,7 @@ namespace UnityEngine.EventSystems
 
 		public bool sendNavigationEvents { get; set; } = true;
 
-		public GameObject currentSelectedGameObject { get; private set; }
+		[field: System.NonSerialized] public GameObject currentSelectedGameObject { get; private set; }
 
 		void OnEnable() => current = this;
 

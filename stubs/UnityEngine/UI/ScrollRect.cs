@@ -17,7 +17,7 @@ namespace UnityEngine.UI
 
 		public Scrollbar verticalScrollbar { get; set; }
 
-		public Vector2 velocity { get; set; }
+		[field: NonSerialized] public Vector2 velocity { get; set; }
 
 		public virtual void OnBeginDrag(PointerEventData eventData)
 		{
