@@ -22,7 +22,7 @@ namespace UnityEngine
 			root.name = source.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map)
 			{
-				if (pair.Key is Component from && !(from is Transform)) SerializedState.CopyFields(from, pair.Value, map);
+				if (pair.Key is Component from) SerializedState.CopyFields(from, pair.Value, map);
 			}
 			if (parent != null) root.transform.SetParent(parent, worldPositionStays && position == null);
 			if (position != null) root.transform.position = position.Value;
