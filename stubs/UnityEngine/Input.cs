@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None, Return, Escape, Space, Tab, A, D, S, W }
+	public enum KeyCode { None, Return, Escape, Space, Tab, A, D, S, W, Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9 }
 
 	public static class Input
 	{
@@ -34,6 +34,8 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
 
 		public static bool GetKeyDown(KeyCode key) => s_Keys.TryGetValue(key, out var k) && k.held && k.frame == Time.frameCount;
+
+		public static bool GetKeyDown(string name) => name.Length == 1 && char.IsDigit(name[0]) && GetKeyDown(KeyCode.Alpha0 + (name[0] - '0'));
 
 		public static bool GetKey(KeyCode key) => s_Keys.TryGetValue(key, out var k) && k.held && k.frame <= Time.frameCount;
 
