@@ -1,0 +1,84 @@
+// The player prefab that the world manager spawns: FPP_Player on a networked body, with the camera, the hands and the managers that it looks up.
+using ECM.Components;
+using ECM.Controllers;
+using Fusion;
+using HighlightPlus;
+using InsaneSystems.Radar;
+using Micosmo.SensorToolkit;
+using UnityEngine;
+
+public static partial class GameScenes
+{
+	static GameObject PlayerPrefab()
+	{
+		NetworkObject body = Prefab<NetworkObject>("FPP_Player");
+		GameObject root = body.gameObject;
+		root.AddComponent<Rigidbody>();
+		root.AddComponent<CapsuleCollider>();
+		root.AddComponent<CharacterMovement>();
+		FPP_Player player = root.AddComponent<FPP_Player>();
+		player.myRigidbody = root.GetComponent<Rigidbody>();
+		player.characterMovement = root.GetComponent<CharacterMovement>();
+		player.characterController = root.AddComponent<BaseFirstPersonController>();
+		player.mouseLook = root.AddComponent<MouseLook>();
+		player.playerHighlight = root.AddComponent<HighlightEffect>();
+		root.AddComponent<MinimapRadar.MRPlayer>().enabled = false;
+		root.AddComponent<RadarObject>().enabled = false;
+
+		player.cameraObject = Child("Camera", root, false);
+		player.cameraObject.tag = "MainCamera";
+		player.cameraTransform = player.cameraObject.transform;
+		player.cameraTransform.localPosition = new Vector3(0f, 1.6f, 0f);
+		player.myCamera = player.cameraObject.AddComponent<Camera>();
+		player.cameraObject.AddComponent<AudioListener>();
+		player.cameraAnimator = player.cameraObject.AddComponent<Animator>();
+
+		player.interactSensor = Sensor("InteractSensor", player.cameraObject);
+		player.exclamationSensor = Sensor("ExclamationSensor", player.cameraObject);
+		player.spotSensor = Sensor("SpotSensor", player.cameraObject);
+		player.groundSensor = Sensor("GroundSensor", root);
+		player.roofSensor = Sensor("RoofSensor", root);
+		player.highLedgeSensor = Sensor("HighLedgeSensor", root);
+		player.lowLedgeSensor = Sensor("LowLedgeSensor", root);
+
+		player.skillManager = Add<PlayerSkills>("Skills", root);
+		player.skillManager.player = player;
+		player.abilitiesManager = Add<AbilitiesManager>("Abilities", root);
+		player.abilitiesManager.player = player;
+		player.characterCustomization = Add<CharacterCustomization>("Customization", root);
+		player.glovesCustomization = Add<CustomizeGloves>("Gloves", root);
+		player.subtitles = BuildSubtitles(root);
+		player.subtitles.player = player;
+
+		WeaponManager weapons = Add<WeaponManager>("Hands", player.cameraObject);
+		player.weaponManager = weapons;
+		weapons.player = player;
+		weapons.handSway = weapons.gameObject.AddComponent<HandSway>();
+		weapons.handSway.player = player;
+		weapons.handSway.wallSensor = Sensor("WallSensor", weapons.gameObject);
+		Weapon hand = Add<Weapon>("Hand", weapons.gameObject);
+		weapons.weapons.Add(hand);
+		weapons.currentWeapon = hand;
+
+		PlayerInventory inventory = Add<PlayerInventory>("Inventory", root);
+		player.inventory = inventory;
+		player.skillManager.inventory = inventory;
+		weapons.inventory = inventory;
+		inventory.player = player;
+		inventory.weaponManager = weapons;
+		inventory.skills = player.skillManager;
+		inventory.itemPlacementSensor = Sensor("ItemPlacementSensor", player.cameraObject);
+		inventory.itemSlot = Add<ItemSlot>("ItemSlot", Child("ItemSlots", root));
+		inventory.itemSlot.inventory = inventory;
+		Blanked(inventory.itemSlot);
+		Blanked(inventory);
+
+		Blanked(weapons);
+		Blanked(player);
+		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
+		player.crosshair.gameObject.AddComponent<CanvasGroup>();
+		return root;
+	}
+
+	static RaySensor Sensor(string name, GameObject parent) => Add<RaySensor>(name, parent);
+}
