@@ -2,6 +2,8 @@
 // and a player who clicks through the pages to a single-player game.
 using System.Collections.Generic;
 using Fusion;
+using Photon.Voice.Fusion;
+using Photon.Voice.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -140,12 +142,14 @@ public static partial class GameScenes
 		return steam.gameObject;
 	}
 
-	/// <summary>The session's object: the runner and the game's callbacks on it.</summary>
+	/// <summary>The session's object: the runner, the game's callbacks on it, and the voice chat's client and recorder.</summary>
 	static NetworkManager NetworkManagerPrefab()
 	{
 		NetworkRunner runner = Prefab<NetworkRunner>("NetworkManager");
 		NetworkManager manager = runner.gameObject.AddComponent<NetworkManager>();
 		manager.runner = runner;
+		runner.gameObject.AddComponent<FusionVoiceClient>();
+		Add<Recorder>("Recorder", runner.gameObject);
 		return manager;
 	}
 

@@ -32,6 +32,8 @@ public static partial class GameScenes
 		player.myCamera = player.cameraObject.AddComponent<Camera>();
 		player.cameraObject.AddComponent<AudioListener>();
 		player.cameraAnimator = player.cameraObject.AddComponent<Animator>();
+		player.bleedEffect = player.cameraObject.AddComponent<BleedBehavior>();
+		player.dizzyEffect = player.cameraObject.AddComponent<CameraFilterPack_Blur_Tilt_Shift_Hole>();
 
 		player.interactSensor = Sensor("InteractSensor", player.cameraObject);
 		player.exclamationSensor = Sensor("ExclamationSensor", player.cameraObject);
@@ -40,6 +42,14 @@ public static partial class GameScenes
 		player.roofSensor = Sensor("RoofSensor", root);
 		player.highLedgeSensor = Sensor("HighLedgeSensor", root);
 		player.lowLedgeSensor = Sensor("LowLedgeSensor", root);
+
+		player.mainCanvas = Add<CanvasGroup>("MainCanvas", root);
+		GameObject hud = player.mainCanvas.gameObject;
+		hud.AddComponent<Canvas>();
+		player.interactUI = Blanked(Add<InteractUI>("InteractUI", hud));
+		player.interactUI.player = player;
+		player.timeGroupRefresh = Add<RefreshLayoutUI>("TimeGroup", hud);
+		player.refreshPlayerInfo = Add<RefreshLayoutUI>("PlayerInfo", hud);
 
 		player.skillManager = Add<PlayerSkills>("Skills", root);
 		player.skillManager.player = player;
@@ -68,10 +78,17 @@ public static partial class GameScenes
 		inventory.weaponManager = weapons;
 		inventory.skills = player.skillManager;
 		inventory.itemPlacementSensor = Sensor("ItemPlacementSensor", player.cameraObject);
-		inventory.itemSlot = Add<ItemSlot>("ItemSlot", Child("ItemSlots", root));
+		GameObject slot = Child("ItemSlot", Child("ItemSlots", hud));
+		slot.AddComponent<RectTransform>();
+		inventory.itemSlot = slot.AddComponent<ItemSlot>();
 		inventory.itemSlot.inventory = inventory;
 		Blanked(inventory.itemSlot);
 		Blanked(inventory);
+
+		NetworkObject checker = Prefab<NetworkObject>("MasterClientChecker");
+		checker.gameObject.tag = "MasterClientChecker";
+		checker.gameObject.AddComponent<MasterClientChecker>();
+		player.masterClientChecker = checker.gameObject;
 
 		Blanked(weapons);
 		Blanked(player);

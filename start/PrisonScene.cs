@@ -24,6 +24,8 @@ public static partial class GameScenes
 		intro.cameraPosClipboard.position = new Vector3(0f, 1.1f, 0.4f);
 		Blanked(intro);
 		intro.holdToSignObj.SetActive(false);
+		intro.holdFillImg.fillAmount = 0f;
+		intro.refuseFillImg.fillAmount = 0f;
 
 		s_Player = () => ReInput.SetButton("Interact", intro != null && intro.holdToSignObj.activeInHierarchy);
 	}

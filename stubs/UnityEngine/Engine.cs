@@ -434,7 +434,7 @@ namespace UnityEngine
 			}
 		}
 
-		static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
+		static bool IsEngineType(Type t) => t.Assembly == typeof(Object).Assembly && t.Namespace != null && (t.Namespace.StartsWith("UnityEngine") || t.Namespace == "TMPro");
 
 		static Object Blank(Type t, string name, Component owner)
 		{
