@@ -1,0 +1,90 @@
+// Stand-in for Easy Character Movement's CharacterMovement: moves its character by its velocity each physics step, with gravity and ground under the feet.
+using UnityEngine;
+
+namespace ECM.Components
+{
+	public struct GroundHit
+	{
+		public Vector3 groundPoint;
+	}
+
+	public class CharacterMovement : MonoBehaviour
+	{
+		const float Gravity = 9.81f;
+
+		Rigidbody m_Rigidbody;
+		Vector3 m_Velocity;
+		bool m_GroundDetection = true;
+		float m_LastGroundY;
+		internal bool paused;
+
+		public Vector3 velocity
+		{
+			get => Body != null ? Body.velocity : m_Velocity;
+			set { if (Body != null) Body.velocity = value; else m_Velocity = value; }
+		}
+
+		public bool isGrounded { get; private set; }
+
+		Rigidbody Body => m_Rigidbody != null ? m_Rigidbody : m_Rigidbody = GetComponent<Rigidbody>();
+
+		void Start() => m_LastGroundY = transform.position.y;
+
+		public void ApplyForce(Vector3 force, ForceMode forceMode = ForceMode.Force)
+		{
+			float mass = Body != null ? Body.mass : 1f;
+			if (forceMode == ForceMode.Force) force *= Time.fixedDeltaTime / mass;
+			else if (forceMode == ForceMode.Acceleration) force *= Time.fixedDeltaTime;
+			else if (forceMode == ForceMode.Impulse) force /= mass;
+			velocity += force;
+		}
+
+		public void ApplyImpulse(Vector3 impulse) => ApplyForce(impulse, ForceMode.Impulse);
+
+		public void DisableGroundDetection()
+		{
+			m_GroundDetection = false;
+			isGrounded = false;
+		}
+
+		public void EnableGroundDetection() => m_GroundDetection = true;
+
+		// The highest top of a solid collider (not this character's) under the position, within a step above it and scanDistance below it.
+		public bool ComputeGroundHit(Vector3 position, Quaternion rotation, out GroundHit hitInfo, float scanDistance = Mathf.Infinity)
+		{
+			hitInfo = default;
+			bool found = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				if (!c.enabled || c.isTrigger || c.transform.IsChildOf(transform)) continue;
+				Bounds b = c.bounds;
+				Vector3 lo = b.min, hi = b.max;
+				if (position.x < lo.x || position.x > hi.x || position.z < lo.z || position.z > hi.z) continue;
+				if (hi.y > position.y + 0.3f || position.y - hi.y > scanDistance || (found && hi.y <= hitInfo.groundPoint.y)) continue;
+				hitInfo.groundPoint = new Vector3(position.x, hi.y, position.z);
+				found = true;
+			}
+			return found;
+		}
+
+		void FixedUpdate()
+		{
+			if (paused || (Body != null && Body.isKinematic)) return;
+			float dt = Time.deltaTime;
+			Vector3 v = velocity, p = transform.position;
+			if (!isGrounded || v.y > 0f) v.y -= Gravity * dt;
+			p += v * dt;
+			// with nothing under the feet, a standing character stays at its height and a jumping one comes back to where it took off
+			float ground = ComputeGroundHit(p, transform.rotation, out GroundHit hit) ? hit.groundPoint.y : isGrounded ? p.y : m_LastGroundY;
+			isGrounded = m_GroundDetection && v.y <= 0f && p.y <= ground + 0.01f;
+			if (isGrounded)
+			{
+				p.y = ground;
+				v.y = 0f;
+				m_LastGroundY = ground;
+			}
+			transform.position = p;
+			velocity = v;
+		}
+	}
+}
