@@ -1,13 +1,18 @@
-// Stand-in for Micosmo SensorToolkit 2's Sensor: the GameObjects a sensor detects, refreshed by Pulse (and each frame).
+// Stand-in for Micosmo SensorToolkit 2's Sensor: the GameObjects a sensor detects, refreshed by Pulse (and each frame), with detection events.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace Micosmo.SensorToolkit
 {
 	public abstract class Sensor : MonoBehaviour
 	{
 		public List<GameObject> IgnoreList = new List<GameObject>();
+
+		// Raised by Pulse for each object newly detected / no longer detected (a scene wires its handlers here).
+		public UnityEvent<GameObject> OnDetected = new UnityEvent<GameObject>();
+		public UnityEvent<GameObject> OnLostDetection = new UnityEvent<GameObject>();
 
 		List<GameObject> m_Detections = new List<GameObject>();
 
@@ -18,12 +23,17 @@ namespace Micosmo.SensorToolkit
 
 		void Update() => Pulse();
 
-		public void Pulse()
-		{
-			m_Detections = Sense().Where(g => g && g.activeInHierarchy && !IgnoreList.Contains(g)).Distinct().ToList();
-		}
+		public void Pulse() => SetDetections(Sense().Where(g => g && g.activeInHierarchy && !IgnoreList.Contains(g)).Distinct().ToList());
 
-		public void Clear() => m_Detections = new List<GameObject>();
+		public void Clear() => SetDetections(new List<GameObject>());
+
+		void SetDetections(List<GameObject> now)
+		{
+			List<GameObject> before = m_Detections;
+			m_Detections = now;
+			foreach (GameObject g in before.Where(g => !now.Contains(g))) OnLostDetection.Invoke(g);
+			foreach (GameObject g in now.Where(g => !before.Contains(g))) OnDetected.Invoke(g);
+		}
 
 		protected virtual float DistanceTo(GameObject g) => Vector3.Distance(transform.position, g.transform.position);
 
