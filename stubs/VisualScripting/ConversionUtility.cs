@@ -7,7 +7,7 @@ namespace Unity.VisualScripting
 {
 	public static class ConversionUtility
 	{
-		public static T ConvertTo<T>(object value)
+		public static T ConvertTo<T>(this object value)
 		{
 			if (value is T t) return t;
 			MethodInfo op = value?.GetType().GetMethods(BindingFlags.Public | BindingFlags.Static)
