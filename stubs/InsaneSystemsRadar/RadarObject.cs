@@ -1,4 +1,4 @@
-// Stand-in for Insane Systems Radar: an object shown on the radar, and the radar icon that points back to it.
+// Stand-in for Insane Systems Radar: an object shown on the radar.
 using UnityEngine;
 
 namespace InsaneSystems.Radar
@@ -6,10 +6,5 @@ namespace InsaneSystems.Radar
 	public class RadarObject : MonoBehaviour
 	{
 		public bool canClickOnRadar = true;
-	}
-
-	public class IconHintData : MonoBehaviour
-	{
-		public RadarObject selfRadarObject;
 	}
 }
