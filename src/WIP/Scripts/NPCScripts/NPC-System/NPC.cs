@@ -320,7 +320,6 @@ public partial class NPC : NetworkBehaviour
     bool reduceScoreDelay;
     float scoreDelayTimer;
     bool tryToLoad;
-    float loadTimer;
 
     private void OnEnable()
     {
