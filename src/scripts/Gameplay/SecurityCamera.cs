@@ -12,12 +12,12 @@ public class SecurityCamera : NetworkBehaviour
 
     Posession myPosession;
 
-    [Networked, UnitySerializeField, Default("isDisabled")] public bool isDisabled { get; set; }
+    [Networked, UnitySerializeField] public bool isDisabled { get; set; }
 
     FPP_Player player;
     float playerCheckTimer;
 
-    [Networked, UnitySerializeField, Default("detectSpeed")] public float detectSpeed { get; set; } = 1;
+    [Networked, UnitySerializeField] public float detectSpeed { get; set; } = 1;
     float distCheckTimer;
     float distToPlayer;
 
@@ -43,7 +43,7 @@ public class SecurityCamera : NetworkBehaviour
     float rotateTimer;
     public float toRotateY;
     Vector3 oriRot;
-    [Networked, UnitySerializeField, Default("direction")] public bool direction { get; set; }
+    [Networked, UnitySerializeField] public bool direction { get; set; }
 
     //Delays
     bool alarmDelay;
