@@ -1,5 +1,4 @@
 using Fusion;
-using UnityEngine;
 
 public partial class Challenge : NetworkBehaviour
 {

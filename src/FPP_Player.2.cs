@@ -1,12 +1,7 @@
 using Fusion;
-using Micosmo.SensorToolkit;
-using Rewired;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
-using Steamworks;
   
 public partial class FPP_Player : NetworkBehaviour
 {

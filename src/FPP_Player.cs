@@ -1,10 +1,4 @@
-using UnityEngine; using UnityEngine.UI; using TMPro; using Fusion; using System.Collections; using System.Collections.Generic; using ECM.Components; using ECM.Common; using Photon.Voice.Fusion; using I2.Loc; using Michsky.LSS; using Michsky.UI.ModernUIPack; using Micosmo.SensorToolkit; using Steamworks;
-#if UNITY_STANDALONE_WIN || UNITY_EDITOR
-using Rewired;
-#endif
-#if UNITY_POST_PROCESSING_STACK_V2
-using UnityEngine.Rendering.PostProcessing;
-#endif
+using UnityEngine; using TMPro; using Fusion; using System.Collections; using System.Collections.Generic; using ECM.Common; using I2.Loc;
 
 public partial class FPP_Player : NetworkBehaviour
 {

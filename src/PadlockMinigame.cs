@@ -1,4 +1,3 @@
-using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using HighlightPlus;
-using I2.Loc;
 using UnityEngine;
 
 public class PadlockNumber : MonoBehaviour

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using ES3Internal;
-using UnityEngine.Rendering;
 using Fusion;
 
 public class PlayerInventory : MonoBehaviour

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Fusion;
 using UnityEngine.UI;
 
 public class CreditCardStealer : MonoBehaviour

@@ -5,7 +5,6 @@ using Fusion;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class DeliveryBox : NetworkBehaviour
 {

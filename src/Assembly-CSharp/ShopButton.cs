@@ -1,5 +1,4 @@
 using Fusion;
-using Rewired.ComponentControls;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

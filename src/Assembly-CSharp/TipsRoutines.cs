@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Steamworks;
 using I2.Loc;
-using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.VFX;
 using TMPro;
 
 public class TipsRoutines : MonoBehaviour

@@ -1,8 +1,6 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Linq;
 using Fusion;
-using UnityEngine.Rendering.PostProcessing;
 
 public partial class FPP_Player : NetworkBehaviour
 {

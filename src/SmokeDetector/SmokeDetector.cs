@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Fusion;
-using Steamworks;
 using UnityEngine;
 
 public class SmokeDetector : NetworkBehaviour

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Fusion;
 using Micosmo.SensorToolkit;
 using UnityEngine;
-using UnityEngine.Events;
 
 public class ElectronicSafe : NetworkBehaviour
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Rewired;
 using TMPro;
-using UnityEngine.SceneManagement;
-using Fusion;
 
 public class ElectronicSafeMinigame : MonoBehaviour
 {

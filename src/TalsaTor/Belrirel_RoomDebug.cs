@@ -1,9 +1,6 @@
 using UnityEngine;
 using Fusion;
-using UnityEngine.Events;
 using UnityEngine.UI;
-using TMPro;
-using Rewired;
 
 public class RoomDebug : NetworkBehaviour
 {

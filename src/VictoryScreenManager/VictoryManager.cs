@@ -7,7 +7,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using static SecureVariables;
+using SecureVariables;
 
 public class VictoryManager : Fusion.NetworkBehaviour
 {

@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using Rewired;
-using HighlightPlus;
-using TMPro;
 
 public class HotwireMinigame : MonoBehaviour
 {

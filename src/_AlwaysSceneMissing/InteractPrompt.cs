@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TMPro;
-using Rewired;
 using UnityEngine.UI;
 using I2.Loc;
 

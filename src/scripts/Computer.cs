@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Enviro;
 using Fusion;
 using TMPro;
 using UnityEngine;

@@ -1,16 +1,6 @@
 using I2.Loc;
-using ECM.Components;
-using ECM.Controllers;
 using Fusion;
-using Micosmo.SensorToolkit;
-using Rewired;
- using TMPro;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-using UnityEngine.UI;
-using Enviro;
-using ECM.Examples;
-using UnityEngine.Rendering;
 
 public partial class FPP_Player : NetworkBehaviour
 {

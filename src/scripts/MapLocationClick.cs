@@ -1,7 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
-using Fusion;
 
 public class MapLocationClick : MonoBehaviour
 {

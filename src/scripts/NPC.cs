@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.AI;
-using Pathfinding;
-using Micosmo.SensorToolkit;
-using UnityEngine.Rendering.PostProcessing;
 using Fusion;
-using Steamworks;
-using TMPro;
 
 public partial class NPC : NetworkBehaviour
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Micosmo.SensorToolkit;
 using Fusion;
-using UnityEngine.SocialPlatforms;
 
 public class AlertToLocation : NetworkBehaviour
 {

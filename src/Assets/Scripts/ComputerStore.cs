@@ -1,5 +1,4 @@
 using I2.Loc;
-using Micosmo.SensorToolkit;
 using System.Collections.Generic;
 using TMPro;
 using UI.ThreeDimensional;

@@ -2,23 +2,16 @@ using Fusion;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
-using ECM.Controllers;
-using TMPro;
 using InsaneSystems.Radar;
 using System.Linq;
 using Rewired;
 using ECM.Components;
 using Photon.Voice.Unity;
 using Steamworks;
-using HighlightPlus;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
-using UnityEngine.VFX;
 using System;
 using Random = UnityEngine.Random;
-using ECM.Helpers;
 using ES3Internal;
 
 public partial class FPP_Player : NetworkBehaviour

@@ -1,6 +1,5 @@
 using Fusion;
 using UnityEngine;
-using UnityEngine.AI;
 public class FurnitureObject : NetworkBehaviour {
     public Furniture assignedFurniture;
     private void Start()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fusion;
 using Micosmo.SensorToolkit;
 
 public class FurnitureShadow : MonoBehaviour

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Rewired;
-using TMPro;
 using HighlightPlus;
 
 public class Fuse : MonoBehaviour

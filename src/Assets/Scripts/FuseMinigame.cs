@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using Rewired;
 using TMPro;
-using HighlightPlus;
 
 public class FuseMinigame : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using com.cyborgAssets.inspectorButtonPro;
-using Fusion;
 
 public class GenerateLootPrefs : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using Fusion;
 using Micosmo.SensorToolkit;
 using UnityEngine;
-using UnityEngine.AI;
 
 public class HackermansTable : NetworkBehaviour
 {

@@ -2,7 +2,6 @@ using Fusion;
 using Micosmo.SensorToolkit;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.AI;
 using System.Linq;
 using I2.Loc;
 public class JewelryDisposalChest : NetworkBehaviour

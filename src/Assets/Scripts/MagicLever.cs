@@ -1,7 +1,5 @@
 using Fusion;
-using Micosmo.SensorToolkit;
 using UnityEngine;
-using UnityEngine.AI;
 
 public class MagicLever : NetworkBehaviour
 {

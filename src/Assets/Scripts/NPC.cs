@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Pathfinding;
-using RootMotion.FinalIK;
-using Micosmo.SensorToolkit;
 using Fusion;
 
 public partial class NPC : NetworkBehaviour

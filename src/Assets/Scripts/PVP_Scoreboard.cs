@@ -4,9 +4,7 @@ using System.Linq;
 using Fusion;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
-using ES3Internal;
 
 [System.Serializable]
 public class QueuedMessage

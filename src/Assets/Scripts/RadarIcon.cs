@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Fusion;
-using Micosmo.SensorToolkit;
 using UnityEngine;
 using InsaneSystems.Radar;
 

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
 using Fusion;
-using Fusion.Sockets;
 using System.Linq;
 
 public class Pinboard : NetworkBehaviour

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Rewired;
-using Fusion;
 
 public class AnimatedEntry : MonoBehaviour
 {

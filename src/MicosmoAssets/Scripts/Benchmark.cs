@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Rewired;
 using TMPro;
-using Fusion;
 using Enviro;
 using I2.Loc;
 using UnityEngine.SceneManagement;

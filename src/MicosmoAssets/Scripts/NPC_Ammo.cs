@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fusion;
 
 [System.Serializable]
 public class AmmoType

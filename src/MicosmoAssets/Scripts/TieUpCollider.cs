@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rewired;
 using Fusion;
 
 public class TieUpCollider : MonoBehaviour

@@ -1,7 +1,6 @@
 using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class AbilitiesManager : MonoBehaviour
 {

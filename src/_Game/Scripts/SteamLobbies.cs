@@ -3,7 +3,6 @@ using Steamworks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Enviro;
 using I2.Loc;
 
 public class SteamLobbies : MonoBehaviour

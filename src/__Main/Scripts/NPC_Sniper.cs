@@ -1,23 +1,9 @@
-using Cinemachine;
 using Micosmo.SensorToolkit;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Unity.Mathematics;
 using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.EventSystems;
-using Unity.VisualScripting;
-using Steamworks;
-using Photon.Voice.Fusion;
 using Fusion;
-using Fusion.Sockets;
-using Fusion.Addons.Physics;
-using Rewired;
-using Photon.Voice;
-using ParrelSync;
-using HighlightPlus;
-using Enviro;
 
 public class NPC_Sniper : NetworkBehaviour
 {

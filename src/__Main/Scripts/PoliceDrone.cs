@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using Micosmo.SensorToolkit;
 using HighlightPlus;
-using Enviro;
-using Rewired.ComponentControls;
 using Fusion;
 
 public class PoliceDrone : NetworkBehaviour

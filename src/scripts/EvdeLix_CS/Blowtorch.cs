@@ -1,9 +1,7 @@
 using Fusion;
 using I2.Loc;
 using Micosmo.SensorToolkit;
-using Rewired;
 using TMPro;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Fusion;
-using Micosmo.SensorToolkit;
 using UnityEngine;
 
 public class RequestsBeacon : NetworkBehaviour

@@ -1,15 +1,7 @@
 using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 using Fusion;
 using Micosmo.SensorToolkit;
 using Battlehub.MeshDeformer2;
-using Newtonsoft.Json;
-using I2.Loc;
-using Rewired;
-using Rewired.Dev;
-using EasyRoads3D;
-using Pathfinding;
 using System.Runtime.InteropServices.ComTypes;
 
 public class Crossbow : MonoBehaviour

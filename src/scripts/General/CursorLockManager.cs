@@ -1,7 +1,4 @@
 using UnityEngine;
-using Newtonsoft.Json;
-using TMPro;
-using UnityEngine.Rendering;
 
 public class CursorLockManager : MonoBehaviour
 {

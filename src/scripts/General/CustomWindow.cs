@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.AI;
-using Newtonsoft.Json;
 using Fusion;
 
 public class CustomWindow : NetworkBehaviour

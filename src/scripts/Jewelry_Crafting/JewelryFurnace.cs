@@ -1,9 +1,6 @@
 using Fusion;
 using Micosmo.SensorToolkit;
-using Rewired.ComponentControls.Effects;
-using Steamworks;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 public class JewelryFurnace : NetworkBehaviour

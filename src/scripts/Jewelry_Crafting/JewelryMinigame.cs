@@ -1,5 +1,3 @@
-using Fusion;
-using Rewired;
 using System.Collections.Generic;
 using UnityEngine;
 

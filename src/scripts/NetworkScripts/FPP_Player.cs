@@ -2,15 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Fusion;
 using ECM.Components;
-using Micosmo.SensorToolkit;
-using Rewired;
-using Voice = Photon.Voice;
-using Photon.Voice.Unity;
-using Photon.Voice;
-using static FPP_Player;
-using static Item;
-using EasyRoads3Dv3;
-using UnityEngine.Rendering.PostProcessing;
 
 public partial class FPP_Player : NetworkBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Fusion;
-using Fusion.Sockets;
 using UnityEngine;
 
 public class Posession : NetworkBehaviour

@@ -2,27 +2,17 @@ using System.Collections.Generic;
 using UnityEngine;
 using Rewired;
 using TMPro;
-using Photon.Voice;
 using Photon.Voice.Unity;
-using AmplifyOcclusion;
-using DG.Tweening;
 using Fusion;
 using ECM.Controllers;
 using ECM.Components;
 using Micosmo.SensorToolkit;
 using Enviro;
-using Unity.VisualScripting;
 using HighlightPlus;
-using ECM.Helpers;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
-using static NetworkManager;
-using FirstPersonPlayer.Inputs;
-using fr.HungryHobo.Inputs;
 using UnityEngine.Audio;
 using InsaneSystems.Radar;
-using UnityEngine.SocialPlatforms;
-using Fusion.Addons.Physics;
 using UnityEngine.Serialization;
 
 public partial class FPP_Player : NetworkBehaviour

@@ -1,7 +1,5 @@
 using com.cyborgAssets.inspectorButtonPro;
-using ES3Internal;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public class FixLightSwitches : MonoBehaviour
 {

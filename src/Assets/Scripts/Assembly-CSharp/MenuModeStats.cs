@@ -2,7 +2,6 @@ using I2.Loc;
 using Steamworks;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class MenuModeStats : MonoBehaviour
 {

@@ -7,7 +7,6 @@ using PI.NGSS;
 using TND.FSR;
 using UnityEngine.Rendering.PostProcessing;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using System;
 using UnityEngine.SceneManagement;
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Rewired.UI.ControlMapper;
-using Rewired;
 using I2.Loc;
 
 public class SettingsUI : MonoBehaviour

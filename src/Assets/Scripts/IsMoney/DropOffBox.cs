@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Fusion;
-using Michsky.UI.Heat;
 using Micosmo.SensorToolkit;
 using UnityEngine.UI;
-using I2.Loc;
 
 public class DropOffBox : NetworkBehaviour
 {

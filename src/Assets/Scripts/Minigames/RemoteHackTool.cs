@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using I2.Loc;
-using Rewired;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class RemoteHackTool : MonoBehaviour
 {

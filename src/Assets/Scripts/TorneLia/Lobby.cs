@@ -1,13 +1,11 @@
 using Fusion;
 using I2.Loc;
-using Newtonsoft.Json;
 using Steamworks;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public class Lobby : NetworkBehaviour

@@ -1,7 +1,6 @@
 using I2.Loc;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class LobbyButton : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using I2.Loc;
 using Steamworks;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class LobbyPlayer : NetworkBehaviour
 {

@@ -1,8 +1,5 @@
-using I2.Loc;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 [System.Serializable]
 public class Location

@@ -1,5 +1,3 @@
-using UnityEngine;
-using GD.MinMaxSlider;
 
 [System.Serializable]
 public class SaveItemSlot

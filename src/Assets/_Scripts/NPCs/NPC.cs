@@ -1,11 +1,6 @@
 using Fusion;
-using I2.Loc;
-using Ralmetro.Core;
 using Pathfinding;
-using SensorToolkit;
 using UnityEngine;
-using UnityEngine.UI;
-using static Fusion.Sockets.NetBitBuffer;
 
 public partial class NPC : NetworkBehaviour
 {

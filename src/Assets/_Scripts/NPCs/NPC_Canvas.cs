@@ -1,4 +1,3 @@
-using Fusion;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,3 @@
-using Fusion;
-using Ralmetro.Core;
-using Unity.VisualScripting;
 using UnityEngine;
 
 public class NPC_Footstep : MonoBehaviour

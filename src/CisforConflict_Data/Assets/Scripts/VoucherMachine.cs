@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Fusion;
 using TMPro;
-using RootMotion.FinalIK;
 using I2.Loc;
 
 public class VoucherMachine : NetworkBehaviour

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Fusion;
-using RootMotion;
 
 public class Weapon : MonoBehaviour
 {

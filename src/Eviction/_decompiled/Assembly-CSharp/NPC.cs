@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Fusion;
-using HyperCasualController;
-using Micosmo.SensorToolkit;
 using Pathfinding;
 using UnityEngine;
 

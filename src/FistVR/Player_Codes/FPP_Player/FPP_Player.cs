@@ -2,28 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using FistVR;
 using Fusion;
 using I2.Loc;
-using Michsky.UI.Reach;
-using Micosmo.SensorToolkit;
-using Photon.Voice.PUN;
 using Pathfinding;
-using RootMotion.FinalIK;
-using RootMotion.Solvers;
-using Rewired;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Audio;
-using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
-using UnityEngine.Scripting;
-using Valve.VR.InteractionSystem;
-using MyExtensions;
-using Rewired.Utils.Classes.Data;
-using UnityEngine.EventSystems;
-using UnityEngine.Playables;
-using WebSocketSharp;
 
 public partial class FPP_Player : NetworkBehaviour {
 	public void DisableAnimatedEntry() {

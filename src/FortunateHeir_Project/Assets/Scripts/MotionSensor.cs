@@ -1,8 +1,6 @@
 using UnityEngine;
 using Micosmo.SensorToolkit;
 using HighlightPlus;
-using TMPro;
-using JetBrains.Annotations;
 using Fusion;
 
 public class MotionSensor : NetworkBehaviour

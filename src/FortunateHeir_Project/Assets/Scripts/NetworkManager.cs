@@ -6,7 +6,6 @@ using Fusion;
 using Fusion.Sockets;
 using UnityEngine.SceneManagement;
 using Photon.Voice.Fusion;
-using Unity.VisualScripting;
 
 public class NetworkManager : MonoBehaviour, INetworkRunnerCallbacks {
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using TMPro;
-using JetBrains.Annotations;
 
 public class Note : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using I2.Loc;
-using Fusion;
 
 public class NoteMinigame : MonoBehaviour
 {

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
-using Rewired;
 using System.Linq;
 using UnityEngine.Events;
-using TMPro;
 using Fusion;
 
 public class Destroyable : NetworkBehaviour

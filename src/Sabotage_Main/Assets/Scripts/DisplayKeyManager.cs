@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
-using TMPro;
 using Rewired;
 
 public class DisplayKeyManager

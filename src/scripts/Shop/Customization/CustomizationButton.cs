@@ -1,12 +1,6 @@
-using EasyRoads3D;
 using I2.Loc;
-using Newtonsoft.Json;
-using Rewired;
 using TMPro;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 public class CustomizationButton : MonoBehaviour
 {

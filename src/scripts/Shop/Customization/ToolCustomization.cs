@@ -1,14 +1,6 @@
-using EasyRoads3D;
-using I2.Loc;
-using Newtonsoft.Json;
-using Rewired;
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Fusion;
 
 public class ToolCustomization : NetworkBehaviour

@@ -1,16 +1,8 @@
-using EasyRoads3D;
-using I2.Loc;
-using Newtonsoft.Json;
-using Rewired;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
-using UnityEngine.PlayerLoop;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Fusion;
 
 public class TruckCustomization : NetworkBehaviour

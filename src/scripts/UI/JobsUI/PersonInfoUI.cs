@@ -1,6 +1,3 @@
-using Enviro;
-using Fusion;
-using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

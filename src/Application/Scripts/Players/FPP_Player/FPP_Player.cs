@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Fusion;
 using UnityEngine;
 using I2.Loc;
-using TMPro;
-using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Random = UnityEngine.Random;
 

@@ -1,13 +1,5 @@
 using UnityEngine;
 using Fusion;
-using UnityEngine.UI;
-using TMPro;
-using Pathfinding;
-using Norvavel.UI;
-using DG.Tweening;
-using Micosmo.SensorToolkit;
-using UnityEngine.Events;
-using Norvavel.Hooks;
 using I2.Loc;
 
 

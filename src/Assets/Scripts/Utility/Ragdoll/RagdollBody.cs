@@ -1,5 +1,4 @@
 using Fusion;
-using HighlightPlus;
 using UnityEngine;
 
 public class RagdollBody : NetworkBehaviour

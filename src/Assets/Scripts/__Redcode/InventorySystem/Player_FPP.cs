@@ -1,30 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using ECM.Components;
-using ECM.Common;
-using ECM.Controllers;
 using UnityEngine;
-using static PlayerStatics;
-using Newtonsoft.Json;
-using Rewired;
 using I2.Loc;
 using Fusion;
 using System.Linq;
-using FoW;
 using Micosmo.SensorToolkit;
-using TMPro;
-using Unity.VisualScripting;
-using UnityEngine.Rendering.PostProcessing;
-using WalkingPeopleWork.DataSaveSystem;
-using UnityEngine.VFX;
-using Enviro;
-using GalaxyPolice.Scripts;
-using Unity.Mathematics;
-using UnityEngine.Audio;
-using UnityEngine.XR;
-using UnityEngine.Rendering;
-using UnityEngine.UIElements;
 
 public partial class FPP_Player : NetworkBehaviour
 {

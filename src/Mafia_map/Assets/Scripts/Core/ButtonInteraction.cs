@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
-using TMPro;
 
 public class ButtonInteraction : MonoBehaviour
 {

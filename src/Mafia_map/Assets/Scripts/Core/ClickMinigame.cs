@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
-using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 
 public class ClickMinigame : MonoBehaviour
 {

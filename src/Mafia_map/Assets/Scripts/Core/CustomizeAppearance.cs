@@ -1,17 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Rendering.PostProcessing;
-using Rewired;
-using Rewired.Integration.UnityUI;
-using UnityEngine.UI;
-using Rewired.Platforms;
-using TMPro;
-using Steamworks;
-#if UNITY_EDITOR
-using UnityEditor;
-#endif
 
 
 public class CustomizeAppearance : MonoBehaviour

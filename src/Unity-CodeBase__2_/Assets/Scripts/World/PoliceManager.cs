@@ -1,12 +1,8 @@
 using UnityEngine;
 using Fusion;
-using UnityEngine.AI;
 using System.Linq;
-using Rewired;
-using CoverShooter;
 using System;
 using System.Collections.Generic;
-using Pathfinding;
 using I2.Loc;
 
 public class PoliceManager : NetworkBehaviour

@@ -3,21 +3,12 @@ using System.Collections.Generic;
 using RootMotion.FinalIK;
 using UnityEngine;
 using Pathfinding;
-using TMPro;
 using Fusion;
 using System;
 using System.Linq;
 using MinimapRadar;
 using System.Data.Common;
-using Fusion.Addons.Physics;
-using Unity.VisualScripting;
-using UnityEngine.AI;
-using UnityEngine.SocialPlatforms;
-using ConditionDecorators;
-using EasyRoads3Dv3;
 using HighlightPlus;
-using MinimapRadar;
-using UnityEngine.Rendering;
 using Micosmo.SensorToolkit;
 
 public partial class NPC : NetworkBehaviour

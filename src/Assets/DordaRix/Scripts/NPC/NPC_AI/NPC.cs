@@ -1,15 +1,6 @@
 using Fusion;
-using Micosmo.SensorToolkit;
 using UnityEngine;
 using System;
-using Rewired;
-using EPOOutline;
-using UnityEngine.UI;
-using Pathfinding;
-using Enviro;
-using PigeonCoopToolkit.Vehicles.Car;
-using UnityEngine.Rendering.PostProcessing;
-using DordaRix.DifficultyManager;
 
 public partial class NPC : NetworkBehaviour
 {

@@ -1,7 +1,5 @@
-using Fusion;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 public class RegionButton : MonoBehaviour
 {

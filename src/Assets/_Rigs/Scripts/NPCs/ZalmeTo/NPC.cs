@@ -1,8 +1,3 @@
-using Micosmo.SensorToolkit;
-using Pathfinding;
-using PathologicalGames;
-using RootMotion.FinalIK;
-using RootMotion.Demos;
 using System;
 using System.Collections;
 using System.Collections.Generic;
