@@ -21,7 +21,7 @@ public class PoliceCar : NetworkBehaviour
     private float sightTimer;
     private float goToSceneSightTimer;
 
-    [Networked] private float carVelocity { get; set; }
+    [Networked] public float carVelocity { get; set; }
     private float carVelocityLerp;
     private float endOfPathTimer;
 

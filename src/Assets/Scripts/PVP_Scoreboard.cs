@@ -31,12 +31,12 @@ public class PVP_Scoreboard : NetworkBehaviour
 	public AudioClip competitionEndClip;
 
     [Networked]
-    PVP_ModeButton competitionModeButton { get; set; }
+    public PVP_ModeButton competitionModeButton { get; set; }
 
     public List<PVP_PlayerScore> competitionPlayerScores;
 
     [Networked]
-    bool competitionActive { get; set; }
+    public bool competitionActive { get; set; }
 
     float refreshScoresTimer;
 

@@ -45,7 +45,7 @@ public class WorldManager : NetworkBehaviour
     [Header("Player spawn")]
     public List<LocationSpawnPoint> spawnPoints;
     [Networked]
-    int spawnPointIndex { get; set; }
+    public int spawnPointIndex { get; set; }
     [Networked]
     public int availableSpawns { get; set; }
     public List<GameObject> allPlayers;
@@ -57,7 +57,7 @@ public class WorldManager : NetworkBehaviour
     public List<Location> locations;
 
     [Networked]
-    int currentLocationIndex { get; set; }
+    public int currentLocationIndex { get; set; }
 
     public string loadedMapName;
     public string setLocationSecurityPref;
@@ -69,10 +69,10 @@ public class WorldManager : NetworkBehaviour
 
     float lerpTime;
     [Networked]
-    float returnHomeTimer { get; set; } = 60;
+    public float returnHomeTimer { get; set; } = 60;
 
     [Networked]
-    bool returnHomeInTime { get; set; }
+    public bool returnHomeInTime { get; set; }
 
 
     [Header("States")]
@@ -103,24 +103,24 @@ public class WorldManager : NetworkBehaviour
     [Header("Money")]
     public SecureVariables.SecureInt sharedMoneySecured;
     [Networked]
-    int sharedMoney { get; set; }
+    public int sharedMoney { get; set; }
 
     [Networked]
-    int hospitalBill { get; set; }
+    public int hospitalBill { get; set; }
 
     [Networked]
-    int currentDay { get; set; } = 1;
+    public int currentDay { get; set; } = 1;
 
     [Networked] 
-    int exchangeCreditsAmount { get; set; }
+    public int exchangeCreditsAmount { get; set; }
     [Networked]
-    int exchangeCreditsLimit { get; set; } = 2;
+    public int exchangeCreditsLimit { get; set; } = 2;
     public SecureVariables.SecureFloat lootValueMultiSecured { get; set;} = 1;
     [Networked]
     float lootValueMulti { get; set; } = 1;
     public SecureVariables.SecureFloat jobValueMultiSecured { get; set; } = 1;
     [Networked]
-    float jobValueMulti { get; set; } = 1;
+    public float jobValueMulti { get; set; } = 1;
     public SecureVariables.SecureFloat requestsValueMultiSecured { get; set; } = 1;
     [Networked]
     float requestsValueMulti { get; set; } = 1;
@@ -137,11 +137,11 @@ public class WorldManager : NetworkBehaviour
     public float gainedWorldXP { get; set; }
 
     [Networked]
-    float totalPlaytime { get; set; }
+    public float totalPlaytime { get; set; }
     public SecureVariables.SecureFloat totalPlaytimeSecured { get; set; }
 
     [Networked]
-    int totalCreditsMade { get; set; }
+    public int totalCreditsMade { get; set; }
     public SecureVariables.SecureInt totalCreditsMadeSecured { get; set; }
 
     public int itemAmountInScene;

@@ -17,7 +17,7 @@ using UnityEngine.Serialization;
 
 public partial class FPP_Player : NetworkBehaviour
 {
-    [Networked] private string nickname { get; set; }
+    [Networked] public string nickname { get; set; }
     private NetworkManager networkManager;
     [HideInInspector] public WorldManager WM;
     public Rewired.Player rewiredPlayer;
@@ -37,8 +37,8 @@ public partial class FPP_Player : NetworkBehaviour
     public GameObject masterClientChecker;
 
     [Networked] private bool isHost { get; set; }
-    [Networked] private int walkAnimType { get; set; }
-    [Networked] private int runAnimType { get; set; }
+    [Networked] public int walkAnimType { get; set; }
+    [Networked] public int runAnimType { get; set; }
 
     #region Ground Info
 
@@ -48,9 +48,9 @@ public partial class FPP_Player : NetworkBehaviour
 
     private float groundCheckTimer;
     
-    [Networked, SerializeField] private string currentGroundTag { get; set; }
+    [Networked, SerializeField] public string currentGroundTag { get; set; }
     
-    [Networked] private bool isOnVehicle { get; set; }
+    [Networked] public bool isOnVehicle { get; set; }
 
     #endregion
 
@@ -73,10 +73,10 @@ public partial class FPP_Player : NetworkBehaviour
     public Item firstAidItem;
     public SpawnBlood bloodSpawner;
     
-    [Networked] private bool isDead { get; set; }
+    [Networked] public bool isDead { get; set; }
 
-    [Networked] private bool hasArmor { get; set; }
-    [Networked] private bool drivingCar { get; set; }
+    [Networked] public bool hasArmor { get; set; }
+    [Networked] public bool drivingCar { get; set; }
     [Networked] private bool drivingCarAsPassenger { get; set; }
 
     public float armorHealth;
@@ -191,7 +191,7 @@ public partial class FPP_Player : NetworkBehaviour
 
     [Header("Roof detection")]
     public RaySensor roofSensor;
-    [Networked] private bool isInside { get; set; }
+    [Networked] public bool isInside { get; set; }
     public bool ceilingDetected;
     private float currentNatureVolume;
     private float natureVolumeLerp;
@@ -246,7 +246,7 @@ public partial class FPP_Player : NetworkBehaviour
     public bool waitForOthers;
     public GameObject waitForOthersCanvas;
     public TextMeshProUGUI waitForOthersTxt;
-    [Networked] private bool spawnedAndReady { get; set; }
+    [Networked] public bool spawnedAndReady { get; set; }
     #endregion
 
     #region Dodge
@@ -254,7 +254,7 @@ public partial class FPP_Player : NetworkBehaviour
     private Vector3 dodgeDirection;
     public List<AudioClip> dodgeClips;
     private float dodgeTimer;
-    [Networked] private bool isDodging { get; set; }
+    [Networked] public bool isDodging { get; set; }
     public bool dodgeCooldown;
     private float dodgeCooldownTimer;
     public CanvasGroup dodgeUI;
@@ -278,8 +278,8 @@ public partial class FPP_Player : NetworkBehaviour
 
     public List<BushHide> bushesInfo;
 
-    [Networked] private float detectionDistance { get; set; }
-    [Networked] private float detectionSpeed { get; set; }
+    [Networked] public float detectionDistance { get; set; }
+    [Networked] public float detectionSpeed { get; set; }
     private float checkDetectionTimer;
     #endregion
 
@@ -298,7 +298,7 @@ public partial class FPP_Player : NetworkBehaviour
     private float heardMessageDelayTimer;
     private float loudItemTurnOffTimer;
 
-    [Networked] private bool blockAllNoise { get; set; }
+    [Networked] public bool blockAllNoise { get; set; }
 
     public bool isHeardBySomething;
     private bool showEar;
@@ -350,22 +350,22 @@ public partial class FPP_Player : NetworkBehaviour
     [Networked] private bool tppDoSomethingLayer { get; set; }
     private float tppDoSomethingWeight;
     
-    [Networked] private bool tppHoldHandLayer { get; set; }
+    [Networked] public bool tppHoldHandLayer { get; set; }
     private float tppHoldHandWeight;
     
-    [Networked] private bool tppHoldLootLayer { get; set; }
+    [Networked] public bool tppHoldLootLayer { get; set; }
     private float tppHoldLootLayerWeight;
     
-    [Networked] private bool tppHeavyLootLayer { get; set; }
+    [Networked] public bool tppHeavyLootLayer { get; set; }
     private float carryHeavyLayerWeight;
 
-    [Networked] private bool tppRifleLayer { get; set; }
+    [Networked] public bool tppRifleLayer { get; set; }
     private float rifleLayerWeight;
 
-    [Networked] private bool tppGamePadLayer { get; set; }
+    [Networked] public bool tppGamePadLayer { get; set; }
     private float gamePadLayerWeight;
     
-    [Networked] private bool tppBinocularsLayer { get; set; }
+    [Networked] public bool tppBinocularsLayer { get; set; }
     private float binocularsLayerWeight;
     
     [Networked] private bool climbLadderLayer { get; set; }
@@ -376,7 +376,7 @@ public partial class FPP_Player : NetworkBehaviour
     public bool openingTPPAnim;
     private float openingTPPTimer;
 
-    [Networked] private bool tppFullArmLayer { get; set; }
+    [Networked] public bool tppFullArmLayer { get; set; }
     private float tppFullArmWeight;
     #endregion
 
@@ -396,13 +396,13 @@ public partial class FPP_Player : NetworkBehaviour
 
     #region Booleans that dictate the animations
     [Networked] private bool movingForward { get; set; }
-    [Networked] private bool movingBackward { get; set; }
+    [Networked] public bool movingBackward { get; set; }
     [Networked] private bool movingLeft { get; set; }
     [Networked] private bool movingRight { get; set; }
-    [Networked] private bool running { get; set; }
-    [Networked] private bool crouching { get; set; }
-    [Networked] private bool inAir { get; set; }
-    [Networked] private bool landing { get; set; }
+    [Networked] public bool running { get; set; }
+    [Networked] public bool crouching { get; set; }
+    [Networked] public bool inAir { get; set; }
+    [Networked] public bool landing { get; set; }
     
     private float ungroundedTime;
     private float groundedTime;
@@ -681,7 +681,7 @@ public partial class FPP_Player : NetworkBehaviour
     public MouseLook mouseLook;
     public CharacterMovement characterMovement;
     public Rigidbody myRigidbody;
-    [Networked, SerializeField] private float rigidVelocity { get; set; }
+    [Networked, SerializeField] public float rigidVelocity { get; set; }
 
     public GameObject cameraObject;
     public GameObject ownerThings;
