@@ -81,7 +81,7 @@ public class Padlock : NetworkBehaviour
     {
         foreach (Openable assignedDoor in assignedDoors)
         {
-            assignedDoor.RPC_Unlocked(playSound: true, doCallback: false, overrideLock: false);
+            assignedDoor.RPC_Unlocked(byPlayer: true, canRelockk: false, destroyed: false);
         }
         Runner.Despawn(base.gameObject.GetComponent<NetworkObject>());
     }

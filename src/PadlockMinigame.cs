@@ -39,7 +39,7 @@ public class PadlockMinigame : MonoBehaviour
 
     public void QuitMinigame()
     {
-        player.BlockPlayerMinigame(set: false, sprint: false);
+        player.BlockPlayerMinigame(truee: false, blockCursor: false);
         Object.Destroy(base.gameObject);
     }
 

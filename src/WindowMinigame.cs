@@ -30,7 +30,7 @@ public class WindowMinigame : MonoBehaviour
 
     public void QuitMinigame()
     {
-        player.BlockPlayerMinigame(set: false, sprint: false);
+        player.BlockPlayerMinigame(truee: false, blockCursor: false);
         Object.Destroy(base.gameObject);
     }
 

@@ -459,7 +459,7 @@ public class PoliceDrone : NetworkBehaviour
             MoveToDest(nearestPlayer.transform.position);
             if (seesPlayer)
             {
-                policeManager.RPC_UpdateLastPosition(seenPos: nearestPlayer.transform.position, false);
+                policeManager.RPC_UpdateLastPosition(pos: nearestPlayer.transform.position, false);
                 lostPlayerTimer = 0;
             }
             else
@@ -467,7 +467,7 @@ public class PoliceDrone : NetworkBehaviour
                 lostPlayerTimer += Time.deltaTime;
                 if (lostPlayerTimer > worldManager.difficultyManager.GetCurrentPreset().npcLosePlayerTime * 0.75f)
                 {
-                    policeManager.RPC_ForceUpdateLastPosition(seenPos: nearestPlayer.transform.position);
+                    policeManager.RPC_ForceUpdateLastPosition(pos: nearestPlayer.transform.position);
                     lostPlayerTimer = 0;
                     BeginSearch();
                 }

@@ -557,7 +557,7 @@ public class WorldManager : NetworkBehaviour
     [Rpc]
     public void RPC_ResetAbilities()
     {
-        localPlayer.abilitiesManager.ResetCooldowns();
+        localPlayer.abilitiesManager.ResetCooldowns(perQuota: true, perGame: false);
     }
 
     public void QuotaFailed()

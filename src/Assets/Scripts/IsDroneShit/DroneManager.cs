@@ -38,7 +38,7 @@ public class DroneManager : MonoBehaviour
         player.DisablePlayer();
         player.DisableCanvas(true);
         player.ShowOrHideCharacter(true);
-        CursorLockManager.Instance.LockCursor(lockCursor: true);
+        CursorLockManager.Instance.LockCursor(shouldLock: true);
 
         droneActive = true;
     }

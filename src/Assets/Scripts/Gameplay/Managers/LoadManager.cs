@@ -64,7 +64,7 @@ public class LoadManager : MonoBehaviour
 	{
 		if ((bool)WorldManager.Instance)
 		{
-			WorldManager.Instance.CheckAudioListener(value: true, myListener);
+			WorldManager.Instance.CheckAudioListener(forceOneActive: true, myListener);
 		}
 		loading = true;
 		sceneToLoad = scene;

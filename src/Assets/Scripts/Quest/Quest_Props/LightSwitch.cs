@@ -43,7 +43,7 @@ public class LightSwitch : NetworkBehaviour
 		{
 			foreach (Lamp lamp in assignedLamps)
 			{
-				lamp.Set(onOff: false);
+				lamp.Set(tru: false);
 			}
 			source.pitch = 0.9f;
 			source.Play();
@@ -52,7 +52,7 @@ public class LightSwitch : NetworkBehaviour
 		{
 			foreach (Lamp lamp in assignedLamps)
 			{
-				lamp.Set(onOff: true);
+				lamp.Set(tru: true);
 			}
 			source.pitch = 1.05f;
 			source.Play();
@@ -90,7 +90,7 @@ public class LightSwitch : NetworkBehaviour
 		}
 		foreach (NPC npc in npcs)
 		{
-			npc.RPC_AlertToLocation(transform.position, 25f, investigateMusic: true, noMusic: true, 0.5f);
+			npc.RPC_AlertToLocation(transform.position, 25f, showMsg: true, updateLocation: true, 0.5f);
 		}
 		alertDelay = true;
 		alertDelayTimer = 10f;

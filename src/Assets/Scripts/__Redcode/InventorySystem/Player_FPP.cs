@@ -349,11 +349,11 @@ public partial class FPP_Player : NetworkBehaviour
 		}
 		if ((bool)nearestDetection.GetComponent<SecurityCamera>())
 		{
-			nearestDetection.GetComponent<SecurityCamera>().RPC_Mark(show: true);
+			nearestDetection.GetComponent<SecurityCamera>().RPC_Mark(playSound: true);
 		}
 		if ((bool)nearestDetection.GetComponent<MotionSensor>())
 		{
-			nearestDetection.GetComponent<MotionSensor>().RPC_Mark(show: true);
+			nearestDetection.GetComponent<MotionSensor>().RPC_Mark(playSound: true);
 		}
 		if ((bool)nearestDetection.GetComponent<PoliceDrone>())
 		{
@@ -365,7 +365,7 @@ public partial class FPP_Player : NetworkBehaviour
 		}
 	}
 
-	public void ShowMessage(string message, float showTime = 3f, string messageType = "normal", bool immediate = false)
+	public void ShowMessage(string message, float showTime = 3f, string messageType = "normal", bool immediate = false, bool useTranslation = false)
 	{
 		if (isDead)
 		{
@@ -382,7 +382,7 @@ public partial class FPP_Player : NetworkBehaviour
 		{
 			QueuedMessage item = new QueuedMessage
 			{
-				message = message,
+				message = useTranslation ? LocalizationManager.GetTranslation(message) : message,
 				showTime = showTime,
 				type = messageType
 			};
@@ -545,7 +545,7 @@ public partial class FPP_Player : NetworkBehaviour
 	{
 		if ((bool)Pinboard.Instance && Pinboard.Instance.pinboardActive)
 		{
-			Pinboard.Instance.Deactivate(playDisableSound: true);
+			Pinboard.Instance.Deactivate(forceDisable: true);
 		}
 		if ((bool)Computer.Instance && Computer.Instance.computerActive)
 		{

@@ -251,7 +251,7 @@ public class TutorialJobs : MonoBehaviour
         {
             foreach (ShopButton button in tutorialJobs[currentActiveJob].shopItemsToBlock)
             {
-                button.BlockFromUse();
+                button.BlockFromUse(true);
             }
         }
 
