@@ -287,7 +287,7 @@ public partial class FPP_Player : NetworkBehaviour
 
     [Header("Noise range")]
     private float noiseTimer;
-    [Networked] private float noiseRange { get; set; }
+    [Networked] public float noiseRange { get; set; }
     [Networked] private float noiseRangeMultiplier { get; set; }
     [Networked] private float noisePower { get; set; }
     
@@ -468,13 +468,13 @@ public partial class FPP_Player : NetworkBehaviour
 
     public Posession currentPosessionInfo;
     public PosessionUI posessionUI;
-    [Networked, SerializeField] private string currentPosessionNumber { get; set; }
+    [Networked, SerializeField] public string currentPosessionNumber { get; set; }
     
     public List<PosessionTrigger> currentTriggers;
 
     public PosessionTrigger infoTrigger;
 
-    [Networked] private bool doingIllegalStuff { get; set; }
+    [Networked] public bool doingIllegalStuff { get; set; }
 
     #endregion
 
