@@ -6,6 +6,7 @@ using Fusion;
 using Fusion.Sockets;
 using UnityEngine.SceneManagement;
 using Photon.Voice.Fusion;
+using Unity.VisualScripting;
 
 public class NetworkManager : MonoBehaviour, INetworkRunnerCallbacks {
 
