@@ -1,4 +1,3 @@
-using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,7 +39,7 @@ public class PadlockMinigame : MonoBehaviour
 
     public void QuitMinigame()
     {
-        player.BlockPlayerMinigame(set: false, sprint: false);
+        player.BlockPlayerMinigame(truee: false, blockCursor: false);
         Object.Destroy(base.gameObject);
     }
 

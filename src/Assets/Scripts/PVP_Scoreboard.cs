@@ -4,9 +4,7 @@ using System.Linq;
 using Fusion;
 using I2.Loc;
 using UnityEngine;
-using UnityEngine.UI;
 using TMPro;
-using ES3Internal;
 
 [System.Serializable]
 public class QueuedMessage
@@ -33,12 +31,12 @@ public class PVP_Scoreboard : NetworkBehaviour
 	public AudioClip competitionEndClip;
 
     [Networked]
-    PVP_ModeButton competitionModeButton { get; set; }
+    public PVP_ModeButton competitionModeButton { get; set; }
 
     public List<PVP_PlayerScore> competitionPlayerScores;
 
     [Networked]
-    bool competitionActive { get; set; }
+    public bool competitionActive { get; set; }
 
     float refreshScoresTimer;
 
