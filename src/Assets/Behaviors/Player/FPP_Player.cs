@@ -18,6 +18,8 @@ using UnityEngine.Serialization;
 public partial class FPP_Player : NetworkBehaviour
 {
     [Networked] public string nickname { get; set; }
+    [Networked] public int vipIcon { get; set; } = -1;
+    [Networked] public int currentLevel { get; set; }
     private NetworkManager networkManager;
     [HideInInspector] public WorldManager WM;
     public Rewired.Player rewiredPlayer;
