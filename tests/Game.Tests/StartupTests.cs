@@ -9,6 +9,7 @@ public class StartupTests : GameTest
 	public void LogosFadeInAndOutInTurnThenTheMenuLoads()
 	{
 		Load(0);
+		Engine.Frame();
 		List<CanvasGroup> logos = Object.FindObjectOfType<LogosScene>().logos;
 		var shown = new List<int>();
 		bool bothVisible = false;
