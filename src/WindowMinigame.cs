@@ -1,4 +1,3 @@
-using I2.Loc;
 using UnityEngine;
 
 public class WindowMinigame : MonoBehaviour
@@ -31,7 +30,7 @@ public class WindowMinigame : MonoBehaviour
 
     public void QuitMinigame()
     {
-        player.BlockPlayerMinigame(set: false, sprint: false);
+        player.BlockPlayerMinigame(truee: false, blockCursor: false);
         Object.Destroy(base.gameObject);
     }
 

@@ -1,8 +1,6 @@
 using Fusion;
 using Micosmo.SensorToolkit;
-using Steamworks;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 public class JewelryFurnace : NetworkBehaviour
