@@ -71,8 +71,8 @@ public static partial class GameScenes
 
 		GameObject newGame = Page("NEW GAME");
 		Choice(newGame, "Standard mode", () => menu.SetGameMode(0), menu.AfterSelectedMode);
-		menu.hardcoreModeButton = MenuButton("Hardcore mode", newGame, () => menu.SetGameMode(1), menu.AfterSelectedMode);
-		menu.completionistModeButton = MenuButton("Completionist mode", newGame, () => menu.SetGameMode(2), menu.AfterSelectedMode);
+		menu.hardcoreModeButton = MenuButton("Hardcore mode", newGame);
+		menu.completionistModeButton = MenuButton("Completionist mode", newGame);
 
 		GameObject main = Page("MAIN");
 		menu.playButton = Choice(main, "Play", menu.CheckPlayOrTutorial);
