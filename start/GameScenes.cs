@@ -25,6 +25,7 @@ public static partial class GameScenes
 		Engine.Scenes.Clear();
 		Engine.Scenes.AddRange(Build);
 		Engine.Resources["Prefabs/LoadCircle"] = Engine.CreatePrefab("LoadCircle");
+		s_Player = null;
 		Engine.AfterLateUpdate -= Play;
 		Engine.AfterLateUpdate += Play;
 		Engine.BuildScene = scene =>
