@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Rewired;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class StartupTests : GameTest
@@ -36,5 +37,21 @@ public class StartupTests : GameTest
 		ReInput.SetButton("Escape", true);
 		Engine.RunFrames(2);
 		Assert.Equal("MainMenu", ActiveScene);
+	}
+
+	[Fact]
+	public void ANewSinglePlayerGameGoesThroughThePrisonToTheHideoutWithThePlayerSpawned()
+	{
+		var scenes = new List<string>();
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (scene, mode) => scenes.Add(scene.name);
+		SceneManager.sceneLoaded += loaded;
+		Load(0);
+		bool reached = Engine.RunUntil(GameScenes.Reached, Program.MaxFrames);
+		SceneManager.sceneLoaded -= loaded;
+		Assert.True(reached);
+		Assert.Equal(new[] { "Logos", "MainMenu", "PrisonScene", "PlayerHideout" }, scenes);
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		Assert.True(player.HasInputAuthority);
+		Assert.Same(player.Runner, NetworkManager.Instance.runner);
 	}
 }
