@@ -1,0 +1,170 @@
+// The hideout's computer with its websites (store, furniture, tips, stats, radar, spy cameras, customization), the delivery drone,
+// the slot machine, the lucky wheel, the voucher machine, the jewellery bench, furnace and chest, the wardrobe and the truck's paint.
+using System.Collections.Generic;
+using Fusion;
+using UI.ThreeDimensional;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameScenes
+{
+	/// <summary>Where the shop corner of the hideout stands: things in a row along x, at eye height.</summary>
+	public static Vector3 ShopSpot(int i) => new Vector3(-12f + i * 1.5f, 1.7f, 12f);
+
+	static void BuildShop(WorldManager wm)
+	{
+		if (Object.FindObjectOfType<UICursorManager>() == null)
+		{
+			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		}
+		// The store reads the pinboard's run state; the pinboard's own content belongs to the run loop.
+		if (Object.FindObjectOfType<Pinboard>() == null) Add<Pinboard>("Pinboard").enabled = false;
+		BuildShopComputer();
+		BuildShopDelivery();
+	}
+
+	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>
+	static void BuildShopDelivery()
+	{
+		DroneDeliverySystem delivery = Object.FindObjectOfType<DroneDeliverySystem>();
+		delivery.normalSpawnPosition.position = new Vector3(0f, 20f, 60f);
+		delivery.fastDeliverySpawn.position = new Vector3(0f, 20f, 30f);
+		delivery.deliveryPoint.position = new Vector3(4f, 3f, 6f);
+		delivery.leavePoint.position = new Vector3(0f, 20f, -60f);
+		DeliveryDrone drone = Prefab<NetworkObject>("DeliveryDrone").gameObject.AddComponent<DeliveryDrone>();
+		drone.gameObject.tag = "DeliveryDrone";
+		drone.gameObject.AddComponent<NetworkTransform>();
+		drone.sound = drone.gameObject.AddComponent<AudioSource>();
+		drone.fakeBox = Child("Box", drone.gameObject);
+		drone.fakeBox.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+		DropBox box = Prefab<NetworkObject>("DropBox").gameObject.AddComponent<DropBox>();
+		box.gameObject.AddComponent<BoxCollider>();
+		box.gameObject.AddComponent<Rigidbody>();
+		box.brokenPrefab = Prefab<NetworkObject>("BrokenBox").gameObject;
+		drone.realBox = box.gameObject;
+		delivery.drone = Blanked(drone).gameObject;
+	}
+
+	/// <summary>What the player carries for the shop's jobs.</summary>
+	static void BuildShopPlayerParts(FPP_Player player)
+	{
+		if (player.radialMenuManager == null)
+		{
+			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
+			player.radialMenuManager.player = player;
+		}
+		if (player.interactUI.prompt == null)
+		{
+			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", Child("Prompts", player.interactUI.gameObject)));
+			player.interactUI.prompt.player = player;
+			player.interactUI.prompt.gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>
+	static T ShopStation<T>(string name, int spot) where T : Component
+	{
+		T c = Add<T>(name);
+		c.transform.position = ShopSpot(spot);
+		c.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 0.6f, 0.6f);
+		if (c is NetworkBehaviour) c.gameObject.AddComponent<NetworkObject>();
+		return c;
+	}
+
+	static void BuildShopComputer()
+	{
+		Computer pc = ShopStation<Computer>("Computer", 0);
+		GameObject root = pc.gameObject;
+		pc.cameraObj = Add<Camera>("ComputerCamera", root);
+		pc.cameraObj.tag = "MainCamera";
+		pc.cameraObj.gameObject.SetActive(false);
+		pc.canvasRaycaster = root.AddComponent<GraphicRaycaster>();
+		pc.controlsCanvas = Child("ControlsCanvas", root, false);
+		for (int i = 0; i < 3; i++) pc.screenMoveTo.Add(Child("Screen" + i, root).transform);
+		pc.pages.Add(Child("Desktop", Child("Screen", root)));
+		pc.requests = Add<RequestPage>("RequestsPage", Child("Requests", root, false));
+		pc.mainClicker = Child("MainClicker", root, false);
+		pc.statsClicker = Child("StatsClicker", root, false);
+		pc.radarClicker = Child("RadarClicker", root, false);
+		pc.buttonClips.Add(new AudioClip { name = "Button" });
+		Blanked(pc);
+		BuildShopStats(root);
+		BuildShopStore(pc, ShopPage(pc, "Store"));
+	}
+
+	/// <summary>A website of the computer: a page that its desktop link opens.</summary>
+	static GameObject ShopPage(Computer pc, string name)
+	{
+		GameObject page = Child(name, pc.pages[0].transform.parent.gameObject, false);
+		int nr = pc.pages.Count;
+		pc.pages.Add(page);
+		MenuButton(name, pc.pages[0], () => pc.ActivatePage(nr));
+		return page;
+	}
+
+	/// <summary>A thing the shops sell: its asset and the networked prefab that lies in the world.</summary>
+	static Item ShopGoods(string name, int value)
+	{
+		Item item = ScriptableObject.CreateInstance<Item>();
+		item.name = name;
+		item.itemName = name;
+		item.value = value;
+		Pickupable drop = Prefab<NetworkObject>(name).gameObject.AddComponent<Pickupable>();
+		drop.assignedItem = item;
+		drop.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		drop.gameObject.AddComponent<Rigidbody>();
+		item.itemDropPrefab = drop.gameObject;
+		return item;
+	}
+
+	static void BuildShopStore(Computer pc, GameObject page)
+	{
+		ComputerStore store = Add<ComputerStore>("ComputerStore", page);
+		GameObject site = store.gameObject;
+		store.mainPage = Child("Main", site);
+		store.checkoutPage = Child("Checkout", site, false);
+		store.thanksOrderPage = Child("Thanks", site, false);
+		store.itemInfo = Child("ItemInfo", store.mainPage, false);
+		store.itemInfo.AddComponent<RefreshLayoutUI>();
+		store.addToCartButton = MenuButton("Add to cart", store.itemInfo, store.AddItemToCart).gameObject;
+		store.checkOutButton = MenuButton("Checkout", store.mainPage, () => store.mainPage.SetActive(false), () => store.checkoutPage.SetActive(true)).gameObject;
+		store.orderButton = MenuButton("Order", store.checkoutPage, store.CompleteOrder).gameObject;
+		store.checkoutRefreshLayout = Add<RefreshLayoutUI>("CartList", store.checkoutPage);
+		store.cartItem = Add<CartItemUI>("CartItem", store.checkoutRefreshLayout.gameObject);
+		store.cartItem.store = store;
+		store.cartItem.myGroup = store.cartItem.gameObject.AddComponent<CanvasGroup>();
+		MenuButton("Remove", store.cartItem.gameObject, store.cartItem.RemoveFromCart);
+		Blanked(store.cartItem).gameObject.SetActive(false);
+		store.uiObjectDisplay = Add<UIObject3D>("ItemPreview", store.itemInfo);
+		store.uiObjectDisplay.gameObject.AddComponent<Animation>();
+		for (int i = 0; i < 5; i++) store.rating.Add(Add<Image>("Star" + i, store.itemInfo));
+		Blanked(store);
+		store.fastDeliveryToggle.isOn = false;
+		foreach (var (name, price, stock) in new[] { ("Lockpick", 120, 5), ("Crowbar", 400, 2) })
+		{
+			Item item = ShopGoods(name, price);
+			ShopButton button = Blanked(Add<ShopButton>(name, store.mainPage));
+			button.store = store;
+			button.assignedItem = item;
+			button.maxStockAmount = stock;
+			button.displayPrefab = item.itemDropPrefab;
+			button.reviews.Add(new ItemReview { stars = 4, review = "Opens anything" });
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
+			store.shopButtons.Add(button);
+			pc.itemScripts.Add(item);
+		}
+	}
+
+	static void BuildShopStats(GameObject pc)
+	{
+		PlayerStats stats = Add<PlayerStats>("StatsPage", pc);
+		stats.skill = Blanked(Add<SkillUI>("Skill", stats.gameObject));
+		stats.ability = Blanked(Add<SkillUI>("Ability", stats.gameObject));
+		stats.reward = Blanked(Add<SkillUI>("WorldReward", stats.gameObject));
+		stats.bonus = Blanked(Add<BonusUI>("Bonus", stats.gameObject));
+		foreach (Component template in new Component[] { stats.skill, stats.ability, stats.reward, stats.bonus }) template.gameObject.SetActive(false);
+		Blanked(stats);
+	}
+}

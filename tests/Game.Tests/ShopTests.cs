@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class ShopTests : GameTest
+{
+	static void Log(string s) => File.AppendAllText("/tmp/f/log.txt", s + "\n");
+
+	/// <summary>Opens the hideout as the game does when it loads it, and waits for the local player.</summary>
+	static FPP_Player EnterHideout()
+	{
+		Load(Array.IndexOf(GameScenes.Build, "PlayerHideout"));
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 600));
+		Engine.RunFrames(90);
+		return WorldManager.Instance.localPlayer;
+	}
+
+	/// <summary>Stands the player a step in front of the thing, looking at it.</summary>
+	static void Face(FPP_Player player, Component target)
+	{
+		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1f), Vector3.zero);
+		Engine.RunFrames(5);
+	}
+
+	static void Press(string action, int frames = 1)
+	{
+		ReInput.SetButton(action, true);
+		Engine.RunFrames(frames);
+		ReInput.SetButton(action, false);
+		Engine.Frame();
+	}
+
+	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
+	static void Click(Component under, string name)
+	{
+		Button button = under.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+		var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+		ExecuteEvents.ExecuteHierarchy(button.gameObject, click, ExecuteEvents.pointerClickHandler);
+		Engine.Frame();
+	}
+
+	static Computer UseComputer(FPP_Player player)
+	{
+		Computer pc = Computer.Instance;
+		Face(player, pc);
+		Press("Interact");
+		Assert.True(pc.computerActive);
+		return pc;
+	}
+
+	/// <summary>What the physics engine does when a falling body hits the floor: it sends the body OnCollisionEnter.</summary>
+	static void Land(GameObject body)
+	{
+		var hit = new Collision { collider = GameObject.Find("Floor").GetComponent<Collider>(), relativeVelocity = Vector3.down * 6f };
+		foreach (MonoBehaviour b in body.GetComponents<MonoBehaviour>())
+		{
+			b.GetType().GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, new object[] { hit });
+		}
+	}
+
+	[Fact]
+	public void TheComputerZoomsOntoItsScreensAndGivesThePlayerBackOnEscape()
+	{
+		FPP_Player player = EnterHideout();
+		Computer pc = UseComputer(player);
+		Assert.True(pc.beingUsed);
+		Assert.False(player.cameraObject.activeSelf);
+		Engine.RunFrames(60);
+		Assert.True(Vector3.Distance(pc.cameraObj.transform.position, pc.screenMoveTo[1].position) < 0.05f);
+		Assert.True(pc.statsClicker.activeSelf);
+		Press("Next camera");
+		Assert.Equal(2, pc.currentMoveTo);
+		Assert.True(pc.mainClicker.activeSelf);
+		Assert.False(pc.statsClicker.activeSelf);
+		Click(pc, "Store");
+		Assert.True(pc.pages[1].activeSelf);
+		Assert.False(pc.pages[0].activeSelf);
+		Press("Escape");
+		Assert.False(pc.computerActive);
+		Assert.True(pc.pages[0].activeSelf);
+		Engine.RunFrames(40);
+		Assert.True(player.cameraObject.activeSelf);
+		Assert.False(pc.cameraObj.gameObject.activeSelf);
+		Assert.False(pc.beingUsed);
+	}
+
+	[Fact]
+	public void AnOrderIsPaidLowersTheStockAndComesByDroneInABoxThatBreaksOpen()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		Computer pc = UseComputer(player);
+		Click(pc, "Store");
+		ComputerStore store = pc.GetComponentInChildren<ComputerStore>();
+		Click(store, "Lockpick");
+		Click(store, "Add to cart");
+		Click(store, "Add to cart");
+		Click(store, "Checkout");
+		Assert.Equal(240, store.cartValue);
+		Click(store, "Order");
+		Assert.Equal(500 - 240, wm.sharedMoney);
+		Assert.Equal(3, store.shopButtons[0].amountInStock);
+		Assert.Equal(3, ES3.Load("Lockpick_stockAmount", 0, new ES3Settings(ES3.Location.Cache)));
+		Assert.True(store.thanksOrderPage.activeSelf);
+		Assert.Empty(store.itemsInCart);
+
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
+		Assert.Empty(Object.FindObjectsOfType<Pickupable>());
+		Land(Object.FindObjectOfType<DropBox>().gameObject);
+		Engine.RunFrames(10);
+		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.itemName == "Lockpick"));
+		Assert.Null(Object.FindObjectOfType<DropBox>());
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 900));
+	}
+}
