@@ -1,7 +1,9 @@
 // The hideout's computer with its websites (store, furniture, tips, stats, radar, spy cameras, customization), the delivery drone,
 // the slot machine, the lucky wheel, the voucher machine, the jewellery bench, furnace and chest, the wardrobe and the truck's paint.
 using System.Collections.Generic;
+using ES3Internal;
 using Fusion;
+using Micosmo.SensorToolkit;
 using UI.ThreeDimensional;
 using UnityEngine;
 using UnityEngine.UI;
@@ -21,6 +23,7 @@ public static partial class GameScenes
 		}
 		// The store reads the pinboard's run state; the pinboard's own content belongs to the run loop.
 		if (Object.FindObjectOfType<Pinboard>() == null) Add<Pinboard>("Pinboard").enabled = false;
+		wm.furnitureManager.saveOnThisScene = true;
 		BuildShopComputer();
 		BuildShopDelivery();
 	}
@@ -29,10 +32,10 @@ public static partial class GameScenes
 	static void BuildShopDelivery()
 	{
 		DroneDeliverySystem delivery = Object.FindObjectOfType<DroneDeliverySystem>();
-		delivery.normalSpawnPosition.position = new Vector3(0f, 20f, 60f);
-		delivery.fastDeliverySpawn.position = new Vector3(0f, 20f, 30f);
-		delivery.deliveryPoint.position = new Vector3(4f, 3f, 6f);
-		delivery.leavePoint.position = new Vector3(0f, 20f, -60f);
+		delivery.normalSpawnPosition.position = new Vector3(4f, 15f, 30f);
+		delivery.fastDeliverySpawn.position = new Vector3(4f, 10f, 20f);
+		delivery.deliveryPoint.position = new Vector3(4f, 1.5f, 6f);
+		delivery.leavePoint.position = new Vector3(4f, 6f, 2f);
 		DeliveryDrone drone = Prefab<NetworkObject>("DeliveryDrone").gameObject.AddComponent<DeliveryDrone>();
 		drone.gameObject.tag = "DeliveryDrone";
 		drone.gameObject.AddComponent<NetworkTransform>();
@@ -61,6 +64,12 @@ public static partial class GameScenes
 			player.interactUI.prompt.player = player;
 			player.interactUI.prompt.gameObject.SetActive(false);
 		}
+		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = player.inventory.itemInfoObj.AddComponent<RefreshLayoutUI>();
+		RaySensor placement = Sensor("FurniturePlacementSensor", player.cameraObject);
+		placement.Length = 4f;
+		placement.enabled = false;
+		placement.transform.localEulerAngles = new Vector3(50f, 0f, 0f);
+		player.weaponManager.furniturePlacementSensor = placement;
 	}
 
 	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>
@@ -92,6 +101,55 @@ public static partial class GameScenes
 		Blanked(pc);
 		BuildShopStats(root);
 		BuildShopStore(pc, ShopPage(pc, "Store"));
+		BuildShopFurniture(ShopPage(pc, "Furniture"));
+	}
+
+	/// <summary>A piece of furniture: its asset, the networked prefab that stands in the hideout (saved by its ES3 prefab id) and its placement shadow.</summary>
+	static Furniture ShopFurniture(string name, int cost, int maxLimit)
+	{
+		Furniture furniture = ScriptableObject.CreateInstance<Furniture>();
+		furniture.name = name;
+		furniture.furnitureName = name;
+		furniture.cost = cost;
+		furniture.maxLimit = maxLimit;
+		NetworkObject prefab = Prefab<NetworkObject>(name);
+		prefab.gameObject.AddComponent<FurnitureObject>().assignedFurniture = furniture;
+		prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1.8f, 1f);
+		prefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		ES3ReferenceMgrBase.AddPrefab(prefab.gameObject.AddComponent<ES3Prefab>());
+		furniture.prefab = prefab;
+		FurnitureShadow shadow = Prefab<FurnitureShadow>(name + " Shadow");
+		shadow.sensor = Add<TriggerSensor>("Sensor", shadow.gameObject);
+		shadow.rotation = Vector3.up;
+		shadow.rotationSpeed = 1f;
+		furniture.shadow = Blanked(shadow).gameObject;
+		return Blanked(furniture);
+	}
+
+	static void BuildShopFurniture(GameObject page)
+	{
+		FurnitureWebsite site = Add<FurnitureWebsite>("FurnitureWebsite", page);
+		site.gameObject.AddComponent<AudioSource>();
+		site.listPage = Child("List", site.gameObject);
+		site.selectedPage = Child("Selected", site.gameObject, false);
+		site.thankYouPage = Child("ThankYou", site.gameObject, false);
+		site.orderButton = MenuButton("Order", site.selectedPage, site.OrderFurniture);
+		site.returnToMainButton = MenuButton("Back", site.thankYouPage, site.ReturnToMainPage);
+		Blanked(site);
+		Furniture dlcChair = ShopFurniture("Golden throne", 300, 1);
+		Furniture bench = ShopFurniture("Weight bench", 150, 2);
+		bench.bonusStamina = 15;
+		bench.bonusItemSlots = 1;
+		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair })
+		{
+			FurnitureButton button = Add<FurnitureButton>(furniture.furnitureName, site.listPage);
+			button.website = site;
+			button.furniture = furniture;
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Select);
+			button.reqDLC = furniture == dlcChair;
+			button.dlcAppId = 2412340;
+			Blanked(button);
+		}
 	}
 
 	/// <summary>A website of the computer: a page that its desktop link opens.</summary>

@@ -22,10 +22,11 @@ public class ShopTests : GameTest
 		return WorldManager.Instance.localPlayer;
 	}
 
-	/// <summary>Stands the player a step in front of the thing, looking at it.</summary>
+	/// <summary>Stands the player on the floor a step in front of the thing, looking at it at eye height.</summary>
 	static void Face(FPP_Player player, Component target)
 	{
-		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1f), Vector3.zero);
+		Vector3 at = target.transform.position;
+		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
 		Engine.RunFrames(5);
 	}
 
@@ -63,6 +64,23 @@ public class ShopTests : GameTest
 		{
 			b.GetType().GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, new object[] { hit });
 		}
+	}
+
+	/// <summary>What gravity does to a delivered thing: it comes to rest on the floor where it fell.</summary>
+	static void Settle(Component thing)
+	{
+		Bounds b = thing.GetComponent<Collider>().bounds;
+		thing.transform.position = new Vector3(b.center.x, 0.1f + b.extents.y, b.center.z);
+	}
+
+	static T Delivered<T>() where T : Component
+	{
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
+		Land(Object.FindObjectOfType<DropBox>().gameObject);
+		Engine.RunFrames(10);
+		T thing = Object.FindObjectOfType<T>();
+		Settle(thing);
+		return thing;
 	}
 
 	[Fact]
@@ -118,5 +136,44 @@ public class ShopTests : GameTest
 		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.itemName == "Lockpick"));
 		Assert.Null(Object.FindObjectOfType<DropBox>());
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 900));
+	}
+
+	[Fact]
+	public void FurnitureIsOrderedDeliveredCarriedTurnedAndPlaced()
+	{
+		FPP_Player player = EnterHideout();
+		WeaponManager hands = player.weaponManager;
+		Computer pc = UseComputer(player);
+		Click(pc, "Furniture");
+		FurnitureWebsite site = pc.GetComponentInChildren<FurnitureWebsite>();
+		Click(site, "Armchair");
+		Click(site, "Order");
+		Assert.Equal(500 - 250, WorldManager.Instance.sharedMoney);
+		Assert.True(site.thankYouPage.activeSelf);
+		Press("Escape");
+
+		FurnitureObject chair = Delivered<FurnitureObject>();
+		Assert.Equal("Furniture", chair.tag);
+		Engine.RunFrames(40);
+		Face(player, chair);
+		Press("Interact", 90);
+		Assert.True(hands.furnitureMode);
+		Assert.Null(Object.FindObjectOfType<FurnitureObject>());
+		Engine.RunFrames(5);
+		ReInput.SetButton("Rotate furniture left", true);
+		Engine.RunFrames(30);
+		ReInput.SetButton("Rotate furniture left", false);
+		Engine.Frame();
+		FurnitureShadow shadow = hands.furnitureShadow;
+		Assert.True(shadow.gameObject.activeSelf);
+		Assert.NotEqual(0f, shadow.extraEulerAngles.y);
+		Vector3 spot = shadow.transform.position;
+		Quaternion turn = shadow.transform.rotation;
+		Press("Interact");
+		Assert.False(hands.furnitureMode);
+		FurnitureObject placed = Object.FindObjectOfType<FurnitureObject>();
+		Assert.Equal(spot, placed.transform.position);
+		Assert.Equal(turn, placed.transform.rotation);
+		Assert.True(shadow == null);
 	}
 }
