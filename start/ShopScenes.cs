@@ -102,6 +102,53 @@ public static partial class GameScenes
 		BuildShopStats(root);
 		BuildShopStore(pc, ShopPage(pc, "Store"));
 		BuildShopFurniture(ShopPage(pc, "Furniture"));
+		BuildShopTips(pc, ShopPage(pc, "Tips"));
+	}
+
+	/// <summary>A residence that the tips website sells information on: its record lives in the hideout.</summary>
+	static Posession ShopResidence()
+	{
+		Posession residence = Add<Posession>("Residence 021");
+		residence.gameObject.tag = "PosessionScript";
+		residence.gameObject.AddComponent<NetworkObject>();
+		residence.posessionNumber = "021";
+		residence.possesionName = "Baker's house";
+		residence.savePrefBehaviours = "021_behaviours";
+		residence.savePrefHints = "021_hints";
+		residence.unlockedBehavioursInfo = "The baker sleeps from ten to five";
+		residence.hints.Add(new PosessionHint { hintInfo = "The back door is never locked" });
+		residence.hints.Add(new PosessionHint { hintInfo = "The safe code is under the mat" });
+		residence.lootPrefs.Add("021_cake_stand");
+		residence.xpRewardForComplete = 10;
+		return Blanked(residence);
+	}
+
+	static void BuildShopTips(Computer pc, GameObject page)
+	{
+		Posession residence = ShopResidence();
+		TipsRoutines tips = Add<TipsRoutines>("TipsWebsite", page);
+		GameObject site = tips.gameObject;
+		tips.computerScript = pc;
+		tips.locationsPage = Child("Locations", site);
+		tips.selectedPage = Child("Selected", site, false);
+		MenuButton("Back", tips.selectedPage, tips.ClickX);
+		tips.claimRewards = Child("ClaimRewards", tips.selectedPage, false);
+		tips.claimButton = MenuButton("Claim", tips.claimRewards, tips.ClaimRewards).gameObject;
+		tips.rewardsClaimed = Child("RewardsClaimed", tips.selectedPage, false);
+		tips.refreshLayout = Add<RefreshLayoutUI>("Layout", tips.selectedPage);
+		tips.tipInstance = Add<TipInstance>("Tip", tips.refreshLayout.gameObject);
+		tips.tipInstance.mainScript = tips;
+		tips.tipInstance.buyButton = MenuButton("Buy", tips.tipInstance.gameObject, tips.tipInstance.Purchase).gameObject;
+		Blanked(tips.tipInstance).gameObject.SetActive(false);
+		tips.personInfo = Add<PersonInfoUI>("Person", tips.refreshLayout.gameObject);
+		tips.personInfo.mainScript = Add<PosessionUI>("ResidenceInfo", Child("Info", site, false));
+		Blanked(tips.personInfo).gameObject.SetActive(false);
+		Blanked(tips);
+		PosessionButtonUI button = Add<PosessionButtonUI>(residence.possesionName, tips.locationsPage);
+		button.posessionNumber = residence.posessionNumber;
+		button.tips = tips;
+		button.gameObject.AddComponent<Button>().onClick.AddListener(button.SelectPosession);
+		Blanked(button);
 	}
 
 	/// <summary>A piece of furniture: its asset, the networked prefab that stands in the hideout (saved by its ES3 prefab id) and its placement shadow.</summary>

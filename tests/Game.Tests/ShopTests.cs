@@ -176,4 +176,44 @@ public class ShopTests : GameTest
 		Assert.Equal(turn, placed.transform.rotation);
 		Assert.True(shadow == null);
 	}
+
+	[Fact]
+	public void TipsAreBoughtForAResidenceAndItsCompletionRewardIsClaimed()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		Computer pc = UseComputer(player);
+		Click(pc, "Tips");
+		TipsRoutines tips = pc.GetComponentInChildren<TipsRoutines>();
+		Click(tips, "Baker's house");
+		Posession residence = tips.currentPosession;
+		Assert.Equal("021", residence.posessionNumber);
+		Assert.False(tips.claimRewards.activeSelf);
+		TipInstance routine = tips.spawnedTips[0];
+		Assert.True(routine.lockedObj.activeSelf);
+		Assert.Equal("₡100", routine.costTxt.text);
+		routine.Purchase();
+		Engine.Frame();
+		Assert.True(residence.unlockedNPCBehaviours);
+		Assert.Equal(400, wm.sharedMoney);
+		Assert.Equal("The baker sleeps from ten to five", tips.spawnedTips[0].unlockedTipTxt.text);
+		tips.spawnedTips[1].Purchase();
+		Engine.Frame();
+		Assert.True(residence.unlockedHints);
+		Assert.Equal(350, wm.sharedMoney);
+		Assert.Equal(new[] { "The baker sleeps from ten to five", "The back door is never locked", "The safe code is under the mat" }, tips.spawnedTips.Select(t => t.unlockedTipTxt.text));
+
+		wm.pickedItemPrefsToReset.Add("021_cake_stand");
+		wm.RefreshLootForPosessions();
+		int quota = wm.quotaManager.currentQuota;
+		Click(tips, "Back");
+		Click(tips, "Baker's house");
+		Assert.True(tips.claimRewards.activeSelf);
+		Click(tips, "Claim");
+		Assert.True(residence.rewardsClaimed);
+		Assert.Equal(quota + 500, wm.quotaManager.currentQuota);
+		Assert.Equal(10, player.skillManager.currentExperience);
+		Assert.True(tips.rewardsClaimed.activeSelf);
+		Assert.False(tips.claimRewards.activeSelf);
+	}
 }
