@@ -64,6 +64,7 @@ public static partial class GameScenes
 			player.interactUI.prompt.player = player;
 			player.interactUI.prompt.gameObject.SetActive(false);
 		}
+		if (player.messageAnimation.GetComponent<RefreshLayoutUI>() == null) player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
 		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = player.inventory.itemInfoObj.AddComponent<RefreshLayoutUI>();
 		RaySensor placement = Sensor("FurniturePlacementSensor", player.cameraObject);
 		placement.Length = 4f;

@@ -216,4 +216,25 @@ public class ShopTests : GameTest
 		Assert.True(tips.rewardsClaimed.activeSelf);
 		Assert.False(tips.claimRewards.activeSelf);
 	}
+
+	[Fact]
+	public void TheStatsScreenShowsThePlayersLevelMoneyQuotaAndCompletedResidences()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		player.skillManager.ReceiveXP(30);
+		wm.RPC_AddMoney(250);
+		Engine.Frame();
+		Computer pc = UseComputer(player);
+		PlayerStats stats = pc.GetComponentInChildren<PlayerStats>();
+		Assert.Equal("player level: 2", stats.levelTxt.text);
+		Assert.Equal("experience: 5/75", stats.xpTxt.text);
+		Assert.Equal("skill points: 1", stats.skillPointsTxt.text);
+		Assert.Equal("team money: ₡750", stats.moneyTxt.text);
+		Assert.Equal("$" + wm.quotaManager.currentQuota + "/" + wm.quotaManager.requiredQuota, stats.quotaTxt.text);
+		Assert.Equal("days left " + wm.quotaManager.daysRemaining, stats.daysTxt.text);
+		Assert.Equal(player.nickname, stats.nickTxt.text);
+		int residences = GameObject.FindGameObjectsWithTag("PosessionScript").Length;
+		Assert.Equal("completed locations: 0/" + residences, stats.completedLocationsTxt.text);
+	}
 }
