@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using ES3Internal;
 using Fusion;
+using InsaneSystems.Radar;
 using Micosmo.SensorToolkit;
 using UI.ThreeDimensional;
 using UnityEngine;
@@ -102,8 +103,42 @@ public static partial class GameScenes
 		Blanked(pc);
 		BuildShopStats(root);
 		BuildShopStore(pc, ShopPage(pc, "Store"));
-		BuildShopFurniture(ShopPage(pc, "Furniture"));
+		Furniture receiver = BuildShopFurniture(ShopPage(pc, "Furniture"));
 		BuildShopTips(pc, ShopPage(pc, "Tips"));
+		BuildShopCameras(ShopPage(pc, "Cameras"));
+		BuildShopRadar(pc, receiver);
+	}
+
+	/// <summary>The radar screen: it shows the hideout's items when a military receiver stands in its range.</summary>
+	static void BuildShopRadar(Computer pc, Furniture receiver)
+	{
+		Radar radar = Add<Radar>("Radar", pc.gameObject);
+		radar.containerItemSensor = Add<TriggerSensor>("ReceiverRange", radar.gameObject);
+		radar.upgradeInstalledUI = Child("UpgradeInstalled", radar.gameObject, false);
+		radar.selectedUIRoot = Child("Selections", radar.gameObject).transform;
+		radar.selectedUIPrefab = Add<Image>("Selection", radar.gameObject);
+		radar.selectedUIPrefab.enabled = false;
+		radar.objectMarker = Engine.CreatePrefab("RadarMarker");
+		radar.militaryReceiver = receiver;
+		Blanked(radar);
+		Pickupable ring = Add<Pickupable>("Gold ring");
+		ring.transform.position = new Vector3(-6f, 0.25f, 8f);
+		ring.gameObject.AddComponent<NetworkObject>();
+		ring.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+		ring.assignedItem = ScriptableObject.CreateInstance<Item>();
+		ring.assignedItem.itemName = "Gold ring";
+		ring.gameObject.AddComponent<RadarObject>().enabled = false;
+		ring.gameObject.AddComponent<RadarIcon>();
+	}
+
+	/// <summary>The spy-camera website: the feeds of the spy cameras placed around.</summary>
+	static void BuildShopCameras(GameObject page)
+	{
+		SpyCameraManager feeds = Add<SpyCameraManager>("SpyCameras", page);
+		feeds.mainObj = Child("Feed", feeds.gameObject);
+		feeds.nextCamButton = MenuButton("Next", feeds.mainObj, () => feeds.ChangeIndex(1)).gameObject;
+		feeds.prevCamButton = MenuButton("Previous", feeds.mainObj, () => feeds.ChangeIndex(-1)).gameObject;
+		Blanked(feeds);
 	}
 
 	/// <summary>A residence that the tips website sells information on: its record lives in the hideout.</summary>
@@ -174,7 +209,7 @@ public static partial class GameScenes
 		return Blanked(furniture);
 	}
 
-	static void BuildShopFurniture(GameObject page)
+	static Furniture BuildShopFurniture(GameObject page)
 	{
 		FurnitureWebsite site = Add<FurnitureWebsite>("FurnitureWebsite", page);
 		site.gameObject.AddComponent<AudioSource>();
@@ -188,7 +223,8 @@ public static partial class GameScenes
 		Furniture bench = ShopFurniture("Weight bench", 150, 2);
 		bench.bonusStamina = 15;
 		bench.bonusItemSlots = 1;
-		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair })
+		Furniture receiver = ShopFurniture("Military receiver", 350, 1);
+		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair, receiver })
 		{
 			FurnitureButton button = Add<FurnitureButton>(furniture.furnitureName, site.listPage);
 			button.website = site;
@@ -198,6 +234,7 @@ public static partial class GameScenes
 			button.dlcAppId = 2412340;
 			Blanked(button);
 		}
+		return receiver;
 	}
 
 	/// <summary>A website of the computer: a page that its desktop link opens.</summary>
@@ -248,9 +285,10 @@ public static partial class GameScenes
 		for (int i = 0; i < 5; i++) store.rating.Add(Add<Image>("Star" + i, store.itemInfo));
 		Blanked(store);
 		store.fastDeliveryToggle.isOn = false;
-		foreach (var (name, price, stock) in new[] { ("Lockpick", 120, 5), ("Crowbar", 400, 2) })
+		foreach (var (name, price, stock) in new[] { ("Lockpick", 120, 5), ("Crowbar", 400, 2), ("Spy camera", 90, 4) })
 		{
 			Item item = ShopGoods(name, price);
+			if (name == "Spy camera") item.itemDropPrefab.AddComponent<SpyCamera>().cameraObj = Child("Lens", item.itemDropPrefab, false);
 			ShopButton button = Blanked(Add<ShopButton>(name, store.mainPage));
 			button.store = store;
 			button.assignedItem = item;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using InsaneSystems.Radar;
 using Rewired;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -39,13 +40,7 @@ public class ShopTests : GameTest
 	}
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
-	static void Click(Component under, string name)
-	{
-		Button button = under.GetComponentsInChildren<Button>(true).First(b => b.name == name);
-		var click = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
-		ExecuteEvents.ExecuteHierarchy(button.gameObject, click, ExecuteEvents.pointerClickHandler);
-		Engine.Frame();
-	}
+	static void Click(Component under, string name) => PointerClick(under.GetComponentsInChildren<Button>(true).First(b => b.name == name).gameObject, PointerEventData.InputButton.Left);
 
 	static Computer UseComputer(FPP_Player player)
 	{
@@ -81,6 +76,15 @@ public class ShopTests : GameTest
 		T thing = Object.FindObjectOfType<T>();
 		Settle(thing);
 		return thing;
+	}
+
+	/// <summary>Brings a networked thing into the hideout, as loading a saved hideout does.</summary>
+	static GameObject Spawn(GameObject prefab, Vector3 at) => WorldManager.Instance.Runner.Spawn(prefab, at, Quaternion.identity).gameObject;
+
+	static void PointerClick(GameObject target, PointerEventData.InputButton button)
+	{
+		ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current) { button = button }, ExecuteEvents.pointerClickHandler);
+		Engine.Frame();
 	}
 
 	[Fact]
@@ -236,5 +240,60 @@ public class ShopTests : GameTest
 		Assert.Equal(player.nickname, stats.nickTxt.text);
 		int residences = GameObject.FindGameObjectsWithTag("PosessionScript").Length;
 		Assert.Equal("completed locations: 0/" + residences, stats.completedLocationsTxt.text);
+	}
+
+	[Fact]
+	public void WithAMilitaryReceiverNearbyTheRadarShowsItemsThatAClickFlagsForEveryone()
+	{
+		Load(Array.IndexOf(GameScenes.Build, "PlayerHideout"));
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 600));
+		Radar radar = Radar.Instance;
+		GameObject receiver = Spawn(radar.militaryReceiver.prefab.gameObject, radar.transform.position + Vector3.right);
+		radar.containerItemSensor.OnTriggerEnter(receiver.GetComponent<Collider>());
+		Engine.RunFrames(120);
+		Assert.True(radar.receiverIsNearby);
+		Assert.True(radar.upgradeInstalledUI.activeSelf);
+		Pickupable ring = Object.FindObjectsOfType<Pickupable>().First(p => p.name == "Gold ring");
+		RadarObject shown = ring.GetComponent<RadarObject>();
+		Assert.True(shown.enabled);
+
+		// the radar package draws an icon for each shown object; the game's scripts on it answer clicks
+		GameObject icon = new GameObject("Icon", typeof(RectTransform), typeof(IconHintData), typeof(RadarButton));
+		icon.transform.SetParent(radar.transform, false);
+		icon.GetComponent<IconHintData>().selfRadarObject = shown;
+		PointerClick(icon, PointerEventData.InputButton.Left);
+		GameObject marker = GameObject.Find("RadarMarker(Clone)");
+		Assert.Equal(ring.transform.position, marker.transform.position);
+		Assert.Single(radar.selectedUIRoot.GetComponentsInChildren<Image>());
+		PointerClick(icon, PointerEventData.InputButton.Right);
+		Assert.Null(GameObject.Find("RadarMarker(Clone)"));
+		Assert.Empty(radar.selectedUIRoot.GetComponentsInChildren<Image>());
+	}
+
+	[Fact]
+	public void TheSpyCameraPageCyclesTheFeedsOfThePlacedCameras()
+	{
+		FPP_Player player = EnterHideout();
+		Computer pc = Computer.Instance;
+		GameObject camera = pc.GetComponentsInChildren<ShopButton>(true).First(b => b.name == "Spy camera").assignedItem.itemDropPrefab;
+		SpyCamera[] cams = { Spawn(camera, new Vector3(3f, 2f, 3f)).GetComponent<SpyCamera>(), Spawn(camera, new Vector3(-3f, 2f, 3f)).GetComponent<SpyCamera>() };
+		UseComputer(player);
+		Click(pc, "Cameras");
+		SpyCameraManager feeds = pc.GetComponentInChildren<SpyCameraManager>();
+		Assert.Equal("CAM 1", feeds.currentCamTxt.text);
+		Assert.True(feeds.loadingFeedObj.activeSelf);
+		Assert.False(feeds.prevCamButton.activeSelf);
+		Engine.RunFrames(80);
+		Assert.True(feeds.camViewObj.activeSelf);
+		Assert.False(feeds.loadingFeedObj.activeSelf);
+		Assert.Equal(1, cams.Count(c => c.cameraObj.activeSelf));
+		GameObject first = cams.First(c => c.cameraObj.activeSelf).cameraObj;
+		Click(feeds, "Next");
+		Assert.Equal("CAM 2", feeds.currentCamTxt.text);
+		Assert.False(first.activeSelf);
+		Assert.Equal(1, cams.Count(c => c.cameraObj.activeSelf));
+		Assert.False(feeds.nextCamButton.activeSelf);
+		Press("Escape");
+		Assert.All(cams, c => Assert.False(c.cameraObj.activeSelf));
 	}
 }
