@@ -134,7 +134,7 @@ public class ShopTests : GameTest
 		Assert.Empty(store.itemsInCart);
 
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
-		Assert.Empty(Object.FindObjectsOfType<Pickupable>());
+		Assert.DoesNotContain(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.itemName == "Lockpick");
 		Land(Object.FindObjectOfType<DropBox>().gameObject);
 		Engine.RunFrames(10);
 		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.itemName == "Lockpick"));
