@@ -1,0 +1,312 @@
+using System.Collections.Generic;
+using System.Linq;
+using Fusion;
+using Photon.Voice.Unity;
+using Rewired;
+using Steamworks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SessionTests : GameTest
+{
+	[Fact]
+	public void HostingOnlineGoesFromTheMenuThroughTheLobbyToTheHideoutInASharedSessionOfTheChosenRegion()
+	{
+		var scenes = new List<string>();
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (scene, mode) => scenes.Add(scene.name);
+		SceneManager.sceneLoaded += loaded;
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		ClickOnPage("MAIN", "Region");
+		ClickOnPage("REGION", "asia");
+		bool reached = Engine.RunUntil(GameScenes.Reached, Program.MaxFrames);
+		SceneManager.sceneLoaded -= loaded;
+
+		Assert.True(reached);
+		Assert.Equal(new[] { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout" }, scenes);
+		NetworkRunner runner = NetworkManager.Instance.runner;
+		Assert.True(runner.IsSharedModeMasterClient);
+		Assert.False(runner.IsSinglePlayer);
+		Assert.True(WorldManager.Instance.isMasterClient);
+		Assert.EndsWith("-asia", runner.SessionInfo.Name);
+		Assert.Equal("asia", runner.SessionInfo.Region);
+		var lobby = new CSteamID(SteamManager.Instance.current_lobbyID);
+		Assert.Equal(runner.SessionInfo.Name, SteamMatchmaking.GetLobbyData(lobby, "roomName"));
+		Assert.Equal("asia", SteamMatchmaking.GetLobbyData(lobby, "region"));
+		Assert.Equal(SteamUser.GetSteamID().ToString(), SteamMatchmaking.GetLobbyData(lobby, "hostSteamID"));
+	}
+
+	[Fact]
+	public void AnInviteCodeOfTenCharactersJoinsItsRegionAndARoomNoOneHostsHereSendsBackToTheMenu()
+	{
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		WaitForPage("MAIN");
+		MainMenu menu = Object.FindObjectOfType<MainMenu>();
+		menu.inviteCodeField.text = "K7QZ2MXA-";
+		Assert.False(menu.joinViaCodeButton.interactable);
+		menu.inviteCodeField.text = "K7QZ2MXA-us";
+		Assert.True(menu.joinViaCodeButton.interactable);
+		menu.joinViaCodeButton.onClick.Invoke();
+
+		Assert.True(Engine.RunUntil(() => NetworkManager.Instance.runner.IsRunning, 60));
+		SessionInfo session = NetworkManager.Instance.runner.SessionInfo;
+		Assert.Equal("k7qz2mxa-us", session.Name);
+		Assert.Equal("us", session.Region);
+		WaitForPage("DISCONNECTED REASON");
+		Assert.Equal("room doesnt exist", menu.quitReasonTxt.text);
+		Assert.Equal("MainMenu", ActiveScene);
+	}
+
+	[Fact]
+	public void TheLobbyBrowserListsThePublicSteamLobbiesOfTheRegionAndTheirRoomIsJoinedAsIsAnInvitesRoom()
+	{
+		HostedLobby("abcd1234-eu", "eu", ELobbyType.k_ELobbyTypePublic);
+		HostedLobby("efgh5678-us", "us", ELobbyType.k_ELobbyTypePublic);
+		CSteamID friends = HostedLobby("ijkl9012-eu", "eu", ELobbyType.k_ELobbyTypeFriendsOnly);
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		ClickOnPage("MAIN", "Region");
+		ClickOnPage("REGION", "europe");
+		ClickOnPage("MAIN", "Game lobbies");
+		Engine.Frame();
+
+		LobbyButton[] listed = Object.FindObjectsOfType<LobbyButton>();
+		Assert.Equal(new[] { "abcd1234-eu" }, listed.Select(b => b.roomNameTxt.text));
+		Assert.Equal("EU", listed[0].regionTxt.text);
+		Assert.Equal("1/4", listed[0].playersCountTxt.text);
+		listed[0].ClickJoin();
+		Assert.True(Engine.RunUntil(() => NetworkManager.Instance.runner.IsRunning, 60));
+		Assert.Equal("abcd1234-eu", NetworkManager.Instance.runner.SessionInfo.Name);
+		WaitForPage("DISCONNECTED REASON");
+		Assert.Equal("room doesnt exist", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
+
+		SteamAPI.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = friends });
+		Assert.True(Engine.RunUntil(() => NetworkManager.Instance != null && NetworkManager.Instance.runner.IsRunning, 60));
+		Assert.Equal("ijkl9012-eu", NetworkManager.Instance.runner.SessionInfo.Name);
+		WaitForPage("DISCONNECTED REASON");
+	}
+
+	/// <summary>A Steam lobby that a host on this machine made for its session.</summary>
+	static CSteamID HostedLobby(string room, string region, ELobbyType type)
+	{
+		var lobby = new CSteamID();
+		CallResult<LobbyCreated_t> created = CallResult<LobbyCreated_t>.Create((result, failed) => lobby = new CSteamID(result.m_ulSteamIDLobby));
+		created.Set(SteamMatchmaking.CreateLobby(type, 4));
+		SteamAPI.RunCallbacks();
+		SteamMatchmaking.SetLobbyData(lobby, "roomName", room);
+		SteamMatchmaking.SetLobbyData(lobby, "region", region);
+		SteamMatchmaking.SetLobbyData(lobby, "version", Application.version);
+		SteamMatchmaking.SetLobbyData(lobby, "gameMode", "0");
+		SteamMatchmaking.SetLobbyData(lobby, "playerCount", "1/4");
+		SteamMatchmaking.SetLobbyData(lobby, "hostSteamID", SteamUser.GetSteamID().ToString());
+		return lobby;
+	}
+
+	[Fact]
+	public void TheHostsLobbyShowsItsSteamNicknameGoesPublicGivesItsCodeAndClosesWhenTheGameStarts()
+	{
+		Lobby lobby = HostOnlineToLobby();
+		NetworkRunner runner = NetworkManager.Instance.runner;
+		var steamLobby = new CSteamID(SteamManager.Instance.current_lobbyID);
+		Engine.Frame();
+		LobbyPlayer player = Assert.Single(Object.FindObjectsOfType<LobbyPlayer>());
+		Assert.Equal(SteamFriends.GetPersonaName(), player.nickname);
+		Assert.Equal(player.nickname, player.nicknameTxt.text);
+		Assert.Equal(runner.SessionInfo.Name, lobby.roomNameTxt.text);
+		Assert.False(lobby.clientUI.activeSelf);
+		Assert.Equal("1/999", SteamMatchmaking.GetLobbyData(steamLobby, "playerCount"));
+		Assert.Empty(PublicLobbies());
+
+		lobby.ToggleRoomVisibility();
+		Engine.Frame();
+		Assert.Equal(new[] { steamLobby.m_SteamID }, PublicLobbies());
+		Assert.Equal("[public session]", lobby.publicPrivateTxt.text);
+		Assert.False(lobby.publicPrivateButton.interactable);
+		Assert.Equal(1, PlayerPrefs.GetInt("PublicRoom"));
+		lobby.CopySessionName();
+		Assert.Equal(runner.SessionInfo.Name, GUIUtility.systemCopyBuffer);
+
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		Assert.False(runner.SessionInfo.IsOpen);
+		Assert.Empty(PublicLobbies());
+	}
+
+	[Fact]
+	public void WhenTheConnectionTimesOutTheHostReturnsToTheMenuWithTheReasonAndLeavesTheSteamLobby()
+	{
+		HostOnlineToLobby();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		GameObject checker = GameObject.FindGameObjectWithTag("MasterClientChecker");
+		Assert.NotNull(checker);
+		NetworkRunner runner = NetworkManager.Instance.runner;
+		runner.Despawn(checker.GetComponent<NetworkObject>());
+		Engine.RunFrames(5);
+		Assert.Equal("PlayerHideout", ActiveScene);
+		Assert.True(runner.IsRunning);
+
+		runner.Shutdown(true, ShutdownReason.PhotonCloudTimeout);
+		WaitForPage("DISCONNECTED REASON");
+		Assert.Equal("MainMenu", ActiveScene);
+		Assert.Equal("Connection timed out", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
+		Assert.Equal(0UL, SteamManager.Instance.current_lobbyID);
+	}
+
+	[Fact]
+	public void AKickInTheLobbySendsOnlyThePlayerOfThatNicknameBackToTheMenu()
+	{
+		Lobby lobby = HostOnlineToLobby();
+		lobby.RPC_KickPlayer("Someone else");
+		Engine.RunFrames(3);
+		Assert.Equal("Lobby", ActiveScene);
+		Assert.True(lobby.mainCanvas.activeSelf);
+
+		lobby.RPC_KickPlayer(SteamFriends.GetPersonaName());
+		Assert.False(lobby.mainCanvas.activeSelf);
+		WaitForPage("DISCONNECTED REASON");
+		Assert.Equal("Kicked out", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
+	}
+
+	[Fact]
+	public void ASessionOfAnotherGameVersionIsLeftAtTheHideoutWithTheReason()
+	{
+		Load(0);
+		WaitForPage("MAIN");
+		// The session as a host on another build made it: its version property is that build's.
+		Object.FindObjectOfType<MainMenu>().SpawnNewNetworkManager();
+		NetworkRunner runner = NetworkManager.Instance.runner;
+		runner.StartGame(new StartGameArgs
+		{
+			GameMode = GameMode.Shared,
+			SessionName = "k7qz2mxa-eu",
+			SessionProperties = new Dictionary<string, SessionProperty> { { "version", "0.9" } }
+		});
+		runner.LoadScene("PlayerHideout");
+
+		WaitForPage("DISCONNECTED REASON");
+		Assert.Equal("game version mismatch", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
+		Assert.Null(Object.FindObjectOfType<FPP_Player>());
+	}
+
+	[Fact]
+	public void ChatOpensWithItsActionSendsOnEnterIntoTheFeedAndPushToTalkRecordsOnlyWhileHeldOutsideChat()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		Recorder recorder = NetworkManager.Instance.GetComponentInChildren<Recorder>();
+		ReInput.SetButton("push to talk", true);
+		Engine.Frame();
+		Assert.True(recorder.RecordingEnabled);
+
+		Press("chat");
+		Assert.True(player.chatActive);
+		Assert.True(player.chatInputObj.activeInHierarchy);
+		Assert.False(recorder.RecordingEnabled);
+		ReInput.SetButton("push to talk", false);
+		Send(player, "meet at the van");
+
+		Assert.False(player.chatActive);
+		Assert.False(player.chatInputObj.activeInHierarchy);
+		Assert.Equal(new[] { "<color=#78DC78FF>[you] " + player.nickname + "</color>: meet at the van" }, Feed(player));
+	}
+
+	[Fact]
+	public void TheFeedShowsOthersJoiningAndDyingAndTheChatPostsNeitherEmptyTextNorScoresWithoutACompetition()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		WorldManager.Instance.RPC_SpawnJoinedMessage(player.nickname);
+		WorldManager.Instance.RPC_SpawnJoinedMessage("Vera");
+		WorldManager.Instance.RPC_SpawnDiedMessage("Vera");
+		foreach (string typed in new[] { "", "/scores" })
+		{
+			Press("chat");
+			Send(player, typed);
+			Assert.False(player.chatActive);
+		}
+		Assert.Equal(new[] { "Vera has died", "Vera has joined game" }, Feed(player));
+	}
+
+	[Fact]
+	public void TheScoreboardRefusesACompetitionForOnePlayerAndBetweenMidnightAndSix()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		PVP_Scoreboard board = PVP_Scoreboard.Instance;
+		Button mode = board.GetComponentInChildren<PVP_ModeButton>().GetComponent<Button>();
+		player.queuedMessageList.Clear();
+		mode.onClick.Invoke();
+		Assert.False(board.competitionActive);
+		Assert.Equal("at least 2 players required", player.queuedMessageList.Last().message);
+
+		WorldManager.Instance.enviro.Time.SetTimeOfDay(2f);
+		mode.onClick.Invoke();
+		Assert.False(board.competitionActive);
+		Assert.Equal("competitions before midnight", player.queuedMessageList.Last().message);
+		Assert.True(board.pagesUI[0].activeSelf);
+		Assert.All(board.competitionPlayerScores, s => Assert.Null(s.assignedPlayer));
+	}
+
+	/// <summary>Chooses online in the menu and runs until the lobby shows its host controls.</summary>
+	static Lobby HostOnlineToLobby()
+	{
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		Assert.True(Engine.RunUntil(() => Lobby.Instance != null && Lobby.Instance.masterClientUI.activeInHierarchy, Program.MaxFrames));
+		return Lobby.Instance;
+	}
+
+	/// <summary>The Steam lobbies that a search for public ones finds.</summary>
+	static List<ulong> PublicLobbies()
+	{
+		var found = new List<ulong>();
+		CallResult<LobbyMatchList_t> list = CallResult<LobbyMatchList_t>.Create((result, failed) =>
+		{
+			for (int i = 0; i < result.m_nLobbiesMatching; i++) found.Add(SteamMatchmaking.GetLobbyByIndex(i).m_SteamID);
+		});
+		list.Set(SteamMatchmaking.RequestLobbyList());
+		SteamAPI.RunCallbacks();
+		return found;
+	}
+
+	static void Press(string action)
+	{
+		ReInput.SetButton(action, true);
+		Engine.Frame();
+		ReInput.SetButton(action, false);
+		Engine.Frame();
+	}
+
+	/// <summary>Types into the open chat field and presses Enter.</summary>
+	static void Send(FPP_Player player, string text)
+	{
+		player.chatField.text = text;
+		Input.SetKey(KeyCode.Return, true);
+		Engine.Frame();
+		Input.SetKey(KeyCode.Return, false);
+	}
+
+	/// <summary>The texts of the chat feed's shown messages, newest first.</summary>
+	static List<string> Feed(FPP_Player player) => player.chatMessageObj.transform.parent.GetComponentsInChildren<ChatEntry>()
+		.Select(e => e.GetComponentInChildren<TextMeshProUGUI>().text).ToList();
+
+	/// <summary>Waits for a menu page and clicks one of its buttons, before the scripted player picks its own.</summary>
+	static void ClickOnPage(string page, string button)
+	{
+		WaitForPage(page).GetComponentsInChildren<Button>().First(b => b.name == button).onClick.Invoke();
+		Engine.Frame();
+	}
+
+	static GameObject WaitForPage(string page)
+	{
+		MainMenu menu = null;
+		Assert.True(Engine.RunUntil(() => (menu = Object.FindObjectOfType<MainMenu>()) != null && menu.pages.Any(p => p.name == page && p.activeSelf), 60 * 20));
+		return menu.pages.First(p => p.name == page);
+	}
+}
