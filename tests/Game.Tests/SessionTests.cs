@@ -90,22 +90,6 @@ public class SessionTests : GameTest
 		WaitForPage("DISCONNECTED REASON");
 	}
 
-	/// <summary>A Steam lobby that a host on this machine made for its session.</summary>
-	static CSteamID HostedLobby(string room, string region, ELobbyType type)
-	{
-		var lobby = new CSteamID();
-		CallResult<LobbyCreated_t> created = CallResult<LobbyCreated_t>.Create((result, failed) => lobby = new CSteamID(result.m_ulSteamIDLobby));
-		created.Set(SteamMatchmaking.CreateLobby(type, 4));
-		SteamAPI.RunCallbacks();
-		SteamMatchmaking.SetLobbyData(lobby, "roomName", room);
-		SteamMatchmaking.SetLobbyData(lobby, "region", region);
-		SteamMatchmaking.SetLobbyData(lobby, "version", Application.version);
-		SteamMatchmaking.SetLobbyData(lobby, "gameMode", "0");
-		SteamMatchmaking.SetLobbyData(lobby, "playerCount", "1/4");
-		SteamMatchmaking.SetLobbyData(lobby, "hostSteamID", SteamUser.GetSteamID().ToString());
-		return lobby;
-	}
-
 	[Fact]
 	public void TheHostsLobbyShowsItsSteamNicknameGoesPublicGivesItsCodeAndClosesWhenTheGameStarts()
 	{
@@ -260,6 +244,22 @@ public class SessionTests : GameTest
 		ClickOnPage("OFFLINE OR ONLINE", "Online");
 		Assert.True(Engine.RunUntil(() => Lobby.Instance != null && Lobby.Instance.masterClientUI.activeInHierarchy, Program.MaxFrames));
 		return Lobby.Instance;
+	}
+
+	/// <summary>A Steam lobby that a host on this machine made for its session.</summary>
+	static CSteamID HostedLobby(string room, string region, ELobbyType type)
+	{
+		var lobby = new CSteamID();
+		CallResult<LobbyCreated_t> created = CallResult<LobbyCreated_t>.Create((result, failed) => lobby = new CSteamID(result.m_ulSteamIDLobby));
+		created.Set(SteamMatchmaking.CreateLobby(type, 4));
+		SteamAPI.RunCallbacks();
+		SteamMatchmaking.SetLobbyData(lobby, "roomName", room);
+		SteamMatchmaking.SetLobbyData(lobby, "region", region);
+		SteamMatchmaking.SetLobbyData(lobby, "version", Application.version);
+		SteamMatchmaking.SetLobbyData(lobby, "gameMode", "0");
+		SteamMatchmaking.SetLobbyData(lobby, "playerCount", "1/4");
+		SteamMatchmaking.SetLobbyData(lobby, "hostSteamID", SteamUser.GetSteamID().ToString());
+		return lobby;
 	}
 
 	/// <summary>The Steam lobbies that a search for public ones finds.</summary>
