@@ -31,8 +31,9 @@ public static partial class GameScenes
 			region.gameObject.AddComponent<Button>().onClick.AddListener(region.SetRegion);
 		}
 		MenuButton("Auto", regions, menu.AutoRegionClick);
-		menu.regionChecker = Add<FindBestRegion>("RegionChecker", menu.gameObject).gameObject;
-		menu.regionChecker.GetComponent<FindBestRegion>().mainMenu = menu;
+		FindBestRegion checker = Add<FindBestRegion>("RegionChecker", menu.gameObject);
+		checker.mainMenu = menu;
+		menu.regionChecker = checker.gameObject;
 
 		GameObject lobbies = MenuPage(menu, "GAME LOBBIES");
 		SteamLobbies browser = Add<SteamLobbies>("SteamLobbies", lobbies);
@@ -43,7 +44,6 @@ public static partial class GameScenes
 		Blanked(browser.lobbyButton).gameObject.SetActive(false);
 		browser.refreshButton = MenuButton("Refresh", lobbies, browser.RefreshLobbyList);
 		Blanked(browser);
-		MenuButton("Back", lobbies, () => menu.ActivatePage("MAIN"));
 	}
 
 	static GameObject MenuPage(MainMenu menu, string name)
@@ -57,7 +57,6 @@ public static partial class GameScenes
 	static void BuildPlayerChat(FPP_Player player)
 	{
 		player.chatCanvas = Child("ChatCanvas", player.gameObject, false);
-		player.chatCanvas.AddComponent<Canvas>();
 		player.chatCanvas.AddComponent<CanvasGroup>();
 		player.chatInputObj = Child("ChatInput", player.chatCanvas, false);
 		player.chatField = Add<TMP_InputField>("ChatField", player.chatInputObj);
