@@ -155,6 +155,17 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void TheHostQuittingTheLobbyEndsTheSessionAndItsSteamLobbyAndShowsTheMainPage()
+	{
+		Lobby lobby = HostOnlineToLobby();
+		lobby.Quit();
+		WaitForPage("MAIN");
+		Assert.Equal("", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
+		Assert.DoesNotContain(Object.FindObjectsOfType<NetworkRunner>(), r => r.IsRunning);
+		Assert.Equal(0UL, SteamManager.Instance.current_lobbyID);
+	}
+
+	[Fact]
 	public void ASessionOfAnotherGameVersionIsLeftAtTheHideoutWithTheReason()
 	{
 		Load(0);
