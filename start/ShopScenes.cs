@@ -27,6 +27,7 @@ public static partial class GameScenes
 		wm.furnitureManager.saveOnThisScene = true;
 		BuildShopComputer();
 		BuildShopDelivery();
+		BuildShopSlotMachine();
 	}
 
 	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>
@@ -72,6 +73,36 @@ public static partial class GameScenes
 		placement.enabled = false;
 		placement.transform.localEulerAngles = new Vector3(50f, 0f, 0f);
 		player.weaponManager.furniturePlacementSensor = placement;
+	}
+
+	/// <summary>A machine that stands in the hideout as furniture: used on a short press of "Interact", carried on a long one.</summary>
+	static T ShopMachine<T>(string name, int spot) where T : Component
+	{
+		T machine = ShopStation<T>(name, spot);
+		Furniture furniture = ScriptableObject.CreateInstance<Furniture>();
+		furniture.name = furniture.furnitureName = name;
+		machine.gameObject.AddComponent<FurnitureObject>().assignedFurniture = furniture;
+		if (machine.GetComponent<NetworkObject>() == null) machine.gameObject.AddComponent<NetworkObject>();
+		return machine;
+	}
+
+	static void BuildShopSlotMachine()
+	{
+		SlotMachine machine = ShopMachine<SlotMachine>("Slot machine", 1);
+		machine.SFX = machine.gameObject.AddComponent<AudioSource>();
+		machine.victoryClips.Add(new AudioClip { name = "Win" });
+		var symbols = new List<Sprite>();
+		foreach (string symbol in new[] { "Seven", "Cherry", "Bell", "Bar" }) symbols.Add(new Sprite { name = symbol });
+		for (int i = 0; i < 3; i++)
+		{
+			MachineSlot slot = Add<MachineSlot>("Reel" + i, machine.gameObject);
+			slot.slotSprites.AddRange(symbols);
+			for (int j = 0; j < 3; j++) Add<Image>("Symbol" + j, slot.gameObject).rectTransform.anchoredPosition = new Vector2(0f, 150f - j * 100f);
+			slot.icons.AddRange(slot.GetComponentsInChildren<Image>());
+			slot.sfx = slot.gameObject.AddComponent<AudioSource>();
+			machine.slots.Add(Blanked(slot));
+		}
+		Blanked(machine);
 	}
 
 	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>

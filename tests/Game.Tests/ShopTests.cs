@@ -296,4 +296,33 @@ public class ShopTests : GameTest
 		Press("Escape");
 		Assert.All(cams, c => Assert.False(c.cameraObj.activeSelf));
 	}
+
+	/// <summary>A short press on furniture uses it (a long one would carry it).</summary>
+	static void Use(FPP_Player player, Component furniture, int seed = 0)
+	{
+		Face(player, furniture);
+		ReInput.SetButton("Interact", true);
+		Engine.Frame();
+		UnityEngine.Random.InitState(seed);
+		ReInput.SetButton("Interact", false);
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void TheSlotMachineTakesFiftyCreditsSpinsAndPaysWhatTheReelsShow()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		SlotMachine machine = Object.FindObjectOfType<SlotMachine>();
+		int before = wm.sharedMoney;
+		Use(player, machine, seed: 5);
+		Assert.True(machine.checkWin);
+		Assert.Equal(19, machine.remainingUses);
+		Assert.Equal(19, ES3.Load("SlotMachineUses", 0, new ES3Settings(ES3.Location.Cache)));
+		Assert.True(Engine.RunUntil(() => !machine.checkWin, 1200));
+		Engine.Frame();
+		Assert.Equal("303", string.Concat(machine.slots.Select(reel => reel.spriteIndexes.Last())));
+		Assert.Equal(before - 50 + 150, wm.sharedMoney);
+		Assert.Equal(100, machine.profit);
+	}
 }
