@@ -28,6 +28,7 @@ public static partial class GameScenes
 		BuildShopComputer();
 		BuildShopDelivery();
 		BuildShopSlotMachine();
+		BuildShopLuckyWheel();
 	}
 
 	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>
@@ -102,6 +103,34 @@ public static partial class GameScenes
 			slot.sfx = slot.gameObject.AddComponent<AudioSource>();
 			machine.slots.Add(Blanked(slot));
 		}
+		Blanked(machine);
+	}
+
+	/// <summary>The lucky wheel: eight prize fields round its rim, and a pointer that reads the field at the top.</summary>
+	static void BuildShopLuckyWheel()
+	{
+		LuckySpinMachine machine = ShopMachine<LuckySpinMachine>("Lucky wheel", 2);
+		machine.spinWheel = Child("Wheel", machine.gameObject).transform;
+		machine.spinWheel.localPosition = new Vector3(0f, 0f, 0.6f);
+		for (int i = 0; i < 8; i++)
+		{
+			LuckySpinWinTrigger field = Add<LuckySpinWinTrigger>("Field" + i, machine.spinWheel.gameObject);
+			float angle = i * Mathf.PI / 4f;
+			field.transform.localPosition = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0f) * 0.5f;
+			BoxCollider box = field.gameObject.AddComponent<BoxCollider>();
+			box.size = new Vector3(0.3f, 0.3f, 0.1f);
+			box.isTrigger = true;
+			field.creditReward = i % 2 == 0;
+			field.xpReward = !field.creditReward;
+			field.reward = field.creditReward ? 50 + i * 25 : 10 + i * 5;
+		}
+		machine.raySensor = Sensor("Pointer", machine.spinWheel.parent.gameObject);
+		machine.raySensor.transform.localPosition = machine.spinWheel.localPosition + new Vector3(0f, 0.9f, 0f);
+		machine.raySensor.transform.localEulerAngles = new Vector3(90f, 0f, 0f);
+		machine.raySensor.Length = 0.5f;
+		machine.raySensor.enabled = false;
+		machine.sfx = machine.gameObject.AddComponent<AudioSource>();
+		machine.winClips.Add(new AudioClip { name = "Win" });
 		Blanked(machine);
 	}
 

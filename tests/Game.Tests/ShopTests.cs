@@ -325,4 +325,25 @@ public class ShopTests : GameTest
 		Assert.Equal(before - 50 + 150, wm.sharedMoney);
 		Assert.Equal(100, machine.profit);
 	}
+
+	[Fact]
+	public void TheLuckyWheelSpinsOnceADayAndPaysTheFieldItStopsOn()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		LuckySpinMachine wheel = Object.FindObjectOfType<LuckySpinMachine>();
+		int before = wm.sharedMoney;
+		Use(player, wheel, seed: 2);
+		Assert.True(wheel.spinning);
+		Assert.Equal(0, ES3.Load("SpinMachineUses", 1, new ES3Settings(ES3.Location.Cache)));
+		Assert.True(Engine.RunUntil(() => !wheel.spinning, 1200));
+		Engine.Frame();
+		LuckySpinWinTrigger won = wheel.raySensor.GetNearestDetection().GetComponent<LuckySpinWinTrigger>();
+		Assert.True(won.creditReward);
+		Assert.Equal(before + won.reward, wm.sharedMoney);
+		Engine.RunFrames(20);
+		Use(player, wheel);
+		Assert.False(wheel.spinning);
+		Assert.Equal(before + won.reward, wm.sharedMoney);
+	}
 }
