@@ -216,7 +216,7 @@ namespace UnityEngine
 			if (go.transform.root.gameObject.m_Scene == s_LoadingScene) return;
 			foreach (GameObject g in Subtree(go))
 			{
-				if (!g.m_ActiveSelf) continue;
+				if (g != go && !g.m_ActiveSelf) continue;
 				foreach (MonoBehaviour b in g.m_Components.OfType<MonoBehaviour>().ToArray())
 				{
 					if (active) Wake(b);
