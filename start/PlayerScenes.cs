@@ -12,13 +12,13 @@ public static partial class GameScenes
 	static void BuildPlayerTools(FPP_Player player)
 	{
 		player.GetComponent<CapsuleCollider>().center = Vector3.up;
-		player.interactSensor.OnLostDetection.AddListener(lost => player.InteractSensorLost());
 		InteractPrompt prompt = Blanked(Add<InteractPrompt>("Prompt", Child("Prompts", player.interactUI.gameObject)));
 		prompt.player = player;
 		prompt.gameObject.SetActive(false);
 		player.interactUI.prompt = prompt;
 		player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
 		player.radialMenuManager.player = player;
+		player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
 		player.cameraShake = Add<CameraShake>("CameraShake", player.cameraObject);
 		player.footstepManager = Blanked(Add<FootstepManager>("Footsteps", player.gameObject));
 		player.footstepManager.player = player;
@@ -36,6 +36,7 @@ public static partial class GameScenes
 		inventory.inFrontPos = inventory.dropPosition;
 
 		WeaponManager weapons = player.weaponManager;
+		foreach (List<AudioClip> clips in new[] { weapons.equipClips, weapons.throwClips, weapons.rigidbodyImpactClips, player.dodgeClips, player.painGruntClips, player.bushMoveClips }) clips.Add(new AudioClip());
 		weapons.weapons[0].attacks = 0;
 		weapons.attackSensor = Sensor("AttackSensor", player.cameraObject);
 		foreach (string name in new[] { "Loot", "Loot Alternative", "Heavy Loot" }) weapons.weapons.Add(Add<Weapon>(name, weapons.gameObject));
@@ -72,7 +73,6 @@ public static partial class GameScenes
 		gun.cameraForce.cameraShake = player.cameraShake;
 		gun.muzzlePrefab = Prefab<NetworkObject>("Muzzle Flash");
 		gun.shotSensor = Sensor("ShotSensor", player.cameraObject);
-		pistol.triggerEventOnUse.AddListener(gun.TriggerAttack);
 
 		Weapon skimmer = Tool(weapons, "Credit Card Skimmer");
 		player.creditCardStealerItem = skimmer.assignedItem;
@@ -85,6 +85,10 @@ public static partial class GameScenes
 		card.isCreditCard = true;
 		card.creditCardValue = 100;
 		card.itemDropPrefab.AddComponent<MeshRenderer>();
+
+		PlayerEvents events = player.gameObject.AddComponent<PlayerEvents>();
+		events.player = player;
+		events.pistol = pistol;
 	}
 
 	static void Aim(Component sensor, float height, float pitch)
@@ -156,7 +160,9 @@ public static partial class GameScenes
 		musicBox.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.4f);
 		musicBox.promptDisplay = "play music";
 		musicBox.requireHold = true;
-		musicBox.triggerEvent.AddListener(musicBox.gameObject.AddComponent<AudioSource>().Play);
+		AudioSource music = musicBox.gameObject.AddComponent<AudioSource>();
+		music.clip = new AudioClip { name = "Music Box Tune", length = 20f };
+		musicBox.triggerEvent.AddListener(music.Play);
 	}
 }
 
@@ -182,5 +188,18 @@ public sealed class AttackClip : MonoBehaviour
 			hit.SetActive(true);
 			m_Playing = -1f;
 		}
+	}
+}
+
+/// <summary>The listeners that the player prefab's events hold, which every copy of the prefab keeps: a copy wires its own on Awake.</summary>
+public sealed class PlayerEvents : MonoBehaviour
+{
+	public FPP_Player player;
+	public Weapon pistol;
+
+	void Awake()
+	{
+		player.interactSensor.OnLostDetection.AddListener(lost => player.InteractSensorLost());
+		pistol.triggerEventOnUse.AddListener(pistol.FPP_Object.GetComponent<SilencedPistol>().TriggerAttack);
 	}
 }

@@ -13,7 +13,7 @@ public class PlayerTests : GameTest
 	public PlayerTests(ITestOutputHelper o)
 	{
 		this.o = o;
-		Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) log.Add(t + ": " + m); };
+		Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) log.Add(t + ": " + m + (m.Contains("disabled") ? st : "")); };
 	}
 	void Dump() { foreach (var l in log.Distinct()) o.WriteLine(l); }
 
@@ -59,29 +59,49 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void Explore()
 	{
+		var sw = System.Diagnostics.Stopwatch.StartNew();
 		FPP_Player p = Hideout();
-		LookAt(p, Thing("Golden Watch"));
+		o.WriteLine("hideout " + sw.ElapsedMilliseconds + " frames " + Time.frameCount);
+		var qm = WorldManager.Instance.quotaManager;
+		PickUp(p, "Credit Card Skimmer");
+		o.WriteLine($"slot {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} quota {qm.currentQuota}");
+		LookAt(p, Thing("Credit Card"));
 		o.WriteLine(Prompt(p));
-		Press("Interact");
-		Engine.RunFrames(60);
-		o.WriteLine($"watch {Thing("Golden Watch")} slot0 {p.inventory.itemSlots[0].assignedItem} loot {p.weaponManager.currentLootItem} eq {p.weaponManager.currentEquipped}");
-		Press("Drop");
-		Engine.RunFrames(30);
-		var w = Object.FindObjectsOfType<Pickupable>().Where(x => x.assignedItem.itemName == "Golden Watch").ToList();
-		o.WriteLine($"dropped {w.Count} {w.FirstOrDefault()?.transform.position} {w.FirstOrDefault()?.customProperty} slot0 {p.inventory.itemSlots[0].assignedItem}");
-		PickUp(p, "Crowbar");
-		o.WriteLine($"slot {p.inventory.currentItemIndex} {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} {p.weaponManager.currentWeapon.name}");
-		LookAt(p, Thing("Wooden Crate"));
-		var crate = Thing("Wooden Crate").GetComponent<Destroyable>();
 		Press("Use");
-		Engine.RunFrames(60);
-		o.WriteLine($"crate {crate?.health} attacking {p.weaponManager.attacking} stam {p.currentStamina} dmg {p.inventory.itemSlots[p.inventory.currentItemIndex].ReturnCurrentDamage()}");
-		o.WriteLine($"can {p.weaponManager.CheckIfCanAttack()} ci {p.canInteract} pick {p.weaponManager.pickingUp} hit {p.weaponManager.currentWeapon.FPP_Object.transform.Find("Hit").gameObject.activeSelf}");
-		ReInput.SetButton("Use", true);
-		for (int i = 0; i < 30; i++) { Engine.Frame(); o.WriteLine($"{i} att {p.weaponManager.attacking} a1 {p.weaponManager.handAnimator.GetBool("Attack1")} a2 {p.weaponManager.handAnimator.GetBool("Attack2")} hit {p.weaponManager.currentWeapon.FPP_Object.transform.Find("Hit").gameObject.activeSelf} crate {crate?.health} det {string.Join(",", p.weaponManager.attackSensor.Detections.Select(d => d.name))} len {p.weaponManager.attackSensor.Length} cam {p.cameraTransform.position} {p.cameraTransform.forward} as {p.weaponManager.attackSensor.transform.position}"); }
-		ReInput.SetButton("Use", false);
-		Engine.RunFrames(60);
-		o.WriteLine($"crate {(crate == null ? "destroyed" : crate.health.ToString())} active {Thing("Wooden Crate")?.activeSelf}");
+		o.WriteLine($"card {Thing("Credit Card")} inserted {p.creditCardStealer.cardInserted}");
+		sw.Restart();
+		Engine.RunFrames(240);
+		o.WriteLine("240 frames " + sw.ElapsedMilliseconds);
+		o.WriteLine($"quota {qm.currentQuota} dmg {p.inventory.itemSlots[p.inventory.currentItemIndex].ReturnCurrentDamage()}");
+		PickUp(p, "Silenced Pistol");
+		Press("next item");
+		o.WriteLine($"after next: idx {p.inventory.currentItemIndex} slots {string.Join(",", p.inventory.itemSlots.Select(x => x.assignedItem?.name))} eq {p.weaponManager.currentEquipped}"); Dump();
+		o.WriteLine($"slot {p.inventory.currentItemIndex} {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory}");
+		var crate = Thing("Wooden Crate").GetComponent<Destroyable>();
+		LookAt(p, crate.gameObject, 3f);
+		Press("Use"); Engine.RunFrames(30);
+		o.WriteLine($"crate {crate.health}");
+		PickUp(p, "Pistol Ammo");
+		o.WriteLine($"slot {p.inventory.currentItemIndex} {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory}");
+		LookAt(p, crate.gameObject, 3f);
+		var wm = p.weaponManager; var cw = wm.currentWeapon;
+		o.WriteLine($"can {wm.CheckIfCanAttack()} ca {cw.canAttack} rm {p.radialMenuManager.anyMenuActive} ci {p.canInteract} pause {p.characterController.pause} att {wm.attacking} rel {wm.reloading} pick {wm.pickingUp} ammo {cw.ammoTypes[cw.currentAmmoIndex].amountInInventory} running {p.running} air {p.inAir} bawr {cw.blockAttackWhileRunning} oneClick {cw.oneClick}");
+		Press("Use"); Engine.RunFrames(30);
+		o.WriteLine($"crate {crate.health} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory} dmg {p.inventory.itemSlots[p.inventory.currentItemIndex].ReturnCurrentDamage()}");
+		LookAt(p, Thing("Music Box"));
+		o.WriteLine(Prompt(p));
+		ReInput.SetButton("Interact", true);
+		Engine.RunFrames(30);
+		o.WriteLine($"fill {p.interactUI.interactCrosshairImg.fillAmount} playing {Thing("Music Box").GetComponent<AudioSource>().isPlaying}");
+		var mb = Thing("Music Box");
+		mb.GetComponent<InteractTrigger>().triggerEvent.AddListener(() => o.WriteLine("INVOKED at " + Time.frameCount + " src " + mb.GetComponent<AudioSource>().isActiveAndEnabled + " " + mb.activeInHierarchy + " " + mb.GetComponent<AudioSource>().enabled));
+		for (int i = 0; i < 40; i++) { Engine.Frame(); o.WriteLine($"{i} fill {p.interactUI.interactCrosshairImg.fillAmount} filled {p.interactUI.interactCrosshairFilled} det {p.currentDetected?.name} playing {mb.GetComponent<AudioSource>().isPlaying}"); }
+		ReInput.SetButton("Interact", false);
+		o.WriteLine($"fill {p.interactUI.interactCrosshairImg.fillAmount} playing {Thing("Music Box").GetComponent<AudioSource>().isPlaying}");
+		Vector3 start = p.transform.position;
+		Press("UnstuckPlayer");
+		Engine.RunFrames(6 * 60);
+		o.WriteLine($"from {start} to {p.transform.position} msg {p.queuedMessageList.Count}");
 		Dump();
 	}
 }
