@@ -1,22 +1,11 @@
-using System.Collections.Generic;
 using System.Linq;
-using Fusion;
 using Rewired;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+/// <summary>The player's controls in the hideout: moving and getting unstuck, the interaction hub, the inventory, melee, the pistol and the card skimmer.</summary>
 public class PlayerTests : GameTest
 {
-	readonly ITestOutputHelper o;
-	readonly List<string> log = new List<string>();
-	public PlayerTests(ITestOutputHelper o)
-	{
-		this.o = o;
-		Application.logMessageReceived += (m, st, t) => { if (t != LogType.Log) log.Add(t + ": " + m + (m.Contains("disabled") ? st : "")); };
-	}
-	void Dump() { foreach (var l in log.Distinct()) o.WriteLine(l); }
-
 	static FPP_Player Hideout()
 	{
 		Load(0);
@@ -27,81 +16,235 @@ public class PlayerTests : GameTest
 
 	static GameObject Thing(string name) => Object.FindObjectsOfType<Collider>().Select(c => c.gameObject).FirstOrDefault(g => g.name == name);
 
-	/// <summary>The player stands in front of the thing and looks at its middle.</summary>
+	static Pickupable[] Lying(string itemName) => Object.FindObjectsOfType<Pickupable>().Where(p => p.assignedItem.itemName == itemName).ToArray();
+
+	/// <summary>The player steps in front of the thing and looks at its middle.</summary>
 	static void LookAt(FPP_Player player, GameObject target, float distance = 1f)
 	{
 		Vector3 at = target.GetComponent<Collider>().bounds.center, flat = at - player.transform.position;
 		flat.y = 0f;
-		player.transform.position -= flat.normalized * distance - flat;
+		player.transform.position += flat - flat.normalized * distance;
 		player.transform.rotation = Quaternion.LookRotation(flat);
-		Vector3 toTarget = at - player.cameraTransform.position;
-		player.cameraTransform.localRotation = Quaternion.Euler(-(float)(System.Math.Atan2(toTarget.y, distance) * 180.0 / System.Math.PI), 0f, 0f);
+		float drop = player.cameraTransform.position.y - at.y;
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(drop, distance) * 180.0 / System.Math.PI), 0f, 0f);
 		Engine.RunFrames(3);
 	}
 
-	static void Press(string action, int frames = 2)
+	static void Hold(string action, float seconds)
 	{
 		ReInput.SetButton(action, true);
-		Engine.RunFrames(frames);
+		Engine.RunFrames(Mathf.RoundToInt(seconds * 60f));
 		ReInput.SetButton(action, false);
 		Engine.RunFrames(2);
 	}
+
+	static void Press(string action) => Hold(action, 2f / 60f);
 
 	static void PickUp(FPP_Player player, string name)
 	{
 		LookAt(player, Thing(name));
 		Press("Interact");
-		Engine.RunFrames(60);
+		Engine.RunFrames(50);
 	}
 
-	static string Prompt(FPP_Player player) => string.Join(" / ", player.interactUI.spawnedPrompts.Select(p => p.GetComponent<InteractPrompt>().text.text));
+	static string Prompts(FPP_Player player) => string.Join(" / ", player.interactUI.spawnedPrompts.Select(p => p.GetComponent<InteractPrompt>().text.text));
+
+	static ItemSlot InHand(FPP_Player player) => player.inventory.itemSlots[player.inventory.currentItemIndex];
 
 	[Fact]
-	public void Explore()
+	public void UnstuckPutsAPlayerWhoStaysStillBackOnTheHideoutSpawnAfterFiveSeconds()
 	{
-		var sw = System.Diagnostics.Stopwatch.StartNew();
-		FPP_Player p = Hideout();
-		o.WriteLine("hideout " + sw.ElapsedMilliseconds + " frames " + Time.frameCount);
-		var qm = WorldManager.Instance.quotaManager;
-		PickUp(p, "Credit Card Skimmer");
-		o.WriteLine($"slot {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} quota {qm.currentQuota}");
-		LookAt(p, Thing("Credit Card"));
-		o.WriteLine(Prompt(p));
-		Press("Use");
-		o.WriteLine($"card {Thing("Credit Card")} inserted {p.creditCardStealer.cardInserted}");
-		sw.Restart();
-		Engine.RunFrames(240);
-		o.WriteLine("240 frames " + sw.ElapsedMilliseconds);
-		o.WriteLine($"quota {qm.currentQuota} dmg {p.inventory.itemSlots[p.inventory.currentItemIndex].ReturnCurrentDamage()}");
-		PickUp(p, "Silenced Pistol");
-		Press("next item");
-		o.WriteLine($"after next: idx {p.inventory.currentItemIndex} slots {string.Join(",", p.inventory.itemSlots.Select(x => x.assignedItem?.name))} eq {p.weaponManager.currentEquipped}"); Dump();
-		o.WriteLine($"slot {p.inventory.currentItemIndex} {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory}");
-		var crate = Thing("Wooden Crate").GetComponent<Destroyable>();
-		LookAt(p, crate.gameObject, 3f);
-		Press("Use"); Engine.RunFrames(30);
-		o.WriteLine($"crate {crate.health}");
-		PickUp(p, "Pistol Ammo");
-		o.WriteLine($"slot {p.inventory.currentItemIndex} {p.inventory.itemSlots[p.inventory.currentItemIndex].assignedItem} eq {p.weaponManager.currentEquipped} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory}");
-		LookAt(p, crate.gameObject, 3f);
-		var wm = p.weaponManager; var cw = wm.currentWeapon;
-		o.WriteLine($"can {wm.CheckIfCanAttack()} ca {cw.canAttack} rm {p.radialMenuManager.anyMenuActive} ci {p.canInteract} pause {p.characterController.pause} att {wm.attacking} rel {wm.reloading} pick {wm.pickingUp} ammo {cw.ammoTypes[cw.currentAmmoIndex].amountInInventory} running {p.running} air {p.inAir} bawr {cw.blockAttackWhileRunning} oneClick {cw.oneClick}");
-		Press("Use"); Engine.RunFrames(30);
-		o.WriteLine($"crate {crate.health} ammo {p.weaponManager.currentWeapon.ammoTypes[0].amountInInventory} dmg {p.inventory.itemSlots[p.inventory.currentItemIndex].ReturnCurrentDamage()}");
-		LookAt(p, Thing("Music Box"));
-		o.WriteLine(Prompt(p));
+		FPP_Player player = Hideout();
+		Vector3 spawn = WorldManager.Instance.spawnPoints[0].playerSpawns[0].position;
+		player.transform.position = new Vector3(8f, 0.1f, 8f);
+		Press("UnstuckPlayer");
+		Engine.RunFrames(4 * 60);
+		Assert.Equal(new Vector3(8f, 0.1f, 8f), player.transform.position);
+		Engine.RunFrames(75);
+		Assert.True(Vector3.Distance(new Vector3(spawn.x, player.transform.position.y, spawn.z), player.transform.position) < 0.01f);
+		Engine.RunUntil(() => player.messageTxt.text == "rescue operation completed", 8 * 60);
+		Assert.Equal("rescue operation completed", player.messageTxt.text);
+	}
+
+	[Fact]
+	public void WalkingOffCancelsUnstuckAndDodgingBackwardsCostsStamina()
+	{
+		FPP_Player player = Hideout();
+		Press("UnstuckPlayer");
+		Input.SetAxis("Vertical", -1f);
+		Engine.RunFrames(30);
+		Input.SetAxis("Vertical", 0f);
+		Assert.False(player.unstuckingActive);
+		Engine.RunFrames(20);
+		Vector3 walkedTo = player.transform.position;
+		Engine.RunFrames(5 * 60);
+		Assert.Equal(walkedTo, player.transform.position);
+
+		PickUp(player, "Crowbar");
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(30);
+		Press("Dodge");
+		Assert.False(player.isDodging);
+		Input.SetAxis("Vertical", -1f);
+		Engine.RunFrames(30);
+		Vector3 from = player.transform.position;
+		Engine.RunFrames(15);
+		float walked = Vector3.Distance(from, player.transform.position), stamina = player.currentStamina;
+		from = player.transform.position;
+		Press("Dodge");
+		Engine.RunFrames(11);
+		Input.SetAxis("Vertical", 0f);
+		Assert.True(Vector3.Distance(from, player.transform.position) > 1.5f * walked);
+		Assert.True(player.currentStamina <= stamina - 24f);
+	}
+
+	[Fact]
+	public void HoldingInteractOnTheMusicBoxFillsTheCrosshairThenPlaysIt()
+	{
+		FPP_Player player = Hideout();
+		GameObject box = Thing("Music Box");
+		LookAt(player, box);
+		Assert.Equal("[E<sprite=0>] play music", Prompts(player));
 		ReInput.SetButton("Interact", true);
 		Engine.RunFrames(30);
-		o.WriteLine($"fill {p.interactUI.interactCrosshairImg.fillAmount} playing {Thing("Music Box").GetComponent<AudioSource>().isPlaying}");
-		var mb = Thing("Music Box");
-		mb.GetComponent<InteractTrigger>().triggerEvent.AddListener(() => o.WriteLine("INVOKED at " + Time.frameCount + " src " + mb.GetComponent<AudioSource>().isActiveAndEnabled + " " + mb.activeInHierarchy + " " + mb.GetComponent<AudioSource>().enabled));
-		for (int i = 0; i < 40; i++) { Engine.Frame(); o.WriteLine($"{i} fill {p.interactUI.interactCrosshairImg.fillAmount} filled {p.interactUI.interactCrosshairFilled} det {p.currentDetected?.name} playing {mb.GetComponent<AudioSource>().isPlaying}"); }
+		Assert.InRange(player.interactUI.interactCrosshairImg.fillAmount, 0.4f, 0.6f);
+		Assert.False(box.GetComponent<AudioSource>().isPlaying);
+		Engine.RunFrames(40);
 		ReInput.SetButton("Interact", false);
-		o.WriteLine($"fill {p.interactUI.interactCrosshairImg.fillAmount} playing {Thing("Music Box").GetComponent<AudioSource>().isPlaying}");
-		Vector3 start = p.transform.position;
-		Press("UnstuckPlayer");
-		Engine.RunFrames(6 * 60);
-		o.WriteLine($"from {start} to {p.transform.position} msg {p.queuedMessageList.Count}");
-		Dump();
+		Assert.True(box.GetComponent<AudioSource>().isPlaying);
+	}
+
+	[Fact]
+	public void AnItemLookedAwayFromOrBeingTakenByAnotherPlayerStaysWhereItIs()
+	{
+		FPP_Player player = Hideout();
+		Pickupable watch = Lying("Golden Watch").Single();
+		LookAt(player, watch.gameObject);
+		Assert.Equal("[E] pick up: Golden Watch", Prompts(player));
+		player.cameraTransform.localRotation = Quaternion.identity;
+		Engine.RunFrames(2);
+		Assert.Empty(player.interactUI.spawnedPrompts);
+		Press("Interact");
+
+		watch.RPC_SetUnusable();
+		LookAt(player, watch.gameObject);
+		Press("Interact");
+		Engine.RunFrames(30);
+		Assert.True(watch != null);
+		Assert.Null(InHand(player).assignedItem);
+	}
+
+	[Fact]
+	public void PickingUpAnItemPutsItInTheInventoryAndTakesItOutOfTheWorld()
+	{
+		FPP_Player player = Hideout();
+		Assert.Single(Lying("Golden Watch"));
+		PickUp(player, "Golden Watch");
+		Assert.Equal("Golden Watch", InHand(player).assignedItem.itemName);
+		Assert.Empty(Lying("Golden Watch"));
+		Assert.Equal("Golden Watch Held", player.weaponManager.currentLootItem);
+		Assert.NotNull(player.weaponManager.fppHandPrefab);
+	}
+
+	[Fact]
+	public void DroppedLootLandsWhereThePlayerLooks()
+	{
+		FPP_Player player = Hideout();
+		PickUp(player, "Golden Watch");
+		player.cameraTransform.localRotation = Quaternion.Euler(60f, 0f, 0f);
+		Engine.Frame();
+		Vector3 lookedAt = player.inventory.itemPlacementSensor.GetObstructionRayHit().Point;
+		Press("Drop");
+		Pickupable dropped = Lying("Golden Watch").Single();
+		Assert.True(Vector3.Distance(lookedAt, dropped.transform.position) < 0.01f);
+		Assert.Contains("playerDrop", dropped.customProperty);
+		Assert.Null(InHand(player).assignedItem);
+		Assert.Equal("", player.weaponManager.currentLootItem);
+	}
+
+	[Fact]
+	public void HeavyLootIsLiftedByHoldingInteractAndCarriedUntilPutDown()
+	{
+		FPP_Player player = Hideout();
+		LookAt(player, Thing("Television"));
+		Assert.Equal("[E<sprite=0>] pick up: Television", Prompts(player));
+		Press("Interact");
+		Assert.False(player.weaponManager.isCarrying);
+		Hold("Interact", 1.6f);
+		Assert.True(player.weaponManager.isCarrying);
+		Assert.Equal("Television", player.weaponManager.carriedItem.itemName);
+		Assert.Empty(Lying("Television"));
+		Assert.Null(InHand(player).assignedItem);
+		Engine.RunFrames(30);
+		Press("Interact");
+		Assert.False(player.weaponManager.isCarrying);
+		Assert.Single(Lying("Television"));
+	}
+
+	[Fact]
+	public void AFirstAidKitInHandHealsOnlyAWoundedPlayer()
+	{
+		FPP_Player player = Hideout();
+		PickUp(player, "First Aid Kit");
+		Press("Use");
+		Assert.Equal("First Aid Kit", InHand(player).assignedItem.itemName);
+		player.damage = 40f;
+		Press("Use");
+		Assert.Equal(0f, player.damage);
+		Assert.Null(InHand(player).assignedItem);
+	}
+
+	[Fact]
+	public void TwoCrowbarBlowsBreakTheCrateAndWearTheCrowbar()
+	{
+		FPP_Player player = Hideout();
+		PickUp(player, "Crowbar");
+		Assert.Equal("Crowbar", player.weaponManager.currentWeapon.name);
+		GameObject crate = Thing("Wooden Crate");
+		LookAt(player, crate);
+		Press("Use");
+		Engine.RunFrames(45);
+		Assert.Equal(20f, crate.GetComponent<Destroyable>().health);
+		Assert.Equal(5f, InHand(player).ReturnCurrentDamage());
+		Press("Use");
+		Engine.RunFrames(45);
+		Assert.False(crate.activeSelf);
+		Assert.Equal(10f, InHand(player).ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void TheSilencedPistolFiresOnlyWithAmmoAndEachShotHitsWhatItAimsAt()
+	{
+		FPP_Player player = Hideout();
+		PickUp(player, "Silenced Pistol");
+		Destroyable crate = Thing("Wooden Crate").GetComponent<Destroyable>();
+		LookAt(player, crate.gameObject, 4f);
+		Press("Use");
+		Assert.Equal(40f, crate.health);
+		PickUp(player, "Pistol Ammo");
+		AmmoType rounds = player.weaponManager.currentWeapon.ammoTypes[0];
+		Assert.Equal(6, rounds.amountInInventory);
+		Assert.Empty(Lying("Pistol Ammo"));
+		LookAt(player, crate.gameObject, 4f);
+		Press("Use");
+		Assert.Equal(15f, crate.health);
+		Assert.Equal(5, rounds.amountInInventory);
+		Assert.Equal(5f, InHand(player).ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void TheSkimmerTakesTheCardLookedAtAndItsMoneyGoesToTheQuota()
+	{
+		FPP_Player player = Hideout();
+		PickUp(player, "Credit Card Skimmer");
+		int quota = WorldManager.Instance.quotaManager.currentQuota;
+		LookAt(player, Thing("Credit Card"));
+		Assert.StartsWith("<sprite=1>insert card", Prompts(player));
+		Press("Use");
+		Assert.Empty(Lying("Credit Card"));
+		Assert.True(player.creditCardStealer.cardInserted);
+		Engine.RunFrames(4 * 60);
+		Assert.InRange(WorldManager.Instance.quotaManager.currentQuota - quota, 100, 150);
+		Assert.Equal(5f, InHand(player).ReturnCurrentDamage());
 	}
 }
