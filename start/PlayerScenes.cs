@@ -36,16 +36,16 @@ public static partial class GameScenes
 		inventory.itemPlacementSensor.Length = 2.5f;
 		inventory.dropPosition.SetParent(player.cameraTransform, false);
 		inventory.dropPosition.localPosition = new Vector3(0f, -0.3f, 0.5f);
-		inventory.inFrontPos = inventory.dropPosition;
 
 		WeaponManager weapons = player.weaponManager;
-		foreach (List<AudioClip> clips in new[] { weapons.equipClips, weapons.throwClips, weapons.rigidbodyImpactClips, player.dodgeClips, player.painGruntClips, player.bushMoveClips }) clips.Add(new AudioClip());
+		foreach (List<AudioClip> clips in new[] { weapons.equipClips, weapons.throwClips, weapons.rigidbodyImpactClips, player.dodgeClips }) clips.Add(new AudioClip());
 		weapons.weapons[0].attacks = 0;
 		weapons.attackSensor = Sensor("AttackSensor", player.cameraObject);
 		foreach (string name in new[] { "Loot", "Loot Alternative", "Heavy Loot" }) weapons.weapons.Add(Add<Weapon>(name, weapons.gameObject));
 
 		s_Items.Clear();
-		Item[] loot = { LootItem("Golden Watch", 250, false), LootItem("Television", 600, true) };
+		LootItem("Golden Watch", 250, false);
+		LootItem("Television", 600, true);
 		player.firstAidItem = ItemAsset("First Aid Kit");
 		player.firstAidItem.isFirstAid = true;
 		player.zipTies = ItemAsset("Zip Ties");
@@ -112,7 +112,7 @@ public static partial class GameScenes
 		return weapon;
 	}
 
-	static Item LootItem(string name, int value, bool heavy)
+	static void LootItem(string name, int value, bool heavy)
 	{
 		Item item = ItemAsset(name);
 		item.isLoot = true;
@@ -121,7 +121,6 @@ public static partial class GameScenes
 		item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
 		item.itemHoldingPrefab.AddComponent<CarriedLoot>();
 		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
-		return item;
 	}
 
 	/// <summary>An item asset with its drop prefab: a small networked box that can be picked up, known to the save's prefab list.</summary>
@@ -140,7 +139,7 @@ public static partial class GameScenes
 		return item;
 	}
 
-	/// <summary>Along the wall behind the spawn points: the items lying on the floor, a wooden crate and a music box on a stand.</summary>
+	/// <summary>Behind the spawn points: the items lying on the floor in a row, a wooden crate and a music box on a shelf.</summary>
 	static void BuildHideoutItems()
 	{
 		string[] lying = { "Golden Watch", "Television", "Crowbar", "Silenced Pistol", "Pistol Ammo", "First Aid Kit", "Credit Card Skimmer", "Credit Card" };
