@@ -223,6 +223,7 @@ public partial class FPP_Player : NetworkBehaviour
 		StartCoroutine(GroundPlayerDelay());
 		initializedManagers = true;
 		spawnedAndReady = true;
+		WM.RPC_SpawnJoinedMessage(nickname);
 	}
 
 	[Rpc]
