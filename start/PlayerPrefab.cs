@@ -96,6 +96,7 @@ public static partial class GameScenes
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
 		BuildShopPlayerParts(player);
+		BuildPlayerTools(player);
 		return root;
 	}
 
