@@ -56,19 +56,6 @@ public static partial class GameScenes
 	/// <summary>What the player carries for the shop's jobs.</summary>
 	static void BuildShopPlayerParts(FPP_Player player)
 	{
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
-			player.radialMenuManager.player = player;
-		}
-		if (player.interactUI.prompt == null)
-		{
-			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", Child("Prompts", player.interactUI.gameObject)));
-			player.interactUI.prompt.player = player;
-			player.interactUI.prompt.gameObject.SetActive(false);
-		}
-		if (player.messageAnimation.GetComponent<RefreshLayoutUI>() == null) player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
-		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = player.inventory.itemInfoObj.AddComponent<RefreshLayoutUI>();
 		RaySensor placement = Sensor("FurniturePlacementSensor", player.cameraObject);
 		placement.Length = 4f;
 		placement.enabled = false;
@@ -122,7 +109,7 @@ public static partial class GameScenes
 			box.isTrigger = true;
 			field.creditReward = i % 2 == 0;
 			field.xpReward = !field.creditReward;
-			field.reward = field.creditReward ? 50 + i * 25 : 10 + i * 5;
+			field.reward = field.creditReward ? 50 + i * 25 : 5 + i * 2;
 		}
 		machine.raySensor = Sensor("Pointer", machine.spinWheel.parent.gameObject);
 		machine.raySensor.transform.localPosition = machine.spinWheel.localPosition + new Vector3(0f, 0.9f, 0f);

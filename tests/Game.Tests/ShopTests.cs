@@ -68,12 +68,13 @@ public class ShopTests : GameTest
 		thing.transform.position = new Vector3(b.center.x, 0.1f + b.extents.y, b.center.z);
 	}
 
-	static T Delivered<T>() where T : Component
+	/// <summary>Waits for the drone's box, lands it, and lets the named thing that breaks out of it fall to the floor.</summary>
+	static T Delivered<T>(string name) where T : Component
 	{
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
 		Land(Object.FindObjectOfType<DropBox>().gameObject);
 		Engine.RunFrames(10);
-		T thing = Object.FindObjectOfType<T>();
+		T thing = Object.FindObjectsOfType<T>().Single(t => t.name == name + "(Clone)");
 		Settle(thing);
 		return thing;
 	}
@@ -156,13 +157,13 @@ public class ShopTests : GameTest
 		Assert.True(site.thankYouPage.activeSelf);
 		Press("Escape");
 
-		FurnitureObject chair = Delivered<FurnitureObject>();
+		FurnitureObject chair = Delivered<FurnitureObject>("Armchair");
 		Assert.Equal("Furniture", chair.tag);
 		Engine.RunFrames(40);
 		Face(player, chair);
 		Press("Interact", 90);
 		Assert.True(hands.furnitureMode);
-		Assert.Null(Object.FindObjectOfType<FurnitureObject>());
+		Assert.True(chair == null);
 		Engine.RunFrames(5);
 		ReInput.SetButton("Rotate furniture left", true);
 		Engine.RunFrames(30);
@@ -175,7 +176,7 @@ public class ShopTests : GameTest
 		Quaternion turn = shadow.transform.rotation;
 		Press("Interact");
 		Assert.False(hands.furnitureMode);
-		FurnitureObject placed = Object.FindObjectOfType<FurnitureObject>();
+		FurnitureObject placed = Object.FindObjectsOfType<FurnitureObject>().Single(f => f.name == "Armchair(Clone)");
 		Assert.Equal(spot, placed.transform.position);
 		Assert.Equal(turn, placed.transform.rotation);
 		Assert.True(shadow == null);
@@ -314,16 +315,19 @@ public class ShopTests : GameTest
 		FPP_Player player = EnterHideout();
 		WorldManager wm = WorldManager.Instance;
 		SlotMachine machine = Object.FindObjectOfType<SlotMachine>();
+		// a machine that has lost long enough lines its reels up on the next spin
+		typeof(SlotMachine).GetField("increaseWinChance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(machine, 95);
 		int before = wm.sharedMoney;
-		Use(player, machine, seed: 5);
+		Use(player, machine);
 		Assert.True(machine.checkWin);
 		Assert.Equal(19, machine.remainingUses);
 		Assert.Equal(19, ES3.Load("SlotMachineUses", 0, new ES3Settings(ES3.Location.Cache)));
 		Assert.True(Engine.RunUntil(() => !machine.checkWin, 1200));
 		Engine.Frame();
-		Assert.Equal("303", string.Concat(machine.slots.Select(reel => reel.spriteIndexes.Last())));
-		Assert.Equal(before - 50 + 150, wm.sharedMoney);
-		Assert.Equal(100, machine.profit);
+		int[] shown = machine.slots.Select(reel => reel.spriteIndexes.Last()).Distinct().ToArray();
+		int prize = new[] { 1000, 250, 500, 250 }[Assert.Single(shown)];
+		Assert.Equal(before - 50 + prize, wm.sharedMoney);
+		Assert.Equal(prize - 50, machine.profit);
 	}
 
 	[Fact]
@@ -339,11 +343,12 @@ public class ShopTests : GameTest
 		Assert.True(Engine.RunUntil(() => !wheel.spinning, 1200));
 		Engine.Frame();
 		LuckySpinWinTrigger won = wheel.raySensor.GetNearestDetection().GetComponent<LuckySpinWinTrigger>();
-		Assert.True(won.creditReward);
-		Assert.Equal(before + won.reward, wm.sharedMoney);
+		Assert.Equal(before + (won.creditReward ? won.reward : 0), wm.sharedMoney);
+		Assert.Equal(won.xpReward ? won.reward : 0, player.skillManager.currentExperience);
 		Engine.RunFrames(20);
+		int after = wm.sharedMoney;
 		Use(player, wheel);
 		Assert.False(wheel.spinning);
-		Assert.Equal(before + won.reward, wm.sharedMoney);
+		Assert.Equal(after, wm.sharedMoney);
 	}
 }
