@@ -29,6 +29,7 @@ public static partial class GameScenes
 		BuildShopDelivery();
 		BuildShopSlotMachine();
 		BuildShopLuckyWheel();
+		BuildShopVoucherMachine();
 	}
 
 	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>
@@ -119,6 +120,28 @@ public static partial class GameScenes
 		machine.sfx = machine.gameObject.AddComponent<AudioSource>();
 		machine.winClips.Add(new AudioClip { name = "Win" });
 		Blanked(machine);
+	}
+
+	/// <summary>The voucher machine, and a gift voucher lying in front of it.</summary>
+	static void BuildShopVoucherMachine()
+	{
+		VoucherMachine machine = ShopMachine<VoucherMachine>("Voucher machine", 3);
+		machine.sfx = machine.gameObject.AddComponent<AudioSource>();
+		machine.mainPage = Child("Main", machine.gameObject);
+		machine.randomizingPage = Child("Randomizing", machine.gameObject, false);
+		machine.winPage = Child("Won", machine.gameObject, false);
+		foreach (string prize in new[] { "Energy drink", "Smoke bomb" }) machine.randomRewards.Add(ShopGoods(prize, 60).itemDropPrefab.GetComponent<NetworkObject>());
+		machine.confetti = Engine.CreatePrefab("Confetti");
+		Blanked(machine);
+		machine.winSpawnPos.localPosition = new Vector3(0f, -1.2f, -0.6f);
+		Item voucher = ShopGoods("Gift voucher", 0);
+		voucher.isVoucher = true;
+		voucher.voucherID = "Gift";
+		Pickupable lying = Add<Pickupable>("Gift voucher");
+		lying.assignedItem = voucher;
+		lying.gameObject.AddComponent<NetworkObject>();
+		lying.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.05f, 0.1f);
+		lying.transform.position = new Vector3(ShopSpot(3).x, 0.15f, ShopSpot(3).z - 1.5f);
 	}
 
 	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>

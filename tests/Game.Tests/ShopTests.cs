@@ -23,11 +23,12 @@ public class ShopTests : GameTest
 		return WorldManager.Instance.localPlayer;
 	}
 
-	/// <summary>Stands the player on the floor a step in front of the thing, looking at it at eye height.</summary>
+	/// <summary>Stands the player on the floor a step in front of the thing (on its near side along z), looking at its middle.</summary>
 	static void Face(FPP_Player player, Component target)
 	{
-		Vector3 at = target.transform.position;
+		Vector3 at = target.GetComponent<Collider>().bounds.center;
 		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(Math.Atan2(1.7 - at.y, 1.0) * 180.0 / Math.PI), 0f, 0f);
 		Engine.RunFrames(5);
 	}
 
@@ -350,5 +351,30 @@ public class ShopTests : GameTest
 		Use(player, wheel);
 		Assert.False(wheel.spinning);
 		Assert.Equal(after, wm.sharedMoney);
+	}
+
+	[Fact]
+	public void AGiftVoucherInsertedInTheMachineGivesARandomPrize()
+	{
+		FPP_Player player = EnterHideout();
+		Face(player, Object.FindObjectsOfType<Pickupable>().First(p => p.name == "Gift voucher"));
+		Press("Interact");
+		Engine.RunFrames(50);
+		ItemSlot hand = player.inventory.itemSlots[player.inventory.currentItemIndex];
+		Assert.True(hand.assignedItem.isVoucher);
+		VoucherMachine machine = Object.FindObjectOfType<VoucherMachine>();
+		Use(player, machine);
+		Assert.Null(hand.assignedItem);
+		Assert.True(machine.blocked);
+		Assert.True(machine.randomizingPage.activeSelf);
+		Engine.RunFrames(200);
+		Assert.True(machine.winPage.activeSelf);
+		Pickupable prize = Object.FindObjectsOfType<Pickupable>().Single(p => p.name.EndsWith("(Clone)"));
+		Assert.Contains(machine.randomRewards, r => r.GetComponent<Pickupable>().assignedItem == prize.assignedItem);
+		Assert.Equal(prize.assignedItem.itemName, machine.whatWonTxt.text);
+		Assert.Equal(machine.winSpawnPos.position, prize.transform.position);
+		Engine.RunFrames(250);
+		Assert.True(machine.mainPage.activeSelf);
+		Assert.False(machine.blocked);
 	}
 }
