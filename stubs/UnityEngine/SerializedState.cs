@@ -62,6 +62,8 @@ namespace UnityEngine
 					return map.TryGetValue(o, out Object mapped) ? mapped : o;
 				case string _:
 					return value;
+				case Events.IPersistentCalls calls:
+					return calls.CopyFor(map);
 				case Array array:
 				{
 					Type element = array.GetType().GetElementType();
