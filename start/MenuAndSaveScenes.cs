@@ -1,11 +1,80 @@
-// The menus and saves: the player's pause menu, and the end of a session as a player ends it (Escape, then the pause menu's Quit).
+// The menus and saves: the menu's settings page and the layout that the virtual cursor points at, the benchmark scene,
+// the player's pause menu, and the end of a session as a player ends it (Escape, then the pause menu's Quit).
+using Enviro;
 using Rewired;
+using Rewired.UI.ControlMapper;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 public static partial class GameScenes
 {
+	/// <summary>The test plays the active scene itself: the scripted player stops until the next scene.</summary>
+	public static void TakeOver() => s_Player = null;
+
+	/// <summary>The menu's settings page and benchmark button, and its canvas laid out on the screen for the virtual cursor.</summary>
+	static void BuildMenuExtras(MainMenu menu)
+	{
+		menu.raycaster = menu.mainCanvas.AddComponent<GraphicRaycaster>();
+		GameObject main = menu.pages.Find(p => p.name == "MAIN");
+		MenuButton("Settings", main, () => menu.ActivatePage("SETTINGS"));
+		MenuButton("Benchmark", main, menu.StartBenchmark);
+		RectTransform english = menu.pages.Find(p => p.name == "SELECT LANGUAGE").transform.Find("English").gameObject.AddComponent<Image>().rectTransform;
+		english.position = new Vector3(1400f, 540f, 0f);
+		english.sizeDelta = new Vector2(300f, 80f);
+
+		GameObject page = Child("SETTINGS", menu.mainCanvas, false);
+		menu.pages.Add(page);
+		SettingsUI ui = Add<SettingsUI>("SettingsUI", page);
+		ui.pages.Add(Child("Graphics", ui.gameObject));
+		ui.selectedButtonImgs.Add(Add<Image>("GraphicsSelected", ui.gameObject));
+		ui.controlMapper = Add<ControlMapper>("ControlMapper", ui.gameObject);
+		Blanked(ui);
+		Options(ui.fullscreenModeDropdown, "windowed", "fullscreen", "exclusive fullscreen");
+		Options(ui.vsyncDropdown, "off", "on", "half");
+		Options(ui.framerateDropdown, "30", "60", "120", "144", "240");
+		Options(ui.qualityDropdown, "very low", "low", "medium", "high", "ultra");
+		Options(ui.antiAliasingDropdown, "TAA", "SMAA", "FXAA", "FSR3", "none");
+		Options(ui.antiAliasingQualityDropdown, "performance", "quality", "ultra");
+		Options(ui.crosshairDropdown, "dot", "cross", "none");
+		Options(ui.UIScaleDropdown, "small", "normal", "large");
+		Range(ui.fovSlider, 50f, 90f);
+		Range(ui.shadowDistanceSlider, 20f, 150f);
+		Range(ui.brightnessSlider, 0f, 2f);
+		Range(ui.contrastSlider, -30f, 30f);
+		Range(ui.mouseSensitivitySlider, 0.1f, 5f);
+		Range(ui.cursorSensitivitySlider, 0.1f, 3f);
+		foreach (Slider volume in new[] { ui.SFXVolSlider, ui.musicVolSlider, ui.voiceVolSlider }) Range(volume, -30f, 10f);
+		foreach (Toggle toggle in ui.GetComponentsInChildren<Toggle>(true)) toggle.onValueChanged.AddListener(on => ui.ApplySettingsAfterSec());
+		foreach (Slider slider in ui.GetComponentsInChildren<Slider>(true)) slider.onValueChanged.AddListener(value => ui.ApplySettingsAfterSec());
+		foreach (TMP_Dropdown dropdown in ui.GetComponentsInChildren<TMP_Dropdown>(true)) dropdown.onValueChanged.AddListener(value => ui.ApplySettingsAfterSec());
+	}
+
+	static void Options(TMP_Dropdown dropdown, params string[] options) => dropdown.AddOptions(ListOf(options));
+
+	static void Range(Slider slider, float min, float max)
+	{
+		slider.minValue = min;
+		slider.maxValue = max;
+	}
+
+	/// <summary>The benchmark: a camera flight over a lit world while the frame rate is measured, then the results.</summary>
+	static void BuildBenchmark()
+	{
+		BuildSettings();
+		Add<CursorLockManager>("CursorLockManager");
+		Benchmark bench = Add<Benchmark>("Benchmark");
+		bench.enviro = Add<EnviroManager>("Enviro");
+		bench.cameraAnim = Add<Camera>("Camera").gameObject.AddComponent<Animation>();
+		bench.cameraAnim.clip = new AnimationClip { name = "Flight", length = 5f };
+		bench.resultCanvasUI = Child("ResultCanvas", bench.gameObject, false);
+		bench.resultCanvasUI.AddComponent<RefreshLayoutUI>();
+		Blanked(bench);
+		bench.blurPP.SetActive(false);
+		bench.cameraAnim.Play();
+	}
+
 	/// <summary>The pause menu on the player prefab, under its pause canvas, with its main page and buttons.</summary>
 	static void BuildPauseMenu(FPP_Player player)
 	{

@@ -99,6 +99,7 @@ public static partial class GameScenes
 		menu.quitReasonTxt = Add<TextMeshProUGUI>("Reason", disconnected);
 		Choice(disconnected, "OK", menu.AfterSelectedLanguage);
 
+		BuildMenuExtras(menu);
 		Blanked(menu);
 		menu.controllerUI.SetActive(false);
 		menu.corruptedSaveFileInfo.SetActive(false);

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class MenuAndSaveTests : GameTest
@@ -19,7 +22,54 @@ public class MenuAndSaveTests : GameTest
 		return scenes;
 	}
 
+	/// <summary>Starts the program, skips the logos with "Escape" and takes the player's place in the main menu.</summary>
+	static MainMenu AtMenu()
+	{
+		Load(0);
+		ReInput.SetButton("Escape", true);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+		ReInput.SetButton("Escape", false);
+		Engine.Frame();
+		GameScenes.TakeOver();
+		return Object.FindObjectOfType<MainMenu>();
+	}
+
+	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
+
+	/// <summary>Clicks the shown button of that name.</summary>
+	static void Press(string name)
+	{
+		Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy).onClick.Invoke();
+		Engine.Frame();
+	}
+
 	static WorldManager WM => WorldManager.Instance;
+
+	[Fact]
+	public void TheMenuChoicesPickTheSaveSlotAndModeThatANewOfflineGameStartsIn()
+	{
+		MainMenu menu = AtMenu();
+		Assert.Equal("SELECT LANGUAGE", Page(menu));
+		Press("English");
+		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
+		Press("Offline");
+		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
+		Object.FindObjectsOfType<SaveSlotInfo>().Single(s => s.saveSlotIndex == 2).ClickOnSlot();
+		Assert.Equal("NEW GAME", Page(menu));
+		Press("Standard mode");
+		Assert.Equal("MAIN", Page(menu));
+		Press("Play");
+		Assert.Equal("TRY TUTORIAL", Page(menu));
+		Press("Skip tutorial");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PrisonScene", 60));
+
+		Assert.True(NetworkManager.Instance.runner.IsSinglePlayer);
+		Assert.Equal(2, PlayerPrefs.GetInt("SaveSlot"));
+		Assert.Equal(2, PlayerPrefs.GetInt("SetOnlineOffline"));
+		Assert.Equal("English", PlayerPrefs.GetString("LanguageCode"));
+		Assert.True(ES3.KeyExists("GameMode", "GameSave2.es3"));
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
+	}
 
 	[Fact]
 	public void QuittingThroughThePauseMenuSavesSoTheNextRunContinuesTheGame()
@@ -33,5 +83,39 @@ public class MenuAndSaveTests : GameTest
 		GameScenes.Register();
 		Assert.Equal(new[] { "Logos", "MainMenu", "PlayerHideout" }, PlayToHideout());
 		Assert.Equal(1250, (int)WM.sharedMoneySecured);
+	}
+
+	static PrisonIntro AtPrison()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PrisonScene", Program.MaxFrames));
+		Engine.Frame();
+		return Object.FindObjectOfType<PrisonIntro>();
+	}
+
+	[Fact]
+	public void HoldingInteractSignsTheDebtContractWithThePlayersNameThenTheHideoutLoads()
+	{
+		I2.Loc.LocalizationManager.AddTranslations("English", new Dictionary<string, string> { ["prisoner form 1"] = "I, [x], owe [$]." });
+		PrisonIntro intro = AtPrison();
+		string name = Steamworks.SteamFriends.GetPersonaName();
+		Assert.Matches(@"^I, " + System.Text.RegularExpressions.Regex.Escape(name) + @", owe \$45\s000\.$", intro.firstPageTxt.text);
+		Assert.True(Engine.RunUntil(() => intro.endingSequence, 60 * 30));
+		Assert.Equal(name, intro.signedTxt.text);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+	}
+
+	[Fact]
+	public void HoldingEscapeRefusesTheContractDeletesTheNewSaveAndReturnsToTheMenu()
+	{
+		PrisonIntro intro = AtPrison();
+		GameScenes.TakeOver();
+		Assert.True(ES3.FileExists("GameSave0.es3"));
+		Assert.True(Engine.RunUntil(() => intro.holdToSignObj.activeSelf, 60 * 30));
+		ReInput.SetButton("Escape", true);
+		Assert.True(Engine.RunUntil(() => intro.gameOverSequence, 60 * 5));
+		ReInput.SetButton("Escape", false);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60 * 10));
+		Assert.False(ES3.FileExists("GameSave0.es3"));
 	}
 }
