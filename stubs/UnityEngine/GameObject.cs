@@ -72,6 +72,7 @@ namespace UnityEngine
 				return m_Transform;
 			}
 			Component c = AttachComponent(componentType);
+			if (c is EventSystems.UIBehaviour && !(m_Transform is RectTransform)) ReplaceTransform(typeof(RectTransform));
 			if (IsLive) Engine.ComponentAdded(c);
 			return c;
 		}

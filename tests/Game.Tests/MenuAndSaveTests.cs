@@ -118,4 +118,66 @@ public class MenuAndSaveTests : GameTest
 		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60 * 10));
 		Assert.False(ES3.FileExists("GameSave0.es3"));
 	}
+
+	[Fact]
+	public void ContinuingASaveShowsALoadingScreenWithATipUntilThePlayerIsSpawned()
+	{
+		ES3.Save("Level", 4, "GameSave0.es3");
+		Load(0);
+		LoadManager load = null;
+		Assert.True(Engine.RunUntil(() => (load = Object.FindObjectOfType<LoadManager>()) != null, Program.MaxFrames));
+		Assert.Equal("MainMenu", ActiveScene);
+		Assert.Equal("tip lockpick", load.tipNameTxt.text);
+		Assert.Equal("tip lockpick desc", load.tipDescTxt.text);
+		Assert.True(load.tips[0].tipItem.activeSelf);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout", 60 * 5));
+		Assert.True(load != null);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 60 * 10));
+		Engine.RunFrames(10);
+		Assert.True(load == null);
+		Assert.Equal(4, WM.localPlayer.skillManager.currentLevel);
+	}
+
+	[Fact]
+	public void ASettingChangedInTheSettingsPageIsSavedAndTheNextStartSkipsTheLogos()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Settings");
+		SettingsUI settings = Object.FindObjectOfType<SettingsUI>();
+		Assert.False(settings.skipIntroLogosToggle.isOn);
+		settings.skipIntroLogosToggle.isOn = true;
+		settings.fovSlider.value = 75f;
+		Engine.RunFrames(10);
+		Assert.True(GameSettings.Instance.gameSettingsData.skipIntroLogos);
+		menu.ActivatePage("MAIN");
+		Assert.True(File.Exists(Path.Combine(DataPath, "gameSettings.data")));
+
+		Engine.Reset();
+		GameScenes.Register();
+		Load(0);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 20));
+		Engine.Frame();
+		Assert.Equal(75f, GameSettings.Instance.gameSettingsData.fieldOfView);
+	}
+
+	[Fact]
+	public void WithAGamepadTheVirtualCursorMovesOntoAButtonAndSubmitClicksIt()
+	{
+		MainMenu menu = AtMenu();
+		ReInput.ConnectController("Xbox Wireless Controller");
+		Engine.RunFrames(3);
+		Assert.True(menu.controllerUI.activeSelf);
+		Assert.Equal("Xbox Wireless Controller", menu.controllerNameTxt.text);
+		Assert.True(menu.uiCursorManager.cursorCanvas.activeSelf);
+
+		GameObject english = menu.pages[0].transform.Find("English").gameObject;
+		ReInput.SetAxis("Horizontal", 1f);
+		Assert.True(Engine.RunUntil(() => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == english, 120));
+		ReInput.SetAxis("Horizontal", 0f);
+		Assert.Equal("SELECT LANGUAGE", Page(menu));
+		ReInput.SetButton("Submit", true);
+		Engine.RunFrames(2);
+		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
+	}
 }
