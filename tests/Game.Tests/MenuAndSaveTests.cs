@@ -180,4 +180,97 @@ public class MenuAndSaveTests : GameTest
 		Engine.RunFrames(2);
 		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
 	}
+
+	static void Tap(string action)
+	{
+		ReInput.SetButton(action, true);
+		Engine.Frame();
+		ReInput.SetButton(action, false);
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void EscapeOpensAndClosesThePauseMenuAndItsQuitButtonLeavesForTheMenu()
+	{
+		PlayToHideout();
+		FPP_Player player = WM.localPlayer;
+		PauseMenu pause = player.pauseMenu;
+		Tap("Escape");
+		Assert.True(player.pauseActive);
+		Assert.True(pause.pages[0].activeInHierarchy);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(pause.offlineObj.activeSelf);
+		Assert.False(pause.onlineObj.activeSelf);
+		Assert.False(pause.returnToLobbyButton.gameObject.activeSelf);
+		Assert.Equal("save and quit", pause.quitTxt.text);
+
+		Tap("Escape");
+		Assert.False(player.pauseActive);
+		Assert.False(player.pauseCanvas.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		Tap("Escape");
+		pause.quitGameButton.onClick.Invoke();
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+		Engine.Frame();
+		Assert.Equal("MAIN", Page(Object.FindObjectOfType<MainMenu>()));
+	}
+
+	[Fact]
+	public void TheBenchmarkMeasuresTheFrameRateDuringTheCameraFlightThenReturnsToTheMenu()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Benchmark");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Benchmark", 5));
+		Engine.Frame();
+		Benchmark bench = Object.FindObjectOfType<Benchmark>();
+		Engine.RunFrames(60);
+		Assert.False(bench.resultCanvasUI.activeSelf);
+		Assert.Equal(60, Mathf.RoundToInt(bench.currentFPS));
+		Assert.True(Engine.RunUntil(() => bench.resultCanvasUI.activeSelf, 60 * 5));
+		Assert.Contains("average fps: 60", bench.resultTxt.text);
+		Assert.False(bench.mainCanvasUI.activeSelf);
+
+		bench.QuitMenu();
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+	}
+
+	[Fact]
+	public void ChangingSceneSavesThePlayerAndTheWorldAndTheNewSceneLoadsThem()
+	{
+		PlayToHideout();
+		WM.RPC_AddMoney(300);
+		WM.RPC_AddXP(30);
+		WM.localPlayer.damage = 20f;
+		Engine.Frame();
+		Assert.Equal(2, WM.localPlayer.skillManager.currentLevel);
+		FPP_Player before = WM.localPlayer;
+
+		WM.RPC_TriggerLoad("PlayerHideout");
+		Assert.True(Engine.RunUntil(() => before == null && GameScenes.Reached(), 60 * 10));
+		FPP_Player player = WM.localPlayer;
+		Assert.Equal(800, (int)WM.sharedMoneySecured);
+		Assert.Equal(2, player.skillManager.currentLevel);
+		Assert.Equal(5, player.skillManager.currentExperience);
+		Assert.Equal(20f, player.damage);
+	}
+
+	[Fact]
+	public void TheMenuDeletesACorruptSaveAndStartingASessionBacksUpTheSoundOnes()
+	{
+		ES3.Save("Level", 3, "GameSave0.es3");
+		File.WriteAllText(Path.Combine(DataPath, "GameSave1.es3"), "\u0001garbage");
+		MainMenu menu = AtMenu();
+		Assert.True(menu.corruptedSaveFileInfo.activeSelf);
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
+		Assert.True(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
+
+		menu.ActivatePage("MAIN");
+		Press("Play");
+		Press("Skip tutorial");
+		Engine.Frame();
+		string backup = Assert.Single(Directory.GetDirectories(DataPath, "Backup_*"));
+		Assert.Equal(new[] { "GameSave0.es3" }, Directory.GetFiles(backup).Select(Path.GetFileName));
+	}
 }
