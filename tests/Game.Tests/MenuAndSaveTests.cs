@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -36,10 +37,13 @@ public class MenuAndSaveTests : GameTest
 
 	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
 
+	/// <summary>The player's left click on a button.</summary>
+	static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+
 	/// <summary>Clicks the shown button of that name.</summary>
 	static void Press(string name)
 	{
-		Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy).onClick.Invoke();
+		Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy));
 		Engine.Frame();
 	}
 
@@ -74,7 +78,7 @@ public class MenuAndSaveTests : GameTest
 	[Fact]
 	public void QuittingThroughThePauseMenuSavesSoTheNextRunContinuesTheGame()
 	{
-		PlayToHideout();
+		Assert.Contains("PrisonScene", PlayToHideout());
 		Assert.Equal(500, (int)WM.sharedMoneySecured);
 		WM.RPC_AddMoney(750);
 		Assert.True(GameScenes.QuitToMenu());
@@ -173,7 +177,7 @@ public class MenuAndSaveTests : GameTest
 
 		GameObject english = menu.pages[0].transform.Find("English").gameObject;
 		ReInput.SetAxis("Horizontal", 1f);
-		Assert.True(Engine.RunUntil(() => UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject == english, 120));
+		Assert.True(Engine.RunUntil(() => EventSystem.current.currentSelectedGameObject == english, 120));
 		ReInput.SetAxis("Horizontal", 0f);
 		Assert.Equal("SELECT LANGUAGE", Page(menu));
 		ReInput.SetButton("Submit", true);
@@ -209,8 +213,15 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(player.pauseCanvas.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 
+		WM.loadingItemsCounter = 1;
 		Tap("Escape");
-		pause.quitGameButton.onClick.Invoke();
+		Click(pause.quitGameButton);
+		Engine.RunFrames(5);
+		Assert.Equal("PlayerHideout", ActiveScene);
+		WM.loadingItemsCounter = 0;
+		Tap("Escape");
+		Tap("Escape");
+		Click(pause.quitGameButton);
 		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
 		Engine.Frame();
 		Assert.Equal("MAIN", Page(Object.FindObjectOfType<MainMenu>()));
@@ -272,5 +283,69 @@ public class MenuAndSaveTests : GameTest
 		Engine.Frame();
 		string backup = Assert.Single(Directory.GetDirectories(DataPath, "Backup_*"));
 		Assert.Equal(new[] { "GameSave0.es3" }, Directory.GetFiles(backup).Select(Path.GetFileName));
+	}
+
+	[Fact]
+	public void ThePirateCopysFlagFileSetsThePiracyFlagWhenTheMenuStarts()
+	{
+		AtMenu();
+		Assert.Equal(0, PlayerPrefs.GetInt("r7x2m8v1qe"));
+
+		string folder = Path.Combine(Application.dataPath, "_Redist");
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "fitgirl.md5"), "");
+		try
+		{
+			Engine.Reset();
+			GameScenes.Register();
+			AtMenu();
+		}
+		finally
+		{
+			Directory.Delete(folder, true);
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("r7x2m8v1qe"));
+	}
+
+	[Fact]
+	public void ASlotCardShowsItsSaveOpensTheMenuOrANewGameAndIsDeletedOnlyThroughItsConfirmation()
+	{
+		ES3.Save("TeamMoney", 1250, "GameSave1.es3");
+		ES3.Save("Level", 3, "GameSave1.es3");
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("CHANGE SAVE SLOT");
+		SaveSlotInfo[] slots = Object.FindObjectsOfType<SaveSlotInfo>().OrderBy(s => s.saveSlotIndex).ToArray();
+		Assert.True(slots[0].emptyObj.activeSelf);
+		Assert.Contains("credits: ₡1250", slots[1].modeDescTxt.text);
+		Assert.Contains("player level: 3", slots[1].modeDescTxt.text);
+		slots[1].ClickOnSlot();
+		Assert.Equal("MAIN", Page(menu));
+
+		menu.ActivatePage("CHANGE SAVE SLOT");
+		slots[1].deleteObj.SetActive(true);
+		slots[1].ClickOnSlot();
+		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
+		slots[1].DeleteSaveFile();
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
+		Assert.True(slots[1].emptyObj.activeSelf);
+		slots[1].ClickOnSlot();
+		Assert.Equal("NEW GAME", Page(menu));
+	}
+
+	[Fact]
+	public void AWheelOrAGamepadDisabledInTheSettingsDoesNotTakeOverTheMenu()
+	{
+		MainMenu menu = AtMenu();
+		ReInput.ConnectController("Logitech G29 Racing Wheel");
+		Engine.RunFrames(3);
+		Assert.False(GameSettings.Instance.usingController);
+		Assert.False(menu.controllerUI.activeSelf);
+
+		GameSettings.Instance.gameSettingsData.disableController = true;
+		ReInput.ConnectController("Xbox Wireless Controller");
+		ReInput.SetAxis("Left Joystick X", 1f);
+		Engine.RunFrames(3);
+		Assert.False(GameSettings.Instance.usingController);
+		Assert.False(menu.uiCursorManager.cursorCanvas.activeSelf);
 	}
 }
