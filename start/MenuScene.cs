@@ -100,6 +100,7 @@ public static partial class GameScenes
 		Choice(disconnected, "OK", menu.AfterSelectedLanguage);
 
 		BuildMenuExtras(menu);
+		BuildMenuSession(menu);
 		Blanked(menu);
 		menu.controllerUI.SetActive(false);
 		menu.corruptedSaveFileInfo.SetActive(false);

@@ -91,10 +91,12 @@ public static partial class GameScenes
 		player.masterClientChecker = checker.gameObject;
 
 		BuildPauseMenu(player);
+		BuildPlayerChat(player);
 		Blanked(weapons);
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
+		BuildPlayerTools(player);
 		return root;
 	}
 
