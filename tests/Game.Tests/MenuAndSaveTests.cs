@@ -241,6 +241,7 @@ public class MenuAndSaveTests : GameTest
 		Assert.Equal(60, Mathf.RoundToInt(bench.currentFPS));
 		Assert.True(Engine.RunUntil(() => bench.resultCanvasUI.activeSelf, 60 * 5));
 		Assert.Contains("average fps: 60", bench.resultTxt.text);
+		Assert.Equal("graphics quality: low", bench.qualityTxt.text);
 		Assert.False(bench.mainCanvasUI.activeSelf);
 
 		bench.QuitMenu();

@@ -48,9 +48,7 @@ public class Benchmark : MonoBehaviour
 		Application.targetFrameRate = 999;
 		QualitySettings.vSyncCount = 0;
 
-		ES3Settings myES3Settings = new ES3Settings("gameSettings.es3");
-
-		currentGraphicSetting = ES3.Load("QualityLevel", 0, myES3Settings);
+		currentGraphicSetting = QualitySettings.GetQualityLevel();
 
 		if (currentGraphicSetting == 4)
 			graphicSettingName = "ultra";
