@@ -137,11 +137,7 @@ public static partial class GameScenes
 		Item voucher = ShopGoods("Gift voucher", 0);
 		voucher.isVoucher = true;
 		voucher.voucherID = "Gift";
-		Pickupable lying = Add<Pickupable>("Gift voucher");
-		lying.assignedItem = voucher;
-		lying.gameObject.AddComponent<NetworkObject>();
-		lying.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.05f, 0.1f);
-		lying.transform.position = new Vector3(ShopSpot(3).x, 0.15f, ShopSpot(3).z - 1.5f);
+		ShopLying(voucher, new Vector3(ShopSpot(3).x, 0.25f, ShopSpot(3).z - 1.5f));
 	}
 
 	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>
@@ -191,14 +187,10 @@ public static partial class GameScenes
 		radar.objectMarker = Engine.CreatePrefab("RadarMarker");
 		radar.militaryReceiver = receiver;
 		Blanked(radar);
-		Pickupable ring = Add<Pickupable>("Gold ring");
-		ring.transform.position = new Vector3(-6f, 0.25f, 8f);
-		ring.gameObject.AddComponent<NetworkObject>();
-		ring.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
-		ring.assignedItem = ScriptableObject.CreateInstance<Item>();
-		ring.assignedItem.itemName = "Gold ring";
-		ring.gameObject.AddComponent<RadarObject>().enabled = false;
-		ring.gameObject.AddComponent<RadarIcon>();
+		Item ring = ShopGoods("Gold ring", 300);
+		ring.itemDropPrefab.AddComponent<RadarObject>().enabled = false;
+		ring.itemDropPrefab.AddComponent<RadarIcon>();
+		ShopLying(ring, new Vector3(-6f, 0.25f, 8f));
 	}
 
 	/// <summary>The spy-camera website: the feeds of the spy cameras placed around.</summary>
@@ -330,6 +322,15 @@ public static partial class GameScenes
 		drop.gameObject.AddComponent<Rigidbody>();
 		item.itemDropPrefab = drop.gameObject;
 		return item;
+	}
+
+	/// <summary>A copy of the item lying in the hideout.</summary>
+	static Pickupable ShopLying(Item item, Vector3 at, string customProperty = "")
+	{
+		Pickupable lying = Object.Instantiate(item.itemDropPrefab, at, Quaternion.identity).GetComponent<Pickupable>();
+		lying.name = item.itemName;
+		lying.customProperty = customProperty;
+		return lying;
 	}
 
 	static void BuildShopStore(Computer pc, GameObject page)
