@@ -30,6 +30,33 @@ public static partial class GameScenes
 		BuildShopSlotMachine();
 		BuildShopLuckyWheel();
 		BuildShopVoucherMachine();
+		BuildShopJewellery();
+		BuildShopMinigames(wm.PlayerPrefab.GetComponent<FPP_Player>());
+	}
+
+	/// <summary>The player's minigames that the shop corner starts (the jewellery check) and the skill that the bench asks for.</summary>
+	static void BuildShopMinigames(FPP_Player player)
+	{
+		if (!player.skillManager.skills.Exists(s => s.skillID == "jewelerSkill"))
+		{
+			Skill jeweler = Add<Skill>("jewelerSkill", player.skillManager.gameObject);
+			jeweler.skillID = "jewelerSkill";
+			jeweler.skillName = "Jeweler";
+			player.skillManager.skills.Add(jeweler);
+		}
+		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", player.gameObject);
+		MinigameManager minigames = player.minigameManager;
+		minigames.player = player;
+
+		JewelryMinigame jewellery = Prefab<JewelryMinigame>("JewelryMinigame");
+		jewellery.sfx = jewellery.gameObject.AddComponent<AudioSource>();
+		JewelClickable spot = Add<JewelClickable>("Spot", Child("Grid", jewellery.gameObject));
+		spot.minigame = jewellery;
+		spot.anim = spot.gameObject.AddComponent<Animation>();
+		spot.gameObject.AddComponent<Button>().onClick.AddListener(spot.Click);
+		Blanked(spot).gameObject.SetActive(false);
+		jewellery.button = spot;
+		minigames.jewelryMinigame = Blanked(jewellery).gameObject;
 	}
 
 	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>
@@ -138,6 +165,60 @@ public static partial class GameScenes
 		voucher.isVoucher = true;
 		voucher.voucherID = "Gift";
 		ShopLying(voucher, new Vector3(ShopSpot(3).x, 0.25f, ShopSpot(3).z - 1.5f));
+	}
+
+	/// <summary>Jewellery: real pieces look real, fakes get the fake material once spawned.</summary>
+	static Item ShopJewel(string name, int value)
+	{
+		Item jewel = ShopGoods(name, value);
+		jewel.isJewelry = true;
+		Jewelry looks = Blanked(jewel.itemDropPrefab.AddComponent<Jewelry>());
+		Add<MeshRenderer>("Mesh", jewel.itemDropPrefab).sharedMaterials = new[] { looks.realMat };
+		return jewel;
+	}
+
+	/// <summary>A box open at the top: its floor, and its lid hinged at the back edge that the player opens and closes with "Interact".</summary>
+	static Openable ShopLid(GameObject box)
+	{
+		Add<BoxCollider>("Floor", box).size = new Vector3(0.6f, 0.05f, 0.6f);
+		box.transform.Find("Floor").localPosition = new Vector3(0f, -0.25f, 0f);
+		Openable lid = Add<Openable>("Lid", box);
+		lid.transform.localPosition = new Vector3(0f, 0.3f, 0.3f);
+		BoxCollider board = lid.gameObject.AddComponent<BoxCollider>();
+		board.center = new Vector3(0f, 0f, -0.3f);
+		board.size = new Vector3(0.6f, 0.05f, 0.6f);
+		lid.openByRotation = true;
+		lid.openedEulerAngles = new Vector3(100f, 0f, 0f);
+		return Blanked(lid);
+	}
+
+	/// <summary>The jewellery bench with a fake bracelet by it, the furnace with three gold necklaces in it, and the chest for fakes.</summary>
+	static void BuildShopJewellery()
+	{
+		if (!Engine.Resources.ContainsKey("Alert NPC Local")) Engine.Resources["Alert NPC Local"] = Prefab<RangeSensor>("Alert NPC Local").gameObject;
+		JewelryTable bench = ShopMachine<JewelryTable>("Jewellery bench", 4);
+		ShopLying(ShopJewel("silver bracelet", 300), new Vector3(bench.transform.position.x, 0.25f, 10.5f), "fake");
+
+		JewelryFurnace furnace = Add<JewelryFurnace>("Furnace");
+		furnace.transform.position = ShopSpot(5);
+		furnace.gameObject.AddComponent<NetworkObject>();
+		furnace.door = ShopLid(furnace.gameObject);
+		furnace.itemSensor = Add<TriggerSensor>("Inside", furnace.gameObject);
+		furnace.smokeVfx = Add<ParticleSystem>("Smoke", furnace.gameObject);
+		furnace.fireSfx = furnace.gameObject.AddComponent<AudioSource>();
+		furnace.goldBar = ShopGoods("gold bar", 1200).itemDropPrefab;
+		furnace.silverBar = ShopGoods("silver bar", 600).itemDropPrefab;
+		Blanked(furnace);
+		Item gold = ShopJewel("gold necklace", 400);
+		for (int i = 0; i < 3; i++) ShopLying(gold, furnace.transform.position + new Vector3(0.15f * i - 0.15f, -0.15f, 0f));
+
+		JewelryDisposalChest chest = Add<JewelryDisposalChest>("Chest for fakes");
+		chest.transform.position = ShopSpot(6);
+		chest.gameObject.AddComponent<NetworkObject>();
+		chest.openable = ShopLid(chest.gameObject);
+		chest.itemTrigger = Add<TriggerSensor>("Inside", chest.gameObject);
+		chest.sfx = chest.gameObject.AddComponent<AudioSource>();
+		Blanked(chest);
 	}
 
 	/// <summary>A solid thing the player can look at, networked when the game spawns or syncs it.</summary>

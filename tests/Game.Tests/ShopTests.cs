@@ -30,6 +30,7 @@ public class ShopTests : GameTest
 		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
 		player.cameraTransform.localRotation = Quaternion.Euler((float)(Math.Atan2(1.7 - at.y, 1.0) * 180.0 / Math.PI), 0f, 0f);
 		Engine.RunFrames(5);
+		Engine.RunUntil(() => player.canInteract, 60);
 	}
 
 	static void Press(string action, int frames = 1)
@@ -376,5 +377,77 @@ public class ShopTests : GameTest
 		Engine.RunFrames(250);
 		Assert.True(machine.mainPage.activeSelf);
 		Assert.False(machine.blocked);
+	}
+
+	/// <summary>Picks up the named thing lying in the hideout; it comes into the hand.</summary>
+	static ItemSlot PickUp(FPP_Player player, string name)
+	{
+		Face(player, Object.FindObjectsOfType<Pickupable>().First(p => p.name == name));
+		Press("Interact");
+		Engine.RunFrames(50);
+		return player.inventory.itemSlots[player.inventory.currentItemIndex];
+	}
+
+	static void OpenOrClose(FPP_Player player, Openable lid)
+	{
+		Face(player, lid);
+		Press("Interact");
+		Engine.RunFrames(60);
+	}
+
+	[Fact]
+	public void AFakeIsVerifiedAtTheBenchAndSoldInTheChest()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		Pickupable lying = Object.FindObjectsOfType<Pickupable>().First(p => p.name == "silver bracelet");
+		Jewelry looks = lying.GetComponent<Jewelry>();
+		Assert.Same(looks.fakeMat, lying.GetComponentInChildren<MeshRenderer>().sharedMaterials[0]);
+		ItemSlot hand = PickUp(player, "silver bracelet");
+		Assert.Equal(new[] { "fake" }, hand.customPropertyPerItem);
+
+		player.skillManager.LearnSkill("jewelerSkill");
+		Use(player, Object.FindObjectOfType<JewelryTable>());
+		JewelryMinigame check = Object.FindObjectOfType<JewelryMinigame>();
+		Assert.True(player.minigameActive);
+		Assert.Equal(9, check.buttonList.Count);
+		foreach (JewelClickable jewel in check.buttonList.Where(b => b.isJewel).ToList()) Click(jewel, jewel.name);
+		Assert.Equal(new[] { "fakeverified" }, hand.customPropertyPerItem);
+		Assert.Equal(1, wm.inspectedJewelry);
+		Engine.RunFrames(80);
+		Assert.True(check == null);
+		Assert.False(player.minigameActive);
+
+		JewelryDisposalChest chest = Object.FindObjectOfType<JewelryDisposalChest>();
+		OpenOrClose(player, chest.openable);
+		Assert.True(chest.openable.isOpen);
+		Face(player, chest.transform.Find("Floor"));
+		Press("Drop");
+		Assert.Null(hand.assignedItem);
+		Pickupable dropped = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "silver bracelet");
+		chest.itemTrigger.OnTriggerEnter(dropped.GetComponent<Collider>());
+		int quota = wm.quotaManager.currentQuota;
+		OpenOrClose(player, chest.openable);
+		Engine.RunFrames(30);
+		Assert.Equal(quota + 300 / 3, wm.quotaManager.currentQuota);
+		Assert.True(dropped == null);
+	}
+
+	[Fact]
+	public void ThreeGoldPiecesSmeltIntoAGoldBarOnceTheFurnaceIsShut()
+	{
+		FPP_Player player = EnterHideout();
+		JewelryFurnace furnace = Object.FindObjectOfType<JewelryFurnace>();
+		Pickupable[] gold = Object.FindObjectsOfType<Pickupable>().Where(p => p.name == "gold necklace").ToArray();
+		foreach (Pickupable piece in gold) furnace.itemSensor.OnTriggerEnter(piece.GetComponent<Collider>());
+		OpenOrClose(player, furnace.door);
+		OpenOrClose(player, furnace.door);
+		Assert.True(furnace.working);
+		Assert.True(furnace.smokeVfx.isPlaying);
+		Assert.True(Engine.RunUntil(() => !furnace.working, 11 * 60));
+		Engine.Frame();
+		Assert.All(gold, piece => Assert.True(piece == null));
+		Assert.Single(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.itemName == "gold bar");
+		Assert.Equal(1, WorldManager.Instance.smeltedGoldBars);
 	}
 }
