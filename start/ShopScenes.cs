@@ -31,6 +31,7 @@ public static partial class GameScenes
 		BuildShopLuckyWheel();
 		BuildShopVoucherMachine();
 		BuildShopJewellery();
+		ShopMachine<ClothCloset>("Wardrobe", 7);
 		BuildShopMinigames(wm.PlayerPrefab.GetComponent<FPP_Player>());
 	}
 
@@ -57,6 +58,54 @@ public static partial class GameScenes
 		Blanked(spot).gameObject.SetActive(false);
 		jewellery.button = spot;
 		minigames.jewelryMinigame = Blanked(jewellery).gameObject;
+		minigames.customizeAppearanceMinigame = ShopWardrobe(player);
+	}
+
+	/// <summary>The clothes of the player's model, each kind with its choices, and the gloves of the first-person hands.</summary>
+	static readonly string[][] s_Clothes =
+	{
+		new[] { "Head bald", "Head beard", "Head mask" }, new[] { "Torso hoodie", "Torso suit" }, new[] { "Pants jeans", "Pants cargo" },
+		new[] { "Boots black", "Boots brown" }, new[] { "Bag none", "Bag backpack" }, new[] { "Extras none", "Extras cap" },
+	};
+
+	/// <summary>Dresses the player's model with the clothes and gloves, and makes the wardrobe minigame: a preview model with the same parts and a button pair per kind.</summary>
+	static GameObject ShopWardrobe(FPP_Player player)
+	{
+		CharacterCustomization looks = player.characterCustomization;
+		looks.loadOnStart = true;
+		List<GameObject>[] kinds = { looks.heads, looks.torsos, looks.pants, looks.boots, looks.bags, looks.extras };
+		for (int k = 0; k < kinds.Length; k++)
+		{
+			kinds[k].Clear();
+			foreach (string part in s_Clothes[k]) kinds[k].Add(Child(part, looks.gameObject));
+		}
+		player.glovesCustomization.glovesRenderers.Clear();
+		foreach (string gloves in new[] { "Gloves leather", "Gloves wool", "Gloves latex" }) player.glovesCustomization.glovesRenderers.Add(Add<SkinnedMeshRenderer>(gloves, player.glovesCustomization.gameObject));
+
+		CustomizeAppearance wardrobe = Prefab<CustomizeAppearance>("CustomizeAppearance");
+		GameObject root = wardrobe.gameObject;
+		wardrobe.characterObj = Child("Model", root);
+		foreach (string[] parts in s_Clothes) foreach (string part in parts) Child(part, wardrobe.characterObj);
+		wardrobe.glovesObj = Child("Hands", root, false);
+		foreach (SkinnedMeshRenderer gloves in player.glovesCustomization.glovesRenderers) Child(gloves.name, wardrobe.glovesObj);
+		wardrobe.clickSource = root.AddComponent<AudioSource>();
+		string[] kindNames = { "Head", "Torso", "Pants", "Boots", "Bags", "Extras", "Gloves" };
+		for (int k = 0; k < kindNames.Length; k++)
+		{
+			AppearanceButton pair = Add<AppearanceButton>(kindNames[k], root);
+			pair.mainScript = wardrobe;
+			pair.isHead = k == 0;
+			pair.isTorso = k == 1;
+			pair.isPants = k == 2;
+			pair.isBoots = k == 3;
+			pair.isBags = k == 4;
+			pair.isExtras = k == 5;
+			pair.isGloves = k == 6;
+			MenuButton(kindNames[k] + " +", pair.gameObject, pair.IncreaseClick);
+			MenuButton(kindNames[k] + " -", pair.gameObject, pair.DecreaseClick);
+			Blanked(pair);
+		}
+		return Blanked(wardrobe).gameObject;
 	}
 
 	/// <summary>The drone's route into the hideout, and the drone that carries a box that breaks open on landing.</summary>

@@ -450,4 +450,44 @@ public class ShopTests : GameTest
 		Assert.Single(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.itemName == "gold bar");
 		Assert.Equal(1, WorldManager.Instance.smeltedGoldBars);
 	}
+
+	static string[] Shown(System.Collections.Generic.IEnumerable<Component> parts) => parts.Where(p => p.gameObject.activeSelf).Select(p => p.name).ToArray();
+
+	static string[] Shown(System.Collections.Generic.IEnumerable<GameObject> parts) => Shown(parts.Select(p => p.transform));
+
+	[Fact]
+	public void TheWardrobeChangesThePlayersLookAndGlovesAndTheyStaySavedForTheNextVisit()
+	{
+		FPP_Player player = EnterHideout();
+		Use(player, Object.FindObjectOfType<ClothCloset>());
+		CustomizeAppearance wardrobe = Object.FindObjectOfType<CustomizeAppearance>();
+		Assert.True(player.minigameActive);
+		Assert.Equal(new[] { "Head bald" }, Shown(wardrobe.heads));
+		Click(wardrobe, "Head +");
+		Assert.Equal(new[] { "Head beard" }, Shown(wardrobe.heads));
+		Assert.Equal(new[] { "Head beard" }, Shown(player.characterCustomization.heads));
+		Click(wardrobe, "Gloves +");
+		Assert.True(wardrobe.glovesObj.activeSelf);
+		Assert.False(wardrobe.characterObj.activeSelf);
+		Click(wardrobe, "Gloves -");
+		Assert.Equal(new[] { "Gloves latex" }, Shown(player.glovesCustomization.glovesRenderers));
+		Click(wardrobe, "Torso +");
+		Assert.True(wardrobe.characterObj.activeSelf);
+		Assert.Equal(new[] { "Torso hoodie" }, Shown(wardrobe.torsos));
+		Click(wardrobe, "Torso +");
+		Quaternion facing = wardrobe.characterObj.transform.rotation;
+		ReInput.SetAxis("Right Joystick X", 1f);
+		Engine.RunFrames(10);
+		ReInput.SetAxis("Right Joystick X", 0f);
+		Assert.NotEqual(facing, wardrobe.characterObj.transform.rotation);
+		Press("Escape");
+		Assert.True(wardrobe == null);
+		Engine.RunFrames(20);
+		Assert.False(player.minigameActive);
+
+		player = EnterHideout();
+		Assert.Equal(new[] { "Head beard" }, Shown(player.characterCustomization.heads));
+		Assert.Equal(new[] { "Torso suit" }, Shown(player.characterCustomization.torsos));
+		Assert.Equal(new[] { "Gloves latex" }, Shown(player.glovesCustomization.glovesRenderers));
+	}
 }
