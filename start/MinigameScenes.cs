@@ -1,0 +1,410 @@
+// The minigames: the player's minigame manager with each minigame prefab and the tools and skills they take, and the hideout's practice corner of locked things that start them.
+using System.Collections.Generic;
+using Fusion;
+using HighlightPlus;
+using Micosmo.SensorToolkit;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameScenes
+{
+	static Item Tool(string name, bool isWeapon = false)
+	{
+		Item item = ScriptableObject.CreateInstance<Item>();
+		item.name = item.itemName = name;
+		item.isWeapon = isWeapon;
+		return item;
+	}
+
+	static T Blank<T>(string name, GameObject parent, bool active = true) where T : Component
+	{
+		T c = Child(name, parent, active).AddComponent<T>();
+		return Blanked(c);
+	}
+
+	static void BuildPlayerMinigames(FPP_Player player)
+	{
+		GameObject root = player.gameObject;
+		MinigameManager manager = Add<MinigameManager>("MinigameManager", root);
+		player.minigameManager = manager;
+		manager.player = player;
+		if (player.radialMenuManager == null)
+		{
+			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
+			player.radialMenuManager.player = player;
+		}
+		if (player.interactUI.prompt == null)
+		{
+			player.interactUI.prompt = Blank<InteractPrompt>("Prompt", player.interactUI.gameObject, false);
+			player.interactUI.prompt.player = player;
+		}
+		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = Add<RefreshLayoutUI>("ItemInfo", player.mainCanvas.gameObject);
+		if (player.masterKey == null) player.masterKey = Tool("master key");
+		foreach (string id in new[] { "masterLockpickSkill", "hackerSkill", "carTheftSkill" })
+		{
+			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
+			skill.skillID = skill.skillName = id;
+			player.skillManager.skills.Add(skill);
+		}
+
+		manager.simpleLockpickItem = Tool("simple lockpick");
+		manager.simpleLockpickMinigame = BasicLockpickPrefab();
+		manager.bobbyPinItem = Tool("bobby pin");
+		manager.advancedLockpickMinigame = AdvancedLockpickPrefab();
+		manager.masterLockpickMinigame = MasterLockpickPrefab();
+		manager.glassKnifeItem = Tool("glass knife");
+		manager.windowMinigame = WindowPrefab();
+		manager.padlockMinigame = PadlockPrefab();
+		manager.keypadMinigame = KeypadPrefab();
+		manager.electronicSafeMinigame = ElectronicSafePrefab();
+		manager.safeMinigame = SafePrefab(Tool("stethoscope"));
+		manager.drillMinigame = DrillPrefab();
+		manager.fuseMinigame = FusePrefab();
+		manager.clickMinigame = ClickPrefab();
+		manager.hotwireMinigame = HotwirePrefab();
+		manager.symbolMinigame = SymbolPrefab();
+		manager.noteMinigame = NotePrefab();
+		player.weaponManager.weapons.Add(RemoteHackTool(player));
+	}
+
+	static GameObject BasicLockpickPrefab()
+	{
+		BasicLockpickMinigame game = Prefab<BasicLockpickMinigame>("SimpleLockpickMinigame");
+		game.innerLock = Child("InnerLock", game.gameObject).transform;
+		game.innerLock.localRotation = Quaternion.Euler(-90f, -90f, 90f);
+		game.lockpick = Add<LockpickFollow>("Lockpick", game.gameObject);
+		BoxCollider broken = Add<BoxCollider>("BrokenPick", game.lockpick.gameObject);
+		broken.enabled = false;
+		game.brokenPicks.Add(broken.transform);
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject AdvancedLockpickPrefab()
+	{
+		AdvancedLockpickMinigame game = Prefab<AdvancedLockpickMinigame>("AdvancedLockpickMinigame");
+		game.brokenBobby = Child("BrokenBobby", game.gameObject, false);
+		Add<Rigidbody>("Half", game.brokenBobby);
+		for (int i = 0; i < 4; i++)
+		{
+			AdvancedPin pin = Add<AdvancedPin>("Pin" + i, game.gameObject);
+			pin.gameObject.AddComponent<HighlightEffect>();
+			pin.minigame = game;
+			game.pins.Add(Blanked(pin));
+		}
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject MasterLockpickPrefab()
+	{
+		MasterLockpickMinigame game = Prefab<MasterLockpickMinigame>("MasterLockpickMinigame");
+		for (int i = 0; i < 4; i++) game.rotationsPerUnlock.Add(new Vector3(0f, -90f + 20f * i, 90f));
+		game.lockUI = Blank<MasterLock>("Lock", Child("Locks", game.gameObject), false);
+		game.lockUI.minigame = game;
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject PadlockPrefab()
+	{
+		PadlockMinigame game = Prefab<PadlockMinigame>("PadlockMinigame");
+		for (int i = 0; i < 4; i++) game.padlockNrs.Add(Add<HighlightEffect>("Number" + i, game.gameObject).gameObject.AddComponent<PadlockNumber>());
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject KeypadPrefab()
+	{
+		KeypadMinigame game = Prefab<KeypadMinigame>("KeypadMinigame");
+		foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0" })
+		{
+			KeypadButton button = Add<HighlightEffect>("Key" + key, game.gameObject).gameObject.AddComponent<KeypadButton>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.key = key;
+			button.minigame = game;
+			game.keypadButtonsInOrder.Add(button);
+		}
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject ElectronicSafePrefab()
+	{
+		ElectronicSafeMinigame game = Prefab<ElectronicSafeMinigame>("ElectronicSafeMinigame");
+		game.keysObj = Child("Keys", game.gameObject);
+		foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "Cancel", "0", "Enter" })
+		{
+			ElectronicSafeKey button = Add<HighlightEffect>("Key" + key, game.keysObj).gameObject.AddComponent<ElectronicSafeKey>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.cancelKey = key == "Cancel";
+			button.enterKey = key == "Enter";
+			button.key = key.Length == 1 ? key : "";
+			button.minigame = game;
+			game.keypadButtonsInOrder.Add(button);
+		}
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject SafePrefab(Item stethoscope)
+	{
+		SafeMinigame game = Prefab<SafeMinigame>("SafeMinigame");
+		game.stethoItem = stethoscope;
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject DrillPrefab()
+	{
+		DrillMinigame game = Prefab<DrillMinigame>("DrillMinigame");
+		game.drillObj = Child("Drill", game.gameObject).transform;
+		game.drillObj.localPosition = new Vector3(-0.25f, 0f, 0f);
+		game.drillRotate = Child("Bit", game.drillObj.gameObject).transform;
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject FusePrefab()
+	{
+		FuseMinigame game = Prefab<FuseMinigame>("FuseMinigame");
+		for (int i = 0; i < 4; i++)
+		{
+			Fuse fuse = Add<Fuse>("Fuse" + i, game.gameObject);
+			fuse.gameObject.AddComponent<BoxCollider>();
+			fuse.minigame = game;
+			fuse.highlight = fuse.gameObject.AddComponent<HighlightEffect>();
+			fuse.fuseLight = Add<MeshRenderer>("Light", fuse.gameObject).gameObject.AddComponent<FuseLight>();
+			game.fuses.Add(Blanked(fuse));
+			game.fusesByOrder.Add(fuse);
+		}
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject ClickPrefab()
+	{
+		ClickMinigame game = Prefab<ClickMinigame>("ClickMinigame");
+		GameObject canvas = Child("Canvas", game.gameObject);
+		canvas.AddComponent<Canvas>();
+		game.clickArea = Child("ClickArea", canvas).AddComponent<ClickArea>();
+		game.clickArea.gameObject.AddComponent<RectTransform>();
+		game.clickArea.triggerSensor = game.clickArea.gameObject.AddComponent<TriggerSensor2D>();
+		BoxCollider zone = Add<BoxCollider>("Zone", game.clickArea.gameObject);
+		zone.isTrigger = true;
+		zone.transform.localPosition = new Vector3(0f, 100f, 0f);
+		zone.size = new Vector3(50f, 30f, 1f);
+		game.arrowRotate = Child("Arrow", canvas).AddComponent<RectTransform>();
+		Add<BoxCollider>("Tip", game.arrowRotate.gameObject).transform.localPosition = new Vector3(0f, 100f, 0f);
+		game.clickUI = Blank<ClickUI>("Lock", Child("Locks", canvas), false);
+		for (int i = 0; i < 3; i++) game.lockIcons.Add(new Sprite { name = "Lock icon" + i });
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject HotwirePrefab()
+	{
+		HotwireMinigame game = Prefab<HotwireMinigame>("HotwireMinigame");
+		for (int i = 0; i < 6; i++)
+		{
+			HotwireHole hole = Add<HotwireHole>("Hole" + i, game.gameObject);
+			hole.gameObject.AddComponent<BoxCollider>();
+			hole.minigame = game;
+			game.holes.Add(Blanked(hole));
+		}
+		for (int i = 0; i < 3; i++) game.cables.Add(Blanked(Add<MeshRenderer>("Cable" + i, game.gameObject).gameObject.AddComponent<HotwireCable>()));
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject SymbolPrefab()
+	{
+		SymbolMinigame game = Prefab<SymbolMinigame>("SymbolMinigame");
+		GameObject canvas = Child("Canvas", game.gameObject);
+		canvas.AddComponent<Canvas>();
+		game.refreshLayout = Add<RefreshLayoutUI>("Layout", canvas);
+		GameObject shapes = Child("Symbols", canvas);
+		foreach (string shape in new[] { "Circle", "Square", "Triangle" }) game.allSymbols.Add(Child(shape, shapes, false).AddComponent<RectTransform>().gameObject);
+		game.symbolsTopHolder = Child("Code", canvas).AddComponent<RectTransform>();
+		for (int i = 0; i < 3; i++)
+		{
+			RandomSymbol symbol = Add<RandomSymbol>("Symbol" + i, canvas);
+			symbol.gameObject.AddComponent<Animation>();
+			symbol.gameObject.AddComponent<Button>().onClick.AddListener(symbol.OnClicked);
+			symbol.minigame = game;
+			symbol.symbolIndex = i;
+			symbol.allSymbols = game.allSymbols;
+			game.randomizers.Add(symbol);
+		}
+		return Blanked(game).gameObject;
+	}
+
+	static GameObject WindowPrefab()
+	{
+		WindowMinigame game = Prefab<WindowMinigame>("WindowMinigame");
+		game.knife = Child("Knife", game.gameObject).transform;
+		Blanked(game);
+		WindowCutAngle next = null;
+		Vector3[] corners = { new Vector3(-0.5f, 0.5f, 1f), new Vector3(0.5f, 0.5f, 1f), new Vector3(0.5f, -0.5f, 1f) };
+		for (int i = corners.Length - 2; i >= 0; i--)
+		{
+			WindowCutAngle cut = Blank<WindowCutAngle>("Cut" + i, game.gameObject);
+			cut.startPoint.localPosition = corners[i];
+			cut.endPoint.localPosition = corners[i + 1];
+			cut.positiveX = i == 0;
+			cut.negativeY = i == 1;
+			cut.knife = game.knife;
+			cut.camera = game.mainCam.transform;
+			cut.windowMinigame = game;
+			cut.nextAngle = next;
+			next = cut;
+		}
+		next.isActive = true;
+		game.knife.localPosition = corners[0];
+		return game.gameObject;
+	}
+
+	static GameObject NotePrefab()
+	{
+		NoteMinigame game = Prefab<NoteMinigame>("NoteMinigame");
+		return Blanked(game).gameObject;
+	}
+
+	/// <summary>The remote keypad hacking tool in the player's hands: a weapon whose held object carries the tool's screen.</summary>
+	static Weapon RemoteHackTool(FPP_Player player)
+	{
+		Weapon weapon = Add<Weapon>("remote hack tool", player.weaponManager.gameObject);
+		weapon.assignedItem = Tool("remote hack tool", true);
+		weapon.canAttack = false;
+		weapon.FPP_Object = Child("RemoteHackTool", weapon.gameObject, false);
+		RemoteHackTool tool = weapon.FPP_Object.AddComponent<RemoteHackTool>();
+		tool.player = player;
+		for (int i = 0; i < 4; i++) tool.pages.Add(Child("Page" + i, weapon.FPP_Object, false));
+		for (int i = 0; i < 3; i++)
+		{
+			HackBar bar = Add<HackBar>("Bar" + i, tool.pages[2]);
+			bar.toolScript = tool;
+			bar.mainBar = Child("Target", bar.gameObject).AddComponent<RectTransform>();
+			bar.movingBar = Child("Moving", bar.gameObject).AddComponent<RectTransform>();
+			tool.bars.Add(Blanked(bar));
+		}
+		tool.refreshInfoLayout = Add<RefreshLayoutUI>("Info", tool.pages[1]);
+		Blanked(tool);
+		return weapon;
+	}
+
+	/// <summary>The hideout's practice corner: locked things along a wall, a step apart, each at eye height.</summary>
+	static void BuildHideoutMinigames(WorldManager wm)
+	{
+		MinigameManager tools = wm.PlayerPrefab.GetComponent<FPP_Player>().minigameManager;
+		if (UICursorManager.Instance == null)
+		{
+			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		}
+		if (wm.carManager == null)
+		{
+			wm.carManager = Add<CarManager>("CarManager", wm.gameObject);
+			wm.carManager.carCamera = Blank<SCC_Camera>("CarCamera", wm.carManager.gameObject, false);
+		}
+		GameObject corner = Child("PracticeCorner", null);
+		corner.transform.position = new Vector3(-18f, 0f, 15f);
+
+		PracticeDoor("SimpleLockDoor", corner, 0).requiredLockpickItem = tools.simpleLockpickItem;
+		PracticeDoor("BobbyPinDoor", corner, 1).requiredLockpickItem = tools.bobbyPinItem;
+		Openable master = PracticeDoor("MasterLockDoor", corner, 2);
+		master.requiredLockpickItem = tools.bobbyPinItem;
+		master.lockpickSkillID = "masterLockpickSkill";
+
+		Padlock padlock = Place<Padlock>("Padlock", corner, 3, 0.2f);
+		padlock.transform.localPosition += new Vector3(0f, 0f, -0.2f);
+		padlock.assignedDoors.Add(PracticeDoor("PadlockDoor", corner, 3));
+		padlock.impactSounds.Add(new AudioClip { name = "Padlock hit" });
+		padlock.destroyedObj = Prefab<NetworkObject>("DestroyedPadlock").gameObject.AddComponent<AddForceDestroyed>().gameObject;
+
+		Keypad front = PracticeKeypad("FrontDoorKeypad", corner, 5, PracticeDoor("FrontDoor", corner, 4));
+		Keypad back = PracticeKeypad("BackDoorKeypad", corner, 7, PracticeDoor("BackDoor", corner, 6));
+		back.keypadName = "Back door";
+		back.emergencyPowerUnit = Place<EmergencyPowerUnit>("EmergencyPowerUnit", corner, 8, 0.5f);
+
+		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
+		electronic.gameObject.AddComponent<Openable>().openByRotation = true;
+		electronic.mainObj = electronic.gameObject;
+		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
+		Loot("SafeCash", electronic.gameObject, Tool("cash")).transform.localPosition = new Vector3(0f, 0f, 0.3f);
+
+		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
+		safe.isPracticeSafe = true;
+		safe.stethoscopeItem = tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem;
+
+		WindowShutter shutter = Place<WindowShutter>("WindowShutter", corner, 11, 1.5f);
+		shutter.getWindowSensor = Blank<RangeSensor>("WindowSensor", shutter.gameObject);
+		WindowShutterTrigger shutterTrigger = Add<WindowShutterTrigger>("ShutterPanel", shutter.gameObject);
+		shutterTrigger.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
+		shutterTrigger.transform.localPosition = new Vector3(0f, 0f, -0.3f);
+		shutterTrigger.assignedShutter = shutter;
+		front.assignedShutters.Add(shutter);
+
+		HackermansTable table = Place<HackermansTable>("HackermansTable", corner, 12, 1f);
+		table.gameObject.AddComponent<FurnitureObject>().assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
+		table.GetComponent<FurnitureObject>().assignedFurniture.furnitureName = "hackerman's table";
+		table.itemSensor = Add<TriggerSensor>("ItemSensor", table.gameObject);
+		table.itemSensor.OnDetected.AddListener(g => table.OnDetect());
+		Item laptop = Tool("locked laptop");
+		laptop.isElectronicallyLocked = true;
+		laptop.unlockedItem = Tool("laptop");
+		Loot("Laptop", table.gameObject, laptop).transform.localPosition = new Vector3(0f, 0.6f, 0f);
+
+		CarController car = Place<CarController>("StolenCar", corner, 13, 0f);
+		car.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
+		car.roofSensor = Add<RaySensor>("RoofSensor", car.gameObject);
+		car.alarmAlertNPCs = Prefab<NetworkObject>("CarAlarmAlert").gameObject;
+		car.requiredItem = Tool("car drill");
+		car.isLocked = car.requiresIgnitionHack = car.hasAlarm = true;
+		CarTrigger door = Add<CarTrigger>("CarDoor", car.gameObject);
+		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
+		door.carScript = car;
+		Blanked(car);
+
+		CustomWindow window = Place<CustomWindow>("CustomWindow", corner, 14, 1f);
+		window.glassCutterItem = tools.glassKnifeItem;
+		window.enterables = Child("Enterables", window.gameObject, false);
+		Destroyable glass = window.gameObject.AddComponent<Destroyable>();
+		glass.customWindow = window;
+		glass.deactivate = Child("Glass", window.gameObject);
+
+		Note note = Place<Note>("Note", corner, 15, 0.3f);
+		note.gameObject.tag = "Note";
+		note.containKeypadCode = true;
+		note.assignedKeypad = front;
+	}
+
+	/// <summary>A thing of the practice corner at its place along the wall, with a collider of the given size that the player looks at.</summary>
+	static T Place<T>(string name, GameObject corner, int place, float size) where T : Component
+	{
+		T thing = Add<T>(name, corner);
+		thing.transform.localPosition = new Vector3(place * 2.5f, 1.7f, 0f);
+		if (typeof(NetworkBehaviour).IsAssignableFrom(typeof(T))) thing.gameObject.AddComponent<NetworkObject>();
+		if (size > 0f) thing.gameObject.AddComponent<BoxCollider>().size = new Vector3(size, size, 0.1f);
+		return Blanked(thing);
+	}
+
+	static Openable PracticeDoor(string name, GameObject corner, int place)
+	{
+		Openable door = Place<Openable>(name, corner, place, 1f);
+		door.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 0.1f);
+		door.isLocked = true;
+		door.openByRotation = true;
+		door.openedEulerAngles = new Vector3(0f, 90f, 0f);
+		return door;
+	}
+
+	static Keypad PracticeKeypad(string name, GameObject corner, int place, Openable door)
+	{
+		Keypad keypad = Place<Keypad>(name, corner, place, 0.3f);
+		keypad.gameObject.tag = "Keypad";
+		keypad.assignedDoors.Add(door);
+		return keypad;
+	}
+
+	static Pickupable Loot(string name, GameObject holder, Item item)
+	{
+		Pickupable loot = Add<Pickupable>(name, holder);
+		loot.gameObject.AddComponent<NetworkObject>();
+		loot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.1f);
+		loot.assignedItem = item;
+		return loot;
+	}
+}

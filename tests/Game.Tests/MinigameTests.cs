@@ -1,0 +1,268 @@
+using System;
+using System.Reflection;
+using Micosmo.SensorToolkit;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+public class MinigameTests : GameTest
+{
+	FPP_Player player;
+
+	MinigameManager Tools => player.minigameManager;
+
+	/// <summary>In the hideout with the player spawned and ready.</summary>
+	void ReachHideout()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		player = WorldManager.Instance.localPlayer;
+	}
+
+	void Hold(Item tool)
+	{
+		player.inventory.AddItem(tool);
+		player.inventory.ActivateCurrentSlot();
+	}
+
+	/// <summary>Walks up to a thing of the scene and looks at it.</summary>
+	T Face<T>(string name) where T : Component
+	{
+		T target = GameObject.Find(name).GetComponent<T>();
+		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
+		Engine.RunFrames(5);
+		Assert.Equal(target.gameObject, player.currentDetected);
+		return target;
+	}
+
+	static void Press(string action)
+	{
+		ReInput.SetButton(action, true);
+		Engine.Frame();
+		ReInput.SetButton(action, false);
+		Engine.Frame();
+	}
+
+	static void Key(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Engine.Frame();
+		Input.SetKey(key, false);
+		Engine.Frame();
+	}
+
+	/// <summary>A mouse click on a thing of a minigame: Unity sends OnMouseDown to the behaviours of the collider under the pointer.</summary>
+	static void Click(Component target)
+	{
+		foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
+			b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, null);
+		Engine.Frame();
+	}
+
+	static T Running<T>() where T : MonoBehaviour => UnityEngine.Object.FindObjectOfType<T>();
+
+	[Fact]
+	public void TheSimpleLockpickFindsTheSweetSpotAndUnlocksTheDoor()
+	{
+		ReachHideout();
+		Hold(Tools.simpleLockpickItem);
+		Openable door = Face<Openable>("SimpleLockDoor");
+		Press("Interact");
+		BasicLockpickMinigame game = Running<BasicLockpickMinigame>();
+		Assert.True(player.minigameActive);
+		Engine.RunUntil(() =>
+		{
+			float off = game.lockpick.rotY - game.unlockAngle;
+			ReInput.SetAxis("Mouse X", Math.Abs(off) < 2f ? 0f : Math.Sign(off));
+			return Math.Abs(off) < 2f;
+		}, 300);
+		ReInput.SetButton("Rotate lock", true);
+		Engine.RunUntil(() => !door.isLocked, 300);
+		ReInput.SetButton("Rotate lock", false);
+		Assert.False(door.isLocked);
+		Assert.True(door.unlockedByPlayer);
+		Engine.RunFrames(60);
+		Assert.Null(Running<BasicLockpickMinigame>());
+		Assert.False(player.minigameActive);
+	}
+
+	[Fact]
+	public void TheBobbyPinSetsEachPinAtItsTensionAndUnlocksTheDoor()
+	{
+		ReachHideout();
+		Hold(Tools.bobbyPinItem);
+		Openable door = Face<Openable>("BobbyPinDoor");
+		Press("Interact");
+		AdvancedLockpickMinigame game = Running<AdvancedLockpickMinigame>();
+		Assert.Equal(3, game.maxPins);
+		Engine.Frame();
+		for (int i = 0; i < game.maxPins; i++)
+		{
+			AdvancedPin pin = game.pins[i];
+			ReInput.SetButton("Use", true);
+			ReInput.SetAxis("Mouse Y", -0.3f);
+			Assert.True(Engine.RunUntil(() => pin.canUnlock, 300));
+			ReInput.SetAxis("Mouse Y", 0f);
+			ReInput.SetButton("Use", false);
+			Engine.RunFrames(40);
+			Assert.True(pin.isUnlocked);
+		}
+		Assert.False(door.isLocked);
+		Assert.Equal(0f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void TheMasterLockIsPickedByLearningEachTurnFromTheFailures()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("masterLockpickSkill");
+		Hold(Tools.bobbyPinItem);
+		Openable door = Face<Openable>("MasterLockDoor");
+		Press("Interact");
+		MasterLockpickMinigame game = Running<MasterLockpickMinigame>();
+		var learned = new System.Collections.Generic.List<string>();
+		while (door.isLocked && learned.Count < 4)
+		{
+			Press("Minigame left");
+			if (game.currentUnlock > learned.Count)
+			{
+				learned.Add("Minigame left");
+				continue;
+			}
+			learned.Add("Minigame right");
+			foreach (string turn in learned) Press(turn);
+		}
+		Assert.False(door.isLocked);
+		Assert.Equal(3, learned.Count);
+	}
+
+	[Fact]
+	public void ThePadlockOpensOnItsCodeAndUnlocksTheDoorItHangsOn()
+	{
+		ReachHideout();
+		Padlock padlock = Face<Padlock>("Padlock");
+		Openable door = padlock.assignedDoors[0];
+		Assert.Equal(4, padlock.code.Length);
+		Press("Interact");
+		Running<PadlockMinigame>();
+		foreach (char digit in padlock.code)
+		{
+			for (int n = 1; n < digit - '0'; n++) Key(KeyCode.D);
+			Key(KeyCode.S);
+		}
+		Engine.RunFrames(40);
+		Assert.False(door.isLocked);
+		Assert.True(padlock == null);
+		Engine.RunFrames(60);
+		Assert.Null(Running<PadlockMinigame>());
+	}
+
+	[Fact]
+	public void TheKeypadCodeUnlocksTheDoorsItGuards()
+	{
+		ReachHideout();
+		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
+		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
+		Press("Relock");
+		KeypadMinigame game = Running<KeypadMinigame>();
+		foreach (char digit in keypad.code) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+		Assert.True(keypad.isUnlocked);
+		Assert.False(keypad.assignedDoors[0].isLocked);
+		Engine.RunFrames(60);
+		Assert.Null(Running<KeypadMinigame>());
+		Assert.False(player.minigameActive);
+	}
+
+	[Fact]
+	public void PullingTheFusesInTheirOrderCutsTheKeypadsPower()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("hackerSkill");
+		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
+		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
+		Press("Interact");
+		FuseMinigame game = Running<FuseMinigame>();
+		foreach (Fuse fuse in game.fuses.ToArray()) Click(fuse);
+		Assert.True(keypad.isUnlocked);
+		Assert.False(keypad.assignedDoors[0].isLocked);
+		Assert.Equal(6, keypad.attemptsLeftForFuse);
+	}
+
+	/// <summary>Physics' part when a safe's item trigger is switched on: it reports the loot lying inside.</summary>
+	static void LootSensedIn(TriggerSensor trigger, string loot)
+	{
+		Assert.True(Engine.RunUntil(() => trigger.gameObject.activeSelf, 600));
+		trigger.OnTriggerEnter(GameObject.Find(loot).GetComponent<Collider>());
+	}
+
+	[Fact]
+	public void TheElectronicSafesCodeOpensIt()
+	{
+		ReachHideout();
+		ElectronicSafe safe = GameObject.Find("ElectronicSafe").GetComponent<ElectronicSafe>();
+		LootSensedIn(safe.itemTrigger, "SafeCash");
+		Engine.RunFrames(90);
+		Face<ElectronicSafe>("ElectronicSafe");
+		Press("Relock");
+		ElectronicSafeMinigame game = Running<ElectronicSafeMinigame>();
+		foreach (char digit in safe.code) Click(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
+		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
+		Assert.True(safe == null);
+		Assert.False(GameObject.Find("ElectronicSafe").GetComponent<Openable>().isLocked);
+		Engine.RunFrames(60);
+		Assert.Null(Running<ElectronicSafeMinigame>());
+	}
+
+	[Fact]
+	public void TheSafesDialTurnsRightLeftRightToItsThreeNumbers()
+	{
+		ReachHideout();
+		Safe safe = Face<Safe>("PracticeSafe");
+		Assert.True(Engine.RunUntil(() => safe.values.Count == 3, 300));
+		int[] combination = safe.values.ToArray();
+		Press("Interact");
+		SafeMinigame game = Running<SafeMinigame>();
+		ReInput.SetButton("Quicker safe rotation", true);
+		for (int i = 0; i < 3; i++)
+		{
+			string turn = i == 1 ? "Minigame left" : "Minigame right";
+			ReInput.SetButton(turn, true);
+			Assert.True(Engine.RunUntil(() => Mathf.FloorToInt(game.currentNumber) == combination[i], 60 * 60));
+			ReInput.SetButton(turn, false);
+			Assert.True(Engine.RunUntil(() => game.currentValueIndex == i + 1, 60));
+		}
+		ReInput.SetButton("Quicker safe rotation", false);
+		Assert.Equal(combination, safe.discoveredValues);
+		Assert.NotEqual(combination, safe.values);
+		Engine.RunFrames(70);
+		Assert.Null(Running<SafeMinigame>());
+	}
+
+	/// <summary>Waits until the click minigame's arrow points into its area, doing physics' part for the 2D trigger each frame, then clicks.</summary>
+	static void ClickInArea(ClickMinigame game)
+	{
+		Collider zone = game.clickArea.GetComponentInChildren<Collider>(), tip = game.arrowRotate.GetComponentInChildren<Collider>();
+		Assert.True(Engine.RunUntil(() =>
+		{
+			bool inside = zone.bounds.Contains(tip.bounds.center);
+			if (inside) game.clickArea.triggerSensor.OnTriggerEnter(tip);
+			else game.clickArea.triggerSensor.OnTriggerExit(tip);
+			return inside;
+		}, 300));
+		Press("Minigame click");
+	}
+
+	[Fact]
+	public void ClickingTheTimingAreasThreeTimesOpensTheWindowShutter()
+	{
+		ReachHideout();
+		WindowShutter shutter = Face<WindowShutterTrigger>("ShutterPanel").assignedShutter;
+		Press("Interact");
+		ClickMinigame game = Running<ClickMinigame>();
+		for (int i = 0; i < 3; i++) ClickInArea(game);
+		Assert.Equal(3, game.currentClick);
+		Assert.False(shutter.isActive);
+		Engine.RunFrames(60);
+		Assert.Null(Running<ClickMinigame>());
+	}
+}
