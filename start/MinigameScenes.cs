@@ -1,11 +1,8 @@
 // The minigames: the player's minigame manager with each minigame prefab and the tools and skills they take, and the hideout's practice corner of locked things that start them.
-using System.Collections.Generic;
 using Fusion;
 using HighlightPlus;
 using Micosmo.SensorToolkit;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 public static partial class GameScenes
 {
@@ -220,7 +217,6 @@ public static partial class GameScenes
 		{
 			RandomSymbol symbol = Add<RandomSymbol>("Symbol" + i, canvas);
 			symbol.gameObject.AddComponent<Animation>();
-			symbol.gameObject.AddComponent<Button>().onClick.AddListener(symbol.OnClicked);
 			symbol.minigame = game;
 			symbol.symbolIndex = i;
 			symbol.allSymbols = game.allSymbols;
@@ -346,17 +342,8 @@ public static partial class GameScenes
 		laptop.unlockedItem = Tool("laptop");
 		Loot("Laptop", table.gameObject, laptop).transform.localPosition = new Vector3(0f, 0.6f, 0f);
 
-		CarController car = Place<CarController>("StolenCar", corner, 13, 0f);
-		car.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
-		car.roofSensor = Add<RaySensor>("RoofSensor", car.gameObject);
-		car.alarmAlertNPCs = Prefab<NetworkObject>("CarAlarmAlert").gameObject;
-		car.requiredItem = Tool("car drill");
-		car.isLocked = car.requiresIgnitionHack = car.hasAlarm = true;
-		CarTrigger door = Add<CarTrigger>("CarDoor", car.gameObject);
-		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
-		door.carScript = car;
-		Blanked(car);
+		PracticeCar("LockedCar", corner, 13).isLocked = true;
+		PracticeCar("OldCar", corner, 16);
 
 		CustomWindow window = Place<CustomWindow>("CustomWindow", corner, 14, 1f);
 		window.glassCutterItem = tools.glassKnifeItem;
@@ -375,7 +362,7 @@ public static partial class GameScenes
 	static T Place<T>(string name, GameObject corner, int place, float size) where T : Component
 	{
 		T thing = Add<T>(name, corner);
-		thing.transform.localPosition = new Vector3(place * 2.5f, 1.7f, 0f);
+		thing.transform.localPosition = new Vector3(place * 2.2f, 1.7f, 0f);
 		if (typeof(NetworkBehaviour).IsAssignableFrom(typeof(T))) thing.gameObject.AddComponent<NetworkObject>();
 		if (size > 0f) thing.gameObject.AddComponent<BoxCollider>().size = new Vector3(size, size, 0.1f);
 		return Blanked(thing);
@@ -397,6 +384,22 @@ public static partial class GameScenes
 		keypad.gameObject.tag = "Keypad";
 		keypad.assignedDoors.Add(door);
 		return keypad;
+	}
+
+	/// <summary>A parked car that takes hotwiring to start and sounds its alarm when broken into.</summary>
+	static CarController PracticeCar(string name, GameObject corner, int place)
+	{
+		CarController car = Place<CarController>(name, corner, place, 0f);
+		car.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
+		car.roofSensor = Add<RaySensor>("RoofSensor", car.gameObject);
+		car.alarmAlertNPCs = Prefab<NetworkObject>("CarAlarmAlert").gameObject;
+		car.requiredItem = Tool("car drill");
+		car.requiresIgnitionHack = car.hasAlarm = true;
+		CarTrigger door = Add<CarTrigger>("Door", car.gameObject);
+		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
+		door.carScript = car;
+		return car;
 	}
 
 	static Pickupable Loot(string name, GameObject holder, Item item)

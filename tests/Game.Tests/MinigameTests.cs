@@ -28,7 +28,7 @@ public class MinigameTests : GameTest
 	/// <summary>Walks up to a thing of the scene and looks at it.</summary>
 	T Face<T>(string name) where T : Component
 	{
-		T target = GameObject.Find(name).GetComponent<T>();
+		T target = GameObject.Find(name).GetComponentInChildren<T>();
 		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
 		Engine.RunFrames(5);
 		Assert.Equal(target.gameObject, player.currentDetected);
@@ -264,5 +264,122 @@ public class MinigameTests : GameTest
 		Assert.False(shutter.isActive);
 		Engine.RunFrames(60);
 		Assert.Null(Running<ClickMinigame>());
+	}
+
+	[Fact]
+	public void MatchingTheSymbolsAtTheHackermansTableUnlocksTheElectronicsOnIt()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("hackerSkill");
+		Pickupable laptop = GameObject.Find("Laptop").GetComponent<Pickupable>();
+		HackermansTable table = Face<HackermansTable>("HackermansTable");
+		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
+		Assert.True(table.detectedLockedElectronic);
+		Press("Interact");
+		SymbolMinigame game = Running<SymbolMinigame>();
+		Assert.True(Engine.RunUntil(() =>
+		{
+			foreach (RandomSymbol symbol in game.randomizers)
+			{
+				if (!symbol.isCorrect && symbol.spawnedSymbol != null && symbol.spawnedSymbol.name == game.randomizedSymbols[symbol.symbolIndex].name)
+					symbol.OnClicked();
+			}
+			return laptop.assignedItem.itemName == "laptop";
+		}, 60 * 30));
+		Assert.False(laptop.assignedItem.isElectronicallyLocked);
+	}
+
+	[Fact]
+	public void DrillingTheCarsDoorLockOpensItAndSetsOffItsAlarm()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("carTheftSkill");
+		Hold(GameObject.Find("LockedCar").GetComponent<CarController>().requiredItem);
+		CarController car = Face<CarTrigger>("LockedCar").carScript;
+		Press("Interact");
+		DrillMinigame game = Running<DrillMinigame>();
+		ReInput.SetButton("Use", true);
+		Assert.True(Engine.RunUntil(() => game.drillObj.localPosition.x > game.xPosToClick, 60 * 10));
+		ReInput.SetButton("Use", false);
+		Assert.True(Engine.RunUntil(() => !car.isLocked, 60));
+		Assert.True(car.alarmTriggered);
+		Engine.RunFrames(60);
+		Assert.Null(Running<DrillMinigame>());
+		Assert.Equal(10f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void HotwiringTheIgnitionStartsTheCarAndThePlayerDrivesOff()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("carTheftSkill");
+		CarController car = Face<CarTrigger>("OldCar").carScript;
+		Press("Interact");
+		HotwireMinigame game = Running<HotwireMinigame>();
+		foreach (HotwireHole hole in game.randomHoles.ToArray()) Click(hole);
+		Assert.True(Engine.RunUntil(() => !car.requiresIgnitionHack, 60));
+		Assert.True(Engine.RunUntil(() => player.drivingCar, 120));
+		Assert.Same(car, WorldManager.Instance.carManager.currentCar);
+		Assert.True(car.engineOn);
+	}
+
+	[Fact]
+	public void CuttingAlongTheWindowsEdgesDropsTheGlass()
+	{
+		ReachHideout();
+		Hold(Tools.glassKnifeItem);
+		CustomWindow window = Face<CustomWindow>("CustomWindow");
+		GameObject glass = window.GetComponent<Destroyable>().deactivate;
+		Press("Interact");
+		Running<WindowMinigame>();
+		ReInput.SetButton("Use", true);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			WindowCutAngle cut = Array.Find(UnityEngine.Object.FindObjectsOfType<WindowCutAngle>(), c => c.isActive);
+			ReInput.SetAxis("Mouse X", cut != null && cut.positiveX ? 1f : 0f);
+			ReInput.SetAxis("Mouse Y", cut != null && cut.negativeY ? -1f : 0f);
+			return !glass.activeSelf;
+		}, 60 * 10));
+		ReInput.SetButton("Use", false);
+		Assert.True(window.enterables.activeSelf);
+		Engine.RunFrames(70);
+		Assert.Null(Running<WindowMinigame>());
+		Assert.Equal(7.5f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void ANoteShowsTheCodeOfItsKeypad()
+	{
+		ReachHideout();
+		Note note = Face<Note>("Note");
+		Assert.True(Engine.RunUntil(() => note.assignedKeypad.codeGenerated, 300));
+		Press("Interact");
+		NoteMinigame reading = Running<NoteMinigame>();
+		Assert.Equal(note.assignedKeypad.code, reading.mainTxt.text);
+		Press("Escape");
+		Assert.Null(Running<NoteMinigame>());
+		Assert.False(player.minigameActive);
+	}
+
+	[Fact]
+	public void TheRemoteHackToolStopsItsBarsOnTheMarksAndUnlocksTheChosenKeypad()
+	{
+		ReachHideout();
+		Weapon tool = player.weaponManager.weapons.Find(w => w.name == "remote hack tool");
+		Hold(tool.assignedItem);
+		RemoteHackTool screen = tool.FPP_Object.GetComponent<RemoteHackTool>();
+		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
+		Assert.True(Engine.RunUntil(() => screen.nearbyKeypads.Count == 2, 300));
+		while (screen.nearbyKeypads[screen.currentKeypadIndex] != keypad) Press("Next keypad");
+		Press("Use");
+		foreach (HackBar bar in screen.bars)
+		{
+			Assert.True(Engine.RunUntil(() => bar.isActive && Math.Abs(bar.movingBar.anchoredPosition.x - bar.mainBar.anchoredPosition.x) < 1f, 300));
+			Press("Use");
+		}
+		Engine.Frame();
+		Assert.True(keypad.isUnlocked);
+		Assert.False(keypad.assignedDoors[0].isLocked);
+		Assert.Equal(5f, player.inventory.itemSlots[0].ReturnCurrentDamage());
 	}
 }
