@@ -383,6 +383,8 @@ public static partial class GameScenes
 		Keypad keypad = Place<Keypad>(name, corner, place, 0.3f);
 		keypad.gameObject.tag = "Keypad";
 		keypad.assignedDoors.Add(door);
+		keypad.alarmSource.clip = new AudioClip { name = "Alarm" };
+		keypad.alarmSource.loop = true;
 		return keypad;
 	}
 

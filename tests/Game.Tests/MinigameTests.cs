@@ -30,8 +30,7 @@ public class MinigameTests : GameTest
 	{
 		T target = GameObject.Find(name).GetComponentInChildren<T>();
 		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
-		Engine.RunFrames(5);
-		Assert.Equal(target.gameObject, player.currentDetected);
+		Assert.True(Engine.RunUntil(() => player.currentDetected == target.gameObject && player.CheckIfCanInteract(), 60));
 		return target;
 	}
 
@@ -168,6 +167,7 @@ public class MinigameTests : GameTest
 		foreach (char digit in keypad.code) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
 		Assert.True(keypad.isUnlocked);
 		Assert.False(keypad.assignedDoors[0].isLocked);
+		Assert.Null(GameObject.Find("Note"));
 		Engine.RunFrames(60);
 		Assert.Null(Running<KeypadMinigame>());
 		Assert.False(player.minigameActive);
@@ -205,6 +205,9 @@ public class MinigameTests : GameTest
 		Face<ElectronicSafe>("ElectronicSafe");
 		Press("Relock");
 		ElectronicSafeMinigame game = Running<ElectronicSafeMinigame>();
+		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
+		Assert.Equal(2, safe.attemptsLeft);
+		Assert.True(Engine.RunUntil(() => !game.resetting, 60));
 		foreach (char digit in safe.code) Click(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
 		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
 		Assert.True(safe == null);
@@ -238,8 +241,8 @@ public class MinigameTests : GameTest
 		Assert.Null(Running<SafeMinigame>());
 	}
 
-	/// <summary>Waits until the click minigame's arrow points into its area, doing physics' part for the 2D trigger each frame, then clicks.</summary>
-	static void ClickInArea(ClickMinigame game)
+	/// <summary>Waits until the click minigame's arrow points into its area (or out of it), doing physics' part for the 2D trigger each frame, then clicks.</summary>
+	static void ClickInArea(ClickMinigame game, bool inArea = true)
 	{
 		Collider zone = game.clickArea.GetComponentInChildren<Collider>(), tip = game.arrowRotate.GetComponentInChildren<Collider>();
 		Assert.True(Engine.RunUntil(() =>
@@ -247,7 +250,7 @@ public class MinigameTests : GameTest
 			bool inside = zone.bounds.Contains(tip.bounds.center);
 			if (inside) game.clickArea.triggerSensor.OnTriggerEnter(tip);
 			else game.clickArea.triggerSensor.OnTriggerExit(tip);
-			return inside;
+			return inside == inArea;
 		}, 300));
 		Press("Minigame click");
 	}
@@ -381,5 +384,121 @@ public class MinigameTests : GameTest
 		Assert.True(keypad.isUnlocked);
 		Assert.False(keypad.assignedDoors[0].isLocked);
 		Assert.Equal(5f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void EachBlockedTurnWearsThePickUntilItBreaksAndTheDoorStaysLocked()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("masterLockpickSkill");
+		player.inventory.AddItem(Tools.bobbyPinItem);
+		player.inventory.AddItem(Tools.simpleLockpickItem, 97f);
+		player.inventory.currentItemIndex = 0;
+		player.inventory.ActivateCurrentSlot();
+		Openable master = Face<Openable>("MasterLockDoor");
+		Press("Interact");
+		MasterLockpickMinigame picking = Running<MasterLockpickMinigame>();
+		Press(picking.unlocks[0] == 0 ? "Minigame right" : "Minigame left");
+		Assert.Equal(0, picking.currentUnlock);
+		Assert.InRange(player.inventory.itemSlots[0].ReturnCurrentDamage(), 6f, 12f);
+		Press("Escape");
+
+		player.inventory.ChangeItemSlotNr(1);
+		Openable door = Face<Openable>("SimpleLockDoor");
+		Press("Interact");
+		BasicLockpickMinigame game = Running<BasicLockpickMinigame>();
+		ReInput.SetAxis("Mouse X", game.unlockAngle > 0f ? 1f : -1f);
+		Engine.RunFrames(60);
+		ReInput.SetAxis("Mouse X", 0f);
+		ReInput.SetButton("Rotate lock", true);
+		Engine.RunFrames(60);
+		ReInput.SetButton("Rotate lock", false);
+		Assert.Null(player.inventory.itemSlots[1].assignedItem);
+		Assert.True(door.isLocked);
+		Assert.Null(Running<BasicLockpickMinigame>());
+		Assert.False(player.minigameActive);
+	}
+
+	[Fact]
+	public void SmashingThePadlockBreaksItOffAndFreesTheDoor()
+	{
+		ReachHideout();
+		Padlock padlock = Face<Padlock>("Padlock");
+		Openable door = padlock.assignedDoors[0];
+		padlock.RPC_DealDamage(120f, player.Object.Id);
+		Assert.True(door.isLocked);
+		padlock.RPC_DealDamage(120f, player.Object.Id);
+		Engine.Frame();
+		Assert.True(padlock == null);
+		Assert.False(door.isLocked);
+		Assert.NotNull(Running<AddForceDestroyed>());
+	}
+
+	[Fact]
+	public void WrongFusesAndCodesUseUpTheKeypadsTriesThenItLocksUpAndSoundsTheAlarm()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("hackerSkill");
+		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
+		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
+		Press("Interact");
+		FuseMinigame fuses = Running<FuseMinigame>();
+		Click(fuses.fuses[1]);
+		Assert.Equal(5, keypad.attemptsLeftForFuse);
+		Press("Escape");
+
+		Face<Keypad>("FrontDoorKeypad");
+		Press("Relock");
+		KeypadMinigame game = Running<KeypadMinigame>();
+		string wrong = keypad.code == "1111" ? "2222" : "1111";
+		for (int attempt = 0; attempt < 3; attempt++)
+		{
+			Assert.True(Engine.RunUntil(() => !game.resetting, 120));
+			foreach (char digit in wrong) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+		}
+		Assert.Equal(0, keypad.attemptsLeft);
+		Assert.True(keypad.alarmSource.isPlaying);
+		Assert.True(keypad.blockFuseMinigame);
+		Assert.True(keypad.assignedDoors[0].isLocked);
+		Engine.RunFrames(60);
+		Assert.Null(Running<KeypadMinigame>());
+	}
+
+	[Fact]
+	public void AMistimedClickOnTheShutterSetsOffItsKeypadsAlarm()
+	{
+		ReachHideout();
+		Keypad keypad = GameObject.Find("FrontDoorKeypad").GetComponent<Keypad>();
+		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
+		WindowShutter shutter = Face<WindowShutterTrigger>("ShutterPanel").assignedShutter;
+		Press("Interact");
+		ClickInArea(Running<ClickMinigame>(), false);
+		Assert.True(keypad.alarmSource.isPlaying);
+		Assert.True(shutter.isActive);
+		Engine.RunFrames(60);
+		Assert.Null(Running<ClickMinigame>());
+	}
+
+	[Fact]
+	public void WhileTheEmergencyPowerRunsCuttingTheKeypadsFusesOpensNothingUntilTheUnitIsCut()
+	{
+		ReachHideout();
+		player.skillManager.LearnSkill("hackerSkill");
+		Keypad keypad = Face<Keypad>("BackDoorKeypad");
+		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
+		Press("Interact");
+		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) Click(fuse);
+		Assert.True(keypad.isOnEmergencyPower);
+		Assert.True(keypad.blockFuseMinigame);
+		Assert.True(keypad.assignedDoors[0].isLocked);
+		Engine.RunFrames(60);
+
+		Face<EmergencyPowerUnit>("EmergencyPowerUnit");
+		Press("Interact");
+		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) Click(fuse);
+		Assert.False(keypad.emergencyPowerUnit.isWorking);
+		Engine.Frame();
+		Assert.True(keypad.isUnlocked);
+		Assert.False(keypad.assignedDoors[0].isLocked);
 	}
 }
