@@ -91,10 +91,13 @@ public static partial class GameScenes
 		player.masterClientChecker = checker.gameObject;
 
 		BuildPlayerMinigames(player);
+		BuildPauseMenu(player);
+		BuildPlayerChat(player);
 		Blanked(weapons);
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
+		BuildPlayerTools(player);
 		return root;
 	}
 
