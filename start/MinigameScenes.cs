@@ -6,14 +6,6 @@ using UnityEngine;
 
 public static partial class GameScenes
 {
-	static Item Tool(string name, bool isWeapon = false)
-	{
-		Item item = ScriptableObject.CreateInstance<Item>();
-		item.name = item.itemName = name;
-		item.isWeapon = isWeapon;
-		return item;
-	}
-
 	static T Blank<T>(string name, GameObject parent, bool active = true) where T : Component
 	{
 		T c = Child(name, parent, active).AddComponent<T>();
@@ -26,18 +18,6 @@ public static partial class GameScenes
 		MinigameManager manager = Add<MinigameManager>("MinigameManager", root);
 		player.minigameManager = manager;
 		manager.player = player;
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
-			player.radialMenuManager.player = player;
-		}
-		if (player.interactUI.prompt == null)
-		{
-			player.interactUI.prompt = Blank<InteractPrompt>("Prompt", player.interactUI.gameObject, false);
-			player.interactUI.prompt.player = player;
-		}
-		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = Add<RefreshLayoutUI>("ItemInfo", player.mainCanvas.gameObject);
-		if (player.masterKey == null) player.masterKey = Tool("master key");
 		foreach (string id in new[] { "masterLockpickSkill", "hackerSkill", "carTheftSkill" })
 		{
 			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
@@ -45,24 +25,24 @@ public static partial class GameScenes
 			player.skillManager.skills.Add(skill);
 		}
 
-		manager.simpleLockpickItem = Tool("simple lockpick");
+		manager.simpleLockpickItem = ItemAsset("Simple Lockpick");
 		manager.simpleLockpickMinigame = BasicLockpickPrefab();
-		manager.bobbyPinItem = Tool("bobby pin");
+		manager.bobbyPinItem = ItemAsset("Bobby Pin");
 		manager.advancedLockpickMinigame = AdvancedLockpickPrefab();
 		manager.masterLockpickMinigame = MasterLockpickPrefab();
-		manager.glassKnifeItem = Tool("glass knife");
+		manager.glassKnifeItem = ItemAsset("Glass Knife");
 		manager.windowMinigame = WindowPrefab();
 		manager.padlockMinigame = PadlockPrefab();
 		manager.keypadMinigame = KeypadPrefab();
 		manager.electronicSafeMinigame = ElectronicSafePrefab();
-		manager.safeMinigame = SafePrefab(Tool("stethoscope"));
+		manager.safeMinigame = SafePrefab(ItemAsset("Stethoscope"));
 		manager.drillMinigame = DrillPrefab();
 		manager.fuseMinigame = FusePrefab();
 		manager.clickMinigame = ClickPrefab();
 		manager.hotwireMinigame = HotwirePrefab();
 		manager.symbolMinigame = SymbolPrefab();
 		manager.noteMinigame = NotePrefab();
-		player.weaponManager.weapons.Add(RemoteHackTool(player));
+		RemoteHackTool(player);
 	}
 
 	static GameObject BasicLockpickPrefab()
@@ -256,13 +236,10 @@ public static partial class GameScenes
 		return Blanked(game).gameObject;
 	}
 
-	/// <summary>The remote keypad hacking tool in the player's hands: a weapon whose held object carries the tool's screen.</summary>
+	/// <summary>The remote keypad hacking tool in the player's hands: its held object carries the tool's screen.</summary>
 	static Weapon RemoteHackTool(FPP_Player player)
 	{
-		Weapon weapon = Add<Weapon>("remote hack tool", player.weaponManager.gameObject);
-		weapon.assignedItem = Tool("remote hack tool", true);
-		weapon.canAttack = false;
-		weapon.FPP_Object = Child("RemoteHackTool", weapon.gameObject, false);
+		Weapon weapon = Tool(player.weaponManager, "Remote Hack Tool");
 		RemoteHackTool tool = weapon.FPP_Object.AddComponent<RemoteHackTool>();
 		tool.player = player;
 		for (int i = 0; i < 4; i++) tool.pages.Add(Child("Page" + i, weapon.FPP_Object, false));
@@ -318,7 +295,7 @@ public static partial class GameScenes
 		electronic.gameObject.AddComponent<Openable>().openByRotation = true;
 		electronic.mainObj = electronic.gameObject;
 		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
-		Loot("SafeCash", electronic.gameObject, Tool("cash")).transform.localPosition = new Vector3(0f, 0f, 0.3f);
+		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));
 
 		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
 		safe.isPracticeSafe = true;
@@ -337,10 +314,10 @@ public static partial class GameScenes
 		table.GetComponent<FurnitureObject>().assignedFurniture.furnitureName = "hackerman's table";
 		table.itemSensor = Add<TriggerSensor>("ItemSensor", table.gameObject);
 		table.itemSensor.OnDetected.AddListener(g => table.OnDetect());
-		Item laptop = Tool("locked laptop");
+		Item laptop = ItemAsset("Locked Laptop");
 		laptop.isElectronicallyLocked = true;
-		laptop.unlockedItem = Tool("laptop");
-		Loot("Laptop", table.gameObject, laptop).transform.localPosition = new Vector3(0f, 0.6f, 0f);
+		laptop.unlockedItem = ItemAsset("Laptop");
+		Loot(laptop, table.gameObject, new Vector3(0f, 0.6f, 0f));
 
 		PracticeCar("LockedCar", corner, 13).isLocked = true;
 		PracticeCar("OldCar", corner, 16);
@@ -396,7 +373,7 @@ public static partial class GameScenes
 		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
 		car.roofSensor = Add<RaySensor>("RoofSensor", car.gameObject);
 		car.alarmAlertNPCs = Prefab<NetworkObject>("CarAlarmAlert").gameObject;
-		car.requiredItem = Tool("car drill");
+		car.requiredItem = ItemAsset("Car Drill");
 		car.requiresIgnitionHack = car.hasAlarm = true;
 		CarTrigger door = Add<CarTrigger>("Door", car.gameObject);
 		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
@@ -404,12 +381,12 @@ public static partial class GameScenes
 		return car;
 	}
 
-	static Pickupable Loot(string name, GameObject holder, Item item)
+	/// <summary>An item lying in or on a thing of the corner.</summary>
+	static void Loot(Item item, GameObject holder, Vector3 localPosition)
 	{
-		Pickupable loot = Add<Pickupable>(name, holder);
-		loot.gameObject.AddComponent<NetworkObject>();
-		loot.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.1f, 0.1f);
-		loot.assignedItem = item;
-		return loot;
+		GameObject loot = Object.Instantiate(item.itemDropPrefab, holder.transform);
+		loot.name = item.itemName;
+		loot.transform.localPosition = localPosition;
+		loot.GetComponent<Rigidbody>().isKinematic = true;
 	}
 }

@@ -200,7 +200,7 @@ public class MinigameTests : GameTest
 	{
 		ReachHideout();
 		ElectronicSafe safe = GameObject.Find("ElectronicSafe").GetComponent<ElectronicSafe>();
-		LootSensedIn(safe.itemTrigger, "SafeCash");
+		LootSensedIn(safe.itemTrigger, "Cash");
 		Engine.RunFrames(90);
 		Face<ElectronicSafe>("ElectronicSafe");
 		Press("Relock");
@@ -274,7 +274,7 @@ public class MinigameTests : GameTest
 	{
 		ReachHideout();
 		player.skillManager.LearnSkill("hackerSkill");
-		Pickupable laptop = GameObject.Find("Laptop").GetComponent<Pickupable>();
+		Pickupable laptop = GameObject.Find("Locked Laptop").GetComponent<Pickupable>();
 		HackermansTable table = Face<HackermansTable>("HackermansTable");
 		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
 		Assert.True(table.detectedLockedElectronic);
@@ -287,7 +287,7 @@ public class MinigameTests : GameTest
 				if (!symbol.isCorrect && symbol.spawnedSymbol != null && symbol.spawnedSymbol.name == game.randomizedSymbols[symbol.symbolIndex].name)
 					symbol.OnClicked();
 			}
-			return laptop.assignedItem.itemName == "laptop";
+			return laptop.assignedItem.itemName == "Laptop";
 		}, 60 * 30));
 		Assert.False(laptop.assignedItem.isElectronicallyLocked);
 	}
@@ -368,7 +368,7 @@ public class MinigameTests : GameTest
 	public void TheRemoteHackToolStopsItsBarsOnTheMarksAndUnlocksTheChosenKeypad()
 	{
 		ReachHideout();
-		Weapon tool = player.weaponManager.weapons.Find(w => w.name == "remote hack tool");
+		Weapon tool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool");
 		Hold(tool.assignedItem);
 		RemoteHackTool screen = tool.FPP_Object.GetComponent<RemoteHackTool>();
 		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
