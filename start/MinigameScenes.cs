@@ -292,7 +292,6 @@ public static partial class GameScenes
 		back.emergencyPowerUnit = Place<EmergencyPowerUnit>("EmergencyPowerUnit", corner, 8, 0.5f);
 
 		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
-		electronic.gameObject.AddComponent<Openable>().openByRotation = true;
 		electronic.mainObj = electronic.gameObject;
 		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
 		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));

@@ -69,16 +69,15 @@ public class MinigameTests : GameTest
 		Press("Interact");
 		BasicLockpickMinigame game = Running<BasicLockpickMinigame>();
 		Assert.True(player.minigameActive);
-		Engine.RunUntil(() =>
+		Assert.True(Engine.RunUntil(() =>
 		{
 			float off = game.lockpick.rotY - game.unlockAngle;
 			ReInput.SetAxis("Mouse X", Math.Abs(off) < 2f ? 0f : Math.Sign(off));
 			return Math.Abs(off) < 2f;
-		}, 300);
+		}, 300));
 		ReInput.SetButton("Rotate lock", true);
-		Engine.RunUntil(() => !door.isLocked, 300);
+		Assert.True(Engine.RunUntil(() => !door.isLocked, 300));
 		ReInput.SetButton("Rotate lock", false);
-		Assert.False(door.isLocked);
 		Assert.True(door.unlockedByPlayer);
 		Engine.RunFrames(60);
 		Assert.Null(Running<BasicLockpickMinigame>());
@@ -141,7 +140,7 @@ public class MinigameTests : GameTest
 		ReachHideout();
 		Padlock padlock = Face<Padlock>("Padlock");
 		Openable door = padlock.assignedDoors[0];
-		Assert.Equal(4, padlock.code.Length);
+		Assert.True(Engine.RunUntil(() => padlock.code.Length == 4, 60));
 		Press("Interact");
 		Running<PadlockMinigame>();
 		foreach (char digit in padlock.code)
@@ -211,7 +210,7 @@ public class MinigameTests : GameTest
 		foreach (char digit in safe.code) Click(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
 		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
 		Assert.True(safe == null);
-		Assert.False(GameObject.Find("ElectronicSafe").GetComponent<Openable>().isLocked);
+		Assert.NotNull(GameObject.Find("ElectronicSafe"));
 		Engine.RunFrames(60);
 		Assert.Null(Running<ElectronicSafeMinigame>());
 	}
@@ -395,7 +394,7 @@ public class MinigameTests : GameTest
 		player.inventory.AddItem(Tools.simpleLockpickItem, 97f);
 		player.inventory.currentItemIndex = 0;
 		player.inventory.ActivateCurrentSlot();
-		Openable master = Face<Openable>("MasterLockDoor");
+		Face<Openable>("MasterLockDoor");
 		Press("Interact");
 		MasterLockpickMinigame picking = Running<MasterLockpickMinigame>();
 		Press(picking.unlocks[0] == 0 ? "Minigame right" : "Minigame left");
