@@ -5,6 +5,7 @@ using ES3Internal;
 using Fusion;
 using InsaneSystems.Radar;
 using Micosmo.SensorToolkit;
+using TMPro;
 using UI.ThreeDimensional;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,7 +26,7 @@ public static partial class GameScenes
 		// The store reads the pinboard's run state; the pinboard's own content belongs to the run loop.
 		if (Object.FindObjectOfType<Pinboard>() == null) Add<Pinboard>("Pinboard").enabled = false;
 		wm.furnitureManager.saveOnThisScene = true;
-		BuildShopComputer();
+		ShopButton crowbar = BuildShopComputer();
 		BuildShopDelivery();
 		BuildShopSlotMachine();
 		BuildShopLuckyWheel();
@@ -33,6 +34,7 @@ public static partial class GameScenes
 		BuildShopJewellery();
 		ShopMachine<ClothCloset>("Wardrobe", 7);
 		BuildShopMinigames(wm.PlayerPrefab.GetComponent<FPP_Player>());
+		ShopToolSkin(wm.PlayerPrefab.GetComponent<FPP_Player>(), crowbar);
 	}
 
 	/// <summary>The player's minigames that the shop corner starts (the jewellery check) and the skill that the bench asks for.</summary>
@@ -280,7 +282,7 @@ public static partial class GameScenes
 		return c;
 	}
 
-	static void BuildShopComputer()
+	static ShopButton BuildShopComputer()
 	{
 		Computer pc = ShopStation<Computer>("Computer", 0);
 		GameObject root = pc.gameObject;
@@ -298,11 +300,94 @@ public static partial class GameScenes
 		pc.buttonClips.Add(new AudioClip { name = "Button" });
 		Blanked(pc);
 		BuildShopStats(root);
-		BuildShopStore(pc, ShopPage(pc, "Store"));
+		ShopButton crowbar = BuildShopStore(pc, ShopPage(pc, "Store"));
 		Furniture receiver = BuildShopFurniture(ShopPage(pc, "Furniture"));
 		BuildShopTips(pc, ShopPage(pc, "Tips"));
 		BuildShopCameras(ShopPage(pc, "Cameras"));
 		BuildShopRadar(pc, receiver);
+		BuildShopCustomization(ShopPage(pc, "Customization"), crowbar);
+		return crowbar;
+	}
+
+	static Material ShopMaterial(string name) => new Material(Engine.CreatePrefab("Paint").AddComponent<MeshRenderer>().material) { name = name };
+
+	/// <summary>The crowbar in the player's hands takes the skin chosen on the customization website.</summary>
+	static void ShopToolSkin(FPP_Player player, ShopButton tool)
+	{
+		ToolCustomization skin = Add<ToolCustomization>("CrowbarSkin", player.gameObject);
+		skin.pref = "CrowbarSkin";
+		MeshRenderer model = Add<MeshRenderer>("CrowbarModel", player.weaponManager.gameObject);
+		model.gameObject.AddComponent<MeshFilter>().sharedMesh = tool.displayPrefab.GetComponentInChildren<MeshFilter>().sharedMesh;
+		model.sharedMaterials = new[] { ShopMaterial("Steel") };
+		skin.renderers.Add(model.transform);
+		foreach (string paint in new[] { "Steel", "Gold", "Camo" }) skin.materials.Add(ShopMaterial(paint));
+	}
+
+	/// <summary>The customization website: walk and run styles and the chat icon, tool skins, and the truck's colour and stickers (the truck stands in the hideout).</summary>
+	static void BuildShopCustomization(GameObject page, ShopButton crowbar)
+	{
+		TruckCustomization truck = Add<TruckCustomization>("Truck");
+		truck.transform.position = new Vector3(-16f, 1f, 4f);
+		truck.gameObject.AddComponent<NetworkObject>();
+		for (int i = 0; i < 2; i++) truck.truckRenderers.Add(Add<MeshRenderer>("Body" + i, truck.gameObject));
+		truck.leftStickerRenderer = Add<MeshRenderer>("LeftSticker", truck.gameObject);
+		truck.rightStickerRenderer = Add<MeshRenderer>("RightSticker", truck.gameObject);
+		foreach (string sticker in new[] { "Flames", "Skull", "Logo" }) truck.allStickers.Add(new TruckSticker { material = ShopMaterial(sticker), extraScale = Vector3.one });
+		Blanked(truck);
+
+		CustomizationWebsite site = Add<CustomizationWebsite>("CustomizationWebsite", page);
+		site.truckCustomizationManager = truck;
+		GameObject main = Child("MainPage", site.gameObject), looks = Child("Looks", site.gameObject, false), tools = Child("Tools", site.gameObject, false), paint = Child("Truck", site.gameObject, false);
+		site.pages.AddRange(new[] { main, looks, tools, paint });
+		foreach (GameObject sub in new[] { looks, tools, paint })
+		{
+			CustomizePageButton link = MenuButton(sub.name, main, () => site.ActivatePage(sub.name)).gameObject.AddComponent<CustomizePageButton>();
+			link.lockForClients = sub == paint;
+			link.reqLevel = sub == tools;
+			link.reqAmount = 2;
+			Blanked(link);
+		}
+
+		site.walkAnimNames.AddRange(new[] { "walk normal", "walk sneaky", "walk proud" });
+		site.runAnimNames.AddRange(new[] { "run normal", "run sprint" });
+		site.nicknameIconsAsset = ScriptableObject.CreateInstance<TMP_SpriteAsset>();
+		for (int i = 0; i < 3; i++) site.nicknameIconsAsset.spriteCharacterTable.Add(new TMP_SpriteCharacter());
+		MenuButton("Walk +", looks, () => site.ChangeWalkAnim(1));
+		MenuButton("Run +", looks, () => site.ChangeRunAnim(1));
+		MenuButton("Icon +", looks, () => site.ChangeIcon(1));
+		MenuButton("Icon -", looks, () => site.ChangeIcon(-1));
+
+		site.uiObjectDisplay = Add<UIObject3D>("Preview", tools);
+		site.uiObjectDisplay.gameObject.AddComponent<Animation>();
+		site.rightPanelTools = Add<CanvasGroup>("Skins", tools);
+		site.toolHeaderRefresh = Add<RefreshLayoutUI>("Header", site.rightPanelTools.gameObject);
+		site.truckHeaderRefresh = Add<RefreshLayoutUI>("Header", paint);
+		CustomizationButton tool = Add<CustomizationButton>("Crowbar", tools);
+		tool.customizationWebsite = site;
+		tool.toolPref = "CrowbarSkin";
+		tool.itemShopButton = crowbar;
+		tool.gameObject.AddComponent<Button>().onClick.AddListener(tool.Click);
+		Blanked(tool);
+		MenuButton("Skin +", site.rightPanelTools.gameObject, () => site.ChangeToolCustomization(1));
+
+		site.leftStickerButton = MenuButton("Left side", paint, () => site.SetSide(0));
+		MenuButton("Right side", paint, () => site.SetSide(1));
+		MenuButton("Sticker +", paint, () => site.ChangeSticker(1));
+		site.customColorToggle = Add<Toggle>("Custom colour", paint);
+		site.customColorToggle.isOn = false;
+		site.customColorToggle.onValueChanged.AddListener(on => site.RefreshTruckColor());
+		foreach (string channel in new[] { "R", "G", "B" })
+		{
+			Slider slider = Add<Slider>(channel, paint);
+			slider.maxValue = 255f;
+			slider.wholeNumbers = true;
+			slider.onValueChanged.AddListener(value => site.RefreshTruckColor());
+		}
+		site.r_slider = paint.transform.Find("R").GetComponent<Slider>();
+		site.g_slider = paint.transform.Find("G").GetComponent<Slider>();
+		site.b_slider = paint.transform.Find("B").GetComponent<Slider>();
+		MenuButton("Apply colour", paint, site.ChangeTruckColor);
+		Blanked(site);
 	}
 
 	/// <summary>The radar screen: it shows the hideout's items when a military receiver stands in its range.</summary>
@@ -463,7 +548,7 @@ public static partial class GameScenes
 		return lying;
 	}
 
-	static void BuildShopStore(Computer pc, GameObject page)
+	static ShopButton BuildShopStore(Computer pc, GameObject page)
 	{
 		ComputerStore store = Add<ComputerStore>("ComputerStore", page);
 		GameObject site = store.gameObject;
@@ -490,6 +575,7 @@ public static partial class GameScenes
 		{
 			Item item = ShopGoods(name, price);
 			if (name == "Spy camera") item.itemDropPrefab.AddComponent<SpyCamera>().cameraObj = Child("Lens", item.itemDropPrefab, false);
+			if (name == "Crowbar") Add<MeshRenderer>("Model", item.itemDropPrefab).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Crowbar" };
 			ShopButton button = Blanked(Add<ShopButton>(name, store.mainPage));
 			button.store = store;
 			button.assignedItem = item;
@@ -500,6 +586,7 @@ public static partial class GameScenes
 			store.shopButtons.Add(button);
 			pc.itemScripts.Add(item);
 		}
+		return store.shopButtons.Find(b => b.name == "Crowbar");
 	}
 
 	static void BuildShopStats(GameObject pc)

@@ -490,4 +490,52 @@ public class ShopTests : GameTest
 		Assert.Equal(new[] { "Torso suit" }, Shown(player.characterCustomization.torsos));
 		Assert.Equal(new[] { "Gloves latex" }, Shown(player.glovesCustomization.glovesRenderers));
 	}
+
+	[Fact]
+	public void TheCustomizationWebsiteSetsStylesIconTruckPaintAndToolSkinsWithToolsLockedByLevel()
+	{
+		FPP_Player player = EnterHideout();
+		Computer pc = UseComputer(player);
+		Click(pc, "Customization");
+		CustomizationWebsite site = pc.GetComponentInChildren<CustomizationWebsite>();
+		Click(site, "Tools");
+		Assert.True(site.pages[0].activeSelf);
+		Click(site, "Looks");
+		Click(site, "Walk +");
+		Click(site, "Run +");
+		Click(site, "Icon +");
+		Assert.Equal((1, 1, 0), (player.walkAnimType, player.runAnimType, player.vipIcon));
+		Assert.Equal("walk sneaky", site.walkAnimTxt.text);
+		Assert.Equal("<sprite=0>", site.currentIconTxt.text);
+
+		site.ActivatePage("MainPage");
+		Click(site, "Truck");
+		TruckCustomization truck = site.truckCustomizationManager;
+		site.customColorToggle.isOn = true;
+		(site.r_slider.value, site.g_slider.value, site.b_slider.value) = (200f, 20f, 40f);
+		Click(site, "Apply colour");
+		Assert.All(truck.truckRenderers, body => Assert.Same(truck.customMat, body.sharedMaterial));
+		Assert.Equal(new Color32(200, 20, 40, 100), (Color32)truck.customMat.color);
+		Click(site, "Sticker +");
+		Engine.Frame();
+		Assert.True(truck.leftStickerRenderer.enabled);
+		Assert.Same(truck.allStickers[0].material, truck.leftStickerRenderer.sharedMaterial);
+		var saved = new ES3Settings(ES3.Location.Cache);
+		Assert.True(ES3.Load("IsCustomColor", false, saved));
+		Assert.Equal(0, ES3.Load("LeftSticker", -1, saved));
+
+		player.skillManager.ReceiveXP(30);
+		Press("Escape");
+		Engine.RunFrames(60);
+		UseComputer(player);
+		Click(pc, "Customization");
+		Click(site, "Tools");
+		Click(site, "Crowbar");
+		Click(site, "Skin +");
+		Engine.RunFrames(40);
+		ToolCustomization skin = player.GetComponentInChildren<ToolCustomization>(true);
+		Assert.Equal(1, ES3.Load("CrowbarSkin", 0, saved));
+		Assert.Equal("2/3", site.toolIndexTxt.text);
+		Assert.Same(skin.materials[1], skin.renderers[0].GetComponent<MeshRenderer>().sharedMaterial);
+	}
 }
