@@ -12,6 +12,9 @@ using UnityEngine.UI;
 
 public static partial class GameScenes
 {
+	/// <summary>The app id of the supporter pack (a DLC) that the golden throne and the collector's club website come with.</summary>
+	public const uint ShopDlc = 2412340;
+
 	/// <summary>Where the shop corner of the hideout stands: things in a row along x, at eye height.</summary>
 	public static Vector3 ShopSpot(int i) => new Vector3(-12f + i * 1.5f, 1.7f, 12f);
 
@@ -300,12 +303,13 @@ public static partial class GameScenes
 		pc.buttonClips.Add(new AudioClip { name = "Button" });
 		Blanked(pc);
 		BuildShopStats(root);
-		ShopButton crowbar = BuildShopStore(pc, ShopPage(pc, "Store"));
-		Furniture receiver = BuildShopFurniture(ShopPage(pc, "Furniture"));
+		ShopButton crowbar = BuildShopStore(pc, ShopPage(pc, "Store", hideoutOnly: true));
+		Furniture receiver = BuildShopFurniture(ShopPage(pc, "Furniture", hideoutOnly: true));
 		BuildShopTips(pc, ShopPage(pc, "Tips"));
 		BuildShopCameras(ShopPage(pc, "Cameras"));
 		BuildShopRadar(pc, receiver);
 		BuildShopCustomization(ShopPage(pc, "Customization"), crowbar);
+		ShopPage(pc, "Collector's club", dlc: ShopDlc);
 		return crowbar;
 	}
 
@@ -508,19 +512,24 @@ public static partial class GameScenes
 			button.furniture = furniture;
 			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Select);
 			button.reqDLC = furniture == dlcChair;
-			button.dlcAppId = 2412340;
+			button.dlcAppId = ShopDlc;
 			Blanked(button);
 		}
 		return receiver;
 	}
 
 	/// <summary>A website of the computer: a page that its desktop link opens.</summary>
-	static GameObject ShopPage(Computer pc, string name)
+	static GameObject ShopPage(Computer pc, string name, bool hideoutOnly = false, uint dlc = 0)
 	{
 		GameObject page = Child(name, pc.pages[0].transform.parent.gameObject, false);
 		int nr = pc.pages.Count;
 		pc.pages.Add(page);
-		MenuButton(name, pc.pages[0], () => pc.ActivatePage(nr));
+		WebsiteButton link = MenuButton(name, pc.pages[0], () => pc.ActivatePage(nr)).gameObject.AddComponent<WebsiteButton>();
+		link.button = link.GetComponent<Button>();
+		link.lockIfNotInHideout = hideoutOnly;
+		link.lockWithoutDLC = dlc != 0;
+		link.dlcAppId = dlc;
+		Blanked(link);
 		return page;
 	}
 
