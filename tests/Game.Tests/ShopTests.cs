@@ -538,4 +538,105 @@ public class ShopTests : GameTest
 		Assert.Equal("2/3", site.toolIndexTxt.text);
 		Assert.Same(skin.materials[1], skin.renderers[0].GetComponent<MeshRenderer>().sharedMaterial);
 	}
+
+	[Fact]
+	public void ADlcThroneAndWebsiteStayLockedUntilTheDlcIsOwned()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		Engine.RunFrames(90);
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		Computer pc = UseComputer(player);
+		WebsiteButton club = pc.GetComponentsInChildren<WebsiteButton>().Single(b => b.name == "Collector's club");
+		Assert.True(club.lockedObj.activeSelf);
+		Click(pc, "Collector's club");
+		Assert.False(pc.pages.Last().activeSelf);
+		Click(pc, "Furniture");
+		FurnitureWebsite site = pc.GetComponentInChildren<FurnitureWebsite>();
+		FurnitureButton throne = site.GetComponentsInChildren<FurnitureButton>().Single(b => b.name == "Golden throne");
+		Assert.True(throne.lockedObj.activeSelf);
+		Click(site, "Golden throne");
+		Assert.False(site.selectedPage.activeSelf);
+
+		Steamworks.SteamApps.SetDlcInstalled(new Steamworks.AppId_t(GameScenes.ShopDlc), true);
+		Press("Escape");
+		Engine.RunFrames(60);
+		UseComputer(player);
+		Click(pc, "Furniture");
+		Assert.False(throne.lockedObj.activeSelf);
+		Click(site, "Golden throne");
+		Assert.True(site.selectedPage.activeSelf);
+	}
+
+	[Fact]
+	public void WhatThePlayerCannotPayForIsRefused()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		Computer pc = UseComputer(player);
+		Click(pc, "Store");
+		ComputerStore store = pc.GetComponentInChildren<ComputerStore>();
+		Click(store, "Crowbar");
+		Click(store, "Add to cart");
+		Assert.False(store.addToCartButton.activeSelf);
+		Click(store, "Add to cart");
+		Assert.Single(store.itemsInCart);
+		Click(store, "Checkout");
+		Click(store.spawnedCartItems[0], "Remove");
+		Assert.Empty(store.itemsInCart);
+		Assert.True(store.mainPage.activeSelf);
+
+		wm.RPC_AddMoney(-480);
+		Engine.Frame();
+		Click(store, "Lockpick");
+		Assert.False(store.addToCartButton.activeSelf);
+		Press("Escape");
+		Engine.RunFrames(60);
+		UseComputer(player);
+		Click(pc, "Furniture");
+		FurnitureWebsite furniture = pc.GetComponentInChildren<FurnitureWebsite>();
+		Click(furniture, "Armchair");
+		Click(furniture, "Order");
+		Assert.False(furniture.thankYouPage.activeSelf);
+		Press("Escape");
+		Engine.RunFrames(60);
+		UseComputer(player);
+		Click(pc, "Tips");
+		TipsRoutines tips = pc.GetComponentInChildren<TipsRoutines>();
+		Click(tips, "Baker's house");
+		tips.spawnedTips[0].Purchase();
+		Engine.Frame();
+		Assert.False(tips.currentPosession.unlockedNPCBehaviours);
+		Press("Escape");
+		Engine.RunFrames(60);
+
+		SlotMachine slots = Object.FindObjectOfType<SlotMachine>();
+		Use(player, slots);
+		Assert.True(Told(player, "not enough credits"));
+		Assert.False(slots.checkWin);
+		Assert.Equal(20, slots.remainingUses);
+		Assert.Equal(20, wm.sharedMoney);
+		Assert.Null(Object.FindObjectOfType<DeliveryDrone>());
+	}
+
+	/// <summary>The message is on the player's screen or waiting in the queue for it.</summary>
+	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
+
+	[Fact]
+	public void TheJewelleryBenchWantsTheSkillAndAPieceThatIsNotVerifiedYet()
+	{
+		FPP_Player player = EnterHideout();
+		JewelryTable bench = Object.FindObjectOfType<JewelryTable>();
+		ItemSlot hand = PickUp(player, "silver bracelet");
+		Use(player, bench);
+		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
+		Assert.True(player.currentObjectBlockInteract);
+
+		player.skillManager.LearnSkill("jewelerSkill");
+		hand.customPropertyPerItem[0] += "verified";
+		Use(player, bench);
+		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
+		Assert.False(player.minigameActive);
+		Assert.True(Told(player, "jewelry already verified"));
+	}
 }
