@@ -16,7 +16,7 @@ public static partial class GameScenes
 	public const uint ShopDlc = 2412340;
 
 	/// <summary>Where the shop corner of the hideout stands: things in a row along x, at eye height.</summary>
-	public static Vector3 ShopSpot(int i) => new Vector3(-12f + i * 1.5f, 1.7f, 12f);
+	static Vector3 ShopSpot(int i) => new Vector3(-12f + i * 1.5f, 1.7f, 12f);
 
 	static void BuildShop(WorldManager wm)
 	{
@@ -135,7 +135,7 @@ public static partial class GameScenes
 		delivery.drone = Blanked(drone).gameObject;
 	}
 
-	/// <summary>What the player carries for the shop's jobs.</summary>
+	/// <summary>The player's aim for placing furniture: a ray down ahead of the eyes, pulsed by the hands while they carry a piece.</summary>
 	static void BuildShopPlayerParts(FPP_Player player)
 	{
 		RaySensor placement = Sensor("FurniturePlacementSensor", player.cameraObject);

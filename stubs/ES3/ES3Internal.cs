@@ -28,6 +28,7 @@ namespace ES3Internal
 		}
 
 		// Stand-in only: registers a prefab; a prefabId of 0 becomes a hash of the prefab's name, the same in every run.
+		// A prefab registered again under the same id (the scene built anew) takes the place of the earlier one.
 		public static void AddPrefab(ES3Prefab prefab)
 		{
 			if (prefab.prefabId == 0)
@@ -37,8 +38,8 @@ namespace ES3Internal
 					hash = (hash ^ c) * 1099511628211;
 				prefab.prefabId = (long)hash;
 			}
-			if (!manager.prefabs.Contains(prefab))
-				manager.prefabs.Add(prefab);
+			manager.prefabs.RemoveAll(p => p.prefabId == prefab.prefabId);
+			manager.prefabs.Add(prefab);
 		}
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using InsaneSystems.Radar;
@@ -10,10 +10,9 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
+/// <summary>The hideout's computer and its websites, the arcade machines, the jewellery chain and the wardrobe (jobs F1-F10, H1, H2).</summary>
 public class ShopTests : GameTest
 {
-	static void Log(string s) => File.AppendAllText("/tmp/f/log.txt", s + "\n");
-
 	/// <summary>Opens the hideout as the game does when it loads it, and waits for the local player.</summary>
 	static FPP_Player EnterHideout()
 	{
@@ -89,6 +88,40 @@ public class ShopTests : GameTest
 		ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current) { button = button }, ExecuteEvents.pointerClickHandler);
 		Engine.Frame();
 	}
+
+	/// <summary>A short press on furniture uses it (a long one would carry it).</summary>
+	static void Use(FPP_Player player, Component furniture, int seed = 0)
+	{
+		Face(player, furniture);
+		ReInput.SetButton("Interact", true);
+		Engine.Frame();
+		UnityEngine.Random.InitState(seed);
+		ReInput.SetButton("Interact", false);
+		Engine.Frame();
+	}
+
+	/// <summary>Picks up the named thing lying in the hideout; it comes into the hand.</summary>
+	static ItemSlot PickUp(FPP_Player player, string name)
+	{
+		Face(player, Object.FindObjectsOfType<Pickupable>().First(p => p.name == name));
+		Press("Interact");
+		Engine.RunFrames(50);
+		return player.inventory.itemSlots[player.inventory.currentItemIndex];
+	}
+
+	static void OpenOrClose(FPP_Player player, Openable lid)
+	{
+		Face(player, lid);
+		Press("Interact");
+		Engine.RunFrames(60);
+	}
+
+	static string[] Shown(IEnumerable<Component> parts) => parts.Where(p => p.gameObject.activeSelf).Select(p => p.name).ToArray();
+
+	static string[] Shown(IEnumerable<GameObject> parts) => Shown(parts.Select(p => p.transform));
+
+	/// <summary>The message is on the player's screen or waiting in the queue for it.</summary>
+	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
 
 	[Fact]
 	public void TheComputerZoomsOntoItsScreensAndGivesThePlayerBackOnEscape()
@@ -300,17 +333,6 @@ public class ShopTests : GameTest
 		Assert.All(cams, c => Assert.False(c.cameraObj.activeSelf));
 	}
 
-	/// <summary>A short press on furniture uses it (a long one would carry it).</summary>
-	static void Use(FPP_Player player, Component furniture, int seed = 0)
-	{
-		Face(player, furniture);
-		ReInput.SetButton("Interact", true);
-		Engine.Frame();
-		UnityEngine.Random.InitState(seed);
-		ReInput.SetButton("Interact", false);
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void TheSlotMachineTakesFiftyCreditsSpinsAndPaysWhatTheReelsShow()
 	{
@@ -379,22 +401,6 @@ public class ShopTests : GameTest
 		Assert.False(machine.blocked);
 	}
 
-	/// <summary>Picks up the named thing lying in the hideout; it comes into the hand.</summary>
-	static ItemSlot PickUp(FPP_Player player, string name)
-	{
-		Face(player, Object.FindObjectsOfType<Pickupable>().First(p => p.name == name));
-		Press("Interact");
-		Engine.RunFrames(50);
-		return player.inventory.itemSlots[player.inventory.currentItemIndex];
-	}
-
-	static void OpenOrClose(FPP_Player player, Openable lid)
-	{
-		Face(player, lid);
-		Press("Interact");
-		Engine.RunFrames(60);
-	}
-
 	[Fact]
 	public void AFakeIsVerifiedAtTheBenchAndSoldInTheChest()
 	{
@@ -450,10 +456,6 @@ public class ShopTests : GameTest
 		Assert.Single(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.itemName == "gold bar");
 		Assert.Equal(1, WorldManager.Instance.smeltedGoldBars);
 	}
-
-	static string[] Shown(System.Collections.Generic.IEnumerable<Component> parts) => parts.Where(p => p.gameObject.activeSelf).Select(p => p.name).ToArray();
-
-	static string[] Shown(System.Collections.Generic.IEnumerable<GameObject> parts) => Shown(parts.Select(p => p.transform));
 
 	[Fact]
 	public void TheWardrobeChangesThePlayersLookAndGlovesAndTheyStaySavedForTheNextVisit()
@@ -619,9 +621,6 @@ public class ShopTests : GameTest
 		Assert.Null(Object.FindObjectOfType<DeliveryDrone>());
 	}
 
-	/// <summary>The message is on the player's screen or waiting in the queue for it.</summary>
-	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
-
 	[Fact]
 	public void TheJewelleryBenchWantsTheSkillAndAPieceThatIsNotVerifiedYet()
 	{
@@ -638,5 +637,24 @@ public class ShopTests : GameTest
 		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
 		Assert.False(player.minigameActive);
 		Assert.True(Told(player, "jewelry already verified"));
+	}
+
+	[Fact]
+	public void FurnitureInTheHideoutIsSavedWhenLeavingAndGivesItsBonusesOnReturn()
+	{
+		FPP_Player player = EnterHideout();
+		WorldManager wm = WorldManager.Instance;
+		Assert.Equal(100f, player.maxStamina);
+		Assert.Equal(5, player.inventory.itemSlots.Count);
+		Furniture bench = Computer.Instance.GetComponentsInChildren<FurnitureButton>(true).Single(b => b.name == "Weight bench").furniture;
+		Spawn(bench.prefab.gameObject, new Vector3(5f, 1f, 5f));
+		Engine.Frame();
+		wm.RPC_TriggerLoad("PlayerHideout");
+		Assert.True(Engine.RunUntil(() => GameScenes.Reached() && WorldManager.Instance != wm, 900));
+		Engine.RunFrames(30);
+		player = WorldManager.Instance.localPlayer;
+		Assert.Equal(new[] { bench.prefab.GetComponent<ES3Internal.ES3Prefab>().prefabId }, WorldManager.Instance.furnitureManager.activeFurniture);
+		Assert.Equal(115f, player.maxStamina);
+		Assert.Equal(6, player.inventory.itemSlots.Count);
 	}
 }
