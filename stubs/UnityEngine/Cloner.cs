@@ -59,6 +59,7 @@ namespace UnityEngine
 				ct.m_Children.Add(c.transform);
 			}
 			copy.m_IsAsset = false;
+			Engine.Changed();
 			return copy;
 		}
 

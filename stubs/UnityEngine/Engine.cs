@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -16,7 +17,8 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static readonly List<Object> s_DestroyQueue = new List<Object>();
 		static readonly Dictionary<int, Scene> s_Scenes = new Dictionary<int, Scene>();
-		static readonly Dictionary<Type, MethodInfo[]> s_Messages = new Dictionary<Type, MethodInfo[]>();
+		static readonly Dictionary<Type, Func<MonoBehaviour, object>[]> s_Messages = new Dictionary<Type, Func<MonoBehaviour, object>[]>();
+		static GameObject[] s_Live;
 		static readonly string[] s_MessageNames = { "Awake", "OnEnable", "Start", "FixedUpdate", "Update", "LateUpdate", "OnDisable", "OnDestroy", "OnApplicationQuit" };
 		enum Msg { Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit }
 		static object s_PendingLoad;
@@ -50,14 +52,22 @@ namespace UnityEngine
 
 		internal static Scene ActiveScene => SceneFor(ActiveSceneHandle);
 
-		internal static void Register(GameObject go) => s_Objects.Add(go);
+		internal static void Register(GameObject go)
+		{
+			s_Objects.Add(go);
+			Changed();
+		}
 
-		internal static IEnumerable<GameObject> LiveObjects() => s_Objects.Where(g => g.IsLive).ToArray();
+		/// <summary>Called when the set of live objects may have changed (created, destroyed, moved under another root, made an asset).</summary>
+		internal static void Changed() => s_Live = null;
+
+		internal static GameObject[] LiveObjects() => s_Live ?? (s_Live = s_Objects.Where(g => g.IsLive).ToArray());
 
 		public static GameObject CreatePrefab(string name)
 		{
 			var go = new GameObject(name);
 			go.m_IsAsset = true;
+			Changed();
 			return go;
 		}
 
@@ -105,6 +115,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_Objects) MarkDestroyed(go);
 			s_Objects.Clear();
+			Changed();
 			s_Coroutines.Clear();
 			s_DestroyQueue.Clear();
 			s_Scenes.Clear();
@@ -119,7 +130,11 @@ namespace UnityEngine
 			var list = new List<MonoBehaviour>();
 			foreach (GameObject go in LiveObjects())
 			{
-				if (go.activeInHierarchy) list.AddRange(go.m_Components.OfType<MonoBehaviour>());
+				if (!go.activeInHierarchy) continue;
+				foreach (Component c in go.m_Components)
+				{
+					if (c is MonoBehaviour b) list.Add(b);
+				}
 			}
 			return list;
 		}
@@ -132,31 +147,41 @@ namespace UnityEngine
 			}
 		}
 
-		static MethodInfo[] MessagesOf(Type type)
+		static Func<MonoBehaviour, object>[] MessagesOf(Type type)
 		{
-			if (s_Messages.TryGetValue(type, out MethodInfo[] found)) return found;
-			found = new MethodInfo[s_MessageNames.Length];
+			if (s_Messages.TryGetValue(type, out Func<MonoBehaviour, object>[] found)) return found;
+			found = new Func<MonoBehaviour, object>[s_MessageNames.Length];
 			for (int i = 0; i < found.Length; i++)
 			{
-				for (Type t = type; t != null && t != typeof(MonoBehaviour) && found[i] == null; t = t.BaseType)
+				MethodInfo m = null;
+				for (Type t = type; t != null && t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
 				{
-					found[i] = t.GetMethod(s_MessageNames[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+					m = t.GetMethod(s_MessageNames[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 				}
+				if (m != null) found[i] = Compile(m);
 			}
 			return s_Messages[type] = found;
 		}
 
+		static Func<MonoBehaviour, object> Compile(MethodInfo m)
+		{
+			ParameterExpression b = Expression.Parameter(typeof(MonoBehaviour));
+			Expression call = Expression.Call(Expression.Convert(b, m.DeclaringType), m);
+			Expression body = m.ReturnType == typeof(void) ? Expression.Block(call, Expression.Constant(null)) : Expression.Convert(call, typeof(object));
+			return Expression.Lambda<Func<MonoBehaviour, object>>(body, b).Compile();
+		}
+
 		static object Send(MonoBehaviour b, Msg msg)
 		{
-			MethodInfo m = MessagesOf(b.GetType())[(int)msg];
+			Func<MonoBehaviour, object> m = MessagesOf(b.GetType())[(int)msg];
 			if (m == null) return null;
 			try
 			{
-				return m.Invoke(b, null);
+				return m(b);
 			}
-			catch (TargetInvocationException e)
+			catch (Exception e)
 			{
-				Debug.LogException(e.InnerException);
+				Debug.LogException(e);
 				return null;
 			}
 		}
@@ -270,6 +295,7 @@ namespace UnityEngine
 				go.transform.m_Parent = null;
 				foreach (GameObject g in all) MarkDestroyed(g);
 				s_Objects.RemoveAll(g => g.m_Destroyed);
+				Changed();
 			}
 			else if (obj is Component c && !(c is Transform))
 			{

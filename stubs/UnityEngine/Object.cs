@@ -81,9 +81,12 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy) continue;
 				if (go is T t) found.Add(t);
 				foreach (Component c in go.m_Components)
+				{
 					if (c is T ct) found.Add(ct);
+				}
 			}
 			return found.ToArray();
 		}
+
 	}
 }

@@ -83,6 +83,7 @@ namespace UnityEngine
 			m_Parent?.m_Children.Remove(this);
 			m_Parent = p;
 			p?.m_Children.Add(this);
+			Engine.Changed();
 			if (worldPositionStays)
 			{
 				position = pos;
