@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static partial class GameScenes
 {
-	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout" };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Residence" };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -47,6 +47,9 @@ public static partial class GameScenes
 					break;
 				case "PlayerHideout":
 					BuildHideout();
+					break;
+				case "Residence":
+					BuildResidence();
 					break;
 			}
 		};

@@ -51,6 +51,7 @@ public static partial class GameScenes
 		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
 		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		Blanked(wm);
+		BuildHideoutSnipers(wm);
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";

@@ -1,4 +1,4 @@
-// Stand-in for SensorToolkit 2's RaySensor: casts along its forward for Length against the live colliders' bounds; the nearest hit is the detection and the obstruction.
+// Stand-in for SensorToolkit 2's RaySensor: casts along its forward for Length against the live colliders' bounds; the nearest hit is the detection and the obstruction; trigger volumes are not hit, as by the game's physics queries.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,7 +29,7 @@ namespace Micosmo.SensorToolkit
 			float best = float.MaxValue;
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				if (!c.enabled || IgnoreList.Contains(c.gameObject)) continue;
+				if (!c.enabled || c.isTrigger || IgnoreList.Contains(c.gameObject)) continue;
 				Bounds b = c.bounds;
 				// like a physics ray, a collider the ray starts inside is not hit
 				if (b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > Length || d >= best) continue;

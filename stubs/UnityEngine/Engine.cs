@@ -75,6 +75,7 @@ namespace UnityEngine
 			while (Time.StepFixed())
 			{
 				Call(Msg.FixedUpdate);
+				Triggers.Step();
 			}
 			Time.EndFixed();
 			Call(Msg.Update);

@@ -1,0 +1,64 @@
+// Stand-in for the trigger part of Unity's physics step: OnTriggerEnter/OnTriggerExit between overlapping colliders, one of them a trigger, one with a rigidbody.
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class Triggers
+	{
+		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+
+		internal static void Step()
+		{
+			Collider[] all = Object.FindObjectsOfType<Collider>();
+			var now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < all.Length; i++)
+			{
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider a = all[i], b = all[j];
+					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (!a.enabled || !b.enabled || !(a.isTrigger || b.isTrigger) || (ra == null && rb == null) || ra == rb) continue;
+					if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
+				}
+			}
+			foreach ((Collider a, Collider b) in now)
+			{
+				if (s_Touching.Contains((a, b))) continue;
+				Send(a, "OnTriggerEnter", b);
+				Send(b, "OnTriggerEnter", a);
+			}
+			foreach ((Collider a, Collider b) in s_Touching)
+			{
+				if (now.Contains((a, b)) || a == null || b == null || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
+				Send(a, "OnTriggerExit", b);
+				Send(b, "OnTriggerExit", a);
+			}
+			s_Touching = now;
+		}
+
+		// Unity sends the message to the collider's object and to its rigidbody's object, disabled behaviours included.
+		static void Send(Collider to, string message, Collider other)
+		{
+			var targets = new List<GameObject> { to.gameObject };
+			Rigidbody body = to.attachedRigidbody;
+			if (body != null && body.gameObject != to.gameObject) targets.Add(body.gameObject);
+			foreach (GameObject go in targets)
+			{
+				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+				{
+					MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null);
+					if (m == null || b == null) continue;
+					try
+					{
+						m.Invoke(b, new object[] { other });
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException);
+					}
+				}
+			}
+		}
+	}
+}
