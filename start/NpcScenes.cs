@@ -31,6 +31,9 @@ public static partial class GameScenes
 		GameSettings settings = BuildSettings();
 		Add<CursorLockManager>("CursorLockManager");
 		Add<EventSystem>("EventSystem");
+		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
 		Add<BoxCollider>("Ground").size = new Vector3(200f, 0.2f, 200f);
 		Add<AstarPath>("Pathfinding");
 
@@ -44,6 +47,7 @@ public static partial class GameScenes
 		wm.PlayerPrefab = PlayerPrefab();
 		wm.enviro = Add<EnviroManager>("Enviro");
 		wm.lobbyCamera = Child("LobbyCamera", world);
+		wm.lobbyCamera.tag = "MainCamera";
 		wm.lobbyCamera.AddComponent<Camera>();
 		wm.lobbyCamera.AddComponent<AudioListener>();
 		var spawn = new LocationSpawnPoint { truckSpawnPoint = Child("TruckSpawn", world).transform, playerSpawns = new List<Transform>() };
@@ -242,6 +246,9 @@ public static partial class GameScenes
 		root.AddComponent<PlayerPosessionCollider>().player = player;
 		player.messageAnimation = Add<Animation>("Message", player.mainCanvas.gameObject);
 		player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
+		player.chatMessageObj = Child("DeathFeedLine", player.mainCanvas.gameObject, false);
+		Add<TextMeshProUGUI>("Text", player.chatMessageObj);
+		player.painGruntClips.Add(new AudioClip { name = "Pain grunt" });
 		player.cameraShake = Add<CameraShake>("CameraShake", player.cameraObject);
 		player.bloodSpawner = Add<SpawnBlood>("BloodSpawner", root);
 		player.bloodSpawner.groundSensor = Add<RaySensor>("GroundSensor", player.bloodSpawner.gameObject);
@@ -275,6 +282,7 @@ public static partial class GameScenes
 		ragdoll.cameraFollow = ragdoll.head.transform;
 		player.ragdollPrefab = ragdoll.gameObject;
 		SpectateManager spectate = Prefab<SpectateManager>("DeathCamera");
+		spectate.gameObject.tag = "MainCamera";
 		spectate.cam = spectate.gameObject.AddComponent<Camera>();
 		spectate.camOrbit = spectate.gameObject.AddComponent<CameraOrbit>();
 		Blanked(spectate);

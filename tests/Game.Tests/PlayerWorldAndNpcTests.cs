@@ -1,4 +1,5 @@
 using System.Linq;
+using Rewired;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -63,5 +64,59 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(cop.checkOut || cop.runAtPlayer);
 		Assert.True(Vector3.Distance(cop.transform.position, seen) < away - 3f);
 		Assert.Single(Police.spawnedPolice);
+	}
+
+	[Fact]
+	public void AtTheHourOfAnotherRoutineTheTenantWalksToItsPlace()
+	{
+		NPC dave = EnterResidence();
+		Assert.Equal("living room", dave.currentBehaviour.locationName);
+		WM.enviro.Time.SetTimeOfDay(GameScenes.KitchenHour - 0.01f);
+		Assert.True(Engine.RunUntil(() => dave.currentBehaviour.locationName == "kitchen", 2 * Second));
+		Assert.True(dave.moveToDestination);
+		Assert.True(Engine.RunUntil(() => dave.atDestination, 6 * Second));
+		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantKitchen) < 1f);
+	}
+
+	[Fact]
+	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractWithZipTiesInHand()
+	{
+		NPC dave = EnterResidence();
+		dave.hitboxList.First(h => h.dmgMultiplier > 1f).DealDamage(50f);
+		Assert.True(dave.knockedDown);
+		Player.inventory.AddItem(Player.zipTies);
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 1.5f), 180f);
+
+		ReInput.SetButton("Interact", true);
+		Assert.True(Engine.RunUntil(() => dave.isTiedUp, 3 * Second));
+		ReInput.SetButton("Interact", false);
+		Assert.InRange(dave.breakTiesTimer, 90f, 120f);
+		Engine.RunFrames(Second);
+		Assert.True(dave.isTiedUp);
+	}
+
+	[Fact]
+	public void APlayerKilledAloneOnAJobFallsAsARagdollThenPaysTheHospitalAndWakesInTheHideoutNextDay()
+	{
+		EnterResidence();
+		int money = (int)WM.sharedMoneySecured, day = WM.currentDay;
+		Player.RPC_DealDamage(40f);
+		Assert.Equal(40f, Player.damage);
+		Engine.RunFrames(Second);
+		Assert.False(Player.isDead);
+
+		Player.RPC_DealDamage(70f);
+		Engine.Frame();
+		Assert.True(Player.isDead);
+		Assert.NotNull(Object.FindObjectOfType<RagdollBody>());
+		Assert.False(Player.cameraObject.activeSelf);
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
+		Assert.Equal(money - WM.hospitalBill, (int)WM.sharedMoneySecured);
+		Assert.Equal(day + 1, WM.currentDay);
+
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && Player != null && Player.spawnedAndReady, 20 * Second));
+		Assert.False(Player.isDead);
+		Assert.Equal(money - 25, (int)WM.sharedMoneySecured);
+		Assert.Equal(day + 1, WM.currentDay);
 	}
 }
