@@ -248,6 +248,12 @@ public static partial class GameScenes
 		player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
 		player.chatMessageObj = Child("DeathFeedLine", player.mainCanvas.gameObject, false);
 		Add<TextMeshProUGUI>("Text", player.chatMessageObj);
+		player.groundSensor.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+		player.groundSensor.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
+		player.footstepManager = Add<FootstepManager>("Footsteps", root);
+		player.footstepManager.player = player;
+		player.footstepManager.groundTypes.Add(new GroundSoundType { groundTag = "Concrete", extraTag = "", normalSounds = ListOf(new AudioClip { name = "Step" }), runSounds = new List<AudioClip>(), jumpSounds = new List<AudioClip>(), landSounds = new List<AudioClip>() });
+		Blanked(player.footstepManager);
 		player.painGruntClips.Add(new AudioClip { name = "Pain grunt" });
 		player.cameraShake = Add<CameraShake>("CameraShake", player.cameraObject);
 		player.bloodSpawner = Add<SpawnBlood>("BloodSpawner", root);

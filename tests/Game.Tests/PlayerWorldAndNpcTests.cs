@@ -21,6 +21,12 @@ public class PlayerWorldAndNpcTests : GameTest
 		return Tenant;
 	}
 
+	static void EnterHideout()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+	}
+
 	/// <summary>The player steps to a place, facing the given heading (degrees around the vertical).</summary>
 	static void StandAt(Vector3 place, float heading)
 	{
@@ -118,5 +124,75 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.False(Player.isDead);
 		Assert.Equal(money - 25, (int)WM.sharedMoneySecured);
 		Assert.Equal(day + 1, WM.currentDay);
+	}
+
+	[Fact]
+	public void OnceTheQuotaIsFailedTheHideoutSnipersShootThePlayerInSight()
+	{
+		EnterHideout();
+		NPC_Sniper sniper = Object.FindObjectOfType<NPC_Sniper>();
+		Engine.RunFrames(8 * Second);
+		Assert.Equal(0f, Player.damage);
+
+		WM.QuotaFailed();
+		Assert.True(Engine.RunUntil(() => Player.isDead, 15 * Second));
+		Assert.Same(Player, sniper.nearestPlayer);
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
+		Assert.True(WM.victoryManager.isActive);
+	}
+
+	[Fact]
+	public void APlayerWhoStaysPastTheMapEdgeIsWarnedThenShotByTheBoundsSniper()
+	{
+		EnterResidence();
+		StandAt(GameScenes.MapEdge, 180f);
+		Assert.True(Player.showMapExitWarning);
+		Engine.RunFrames(2 * Second);
+		Assert.Equal("7s", Player.mapWarningTimerTxt.text);
+		Assert.True(Engine.RunUntil(() => Player.subtitles.subtitlesTxt.text == "map bounds warning", 2 * Second));
+
+		Assert.True(Engine.RunUntil(() => Player.isDead, 12 * Second));
+		Assert.True(Object.FindObjectOfType<BoundsSniper>().killedPlayer);
+	}
+
+	[Fact]
+	public void InteractOnALadderClimbsItWithMovementForwardOntoTheRoof()
+	{
+		EnterResidence();
+		StandAt(GameScenes.LadderFoot + new Vector3(0f, 0f, -1.5f), 0f);
+		ReInput.SetButton("Interact", true);
+		Engine.Frame();
+		ReInput.SetButton("Interact", false);
+		Assert.True(Player.isClimbing);
+
+		ReInput.SetAxis("Movement forward", 1f);
+		Engine.RunFrames(Second);
+		Assert.InRange(Player.transform.position.y, 1f, 3f);
+		Assert.True(Engine.RunUntil(() => !Player.isClimbing, 4 * Second));
+		ReInput.SetAxis("Movement forward", 0f);
+		Engine.RunFrames(Second);
+		Assert.True(Vector3.Distance(Player.transform.position, GameScenes.RoofTop) < 0.5f);
+	}
+
+	[Fact]
+	public void APlayerStandingStillBehindTheTenantIsSilentButPacingThereIsHeardAndCheckedOut()
+	{
+		NPC dave = EnterResidence();
+		StandAt(GameScenes.TenantHome + new Vector3(-2f, 0f, -3f), 0f);
+		Engine.RunFrames(2 * Second);
+		Assert.Equal(0f, Player.noiseRange);
+		Assert.Equal(0f, dave.currentAnger);
+
+		bool heard = false;
+		for (int i = 0; i < 10 && !heard; i++)
+		{
+			Input.SetAxis("Horizontal", i % 2 == 0 ? 1f : -1f);
+			heard = Engine.RunUntil(() => dave.checkOut, Second * 4 / 5);
+		}
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(heard);
+		Assert.True(dave.hearsPlayer);
+		Assert.True(Engine.RunUntil(() => Vector3.Angle(dave.transform.forward, Player.transform.position - dave.transform.position) < 30f, 2 * Second));
+		Assert.True(Engine.RunUntil(() => Player.messageTxt.text == "you were heard", Second));
 	}
 }
