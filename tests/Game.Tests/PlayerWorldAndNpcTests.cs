@@ -195,4 +195,37 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => Vector3.Angle(dave.transform.forward, Player.transform.position - dave.transform.position) < 30f, 2 * Second));
 		Assert.True(Engine.RunUntil(() => Player.messageTxt.text == "you were heard", Second));
 	}
+
+	[Fact]
+	public void InsideAResidenceTheHudShowsItsPanelWithTheTenantsAndSecurityAndHidesItOutside()
+	{
+		NPC dave = EnterResidence();
+		PosessionUI panel = Player.posessionUI;
+		Assert.Equal(GameScenes.ResidenceNumber + " - Dave's", panel.posessionNameTxt.text);
+		Assert.Same(dave, Assert.Single(panel.spawnedPersonInfos).assignedNPC);
+		Assert.Contains("normal", Assert.Single(panel.posessionHints).GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+		Engine.RunFrames(Second / 2);
+		Assert.Equal(1f, panel.mainInfoObj.alpha);
+
+		StandAt(new Vector3(40f, 0.1f, 40f), 0f);
+		Engine.RunFrames(Second / 2);
+		Assert.Null(Player.currentPosessionInfo);
+		Assert.Equal(0f, panel.mainInfoObj.alpha);
+		Assert.Equal("", Player.currentPosessionNumber);
+	}
+
+	[Fact]
+	public void TheHardPresetChosenInTheHideoutWidensTheTenantsSightAtTheLocation()
+	{
+		EnterHideout();
+		WM.difficultyManager.currentPreset = 2;
+		WM.RPC_TriggerLoad("Residence");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		NPC dave = Tenant;
+		Assert.Equal(2, WM.difficultyManager.currentPreset);
+
+		StandAt(GameScenes.TenantHome + new Vector3(6f, 0f, 1f), 270f);
+		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
+		Assert.InRange(dave.angleToPlayer, 75f, 85f);
+	}
 }
