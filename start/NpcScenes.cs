@@ -300,6 +300,8 @@ public static partial class GameScenes
 		standUp.groundSensor = Add<RaySensor>("GroundSensor", standUp.gameObject);
 		player.ressurectBody = standUp.GetComponent<NetworkObject>();
 
+		BuildPlayerDrone(player);
+
 		BoundsSniper sniper = Prefab<BoundsSniper>("BoundsSniper");
 		sniper.gameObject.AddComponent<NetworkObject>();
 		player.boundsSniper = Blanked(sniper).gameObject;
@@ -320,5 +322,42 @@ public static partial class GameScenes
 		sniper.impactObj.AddComponent<NetworkObject>();
 		Blanked(sniper);
 		sniper.sniperFlare.SetActive(false);
+	}
+
+	/// <summary>The drone in the player's hands (its item; using it raises the weapon's event that the scene wires to DroneManager.ActivateDrone) and the gamepad held while flying it.</summary>
+	static void BuildPlayerDrone(FPP_Player player)
+	{
+		Item item = ScriptableObject.CreateInstance<Item>();
+		item.itemName = "Drone";
+		item.isWeapon = true;
+		DroneController drone = Prefab<DroneController>("Drone");
+		drone.gameObject.AddComponent<NetworkObject>();
+		drone.gameObject.AddComponent<Rigidbody>();
+		drone.camTransform = Add<Camera>("DroneCamera", drone.gameObject).transform;
+		drone.sensor = Add<RaySensor>("SpotSensor", drone.camTransform.gameObject);
+		drone.sensor.Length = 30f;
+		drone.frontSensor = Add<RaySensor>("FrontSensor", drone.gameObject);
+		drone.backSensor = Add<RaySensor>("BackSensor", drone.gameObject);
+		drone.backSensor.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+		drone.interactSensor = Add<RaySensor>("InteractSensor", drone.camTransform.gameObject);
+		drone.scannerSensor = Add<RangeSensor>("ScannerSensor", drone.gameObject);
+		drone.noiseEffect = drone.camTransform.gameObject.AddComponent<CameraFilterPack_NewGlitch4>();
+		drone.glitchEffect = drone.camTransform.gameObject.AddComponent<CameraFilterPack_FX_Glitch1>();
+		drone.prompt = Blanked(Add<InteractPrompt>("Prompt", drone.gameObject));
+		drone.refreshControlsLayout = Add<RefreshLayoutUI>("Controls", drone.gameObject);
+		Blanked(drone);
+		drone.upgradesObject.AddComponent<RefreshLayoutUI>();
+		drone.upgradesObject.SetActive(false);
+		item.droneSpawnPrefab = drone.gameObject;
+
+		Weapon hands = Add<Weapon>("Drone", player.weaponManager.gameObject);
+		hands.assignedItem = item;
+		hands.oneClick = true;
+		hands.externalScriptAttack = true;
+		player.weaponManager.weapons.Add(hands);
+		Weapon gamepad = Add<Weapon>("Drone Gamepad", player.weaponManager.gameObject);
+		gamepad.canAttack = false;
+		player.weaponManager.weapons.Add(gamepad);
+		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = Add<RefreshLayoutUI>("ItemInfo", player.mainCanvas.gameObject);
 	}
 }
