@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 public static partial class GameScenes
 {
 	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Residence" };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark" };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -51,6 +52,7 @@ public static partial class GameScenes
 				case "Residence":
 					BuildResidence();
 					break;
+				case "Benchmark": BuildBenchmark(); break;
 			}
 		};
 	}

@@ -52,8 +52,10 @@ public static partial class GameScenes
 		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		Blanked(wm);
 		BuildHideoutSnipers(wm);
+		BuildHideoutScoreboard(wm);
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";
+		BuildHideoutItems();
 	}
 }
