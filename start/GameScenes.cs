@@ -6,8 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static partial class GameScenes
 {
-	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Residence" };
-	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark" };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark", "Residence" };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -49,10 +48,8 @@ public static partial class GameScenes
 				case "PlayerHideout":
 					BuildHideout();
 					break;
-				case "Residence":
-					BuildResidence();
-					break;
 				case "Benchmark": BuildBenchmark(); break;
+				case "Residence": BuildResidence(); break;
 			}
 		};
 	}

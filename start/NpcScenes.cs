@@ -238,24 +238,13 @@ public static partial class GameScenes
 		return police;
 	}
 
-	/// <summary>The player's parts for the world outside the hideout: the residence collider, the message box, the camera shake and blood of a hit,
-	/// the drone and gadget managers that a death closes, the ragdoll and death camera of a death, the revived body, the ladder footsteps and the map-bounds sniper.</summary>
+	/// <summary>The player's parts for the world outside the hideout: the residence collider and panel, the pain and blood of a hit,
+	/// the drone and thermal vision that a death closes, the ragdoll and death camera of a death, the revived body, the ladder footsteps and the map-bounds sniper.</summary>
 	static void BuildPlayerWorldParts(FPP_Player player)
 	{
 		GameObject root = player.gameObject;
 		root.AddComponent<PlayerPosessionCollider>().player = player;
-		player.messageAnimation = Add<Animation>("Message", player.mainCanvas.gameObject);
-		player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
-		player.chatMessageObj = Child("DeathFeedLine", player.mainCanvas.gameObject, false);
-		Add<TextMeshProUGUI>("Text", player.chatMessageObj);
-		player.groundSensor.transform.localPosition = new Vector3(0f, 0.5f, 0f);
-		player.groundSensor.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
-		player.footstepManager = Add<FootstepManager>("Footsteps", root);
-		player.footstepManager.player = player;
-		player.footstepManager.groundTypes.Add(new GroundSoundType { groundTag = "Concrete", extraTag = "", normalSounds = ListOf(new AudioClip { name = "Step" }), runSounds = new List<AudioClip>(), jumpSounds = new List<AudioClip>(), landSounds = new List<AudioClip>() });
-		Blanked(player.footstepManager);
 		player.painGruntClips.Add(new AudioClip { name = "Pain grunt" });
-		player.cameraShake = Add<CameraShake>("CameraShake", player.cameraObject);
 		player.bloodSpawner = Add<SpawnBlood>("BloodSpawner", root);
 		player.bloodSpawner.groundSensor = Add<RaySensor>("GroundSensor", player.bloodSpawner.gameObject);
 		player.bloodSpawner.groundSensor.transform.localRotation = Quaternion.Euler(90f, 0f, 0f);
@@ -264,12 +253,8 @@ public static partial class GameScenes
 		player.droneManager.player = player;
 		player.thermalVision = Blanked(Add<ThermalVision>("ThermalVision", player.cameraObject));
 		player.thermalVision.player = player;
-		player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
-		player.radialMenuManager.player = player;
 		player.climbLadderFootstep = Blanked(Add<PlaySound>("LadderFootsteps", root));
 		player.climbLadderFootstep.gameObject.SetActive(false);
-		player.zipTies = ScriptableObject.CreateInstance<Item>();
-		player.zipTies.itemName = "zip ties";
 
 		PosessionUI panel = Blanked(Add<PosessionUI>("ResidencePanel", player.mainCanvas.gameObject));
 		panel.player = player;
@@ -324,7 +309,7 @@ public static partial class GameScenes
 		sniper.sniperFlare.SetActive(false);
 	}
 
-	/// <summary>The drone in the player's hands (its item; using it raises the weapon's event that the scene wires to DroneManager.ActivateDrone) and the gamepad held while flying it.</summary>
+	/// <summary>The drone in the player's hands (its item, whose use launches the drone) and the gamepad held while flying it.</summary>
 	static void BuildPlayerDrone(FPP_Player player)
 	{
 		Item item = ScriptableObject.CreateInstance<Item>();
@@ -354,10 +339,10 @@ public static partial class GameScenes
 		hands.assignedItem = item;
 		hands.oneClick = true;
 		hands.externalScriptAttack = true;
+		hands.triggerEventOnUse.AddListener(player.droneManager.ActivateDrone);
 		player.weaponManager.weapons.Add(hands);
 		Weapon gamepad = Add<Weapon>("Drone Gamepad", player.weaponManager.gameObject);
 		gamepad.canAttack = false;
 		player.weaponManager.weapons.Add(gamepad);
-		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = Add<RefreshLayoutUI>("ItemInfo", player.mainCanvas.gameObject);
 	}
 }

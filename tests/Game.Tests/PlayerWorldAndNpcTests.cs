@@ -238,7 +238,9 @@ public class PlayerWorldAndNpcTests : GameTest
 		Player.inventory.ActivateCurrentSlot();
 		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
 
-		Player.droneManager.ActivateDrone();
+		ReInput.SetButton("Use", true);
+		Engine.Frame();
+		ReInput.SetButton("Use", false);
 		Engine.Frame();
 		DroneController drone = Object.FindObjectOfType<DroneController>();
 		Assert.True(Player.droneManager.droneActive);
