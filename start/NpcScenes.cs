@@ -16,6 +16,8 @@ public static partial class GameScenes
 {
 	/// <summary>The residence's number, its tenant's home spot (the tenant stands there facing away from the player's spawn), and the police cars' spawn.</summary>
 	public const string ResidenceNumber = "010";
+	/// <summary>The residence's grounds (its trigger volume), with the player's spawn inside.</summary>
+	public static readonly Vector3 ResidenceCenter = new Vector3(0f, 2f, 4f), ResidenceSize = new Vector3(24f, 6f, 24f);
 	public static readonly Vector3 TenantHome = new Vector3(0f, 0.1f, 8f);
 	public static readonly Vector3 TenantKitchen = new Vector3(6f, 0.1f, 8f);
 	public const int KitchenHour = 13;
@@ -84,13 +86,13 @@ public static partial class GameScenes
 		Blanked(home);
 		PosessionTrigger area = Add<PosessionTrigger>("ResidenceArea", home.gameObject);
 		area.possesion = home;
-		area.transform.position = new Vector3(0f, 2f, 6f);
-		Trigger(area.gameObject, new Vector3(30f, 6f, 30f));
+		area.transform.position = ResidenceCenter;
+		Trigger(area.gameObject, ResidenceSize);
 		PosessionTrigger info = Add<PosessionTrigger>("ResidenceInfo", home.gameObject);
 		info.possesion = home;
 		info.isInfo = true;
-		info.transform.position = area.transform.position;
-		Trigger(info.gameObject, new Vector3(30f, 6f, 30f));
+		info.transform.position = ResidenceCenter;
+		Trigger(info.gameObject, ResidenceSize);
 
 		NPC tenant = BuildNpc(Child("NPC Dave", null), "Dave");
 		tenant.transform.position = TenantHome;
@@ -139,7 +141,7 @@ public static partial class GameScenes
 	static List<DifficultyPreset> DifficultyPresets() => ListOf(
 		new DifficultyPreset { difName = "Casual", descriptions = new List<string>(), npcSightAngle = 60f, hearDistanceMultiplier = 0.75f, npcSpotMultiplier = 0.75f, npcHearMultiplier = 0.75f, minWantedLevel = 1, maxWantedLevel = 2 },
 		new DifficultyPreset { difName = "Normal", descriptions = new List<string>(), npcSightAngle = 75f, minWantedLevel = 1, maxWantedLevel = 3 },
-		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3, spawnPoliceDrones = true });
+		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3 });
 
 	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and the zip-tie collider.</summary>
 	static NPC BuildNpc(GameObject root, string firstName)

@@ -85,14 +85,20 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractWithZipTiesInHand()
+	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractOnlyWithZipTiesInHand()
 	{
 		NPC dave = EnterResidence();
 		dave.hitboxList.First(h => h.dmgMultiplier > 1f).DealDamage(50f);
 		Assert.True(dave.knockedDown);
-		Player.inventory.AddItem(Player.zipTies);
 		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 1.5f), 180f);
+		ReInput.SetButton("Interact", true);
+		Engine.RunFrames(2 * Second);
+		ReInput.SetButton("Interact", false);
+		Assert.False(dave.isTiedUp);
 
+		Player.inventory.AddItem(Player.zipTies);
+		Player.inventory.ActivateCurrentSlot();
+		Engine.Frame();
 		ReInput.SetButton("Interact", true);
 		Assert.True(Engine.RunUntil(() => dave.isTiedUp, 3 * Second));
 		ReInput.SetButton("Interact", false);
@@ -260,5 +266,34 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.False(Player.droneManager.droneActive);
 		Assert.True(drone == null);
 		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
+	}
+
+	[Fact]
+	public void TheTenantIgnoresAPlayerHeSeesInTheStreetButNotOnceThePlayerIsOnHisGrounds()
+	{
+		NPC dave = EnterResidence();
+		float edge = GameScenes.ResidenceCenter.z + GameScenes.ResidenceSize.z / 2f;
+		StandAt(new Vector3(0f, 0.1f, edge + 1f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
+		Engine.RunFrames(2 * Second);
+		Assert.True(dave.seesPlayer);
+		Assert.Equal(0f, dave.currentAnger);
+
+		StandAt(new Vector3(0f, 0.1f, edge - 1f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.currentAnger > 10f, 2 * Second));
+	}
+
+	[Fact]
+	public void AStepBackFromPastTheMapEdgeBeforeTheWarningRunsOutCallsOffTheSniper()
+	{
+		EnterResidence();
+		StandAt(GameScenes.MapEdge, 180f);
+		Assert.True(Player.showMapExitWarning);
+		Engine.RunFrames(3 * Second);
+		StandAt(Vector3.up * 0.1f, 0f);
+		Assert.False(Player.showMapExitWarning);
+		Engine.RunFrames(9 * Second);
+		Assert.False(Player.isDead);
+		Assert.Null(Object.FindObjectOfType<BoundsSniper>());
 	}
 }
