@@ -1,4 +1,5 @@
-// A heist location with a residence and its tenant, the police that a call brings, and what the player needs there (its residence collider).
+// A heist location with a residence and its tenant, a ladder, the map's edge and the police that a call brings; the hideout's snipers;
+// and the player's parts for the world: residence collider and panel, death and its camera, the drone.
 using System.Collections.Generic;
 using Enviro;
 using Fusion;
@@ -10,7 +11,6 @@ using TMPro;
 using RootMotion.FinalIK;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.UI;
 
 public static partial class GameScenes
 {
@@ -143,7 +143,7 @@ public static partial class GameScenes
 		new DifficultyPreset { difName = "Normal", descriptions = new List<string>(), npcSightAngle = 75f, minWantedLevel = 1, maxWantedLevel = 3 },
 		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3 });
 
-	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and the zip-tie collider.</summary>
+	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and its voices.</summary>
 	static NPC BuildNpc(GameObject root, string firstName)
 	{
 		root.tag = "NPC";
@@ -173,13 +173,6 @@ public static partial class GameScenes
 
 		Blanked(Add<NPC_Canvas>("Canvas", root));
 		Add<MinimapItem>("MinimapIcon", root).enabled = false;
-
-		TieUpCollider tie = Add<TieUpCollider>("TieUp", root);
-		tie.npc = npc;
-		tie.myCol = tie.gameObject.AddComponent<BoxCollider>();
-		tie.myCol.enabled = false;
-		tie.gameObject.AddComponent<AudioSource>();
-		Blanked(tie);
 
 		npc.voiceAsset = ScriptableObject.CreateInstance<NPC_Voices>();
 		foreach (List<AudioClip> voices in new[] { npc.voiceAsset.randomAmbientVoices, npc.voiceAsset.startledVoices, npc.voiceAsset.beginChaseVoices, npc.voiceAsset.checkOutRandomVoices, npc.voiceAsset.endChaseVoices, npc.voiceAsset.takeOutPlayerVoices, npc.voiceAsset.scaredVoices, npc.voiceAsset.hurtVoices, npc.voiceAsset.interrogationSuccessVoices, npc.voiceAsset.interrogationFailVoices })

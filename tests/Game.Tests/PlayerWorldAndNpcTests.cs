@@ -123,12 +123,14 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.NotNull(Object.FindObjectOfType<RagdollBody>());
 		Assert.False(Player.cameraObject.activeSelf);
 		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
-		Assert.Equal(money - WM.hospitalBill, (int)WM.sharedMoneySecured);
+		int bill = WM.hospitalBill;
+		Assert.True(bill > 0);
+		Assert.Equal(money - bill, (int)WM.sharedMoneySecured);
 		Assert.Equal(day + 1, WM.currentDay);
 
 		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && Player != null && Player.spawnedAndReady, 20 * Second));
 		Assert.False(Player.isDead);
-		Assert.Equal(money - 25, (int)WM.sharedMoneySecured);
+		Assert.Equal(money - bill, (int)WM.sharedMoneySecured);
 		Assert.Equal(day + 1, WM.currentDay);
 	}
 
