@@ -56,6 +56,7 @@ public static partial class GameScenes
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";
+		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
 	}
 }
