@@ -90,6 +90,7 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		BuildPlayerWorldParts(player);
 		BuildPlayerMinigames(player);
 		BuildPauseMenu(player);
 		BuildPlayerChat(player);

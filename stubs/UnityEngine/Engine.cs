@@ -85,6 +85,7 @@ namespace UnityEngine
 			while (Time.StepFixed())
 			{
 				Call(Msg.FixedUpdate);
+				Triggers.Step();
 			}
 			Time.EndFixed();
 			Call(Msg.Update);
