@@ -10,16 +10,20 @@ namespace UnityEngine
 
 		internal static void Step()
 		{
-			Collider[] all = Object.FindObjectsOfType<Collider>();
-			var now = new HashSet<(Collider, Collider)>();
-			for (int i = 0; i < all.Length; i++)
+			var all = new List<(Collider collider, Rigidbody body, Bounds bounds)>();
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				for (int j = i + 1; j < all.Length; j++)
+				if (c.enabled) all.Add((c, c.attachedRigidbody, c.bounds));
+			}
+			var now = new HashSet<(Collider, Collider)>();
+			for (int i = 0; i < all.Count; i++)
+			{
+				for (int j = i + 1; j < all.Count; j++)
 				{
-					Collider a = all[i], b = all[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (!a.enabled || !b.enabled || !(a.isTrigger || b.isTrigger) || (ra == null && rb == null) || ra == rb) continue;
-					if (a.bounds.Intersects(b.bounds)) now.Add((a, b));
+					var (a, ra, ba) = all[i];
+					var (b, rb, bb) = all[j];
+					if (!(a.isTrigger || b.isTrigger) || (ra == null && rb == null) || ra == rb) continue;
+					if (ba.Intersects(bb)) now.Add((a, b));
 				}
 			}
 			foreach ((Collider a, Collider b) in now)
