@@ -186,9 +186,7 @@ public static partial class GameScenes
 			LuckySpinWinTrigger field = Add<LuckySpinWinTrigger>("Field" + i, machine.spinWheel.gameObject);
 			float angle = i * Mathf.PI / 4f;
 			field.transform.localPosition = new Vector3(Mathf.Sin(angle), Mathf.Cos(angle), 0f) * 0.5f;
-			BoxCollider box = field.gameObject.AddComponent<BoxCollider>();
-			box.size = new Vector3(0.3f, 0.3f, 0.1f);
-			box.isTrigger = true;
+			field.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
 			field.creditReward = i % 2 == 0;
 			field.xpReward = !field.creditReward;
 			field.reward = field.creditReward ? 50 + i * 25 : 5 + i * 2;

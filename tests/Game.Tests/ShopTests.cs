@@ -90,14 +90,10 @@ public class ShopTests : GameTest
 	}
 
 	/// <summary>A short press on furniture uses it (a long one would carry it).</summary>
-	static void Use(FPP_Player player, Component furniture, int seed = 0)
+	static void Use(FPP_Player player, Component furniture)
 	{
 		Face(player, furniture);
-		ReInput.SetButton("Interact", true);
-		Engine.Frame();
-		UnityEngine.Random.InitState(seed);
-		ReInput.SetButton("Interact", false);
-		Engine.Frame();
+		Press("Interact");
 	}
 
 	/// <summary>Picks up the named thing lying in the hideout; it comes into the hand.</summary>
@@ -361,7 +357,7 @@ public class ShopTests : GameTest
 		WorldManager wm = WorldManager.Instance;
 		LuckySpinMachine wheel = Object.FindObjectOfType<LuckySpinMachine>();
 		int before = wm.sharedMoney;
-		Use(player, wheel, seed: 2);
+		Use(player, wheel);
 		Assert.True(wheel.spinning);
 		Assert.Equal(0, ES3.Load("SpinMachineUses", 1, new ES3Settings(ES3.Location.Cache)));
 		Assert.True(Engine.RunUntil(() => !wheel.spinning, 1200));
