@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static partial class GameScenes
 {
-	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout" };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", Location };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -48,6 +48,7 @@ public static partial class GameScenes
 				case "PlayerHideout":
 					BuildHideout();
 					break;
+				case Location: BuildResidence(); break;
 			}
 		};
 	}

@@ -90,6 +90,7 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		BuildRunPlayer(player);
 		Blanked(weapons);
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();

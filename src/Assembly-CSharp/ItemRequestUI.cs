@@ -7,6 +7,8 @@ public class ItemRequestUI : MonoBehaviour
     public List<ItemRequest> requests;
     public bool rewardIsMoneyAndXP;
     public int quotaCashReward;
+    public int xpReward;
+    public Item rewardItem;
     [HideInInspector]
     public bool isCompleted;
 
@@ -52,5 +54,54 @@ public class ItemRequestUI : MonoBehaviour
 
             row.Refresh();
         }
+    }
+
+    // The list's deliver button: once every requested item is here, they are handed over for the reward.
+    public void CompleteRequest()
+    {
+        Refresh();
+        RequestedItemUI[] rows = GetComponentsInChildren<RequestedItemUI>(true);
+        if (isCompleted) return;
+        foreach (RequestedItemUI row in rows)
+        {
+            if (!row.hasItem) return;
+        }
+
+        WorldManager WM = WorldManager.Instance;
+        RequestPage page = GetComponentInParent<RequestPage>();
+        int penalty = 0;
+        foreach (RequestedItemUI row in rows)
+        {
+            penalty += row.GetFakePenalty();
+            row.DestroyItem();
+        }
+        if (penalty > 0) WM.RPC_FakeJewelryPenalty(penalty);
+
+        if (rewardIsMoneyAndXP)
+        {
+            int amount = Mathf.RoundToInt(quotaCashReward * WM.requestsValueMultiSecured);
+            float creditMulti = 0;
+            foreach (BonusPenalty bonus in WM.bonusManager.allBonuses)
+            {
+                if (bonus.isActive) creditMulti += bonus.creditGainForJobsAndItemRequests;
+            }
+            WM.quotaManager.RPC_AddValue(amount);
+            if (creditMulti > 0) WM.RPC_AddMoney(Mathf.RoundToInt(amount * creditMulti));
+            WM.RPC_AddXP(xpReward);
+            WM.localPlayer.sfxSource.PlayOneShot(page.cashClip, 0.5f);
+        }
+        else
+        {
+            WM.Runner.Spawn(rewardItem.itemDropPrefab, page.itemSpawnPos.position, page.itemSpawnPos.rotation);
+        }
+
+        isCompleted = true;
+        ES3Settings settings = new ES3Settings(ES3.Location.Cache);
+        ES3.Save(pref, 1, settings);
+        ES3.Save("CanResetRequests", true, settings);
+        WM.itemListsCompleted++;
+        WM.CheckAchievements();
+        page.RefreshCategoryButtons();
+        page.RefreshBalance();
     }
 }

@@ -1,0 +1,533 @@
+// The run loop's content: the hideout's pinboard, delivery box, computer requests and challenges, and the heist location "Residence"
+// (a house with its doors, alarms, car and loot), which the pinboard loads and whose summary sends the players home.
+using System.Collections.Generic;
+using Enviro;
+using Fusion;
+using Micosmo.SensorToolkit;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static partial class GameScenes
+{
+	public const string Location = "Residence";
+	static readonly Dictionary<string, Item> s_Items = new Dictionary<string, Item>();
+
+	/// <summary>An item of the game (one asset for every scene) and its world prefab, found by name.</summary>
+	public static Item RunItem(string name)
+	{
+		if (s_Items.TryGetValue(name, out Item item) && item.itemDropPrefab != null) return item;
+		item = ScriptableObject.CreateInstance<Item>();
+		item.name = item.itemName = name;
+		switch (name)
+		{
+			case "Golden statue": item.value = 800; item.isLoot = true; break;
+			case "Vase": item.value = 400; item.isLoot = true; break;
+			case "Ring": case "Necklace": item.value = 150; item.isLoot = true; item.isJewelry = true; break;
+			case "Golden card": item.isGoldenCard = true; break;
+			case "Fuel can": item.isCarFuel = true; break;
+		}
+		Pickupable pick = Prefab<NetworkObject>(name).gameObject.AddComponent<Pickupable>();
+		pick.assignedItem = item;
+		pick.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		pick.gameObject.AddComponent<Rigidbody>();
+		item.itemDropPrefab = pick.gameObject;
+		return s_Items[name] = item;
+	}
+
+	/// <summary>A piece of loot lying in the scene.</summary>
+	static Pickupable Loot(string name, Vector3 at, string savePref = "")
+	{
+		GameObject go = Object.Instantiate(RunItem(name).itemDropPrefab, at, Quaternion.identity);
+		go.name = name;
+		Pickupable pick = go.GetComponent<Pickupable>();
+		pick.pickupSavePref = savePref;
+		return pick;
+	}
+
+	/// <summary>What the player prefab holds for a run: the clock on the HUD (it blinks near dawn), the interaction prompt, the drone's and the radial menus' managers.</summary>
+	static void BuildRunPlayer(FPP_Player player)
+	{
+		player.timeTxt = Add<TextMeshProUGUI>("Time", player.mainCanvas.gameObject);
+		player.timeTxt.gameObject.AddComponent<Animation>();
+		if (player.droneManager == null)
+		{
+			player.droneManager = Add<DroneManager>("DroneManager", player.gameObject);
+			player.droneManager.player = player;
+		}
+		if (player.interactUI.prompt == null)
+		{
+			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", player.interactUI.gameObject));
+			player.interactUI.prompt.player = player;
+			player.interactUI.prompt.gameObject.SetActive(false);
+		}
+		if (player.radialMenuManager == null)
+		{
+			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
+			player.radialMenuManager.player = player;
+		}
+	}
+
+	static void RunCursor()
+	{
+		if (Object.FindObjectOfType<UICursorManager>() != null) return;
+		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+	}
+
+	static void BuildRunHideout(WorldManager wm)
+	{
+		RunCursor();
+		wm.loadManager.cam.tag = "MainCamera";
+		wm.locations.Add(RunLocation(Location, "residence"));
+		wm.locations.Add(RunLocation("Mansion", "mansion"));
+		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
+		RunChallenges(wm.challengesManager);
+		BuildRunComputer();
+
+		BuildDeliveryBox(wm);
+		Pinboard pinboard = Add<Pinboard>("Pinboard");
+		pinboard.gameObject.tag = "Pinboard";
+		pinboard.gameObject.AddComponent<NetworkObject>();
+		pinboard.transform.position = HideoutSpot(0);
+		foreach (string page in new[] { "Main Page", "Summary", "Location Info And Confirm", "Last Day", "Run Info" }) pinboard.allPages.Add(Child(page, pinboard.gameObject, page == "Main Page"));
+		pinboard.locationCategoryPages.Add(Child("Houses", pinboard.gameObject));
+		pinboard.locationCategoryBGs.Add(Add<Image>("HousesBG", pinboard.gameObject));
+		foreach (List<Image> images in new[] { pinboard.locationImages, pinboard.summaryImages, pinboard.runInfoImages }) images.Add(Add<Image>("Image", pinboard.gameObject));
+		pinboard.screenMoveTo.Add(Child("ChallengesView", pinboard.gameObject).transform);
+		pinboard.screenMoveTo.Add(Child("PinboardView", pinboard.gameObject).transform);
+		pinboard.fadeDifficultyGroup = Add<CanvasGroup>("Difficulty", pinboard.gameObject).gameObject.AddComponent<FadeCanvasGroup>();
+		pinboard.refreshLayoutDif = pinboard.fadeDifficultyGroup.gameObject.AddComponent<RefreshLayoutUI>();
+		Blanked(pinboard);
+		pinboard.cameraObj.tag = "MainCamera";
+		pinboard.cameraObj.gameObject.SetActive(false);
+		pinboard.controlsCanvas.SetActive(false);
+
+		PinboardActivator activator = Add<PinboardActivator>("PinboardActivator", pinboard.gameObject);
+		activator.pinboard = pinboard;
+		activator.screenToActivate = 1;
+		activator.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 0.1f);
+
+		foreach (Location location in wm.locations)
+		{
+			LocationButton button = Add<LocationButton>(location.locationName, pinboard.locationCategoryPages[0]);
+			button.locationName = location.locationName;
+			button.pinboard = pinboard;
+			button.isLocked = location.locationName != Location;
+			button.unlockID = location.locationName + "_unlocked";
+			Blanked(button);
+		}
+	}
+
+	/// <summary>Where the run's things stand in the hideout: in a row along x, at eye height.</summary>
+	public static Vector3 HideoutSpot(int i) => new Vector3(-12f + i * 3f, 1.6f, -12f);
+
+	/// <summary>The quota delivery box with its lever and the host's finalize button.</summary>
+	static void BuildDeliveryBox(WorldManager wm)
+	{
+		DeliveryBox box = Add<DeliveryBox>("Delivery box");
+		box.gameObject.AddComponent<NetworkObject>();
+		box.transform.position = HideoutSpot(1) + new Vector3(0f, -1f, 2f);
+		box.quotaManager = wm.quotaManager;
+		box.itemsSensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Blanked(box);
+		LootLever lever = Add<LootLever>("Loot lever");
+		lever.gameObject.AddComponent<NetworkObject>();
+		lever.transform.position = HideoutSpot(1);
+		lever.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.5f, 0.2f);
+		lever.box = box;
+		Blanked(lever);
+		FinalizeButton finalize = Add<FinalizeButton>("Finalize button");
+		finalize.gameObject.AddComponent<NetworkObject>();
+		finalize.transform.position = HideoutSpot(2);
+		finalize.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
+		finalize.deliveryBox = box;
+		Blanked(finalize);
+	}
+
+	/// <summary>The collector's request lists on the hideout's computer (a computer with its shop closed if the hideout has none yet).</summary>
+	static void BuildRunComputer()
+	{
+		Computer computer = Object.FindObjectOfType<Computer>();
+		if (computer == null)
+		{
+			computer = Add<Computer>("Computer");
+			computer.gameObject.AddComponent<NetworkObject>();
+			for (int i = 0; i < 3; i++) computer.screenMoveTo.Add(Child("Screen" + i, computer.gameObject).transform);
+			computer.pages.Add(Child("Home", computer.gameObject));
+			Add<ComputerStore>("Shop", Child("ShopPage", computer.gameObject, false));
+			computer.requests = Add<RequestPage>("Requests", computer.gameObject);
+			Blanked(computer);
+			computer.cameraObj.gameObject.SetActive(false);
+			computer.controlsCanvas.SetActive(false);
+		}
+		computer.gameObject.tag = "Computer";
+		RequestPage page = computer.requests;
+		page.computer = computer;
+		GameObject category = Child("Collector", page.gameObject);
+		page.allCategories.Add(category);
+		ItemRequestUI list = Add<ItemRequestUI>("Jewellery", category);
+		list.pref = "request_jewellery";
+		list.rewardIsMoneyAndXP = true;
+		list.quotaCashReward = 600;
+		list.xpReward = 20;
+		MenuButton("Deliver", list.gameObject, list.CompleteRequest);
+		foreach (string name in new[] { "Ring", "Necklace" })
+		{
+			list.requests.Add(new ItemRequest { requestedItem = RunItem(name) });
+			computer.itemScripts.Add(RunItem(name));
+			Blanked(Add<RequestedItemUI>(name, list.gameObject));
+		}
+		page.allRequests.Add(list);
+		RequestCategoryButton button = Add<RequestCategoryButton>("CollectorButton", page.gameObject);
+		button.mainScript = page;
+		button.categoryObj = category;
+		button.requests.Add(list);
+		page.categoryButtons.Add(Blanked(button));
+		if (page.refreshLayout == null) page.refreshLayout = page.gameObject.AddComponent<RefreshLayoutUI>();
+		Blanked(page);
+	}
+
+	static Location RunLocation(string name, string pref) => new Location
+	{
+		locationName = name,
+		locationDesc = name + " desc",
+		securityPref = pref + "_security",
+		sceneLoad = Location,
+		locationImages = ListOf(new Sprite { name = name }),
+		spawnPointImages = new List<Sprite>(),
+		spawnPointNames = new List<string>(),
+		requiredItems = new List<Item>(),
+	};
+
+	/// <summary>The challenges of a game world (the same set in every scene, known by their names).</summary>
+	static void RunChallenges(ChallengesManager manager)
+	{
+		foreach (string id in new[] { "lock_unlocked", "timed_job_completed", "job_completed" })
+		{
+			Challenge challenge = Add<Challenge>("Challenge " + id, manager.gameObject);
+			challenge.challengeAdvanceID = id;
+			challenge.challengeDesc = id;
+			manager.challenges.Add(challenge);
+		}
+		ChallengeBoard board = manager.challengesBoard;
+		board.challengeUI = Add<ChallengeUI>("ChallengeUI", Child("List", board.gameObject));
+		board.challengeUI.mainScript = board;
+		Blanked(board.challengeUI).gameObject.SetActive(false);
+	}
+
+	/// <summary>The heist location: a world manager like the hideout's with the run's managers, the truck, and a residence.</summary>
+	static void BuildResidence()
+	{
+		GameSettings settings = BuildSettings();
+		Add<CursorLockManager>("CursorLockManager");
+		Add<EventSystem>("EventSystem");
+		RunCursor();
+		Add<BoxCollider>("Ground").size = new Vector3(200f, 0.2f, 200f);
+
+		WorldManager wm = Add<WorldManager>("WorldManager");
+		GameObject world = wm.gameObject;
+		world.tag = "WorldManager";
+		world.AddComponent<NetworkObject>();
+		wm.gameSettings = settings;
+		wm.saveOnQuit = true;
+		wm.networkPrefab = NetworkManagerPrefab();
+		wm.loadManager = LoadManagerPrefab();
+		wm.loadManager.cam.tag = "MainCamera";
+		wm.PlayerPrefab = PlayerPrefab();
+		wm.enviro = Add<EnviroManager>("Enviro");
+		wm.enviro.Time.SetTimeOfDay(22f);
+		wm.setLocationSecurityPref = "residence_security";
+		wm.locations.Add(RunLocation(Location, "residence"));
+		wm.lobbyCamera = Child("LobbyCamera", world);
+		wm.lobbyCamera.tag = "MainCamera";
+		wm.lobbyCamera.AddComponent<Camera>();
+		wm.lobbyCamera.AddComponent<AudioListener>();
+
+		var spawn = new LocationSpawnPoint { truckSpawnPoint = Child("TruckSpawn", world).transform, playerSpawns = new List<Transform>(), lobbyCamPosOnLeave = Child("LeaveCamera", world).transform };
+		for (int i = 0; i < 4; i++)
+		{
+			Transform place = Child("PlayerSpawn" + i, world).transform;
+			place.position = new Vector3(i * 1.5f, 1f, -10f);
+			spawn.playerSpawns.Add(place);
+		}
+		wm.spawnPoints.Add(spawn);
+
+		wm.gameModes = Add<GameModes>("GameModes", world);
+		wm.gameModes.gameModes.Add(StandardMode());
+		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
+		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
+		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
+		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });
+		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
+		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
+		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
+		wm.victoryManager.canvasObject.SetActive(false);
+		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
+		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
+		RunChallenges(wm.challengesManager);
+		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
+		Blanked(wm);
+
+		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
+		delivery.gameObject.tag = "DroneDelivery";
+
+		SaveTruckItems truck = Add<SaveTruckItems>("Truck");
+		truck.gameObject.AddComponent<NetworkObject>();
+		truck.sensor = Add<TriggerSensor>("TruckSensor", truck.gameObject);
+		wm.truckObj = truck.transform;
+		wm.truckItemsSaver = truck;
+		Child("LootSpawn", truck.gameObject).tag = "SpawnLootTruck";
+
+		SummaryManager summary = Add<SummaryManager>("SummaryManager");
+		summary.gameObject.AddComponent<NetworkObject>();
+		summary.truckItems = truck;
+		summary.stars.Add(Add<Image>("Star", summary.gameObject));
+		Blanked(summary);
+		summary.canvasObj.SetActive(false);
+
+		wm.musicManager = Add<MusicManager>("MusicManager");
+		wm.musicManager.suspenseMusic.Add(new AudioClip { name = "Suspense" });
+		wm.musicManager.volumesPerMusic.Add(0.2f);
+		Blanked(wm.musicManager);
+		wm.carManager = Add<CarManager>("CarManager", world);
+		wm.carManager.carCamera = Add<SCC_Camera>("CarCamera", wm.carManager.gameObject);
+		wm.carManager.carCamera.gameObject.SetActive(false);
+		VictoryReward reward = Add<VictoryReward>("DropOffBoxReward", wm.victoryManager.gameObject);
+		reward.rewardPref = "dropOffBoxReward";
+		wm.victoryManager.rewards.Add(reward);
+		Engine.Resources["Alert NPC Local"] = Engine.CreatePrefab("Alert NPC Local").AddComponent<RangeSensor>().gameObject;
+
+		StreetLamp lamp = Blanked(Add<StreetLamp>("StreetLamp"));
+		BuildResidenceHouse();
+		BuildResidenceSecurity();
+		BuildResidenceStreet(wm);
+	}
+
+	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>
+	public static Vector3 RunSpot(int i) => new Vector3(-30f + i * 4f, 1.6f, 10f);
+
+	/// <summary>A solid thing of the residence at its spot, networked when the game needs it to be.</summary>
+	static T Station<T>(string name, int spot, Vector3 size) where T : Component
+	{
+		T c = Add<T>(name);
+		c.transform.position = RunSpot(spot);
+		c.gameObject.AddComponent<BoxCollider>().size = size;
+		if (c is NetworkBehaviour && c.GetComponent<NetworkObject>() == null) c.gameObject.AddComponent<NetworkObject>();
+		return c;
+	}
+
+	static GameObject NetworkPrefab(string name) => Prefab<NetworkObject>(name).gameObject;
+
+	/// <summary>The house "010": its residence with a job, its trigger, doors, a window, a light switch, a garage, the loot and its spawners.</summary>
+	static void BuildResidenceHouse()
+	{
+		Posession house = Add<Posession>("Posession 010");
+		house.gameObject.tag = "PosessionScript";
+		house.gameObject.AddComponent<NetworkObject>();
+		house.lootPrefs.Add("010_loot_vase");
+		house.carPrefs.Add("010_car");
+		JobInstance job = Add<JobInstance>("Job: plant the package", house.gameObject);
+		job.jobDesc = "plant the package";
+		job.rewardIsMoney = true;
+		job.moneyReward = 300;
+		job.failOnMessage.Add("owner saw player");
+		house.jobs.Add(job);
+		PlantPackageTrigger plant = Add<PlantPackageTrigger>("Package spot");
+		plant.gameObject.AddComponent<NetworkObject>();
+		plant.gameObject.AddComponent<TriggerSensor>();
+		plant.transform.position = new Vector3(0f, 0.5f, 25f);
+		plant.requiredItem = RunItem("Package");
+		plant.job = job;
+		plant.marker = Child("Package marker", plant.gameObject);
+		JobObject jobObjects = Add<JobObject>("Package job objects", house.gameObject);
+		jobObjects.jobToActivate = job;
+		jobObjects.objectsToActivate.Add(plant.marker);
+		JobInstance breakJob = Add<JobInstance>("Job: break the window", house.gameObject);
+		breakJob.jobDesc = "break the window";
+		breakJob.rewardIsMoney = true;
+		breakJob.moneyReward = 150;
+		house.jobs.Add(breakJob);
+
+		PosessionTrigger area = Add<PosessionTrigger>("Posession area 010");
+		area.possesion = house;
+		BoxCollider areaBox = area.gameObject.AddComponent<BoxCollider>();
+		areaBox.isTrigger = true;
+		areaBox.enabled = false;
+
+		Openable front = Station<Openable>("Front door", 0, new Vector3(1f, 2f, 0.1f));
+		front.openByRotation = true;
+		front.openedEulerAngles = new Vector3(0f, 90f, 0f);
+		front.hangingBell = Add<HangingBell>("Bell", front.gameObject);
+		front.hangingBell.quietAlertSensor = NetworkPrefab("Quiet bell alert");
+		front.hangingBell.loudAlertSensor = NetworkPrefab("Loud bell alert");
+		Blanked(front.hangingBell);
+		Blanked(front);
+
+		Openable back = Station<Openable>("Back door", 1, new Vector3(1f, 2f, 0.1f));
+		back.openByRotation = true;
+		back.openedEulerAngles = new Vector3(0f, -90f, 0f);
+		back.isLocked = true;
+		back.requiredLockpickItem = RunItem("Lockpick");
+		IncreaseLockSecurity security = back.gameObject.AddComponent<IncreaseLockSecurity>();
+		security.normalSecurityIsLocked = true;
+		security.normalSecurityItem = back.requiredLockpickItem;
+		security.increasedSecurityIsLocked = true;
+		security.increasedSecurityItem = RunItem("Advanced lockpick");
+		Blanked(back);
+
+		Destroyable window = Station<Destroyable>("Window", 2, new Vector3(1f, 1f, 0.1f));
+		window.health = 50f;
+		window.deactivate = Child("Glass", window.gameObject);
+		window.spawnOnDestroy = NetworkPrefab("Glass shards");
+		window.advanceJobOnDestroy = true;
+		window.challengeMessagesOnDestroyed.Add("window_broken");
+		window.gameObject.AddComponent<JobAdvance>().job = breakJob;
+		Blanked(window);
+
+		LightSwitch lightSwitch = Station<LightSwitch>("Light switch", 3, new Vector3(0.2f, 0.2f, 0.05f));
+		lightSwitch.gameObject.AddComponent<AudioSource>();
+		Lamp lamp = Add<Lamp>("Ceiling lamp", lightSwitch.gameObject);
+		lamp.renderers.Add(lamp.gameObject.AddComponent<MeshRenderer>());
+		lightSwitch.assignedLamps.Add(Blanked(lamp));
+
+		GarageDoor garage = Add<GarageDoor>("Garage door");
+		garage.gameObject.AddComponent<NetworkObject>();
+		garage.transform.position = RunSpot(4) + new Vector3(0f, 0f, 4f);
+		garage.alertNPCSound = Prefab<NetworkObject>("Garage noise");
+		Blanked(garage);
+		GarageSwitch garageSwitch = Station<GarageSwitch>("Garage switch", 4, new Vector3(0.2f, 0.2f, 0.05f));
+		garageSwitch.garageDoor = garage;
+		Blanked(garageSwitch);
+
+		SecurityObject extraLock = Add<SecurityObject>("Extra locks 010");
+		extraLock.posessionNr = "010";
+		extraLock.objectsToActivateOnIncreased.Add(Child("Padlock", extraLock.gameObject, false));
+
+		Loot("Vase", RunSpot(5), "010_loot_vase");
+		RandomItemReward crate = Station<RandomItemReward>("Reward crate", 6, new Vector3(0.5f, 0.5f, 0.5f));
+		crate.gameObject.AddComponent<Pickupable>().assignedItem = RunItem("Reward crate");
+		crate.randomItemsInside.Add(RunItem("Skill magazine"));
+		crate.dustSpawn = Prefab<NetworkObject>("Dust");
+
+		ExtraItemSpawner spawner = Add<ExtraItemSpawner>("Golden card spawner");
+		spawner.gameObject.AddComponent<NetworkObject>();
+		spawner.isGoldenCard = true;
+		spawner.randomItems.Add(RunItem("Golden card").itemDropPrefab.GetComponent<NetworkObject>());
+		for (int i = 0; i < 2; i++)
+		{
+			Transform place = Child("Card place " + i, spawner.gameObject).transform;
+			place.position = new Vector3(i, 0.9f, 30f);
+			spawner.randomSpawns.Add(place);
+		}
+	}
+
+	/// <summary>The house's alarm: a keypad that a camera, a motion sensor, a laser beam, a smoke detector and the back door's alarm report to.</summary>
+	static void BuildResidenceSecurity()
+	{
+		Keypad keypad = Station<Keypad>("Keypad", 7, new Vector3(0.2f, 0.3f, 0.05f));
+		keypad.posessionNr = "010";
+		Blanked(keypad);
+		keypad.assignedDoorAlarms.Add(GameObject.Find("Back door").GetComponent<Openable>());
+		keypad.assignedDoorAlarms[0].alarmActive = true;
+
+		SecurityCamera camera = Station<SecurityCamera>("Security camera", 8, new Vector3(0.3f, 0.3f, 0.5f));
+		camera.posessionNumber = "010";
+		camera.cameraID = "010_camera";
+		camera.highlight = camera.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
+		camera.cameraLight = Add<Light>("Spot", camera.gameObject);
+		camera.cameraLight.type = LightType.Spot;
+		camera.cameraLight.spotAngle = 60f;
+		camera.cameraLight.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+		SpotlightAngle angle = camera.cameraLight.gameObject.AddComponent<SpotlightAngle>();
+		CameraTrigger view = camera.gameObject.AddComponent<CameraTrigger>();
+		view.camera = camera;
+		view.angle = angle;
+		camera.ray = Add<RaySensor>("Ray", camera.gameObject);
+		camera.ray.IgnoreList.Add(camera.gameObject);
+		Add<VolumetricLights.VolumetricLight>("Beam", camera.cameraLight.gameObject);
+		Blanked(camera);
+		keypad.assignedCameras.Add(camera);
+
+		MotionSensor motion = Station<MotionSensor>("Motion sensor", 9, new Vector3(0.2f, 0.2f, 0.2f));
+		motion.sensorID = "010_motion";
+		motion.posessionNumber = "010";
+		motion.highlight = motion.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
+		motion.sensor = Add<TriggerSensor>("Range", motion.gameObject);
+		motion.sensor.OnDetected.AddListener(g => motion.DetectedPlayer(true));
+		Add<VolumetricLights.VolumetricLight>("Beam", motion.gameObject);
+		Blanked(motion);
+		keypad.assignedMotionSensors.Add(motion);
+
+		LaserAlarm laser = Add<LaserAlarm>("Laser alarm");
+		laser.gameObject.AddComponent<NetworkObject>();
+		laser.transform.position = RunSpot(10);
+		laser.sensor = Add<TriggerSensor>("Beam sensor", laser.gameObject);
+		laser.sensor.OnDetected.AddListener(g => laser.Detected());
+		Blanked(laser);
+		keypad.assignedLaserAlarms.Add(laser);
+
+		SmokeDetector smoke = Station<SmokeDetector>("Smoke detector", 11, new Vector3(0.2f, 0.1f, 0.2f));
+		Blanked(smoke);
+		keypad.assignedSmokeDetector = smoke;
+	}
+
+	/// <summary>The street: the residence's car, the buyer's sell point, the drop-off box, the beeper for timed jobs and the run's pinboard.</summary>
+	static void BuildResidenceStreet(WorldManager wm)
+	{
+		CarController car = Add<CarController>("Car");
+		car.gameObject.AddComponent<NetworkObject>();
+		car.gameObject.AddComponent<Rigidbody>();
+		car.transform.position = RunSpot(12) + new Vector3(0f, -1f, 3f);
+		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
+		car.carValue = 2000;
+		car.carSavePref = "010_car";
+		car.carToolbox = RunItem("Car toolbox");
+		car.exitPositions.Add(Add<RangeSensor>("Exit", car.gameObject));
+		car.exitPositions[0].transform.localPosition = new Vector3(-2f, 1f, 0f);
+		car.exitPositions[0].Sphere.Radius = 0.5f;
+		car.roofSensor = Add<RaySensor>("Roof", car.gameObject);
+		car.alarmAlertNPCs = NetworkPrefab("Car alarm noise");
+		car.carTrunk = Add<CarTrunk>("Trunk", car.gameObject);
+		car.carTrunk.carScript = car;
+		car.carTrunk.sensor = Add<TriggerSensor>("Trunk space", car.carTrunk.gameObject);
+		car.carTrunk.sensor.OnDetected.AddListener(g => car.carTrunk.DetectedNewLoot());
+		Blanked(car);
+		CarTrigger door = Add<CarTrigger>("Driver door", car.gameObject);
+		door.carScript = car;
+		door.transform.localPosition = new Vector3(0f, 1f, -1f);
+		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.8f, 1.2f, 0.1f);
+		door.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+
+		CarSellTrigger buyer = Add<CarSellTrigger>("Car buyer");
+		buyer.gameObject.AddComponent<NetworkObject>();
+		buyer.transform.position = RunSpot(13) + new Vector3(0f, -1f, 3f);
+		buyer.sensor = Add<TriggerSensor>("Sell zone", buyer.gameObject);
+		Blanked(buyer);
+		Station<CarSellPoint>("Car sell point", 13, new Vector3(0.5f, 0.5f, 0.5f)).carSellTrigger = buyer;
+
+		DropOffBox box = Station<DropOffBox>("Drop-off box", 14, new Vector3(0.8f, 0.8f, 0.8f));
+		box.sensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Blanked(box);
+
+		TimedJobsManager timedJobs = Add<TimedJobsManager>("TimedJobsManager");
+		timedJobs.gameObject.AddComponent<NetworkObject>();
+		timedJobs.jobMarkerPrefab = Blanked(Engine.CreatePrefab("Job marker").AddComponent<ExclamationMarker>()).gameObject;
+		TimedJobsActivator beeper = Station<TimedJobsActivator>("Beeper", 15, new Vector3(0.3f, 0.3f, 0.3f));
+		beeper.voices.Add(new AudioClip { name = "Boss" });
+		Blanked(beeper);
+
+		Pinboard pinboard = Station<Pinboard>("Run pinboard", 16, new Vector3(2f, 1.2f, 0.1f));
+		pinboard.displayOnlyRunInfo = true;
+		foreach (string page in new[] { "Main Page", "Run Info" }) pinboard.allPages.Add(Child(page, pinboard.gameObject));
+		pinboard.locationCategoryPages.Add(Child("Houses", pinboard.gameObject));
+		pinboard.locationCategoryBGs.Add(Add<Image>("HousesBG", pinboard.gameObject));
+		pinboard.runInfoImages.Add(Add<Image>("Image", pinboard.gameObject));
+		pinboard.screenMoveTo.Add(Child("View", pinboard.gameObject).transform);
+		Blanked(pinboard);
+		pinboard.cameraObj.tag = "MainCamera";
+		pinboard.cameraObj.gameObject.SetActive(false);
+	}
+}
