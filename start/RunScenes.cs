@@ -46,11 +46,16 @@ public static partial class GameScenes
 		return pick;
 	}
 
-	/// <summary>What the player prefab holds for a run: the clock on the HUD (it blinks near dawn), the interaction prompt, the drone's and the radial menus' managers.</summary>
+	/// <summary>What the player prefab holds for a run: the clock and the message box on the HUD, the master key's item, the interaction prompt, the collider that residences' areas sense, the drone's and the radial menus' managers.</summary>
 	static void BuildRunPlayer(FPP_Player player)
 	{
 		player.timeTxt = Add<TextMeshProUGUI>("Time", player.mainCanvas.gameObject);
 		player.timeTxt.gameObject.AddComponent<Animation>();
+		if (player.messageAnimation == null)
+		{
+			player.messageAnimation = Add<Animation>("Message", player.mainCanvas.gameObject);
+			player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
+		}
 		if (player.droneManager == null)
 		{
 			player.droneManager = Add<DroneManager>("DroneManager", player.gameObject);
@@ -62,6 +67,12 @@ public static partial class GameScenes
 			player.interactUI.prompt.player = player;
 			player.interactUI.prompt.gameObject.SetActive(false);
 		}
+		if (player.masterKey == null) player.masterKey = RunItem("Master key");
+		PlayerPosessionCollider body = Add<PlayerPosessionCollider>("PosessionCollider", player.gameObject);
+		body.player = player;
+		body.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		body.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		body.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
 		if (player.radialMenuManager == null)
 		{
 			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
@@ -205,7 +216,7 @@ public static partial class GameScenes
 	/// <summary>The challenges of a game world (the same set in every scene, known by their names).</summary>
 	static void RunChallenges(ChallengesManager manager)
 	{
-		foreach (string id in new[] { "lock_unlocked", "timed_job_completed", "job_completed" })
+		foreach (string id in new[] { "lock_unlocked", "timed_job_completed", "double_quota" })
 		{
 			Challenge challenge = Add<Challenge>("Challenge " + id, manager.gameObject);
 			challenge.challengeAdvanceID = id;
@@ -260,7 +271,9 @@ public static partial class GameScenes
 		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
-		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });
+		int[] goldenCardChance = { 0, 15, 80 };
+		string[] names = { "Casual", "Normal", "Hard" };
+		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i] });
 		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
 		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
 		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
@@ -364,7 +377,7 @@ public static partial class GameScenes
 		front.hangingBell.quietAlertSensor = NetworkPrefab("Quiet bell alert");
 		front.hangingBell.loudAlertSensor = NetworkPrefab("Loud bell alert");
 		Blanked(front.hangingBell);
-		Blanked(front);
+		Blanked(front).windowEnterables = null;
 
 		Openable back = Station<Openable>("Back door", 1, new Vector3(1f, 2f, 0.1f));
 		back.openByRotation = true;
@@ -376,7 +389,7 @@ public static partial class GameScenes
 		security.normalSecurityItem = back.requiredLockpickItem;
 		security.increasedSecurityIsLocked = true;
 		security.increasedSecurityItem = RunItem("Advanced lockpick");
-		Blanked(back);
+		Blanked(back).windowEnterables = null;
 
 		Destroyable window = Station<Destroyable>("Window", 2, new Vector3(1f, 1f, 0.1f));
 		window.health = 50f;
@@ -415,6 +428,7 @@ public static partial class GameScenes
 		ExtraItemSpawner spawner = Add<ExtraItemSpawner>("Golden card spawner");
 		spawner.gameObject.AddComponent<NetworkObject>();
 		spawner.isGoldenCard = true;
+		spawner.maxSpawn = 2;
 		spawner.randomItems.Add(RunItem("Golden card").itemDropPrefab.GetComponent<NetworkObject>());
 		for (int i = 0; i < 2; i++)
 		{
@@ -429,7 +443,7 @@ public static partial class GameScenes
 	{
 		Keypad keypad = Station<Keypad>("Keypad", 7, new Vector3(0.2f, 0.3f, 0.05f));
 		keypad.posessionNr = "010";
-		Blanked(keypad);
+		Blanked(keypad).alarmSource.clip = Alarm();
 		keypad.assignedDoorAlarms.Add(GameObject.Find("Back door").GetComponent<Openable>());
 		keypad.assignedDoorAlarms[0].alarmActive = true;
 
@@ -448,7 +462,7 @@ public static partial class GameScenes
 		camera.ray = Add<RaySensor>("Ray", camera.gameObject);
 		camera.ray.IgnoreList.Add(camera.gameObject);
 		Add<VolumetricLights.VolumetricLight>("Beam", camera.cameraLight.gameObject);
-		Blanked(camera);
+		Blanked(camera).alarmSource.clip = Alarm();
 		keypad.assignedCameras.Add(camera);
 
 		MotionSensor motion = Station<MotionSensor>("Motion sensor", 9, new Vector3(0.2f, 0.2f, 0.2f));
@@ -458,7 +472,7 @@ public static partial class GameScenes
 		motion.sensor = Add<TriggerSensor>("Range", motion.gameObject);
 		motion.sensor.OnDetected.AddListener(g => motion.DetectedPlayer(true));
 		Add<VolumetricLights.VolumetricLight>("Beam", motion.gameObject);
-		Blanked(motion);
+		Blanked(motion).alarmSource.clip = Alarm();
 		keypad.assignedMotionSensors.Add(motion);
 
 		LaserAlarm laser = Add<LaserAlarm>("Laser alarm");
@@ -473,6 +487,8 @@ public static partial class GameScenes
 		Blanked(smoke);
 		keypad.assignedSmokeDetector = smoke;
 	}
+
+	static AudioClip Alarm() => new AudioClip { name = "Alarm", length = 5f };
 
 	/// <summary>The street: the residence's car, the buyer's sell point, the drop-off box, the beeper for timed jobs and the run's pinboard.</summary>
 	static void BuildResidenceStreet(WorldManager wm)

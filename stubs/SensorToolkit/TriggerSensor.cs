@@ -25,7 +25,8 @@ namespace Micosmo.SensorToolkit
 		protected override IEnumerable<GameObject> Sense()
 		{
 			m_Inside.RemoveAll(c => !c);
-			return m_Inside.Where(c => c.enabled).Select(c => c.gameObject).ToList();
+			// as in Unity, a collider disabled inside the trigger gets no exit message: it stays detected
+			return m_Inside.Select(c => c.gameObject).ToList();
 		}
 	}
 

@@ -61,6 +61,9 @@ public class RunTests : GameTest
 	/// <summary>A message the player got (queued or on screen).</summary>
 	static bool Said(string text) => Player.queuedMessageList.Any(m => m.message.Contains(text)) || Player.messageTxt.text.Contains(text);
 
+	/// <summary>A collider enters a trigger: the physics engine's message to the trigger's components.</summary>
+	static void Enter(Component trigger, Collider other) => trigger.GetType().GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(trigger, new object[] { other });
+
 	static void Click(UnityEngine.UI.Button button) => button.onClick.Invoke();
 
 	static void Tap(string action)
@@ -233,5 +236,164 @@ public class RunTests : GameTest
 		Assert.Equal(1, ES3.Load("request_jewellery", 0, new ES3Settings(ES3.Location.Cache)));
 		Assert.Equal(1, WM.itemListsCompleted);
 		Assert.Equal("1/1", Object.FindObjectOfType<RequestCategoryButton>().completedAmountTxt.text);
+	}
+
+	[Fact]
+	public void TheChallengeBoardListsTheQuotasChallengesAndACompletedOnePaysWhenClaimed()
+	{
+		Hideout();
+		ChallengeBoard board = WM.challengesManager.challengesBoard;
+		Assert.Equal(3, board.spawnedChallenges.Count);
+		Assert.All(WM.challengesManager.challenges, c => Assert.True(c.isActive));
+
+		WM.challengesManager.RPC_AdvanceChallenge("lock_unlocked");
+		ChallengeUI done = board.spawnedChallenges.Single(ui => ui.assignedChallenge.challengeAdvanceID == "lock_unlocked");
+		Engine.RunFrames(20);
+		Assert.True(done.claimRewardObj.activeSelf);
+		Assert.Contains("lock_unlocked <sprite=0>", done.challengeTxt.text);
+		int credits = WM.sharedMoney, xp = Player.skillManager.currentExperience;
+		done.ClaimReward();
+		Engine.RunFrames(2);
+		Assert.Equal(credits + 250, WM.sharedMoney);
+		Assert.Equal(xp + 25, Player.skillManager.currentExperience + 25 * (Player.skillManager.currentLevel - 1));
+		Assert.Equal(2, board.spawnedChallenges.Count);
+		Assert.Equal(1, WM.challengesCompleted);
+	}
+
+	[Fact]
+	public void TheCrewDrivesOffInTheCarWithTheTrunkLootHeldAndGetsOutAgain()
+	{
+		Heist();
+		CarController car = Object.FindObjectOfType<CarController>();
+		Pickupable loot = Drop("Golden statue", car.carTrunk.transform.position);
+		car.carTrunk.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
+		Face(car.GetComponentInChildren<CarTrigger>());
+		Hold("Interact", 1f);
+		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
+		Assert.True(Player.drivingCar);
+		Assert.True(car.engineOn);
+		Assert.Equal(1, car.playersInCar);
+		Assert.Equal(Player.nickname, car.playerNickname);
+		Assert.True(WM.carManager.carCamera.gameObject.activeSelf);
+		Assert.Same(car.carTrunk.transform, loot.transform.parent);
+		Assert.True(loot.collisionsDisabled);
+
+		Engine.RunFrames(40);
+		Tap("Interact");
+		Assert.False(WM.carManager.drivingCar);
+		Assert.False(car.engineOn);
+		Assert.Equal(0, car.playersInCar);
+		Assert.Null(loot.transform.parent);
+		Assert.False(loot.collisionsDisabled);
+		Engine.RunFrames(5);
+		Vector3 exit = car.exitPositions[0].transform.position;
+		Assert.True(Vector2.Distance(new Vector2(exit.x, exit.z), new Vector2(Player.transform.position.x, Player.transform.position.z)) < 0.5f);
+	}
+
+	[Fact]
+	public void ACarSoldAtTheBuyerPaysItsValueAndTheTrunkLootIntoTheQuota()
+	{
+		Heist();
+		CarController car = Object.FindObjectOfType<CarController>();
+		Pickupable loot = Drop("Golden statue", car.carTrunk.transform.position);
+		car.carTrunk.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
+		CarSellPoint sellPoint = Object.FindObjectOfType<CarSellPoint>();
+		car.transform.position = sellPoint.carSellTrigger.transform.position; // parked in the buyer's zone
+		sellPoint.carSellTrigger.sensor.OnTriggerEnter(car.GetComponentInChildren<CarTrigger>().GetComponent<Collider>());
+		Face(sellPoint);
+		Hold("Interact", 1.1f);
+		Assert.Equal(2000 + 800, WM.quotaManager.currentQuota);
+		Assert.True(car == null);
+		Assert.True(loot == null);
+		Assert.Contains("010_car", WM.pickedItemPrefsToReset);
+		Assert.True(Said("car was sold for: $2800"));
+	}
+
+	[Fact]
+	public void ABoughtDropOffBoxSendsTheLootInsideToTheTruck()
+	{
+		ES3.Save("dropOffBoxReward", true, new ES3Settings(BackupManager.WORLD_REWARDS_FILE_NAME)); // a world reward won in an earlier game
+		Heist();
+		DropOffBox box = Object.FindObjectOfType<DropOffBox>();
+		Assert.True(Engine.RunUntil(() => box.isLocked, 120));
+		int credits = WM.sharedMoney;
+		Face(box);
+		Hold("Interact", 1.1f);
+		Assert.False(box.isLocked);
+		Assert.Equal(credits - 250, WM.sharedMoney);
+
+		Pickupable loot = Drop("Golden statue", box.transform.position);
+		loot.RPC_SetDamage(20f);
+		box.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
+		Assert.True(Engine.RunUntil(() => loot == null, 60 * 16));
+		Pickupable sent = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Golden statue");
+		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, sent.transform.position);
+		Assert.Equal(20f, sent.currentDamage);
+		Assert.True(Said("loot sent to truck"));
+	}
+
+	[Fact]
+	public void DoorsOpenLoudOrQuietAndTheMasterKeyUnlocksALockedOne()
+	{
+		Heist();
+		Openable front = Find<Openable>("Front door");
+		Face(front);
+		Tap("Interact");
+		Assert.True(front.isOpen);
+		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Loud bell alert"));
+		Engine.RunFrames(60);
+		Assert.InRange(front.transform.localEulerAngles.y, 80f, 91f);
+		Engine.RunFrames(20);
+		Face(front);
+		Hold("Interact", 1f);
+		Assert.False(front.isOpen);
+
+		Openable back = Find<Openable>("Back door");
+		Assert.True(back.isLocked);
+		Player.inventory.AddItem(Player.masterKey);
+		Face(back);
+		Tap("Interact");
+		Assert.False(back.isLocked);
+		Assert.True(back.unlockedByPlayer);
+		Assert.False(back.alarmActive);
+		Assert.True(WM.challengesManager.challenges.Single(c => c.challengeAdvanceID == "lock_unlocked").isCompleted);
+	}
+
+	[Fact]
+	public void TheSecurityCameraSpotsThePlayerMovingInItsResidenceAndRaisesTheAlarm()
+	{
+		Heist();
+		SecurityCamera camera = Object.FindObjectOfType<SecurityCamera>();
+		Enter(Object.FindObjectOfType<PosessionTrigger>(), Player.GetComponentInChildren<PlayerPosessionCollider>().GetComponent<Collider>());
+		Assert.Equal("010", Player.currentPosessionNumber);
+		Vector3 inView = camera.transform.position + new Vector3(-1f, -1.5f, -4f);
+		Engine.RunUntil(() =>
+		{
+			Player.transform.position = inView;
+			return false;
+		}, 30);
+		Assert.True(camera.playerInCameraRange);
+		Assert.False(camera.isMarked);
+
+		Input.SetAxis("Horizontal", 1f);
+		Assert.True(Engine.RunUntil(() => camera.isMarked, 60));
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(camera.alarmSource.isPlaying);
+		Assert.True(Said("you were spotted by camera"));
+		Assert.True(Vector3.Distance(inView, WM.policeManager.lastSeenPosition) < 3f);
+		Assert.True(ES3.KeyExists("010_camera", new ES3Settings(ES3.Location.Cache)));
+	}
+
+	[Fact]
+	public void TheRewardCrateOpensIntoARandomItem()
+	{
+		Heist();
+		RandomItemReward crate = Object.FindObjectOfType<RandomItemReward>();
+		Vector3 at = crate.transform.position;
+		Face(crate);
+		Tap("Interact");
+		Assert.True(crate == null);
+		Pickupable reward = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Skill magazine");
+		Assert.Equal(at + new Vector3(0f, 0.25f, 0f), reward.transform.position);
 	}
 }
