@@ -7,6 +7,7 @@ using UnityEngine.SceneManagement;
 public static partial class GameScenes
 {
 	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", Location };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark" };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -49,6 +50,7 @@ public static partial class GameScenes
 					BuildHideout();
 					break;
 				case Location: BuildResidence(); break;
+				case "Benchmark": BuildBenchmark(); break;
 			}
 		};
 	}

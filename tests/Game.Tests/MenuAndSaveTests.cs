@@ -1,0 +1,352 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuAndSaveTests : GameTest
+{
+	/// <summary>Starts the program from scene 0 (as a new run does) and plays to the hideout; returns the scenes it went through.</summary>
+	static List<string> PlayToHideout()
+	{
+		var scenes = new List<string>();
+		UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = (scene, mode) => scenes.Add(scene.name);
+		SceneManager.sceneLoaded += loaded;
+		Load(0);
+		bool reached = Engine.RunUntil(GameScenes.Reached, Program.MaxFrames);
+		SceneManager.sceneLoaded -= loaded;
+		Assert.True(reached);
+		return scenes;
+	}
+
+	/// <summary>Starts the program, skips the logos with "Escape" and takes the player's place in the main menu.</summary>
+	static MainMenu AtMenu()
+	{
+		Load(0);
+		ReInput.SetButton("Escape", true);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+		ReInput.SetButton("Escape", false);
+		Engine.Frame();
+		GameScenes.TakeOver();
+		return Object.FindObjectOfType<MainMenu>();
+	}
+
+	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
+
+	/// <summary>The player's left click on a button.</summary>
+	static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+
+	/// <summary>Clicks the shown button of that name.</summary>
+	static void Press(string name)
+	{
+		Click(Object.FindObjectsOfType<Button>().Single(b => b.name == name && b.gameObject.activeInHierarchy));
+		Engine.Frame();
+	}
+
+	static WorldManager WM => WorldManager.Instance;
+
+	[Fact]
+	public void TheMenuChoicesPickTheSaveSlotAndModeThatANewOfflineGameStartsIn()
+	{
+		MainMenu menu = AtMenu();
+		Assert.Equal("SELECT LANGUAGE", Page(menu));
+		Press("English");
+		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
+		Press("Offline");
+		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
+		Object.FindObjectsOfType<SaveSlotInfo>().Single(s => s.saveSlotIndex == 2).ClickOnSlot();
+		Assert.Equal("NEW GAME", Page(menu));
+		Press("Standard mode");
+		Assert.Equal("MAIN", Page(menu));
+		Press("Play");
+		Assert.Equal("TRY TUTORIAL", Page(menu));
+		Press("Skip tutorial");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PrisonScene", 60));
+
+		Assert.True(NetworkManager.Instance.runner.IsSinglePlayer);
+		Assert.Equal(2, PlayerPrefs.GetInt("SaveSlot"));
+		Assert.Equal(2, PlayerPrefs.GetInt("SetOnlineOffline"));
+		Assert.Equal("English", PlayerPrefs.GetString("LanguageCode"));
+		Assert.True(ES3.KeyExists("GameMode", "GameSave2.es3"));
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
+	}
+
+	[Fact]
+	public void QuittingThroughThePauseMenuSavesSoTheNextRunContinuesTheGame()
+	{
+		Assert.Contains("PrisonScene", PlayToHideout());
+		Assert.Equal(500, (int)WM.sharedMoneySecured);
+		WM.RPC_AddMoney(750);
+		Assert.True(GameScenes.QuitToMenu());
+
+		Engine.Reset();
+		GameScenes.Register();
+		Assert.Equal(new[] { "Logos", "MainMenu", "PlayerHideout" }, PlayToHideout());
+		Assert.Equal(1250, (int)WM.sharedMoneySecured);
+	}
+
+	static PrisonIntro AtPrison()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PrisonScene", Program.MaxFrames));
+		Engine.Frame();
+		return Object.FindObjectOfType<PrisonIntro>();
+	}
+
+	[Fact]
+	public void HoldingInteractSignsTheDebtContractWithThePlayersNameThenTheHideoutLoads()
+	{
+		I2.Loc.LocalizationManager.AddTranslations("English", new Dictionary<string, string> { ["prisoner form 1"] = "I, [x], owe [$]." });
+		PrisonIntro intro = AtPrison();
+		string name = Steamworks.SteamFriends.GetPersonaName();
+		Assert.Matches(@"^I, " + System.Text.RegularExpressions.Regex.Escape(name) + @", owe \$45\s000\.$", intro.firstPageTxt.text);
+		Assert.True(Engine.RunUntil(() => intro.endingSequence, 60 * 30));
+		Assert.Equal(name, intro.signedTxt.text);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+	}
+
+	[Fact]
+	public void HoldingEscapeRefusesTheContractDeletesTheNewSaveAndReturnsToTheMenu()
+	{
+		PrisonIntro intro = AtPrison();
+		GameScenes.TakeOver();
+		Assert.True(ES3.FileExists("GameSave0.es3"));
+		Assert.True(Engine.RunUntil(() => intro.holdToSignObj.activeSelf, 60 * 30));
+		ReInput.SetButton("Escape", true);
+		Assert.True(Engine.RunUntil(() => intro.gameOverSequence, 60 * 5));
+		ReInput.SetButton("Escape", false);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60 * 10));
+		Assert.False(ES3.FileExists("GameSave0.es3"));
+	}
+
+	[Fact]
+	public void ContinuingASaveShowsALoadingScreenWithATipUntilThePlayerIsSpawned()
+	{
+		ES3.Save("Level", 4, "GameSave0.es3");
+		Load(0);
+		LoadManager load = null;
+		Assert.True(Engine.RunUntil(() => (load = Object.FindObjectOfType<LoadManager>()) != null, Program.MaxFrames));
+		Assert.Equal("MainMenu", ActiveScene);
+		Assert.Equal("tip lockpick", load.tipNameTxt.text);
+		Assert.Equal("tip lockpick desc", load.tipDescTxt.text);
+		Assert.True(load.tips[0].tipItem.activeSelf);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout", 60 * 5));
+		Assert.True(load != null);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 60 * 10));
+		Engine.RunFrames(10);
+		Assert.True(load == null);
+		Assert.Equal(4, WM.localPlayer.skillManager.currentLevel);
+	}
+
+	[Fact]
+	public void ASettingChangedInTheSettingsPageIsSavedAndTheNextStartSkipsTheLogos()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Settings");
+		SettingsUI settings = Object.FindObjectOfType<SettingsUI>();
+		Assert.False(settings.skipIntroLogosToggle.isOn);
+		settings.skipIntroLogosToggle.isOn = true;
+		settings.fovSlider.value = 75f;
+		Engine.RunFrames(10);
+		Assert.True(GameSettings.Instance.gameSettingsData.skipIntroLogos);
+		menu.ActivatePage("MAIN");
+		Assert.True(File.Exists(Path.Combine(DataPath, "gameSettings.data")));
+
+		Engine.Reset();
+		GameScenes.Register();
+		Load(0);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 20));
+		Engine.Frame();
+		Assert.Equal(75f, GameSettings.Instance.gameSettingsData.fieldOfView);
+	}
+
+	[Fact]
+	public void WithAGamepadTheVirtualCursorMovesOntoAButtonAndSubmitClicksIt()
+	{
+		MainMenu menu = AtMenu();
+		ReInput.ConnectController("Xbox Wireless Controller");
+		Engine.RunFrames(3);
+		Assert.True(menu.controllerUI.activeSelf);
+		Assert.Equal("Xbox Wireless Controller", menu.controllerNameTxt.text);
+		Assert.True(menu.uiCursorManager.cursorCanvas.activeSelf);
+
+		GameObject english = menu.pages[0].transform.Find("English").gameObject;
+		ReInput.SetAxis("Horizontal", 1f);
+		Assert.True(Engine.RunUntil(() => EventSystem.current.currentSelectedGameObject == english, 120));
+		ReInput.SetAxis("Horizontal", 0f);
+		Assert.Equal("SELECT LANGUAGE", Page(menu));
+		ReInput.SetButton("Submit", true);
+		Engine.RunFrames(2);
+		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
+	}
+
+	static void Tap(string action)
+	{
+		ReInput.SetButton(action, true);
+		Engine.Frame();
+		ReInput.SetButton(action, false);
+		Engine.Frame();
+	}
+
+	[Fact]
+	public void EscapeOpensAndClosesThePauseMenuAndItsQuitButtonLeavesForTheMenu()
+	{
+		PlayToHideout();
+		FPP_Player player = WM.localPlayer;
+		PauseMenu pause = player.pauseMenu;
+		Tap("Escape");
+		Assert.True(player.pauseActive);
+		Assert.True(pause.pages[0].activeInHierarchy);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(pause.offlineObj.activeSelf);
+		Assert.False(pause.onlineObj.activeSelf);
+		Assert.False(pause.returnToLobbyButton.gameObject.activeSelf);
+		Assert.Equal("save and quit", pause.quitTxt.text);
+
+		Tap("Escape");
+		Assert.False(player.pauseActive);
+		Assert.False(player.pauseCanvas.activeSelf);
+		Assert.Equal(1f, Time.timeScale);
+
+		WM.loadingItemsCounter = 1;
+		Tap("Escape");
+		Click(pause.quitGameButton);
+		Engine.RunFrames(5);
+		Assert.Equal("PlayerHideout", ActiveScene);
+		WM.loadingItemsCounter = 0;
+		Tap("Escape");
+		Tap("Escape");
+		Click(pause.quitGameButton);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+		Engine.Frame();
+		Assert.Equal("MAIN", Page(Object.FindObjectOfType<MainMenu>()));
+	}
+
+	[Fact]
+	public void TheBenchmarkMeasuresTheFrameRateDuringTheCameraFlightThenReturnsToTheMenu()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Benchmark");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Benchmark", 5));
+		Engine.Frame();
+		Benchmark bench = Object.FindObjectOfType<Benchmark>();
+		Engine.RunFrames(60);
+		Assert.False(bench.resultCanvasUI.activeSelf);
+		Assert.Equal(60, Mathf.RoundToInt(bench.currentFPS));
+		Assert.True(Engine.RunUntil(() => bench.resultCanvasUI.activeSelf, 60 * 5));
+		Assert.Contains("average fps: 60", bench.resultTxt.text);
+		Assert.Equal("graphics quality: low", bench.qualityTxt.text);
+		Assert.False(bench.mainCanvasUI.activeSelf);
+
+		bench.QuitMenu();
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
+	}
+
+	[Fact]
+	public void ChangingSceneSavesThePlayerAndTheWorldAndTheNewSceneLoadsThem()
+	{
+		PlayToHideout();
+		WM.RPC_AddMoney(300);
+		WM.RPC_AddXP(30);
+		WM.localPlayer.damage = 20f;
+		Engine.Frame();
+		Assert.Equal(2, WM.localPlayer.skillManager.currentLevel);
+		FPP_Player before = WM.localPlayer;
+
+		WM.RPC_TriggerLoad("PlayerHideout");
+		Assert.True(Engine.RunUntil(() => before == null && GameScenes.Reached(), 60 * 10));
+		FPP_Player player = WM.localPlayer;
+		Assert.Equal(800, (int)WM.sharedMoneySecured);
+		Assert.Equal(2, player.skillManager.currentLevel);
+		Assert.Equal(5, player.skillManager.currentExperience);
+		Assert.Equal(20f, player.damage);
+	}
+
+	[Fact]
+	public void TheMenuDeletesACorruptSaveAndStartingASessionBacksUpTheSoundOnes()
+	{
+		ES3.Save("Level", 3, "GameSave0.es3");
+		File.WriteAllText(Path.Combine(DataPath, "GameSave1.es3"), "\u0001garbage");
+		MainMenu menu = AtMenu();
+		Assert.True(menu.corruptedSaveFileInfo.activeSelf);
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
+		Assert.True(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
+
+		menu.ActivatePage("MAIN");
+		Press("Play");
+		Press("Skip tutorial");
+		Engine.Frame();
+		string backup = Assert.Single(Directory.GetDirectories(DataPath, "Backup_*"));
+		Assert.Equal(new[] { "GameSave0.es3" }, Directory.GetFiles(backup).Select(Path.GetFileName));
+	}
+
+	[Fact]
+	public void ThePirateCopysFlagFileSetsThePiracyFlagWhenTheMenuStarts()
+	{
+		AtMenu();
+		Assert.Equal(0, PlayerPrefs.GetInt("r7x2m8v1qe"));
+
+		string folder = Path.Combine(Application.dataPath, "_Redist");
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "fitgirl.md5"), "");
+		try
+		{
+			Engine.Reset();
+			GameScenes.Register();
+			AtMenu();
+		}
+		finally
+		{
+			Directory.Delete(folder, true);
+		}
+		Assert.Equal(1, PlayerPrefs.GetInt("r7x2m8v1qe"));
+	}
+
+	[Fact]
+	public void ASlotCardShowsItsSaveOpensTheMenuOrANewGameAndIsDeletedOnlyThroughItsConfirmation()
+	{
+		ES3.Save("TeamMoney", 1250, "GameSave1.es3");
+		ES3.Save("Level", 3, "GameSave1.es3");
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("CHANGE SAVE SLOT");
+		SaveSlotInfo[] slots = Object.FindObjectsOfType<SaveSlotInfo>().OrderBy(s => s.saveSlotIndex).ToArray();
+		Assert.True(slots[0].emptyObj.activeSelf);
+		Assert.Contains("credits: ₡1250", slots[1].modeDescTxt.text);
+		Assert.Contains("player level: 3", slots[1].modeDescTxt.text);
+		slots[1].ClickOnSlot();
+		Assert.Equal("MAIN", Page(menu));
+
+		menu.ActivatePage("CHANGE SAVE SLOT");
+		slots[1].deleteObj.SetActive(true);
+		slots[1].ClickOnSlot();
+		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
+		slots[1].DeleteSaveFile();
+		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
+		Assert.True(slots[1].emptyObj.activeSelf);
+		slots[1].ClickOnSlot();
+		Assert.Equal("NEW GAME", Page(menu));
+	}
+
+	[Fact]
+	public void AWheelOrAGamepadDisabledInTheSettingsDoesNotTakeOverTheMenu()
+	{
+		MainMenu menu = AtMenu();
+		ReInput.ConnectController("Logitech G29 Racing Wheel");
+		Engine.RunFrames(3);
+		Assert.False(GameSettings.Instance.usingController);
+		Assert.False(menu.controllerUI.activeSelf);
+
+		GameSettings.Instance.gameSettingsData.disableController = true;
+		ReInput.ConnectController("Xbox Wireless Controller");
+		ReInput.SetAxis("Left Joystick X", 1f);
+		Engine.RunFrames(3);
+		Assert.False(GameSettings.Instance.usingController);
+		Assert.False(menu.uiCursorManager.cursorCanvas.activeSelf);
+	}
+}
