@@ -12,12 +12,12 @@ using UnityEngine.UI;
 public static partial class GameScenes
 {
 	public const string Location = "Residence";
-	static readonly Dictionary<string, Item> s_Items = new Dictionary<string, Item>();
+	static readonly Dictionary<string, Item> s_RunItems = new Dictionary<string, Item>();
 
 	/// <summary>An item of the game (one asset for every scene) and its world prefab, found by name.</summary>
 	public static Item RunItem(string name)
 	{
-		if (s_Items.TryGetValue(name, out Item item) && item.itemDropPrefab != null) return item;
+		if (s_RunItems.TryGetValue(name, out Item item) && item.itemDropPrefab != null) return item;
 		item = ScriptableObject.CreateInstance<Item>();
 		item.name = item.itemName = name;
 		switch (name)
@@ -33,7 +33,7 @@ public static partial class GameScenes
 		pick.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		pick.gameObject.AddComponent<Rigidbody>();
 		item.itemDropPrefab = pick.gameObject;
-		return s_Items[name] = item;
+		return s_RunItems[name] = item;
 	}
 
 	/// <summary>A piece of loot lying in the scene.</summary>
@@ -46,37 +46,21 @@ public static partial class GameScenes
 		return pick;
 	}
 
-	/// <summary>What the player prefab holds for a run: the clock and the message box on the HUD, the master key's item, the interaction prompt, the collider that residences' areas sense, the drone's and the radial menus' managers.</summary>
+	/// <summary>What the player prefab holds for a run: the clock on the HUD (it blinks near dawn), the collider that residences' areas sense
+	/// and the drone's manager.</summary>
 	static void BuildRunPlayer(FPP_Player player)
 	{
 		player.timeTxt = Add<TextMeshProUGUI>("Time", player.mainCanvas.gameObject);
 		player.timeTxt.gameObject.AddComponent<Animation>();
-		if (player.messageAnimation == null)
-		{
-			player.messageAnimation = Add<Animation>("Message", player.mainCanvas.gameObject);
-			player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
-		}
-		if (player.droneManager == null)
-		{
-			player.droneManager = Add<DroneManager>("DroneManager", player.gameObject);
-			player.droneManager.player = player;
-		}
-		if (player.interactUI.prompt == null)
-		{
-			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", player.interactUI.gameObject));
-			player.interactUI.prompt.player = player;
-			player.interactUI.prompt.gameObject.SetActive(false);
-		}
-		if (player.masterKey == null) player.masterKey = RunItem("Master key");
 		PlayerPosessionCollider body = Add<PlayerPosessionCollider>("PosessionCollider", player.gameObject);
 		body.player = player;
 		body.transform.localPosition = new Vector3(0f, 0.3f, 0f);
 		body.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 		body.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
-		if (player.radialMenuManager == null)
+		if (player.droneManager == null)
 		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
-			player.radialMenuManager.player = player;
+			player.droneManager = Add<DroneManager>("DroneManager", player.gameObject);
+			player.droneManager.player = player;
 		}
 	}
 

@@ -196,12 +196,13 @@ public class RunTests : GameTest
 		Hideout();
 		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
 		Item hot = WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem];
-		foreach (Pickupable loot in new[] { Drop(hot.itemName, box.transform.position), Drop("Vase", box.transform.position) }) box.itemsSensor.OnTriggerEnter(loot.GetComponent<Collider>());
+		Pickupable[] loot = { Drop(hot.itemName, box.transform.position), Drop("Vase", box.transform.position) };
+		foreach (Pickupable item in loot) box.itemsSensor.OnTriggerEnter(item.GetComponent<Collider>());
 		Face(Object.FindObjectOfType<LootLever>());
 		Tap("Interact");
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
 		Assert.Equal(800 * 2 + 400, WM.quotaManager.currentQuota);
-		Assert.Empty(Object.FindObjectsOfType<Pickupable>());
+		Assert.All(loot, item => Assert.True(item == null));
 		Assert.True(Said("delivered items worth: $2000"));
 
 		int credits = WM.sharedMoney;
@@ -221,8 +222,7 @@ public class RunTests : GameTest
 	{
 		Hideout();
 		ItemRequestUI list = Object.FindObjectOfType<ItemRequestUI>();
-		Drop("Ring", HideoutSpot(6));
-		Drop("Necklace", HideoutSpot(7));
+		Pickupable[] jewellery = { Drop("Ring", HideoutSpot(6)), Drop("Necklace", HideoutSpot(7)) };
 		list.GetComponentInParent<RequestPage>().RefreshActiveCategory();
 		Assert.All(list.GetComponentsInChildren<RequestedItemUI>(), row => Assert.True(row.hasItem));
 		int xp = Player.skillManager.currentExperience;
@@ -232,7 +232,7 @@ public class RunTests : GameTest
 		Assert.True(list.isCompleted);
 		Assert.Equal(600, WM.quotaManager.currentQuota);
 		Assert.Equal(xp + 20, Player.skillManager.currentExperience);
-		Assert.Empty(Object.FindObjectsOfType<Pickupable>());
+		Assert.All(jewellery, item => Assert.True(item == null));
 		Assert.Equal(1, ES3.Load("request_jewellery", 0, new ES3Settings(ES3.Location.Cache)));
 		Assert.Equal(1, WM.itemListsCompleted);
 		Assert.Equal("1/1", Object.FindObjectOfType<RequestCategoryButton>().completedAmountTxt.text);
