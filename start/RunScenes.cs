@@ -79,6 +79,7 @@ public static partial class GameScenes
 		wm.locations.Add(RunLocation(Location, "residence"));
 		wm.locations.Add(RunLocation("Mansion", "mansion"));
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
+		wm.gameModes.quotaFailSequences.AddRange(Voices("boss quota failed"));
 		RunChallenges(wm.challengesManager);
 		BuildRunComputer();
 
@@ -394,7 +395,7 @@ public static partial class GameScenes
 		garage.gameObject.AddComponent<NetworkObject>();
 		garage.transform.position = RunSpot(4) + new Vector3(0f, 0f, 4f);
 		garage.alertNPCSound = Prefab<NetworkObject>("Garage noise");
-		Blanked(garage);
+		Blanked(garage).sound.clip = new AudioClip { name = "Garage motor", length = 3f };
 		GarageSwitch garageSwitch = Station<GarageSwitch>("Garage switch", 4, new Vector3(0.2f, 0.2f, 0.05f));
 		garageSwitch.garageDoor = garage;
 		Blanked(garageSwitch);

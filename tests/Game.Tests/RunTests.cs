@@ -37,6 +37,7 @@ public class RunTests : GameTest
 		pinboard.SelectLocation(GameScenes.Location);
 		pinboard.BeginJobCooldown();
 		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Ready(), 3000));
+		Engine.RunFrames(60); // the crew gets out of the truck
 	}
 
 	/// <summary>The player stands in front of a thing (on the side its forward points to) and looks at it.</summary>
@@ -395,5 +396,157 @@ public class RunTests : GameTest
 		Assert.True(crate == null);
 		Pickupable reward = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Skill magazine");
 		Assert.Equal(at + new Vector3(0f, 0.25f, 0f), reward.transform.position);
+	}
+
+	[Fact]
+	public void ALockedLocationIsBoughtWithCreditsOnceThereAreEnough()
+	{
+		Hideout();
+		LocationButton mansion = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == "Mansion");
+		Assert.True(mansion.lockedObj.activeSelf);
+		mansion.Clicked();
+		Assert.True(mansion.isLocked);
+		Assert.Equal(500, WM.sharedMoney);
+		Assert.True(Said("not enough credits"));
+
+		WM.RPC_AddMoney(600);
+		Engine.Frame();
+		mansion.Clicked();
+		Engine.Frame();
+		Assert.False(mansion.isLocked);
+		Assert.True(mansion.normalObj.activeSelf);
+		Assert.Equal(100, WM.sharedMoney);
+		Assert.True(ES3.KeyExists("Mansion_unlocked", new ES3Settings(ES3.Location.Cache)));
+		mansion.Clicked();
+		Assert.Equal(1, WM.currentLocationIndex);
+	}
+
+	[Fact]
+	public void FinalizingAShortQuotaWarnsFirstThenFailsTheGame()
+	{
+		Hideout();
+		FinalizeButton finalize = Object.FindObjectOfType<FinalizeButton>();
+		Face(finalize);
+		Hold("Interact", 1.2f);
+		Assert.True(Said("quota finalize warning"));
+		Engine.RunFrames(60);
+		Assert.False(WM.quotaFailed);
+
+		Hold("Interact", 1.2f);
+		Assert.True(Engine.RunUntil(() => WM.quotaFailed, 120));
+		Assert.Equal(1, WM.quotaManager.currentTier);
+		Assert.True(Said("you have failed"));
+	}
+
+	[Fact]
+	public void AListIsDeliveredOnlyWhenWholeAndFakeJewelleryCostsCredits()
+	{
+		Hideout();
+		ItemRequestUI list = Object.FindObjectOfType<ItemRequestUI>();
+		UnityEngine.UI.Button deliver = list.GetComponentInChildren<UnityEngine.UI.Button>();
+		Pickupable ring = Drop("Ring", HideoutSpot(6));
+		Click(deliver);
+		Assert.False(list.isCompleted);
+		Assert.True(ring != null);
+		Assert.Equal(0, WM.quotaManager.currentQuota);
+
+		Drop("Necklace", HideoutSpot(7)).RPC_SetCustomProperty("fake");
+		Click(deliver);
+		Engine.RunFrames(2);
+		Assert.True(list.isCompleted);
+		Assert.Equal(600, WM.quotaManager.currentQuota);
+		Assert.Equal(500 - 150 / 2, WM.sharedMoney);
+		Assert.True(Said("fake jewelry penalty"));
+	}
+
+	[Fact]
+	public void AResidenceRemembersItsRaisedSecurityAndAnOwnerWhoSeesThePlayerFailsTheJob()
+	{
+		Hideout();
+		var save = new ES3Settings(ES3.Location.Cache);
+		ES3.Save("010_job0_accepted", true, save);
+		ES3.Save("010_security", 1, save); // the police came last time
+		ES3.Save("010_securityQuota", 1, save);
+		Travel();
+		Engine.RunFrames(90);
+		Openable back = Find<Openable>("Back door");
+		Assert.Equal("Advanced lockpick", back.requiredLockpickItem.itemName);
+		Assert.True(GameObject.Find("Extra locks 010").transform.GetChild(0).gameObject.activeSelf);
+
+		JobInstance job = Find<JobInstance>("Job: plant the package");
+		WM.RPC_MessageFromNPC("owner saw player");
+		Assert.True(job.isFailed);
+		Assert.False(job.isAccepted);
+		Assert.True(Said("job failed: plant the package"));
+	}
+
+	[Fact]
+	public void LightsGarageAndAWindowBrokenForAJob()
+	{
+		Hideout();
+		ES3.Save("010_job1_accepted", true, new ES3Settings(ES3.Location.Cache));
+		Travel();
+		LightSwitch lightSwitch = Object.FindObjectOfType<LightSwitch>();
+		Face(lightSwitch);
+		Tap("Interact");
+		Assert.True(lightSwitch.assignedLamps[0].lightObj.activeSelf);
+		Tap("Interact");
+		Assert.False(lightSwitch.assignedLamps[0].lightObj.activeSelf);
+
+		GarageDoor garage = Object.FindObjectOfType<GarageDoor>();
+		Face(Object.FindObjectOfType<GarageSwitch>());
+		Tap("Interact");
+		Assert.True(garage.isOpen);
+		Assert.True(garage.animator.GetCurrentAnimatorStateInfo(0).IsName("Open"));
+
+		Destroyable window = Find<Destroyable>("Window");
+		GameObject glass = window.deactivate;
+		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.True(glass.activeSelf);
+		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.False(glass.activeSelf);
+		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Glass shards"));
+		Engine.Frame();
+		Assert.Equal(150, WM.quotaManager.currentQuota);
+	}
+
+	[Fact]
+	public void TheKeypadAlarmAnswersALaserTripAndHackingTheKeypadSilencesTheHouse()
+	{
+		Heist();
+		Keypad keypad = Object.FindObjectOfType<Keypad>();
+		LaserAlarm laser = Object.FindObjectOfType<LaserAlarm>();
+		Assert.True(Engine.RunUntil(() => laser.assignedKeypad == keypad, 120));
+		laser.sensor.OnTriggerEnter(Player.GetComponent<Collider>());
+		laser.sensor.OnTriggerExit(Player.GetComponent<Collider>());
+		Assert.False(laser.beamObj.activeSelf);
+		Assert.True(keypad.alarmSource.isPlaying);
+		Assert.True(Said("alarm triggered"));
+		Assert.Equal(laser.sensor.transform.position, WM.policeManager.lastSeenPosition);
+		Engine.RunFrames(310);
+		Assert.True(laser.isActive);
+
+		keypad.RPC_Unlocked();
+		Assert.True(keypad.isUnlocked);
+		Assert.True(Object.FindObjectOfType<SecurityCamera>().isDisabled);
+		Assert.False(Object.FindObjectOfType<MotionSensor>().sensorLight.enabled);
+		Assert.False(laser.isActive);
+		Assert.False(Object.FindObjectOfType<SmokeDetector>().GetComponent<Collider>().enabled);
+		Assert.False(Find<Openable>("Back door").alarmActive);
+	}
+
+	[Fact]
+	public void HardDifficultyPickedOnThePinboardBringsTheGoldenCards()
+	{
+		Random.InitState(11);
+		Hideout();
+		Pinboard pinboard = Pinboard.Instance;
+		pinboard.ChangeDifficulty(1);
+		pinboard.ApplyDifficulty();
+		Assert.Equal(2, WM.difficultyManager.currentPreset);
+		Travel();
+		Assert.Equal(2, WM.difficultyManager.currentPreset);
+		Engine.RunFrames(90);
+		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.isGoldenCard));
 	}
 }
