@@ -298,14 +298,14 @@ public static partial class GameScenes
 		wm.victoryManager.rewards.Add(reward);
 		Engine.Resources["Alert NPC Local"] = Engine.CreatePrefab("Alert NPC Local").AddComponent<RangeSensor>().gameObject;
 
-		StreetLamp lamp = Blanked(Add<StreetLamp>("StreetLamp"));
+		Blanked(Add<StreetLamp>("StreetLamp"));
 		BuildResidenceHouse();
 		BuildResidenceSecurity();
-		BuildResidenceStreet(wm);
+		BuildResidenceStreet();
 	}
 
 	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>
-	public static Vector3 RunSpot(int i) => new Vector3(-30f + i * 4f, 1.6f, 10f);
+	static Vector3 RunSpot(int i) => new Vector3(-30f + i * 4f, 1.6f, 10f);
 
 	/// <summary>A solid thing of the residence at its spot, networked when the game needs it to be.</summary>
 	static T Station<T>(string name, int spot, Vector3 size) where T : Component
@@ -351,9 +351,10 @@ public static partial class GameScenes
 
 		PosessionTrigger area = Add<PosessionTrigger>("Posession area 010");
 		area.possesion = house;
+		area.transform.position = new Vector3(0f, 0f, 20f);
 		BoxCollider areaBox = area.gameObject.AddComponent<BoxCollider>();
 		areaBox.isTrigger = true;
-		areaBox.enabled = false;
+		areaBox.size = new Vector3(8f, 3f, 8f);
 
 		Openable front = Station<Openable>("Front door", 0, new Vector3(1f, 2f, 0.1f));
 		front.openByRotation = true;
@@ -476,7 +477,7 @@ public static partial class GameScenes
 	static AudioClip Alarm() => new AudioClip { name = "Alarm", length = 5f };
 
 	/// <summary>The street: the residence's car, the buyer's sell point, the drop-off box, the beeper for timed jobs and the run's pinboard.</summary>
-	static void BuildResidenceStreet(WorldManager wm)
+	static void BuildResidenceStreet()
 	{
 		CarController car = Add<CarController>("Car");
 		car.gameObject.AddComponent<NetworkObject>();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Micosmo.SensorToolkit;
 using Rewired;
@@ -185,6 +184,7 @@ public class RunTests : GameTest
 				break;
 		}
 		Assert.True(Engine.RunUntil(() => !manager.timedJobActive, 60));
+		Engine.Frame();
 		Assert.Equal(250, WM.quotaManager.currentQuota);
 		Assert.True(manager.spawnedMarker == null);
 		Assert.True(Said("job completed $250; 10XP"));
