@@ -485,6 +485,7 @@ public static partial class GameScenes
 		car.transform.position = RunSpot(12) + new Vector3(0f, -1f, 3f);
 		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
 		car.carValue = 2000;
+		car.fuelLeft = 40f;
 		car.carSavePref = "010_car";
 		car.carToolbox = RunItem("Car toolbox");
 		car.exitPositions.Add(Add<RangeSensor>("Exit", car.gameObject));

@@ -262,13 +262,18 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void TheCrewDrivesOffInTheCarWithTheTrunkLootHeldAndGetsOutAgain()
+	public void TheCrewRefuelsTheCarDrivesOffWithTheTrunkLootHeldAndGetsOutAgain()
 	{
 		Heist();
 		CarController car = Object.FindObjectOfType<CarController>();
 		Pickupable loot = Drop("Golden statue", car.carTrunk.transform.position);
 		car.carTrunk.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
+		Player.inventory.AddItem(GameScenes.RunItem("Fuel can"));
 		Face(car.GetComponentInChildren<CarTrigger>());
+		Tap("Relock");
+		Assert.Equal(100f, car.fuelLeft);
+		Assert.Equal(60f, Player.inventory.itemSlots[Player.inventory.currentItemIndex].damagesPerItem[0]);
+		Engine.RunFrames(20);
 		Hold("Interact", 1f);
 		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
 		Assert.True(Player.drivingCar);
