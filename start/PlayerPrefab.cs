@@ -91,6 +91,7 @@ public static partial class GameScenes
 		player.masterClientChecker = checker.gameObject;
 
 		BuildRunPlayer(player);
+		BuildPlayerMinigames(player);
 		BuildPauseMenu(player);
 		BuildPlayerChat(player);
 		Blanked(weapons);
