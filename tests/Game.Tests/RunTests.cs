@@ -252,11 +252,11 @@ public class RunTests : GameTest
 		Engine.RunFrames(20);
 		Assert.True(done.claimRewardObj.activeSelf);
 		Assert.Contains("lock_unlocked <sprite=0>", done.challengeTxt.text);
-		int credits = WM.sharedMoney, xp = Player.skillManager.currentExperience;
+		int credits = WM.sharedMoney;
 		done.ClaimReward();
 		Engine.RunFrames(2);
 		Assert.Equal(credits + 250, WM.sharedMoney);
-		Assert.Equal(xp + 25, Player.skillManager.currentExperience + 25 * (Player.skillManager.currentLevel - 1));
+		Assert.Equal(2, Player.skillManager.currentLevel); // 25 XP lift a new player to level 2
 		Assert.Equal(2, board.spawnedChallenges.Count);
 		Assert.Equal(1, WM.challengesCompleted);
 	}
