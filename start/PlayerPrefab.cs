@@ -91,6 +91,7 @@ public static partial class GameScenes
 		player.masterClientChecker = checker.gameObject;
 
 		BuildRunPlayer(player);
+		BuildPlayerWorldParts(player);
 		BuildPlayerMinigames(player);
 		BuildPauseMenu(player);
 		BuildPlayerChat(player);

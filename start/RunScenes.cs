@@ -1,4 +1,4 @@
-// The run loop's content: the hideout's pinboard, delivery box, computer requests and challenges, and the heist location "Residence"
+// The run loop's content: the hideout's pinboard, delivery box, computer requests and challenges, and the heist location "Suburb"
 // (a house with its doors, alarms, car and loot), which the pinboard loads and whose summary sends the players home.
 using System.Collections.Generic;
 using Enviro;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static partial class GameScenes
 {
-	public const string Location = "Residence";
+	public const string Location = "Suburb";
 	static readonly Dictionary<string, Item> s_RunItems = new Dictionary<string, Item>();
 
 	/// <summary>An item of the game (one asset for every scene) and its world prefab, found by name.</summary>
@@ -46,22 +46,11 @@ public static partial class GameScenes
 		return pick;
 	}
 
-	/// <summary>What the player prefab holds for a run: the clock on the HUD (it blinks near dawn), the collider that residences' areas sense
-	/// and the drone's manager.</summary>
+	/// <summary>What the player prefab holds for a run: the clock on the HUD (it blinks near dawn).</summary>
 	static void BuildRunPlayer(FPP_Player player)
 	{
 		player.timeTxt = Add<TextMeshProUGUI>("Time", player.mainCanvas.gameObject);
 		player.timeTxt.gameObject.AddComponent<Animation>();
-		PlayerPosessionCollider body = Add<PlayerPosessionCollider>("PosessionCollider", player.gameObject);
-		body.player = player;
-		body.transform.localPosition = new Vector3(0f, 0.3f, 0f);
-		body.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		body.GetComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
-		if (player.droneManager == null)
-		{
-			player.droneManager = Add<DroneManager>("DroneManager", player.gameObject);
-			player.droneManager.player = player;
-		}
 	}
 
 	static void RunCursor()
@@ -76,7 +65,7 @@ public static partial class GameScenes
 	{
 		RunCursor();
 		wm.loadManager.cam.tag = "MainCamera";
-		wm.locations.Add(RunLocation(Location, "residence"));
+		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.locations.Add(RunLocation("Mansion", "mansion"));
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		wm.gameModes.quotaFailSequences.AddRange(Voices("boss quota failed"));
@@ -214,8 +203,8 @@ public static partial class GameScenes
 		Blanked(board.challengeUI).gameObject.SetActive(false);
 	}
 
-	/// <summary>The heist location: a world manager like the hideout's with the run's managers, the truck, and a residence.</summary>
-	static void BuildResidence()
+	/// <summary>The heist location "Suburb": a world manager like the hideout's with the run's managers, the truck, and a residence.</summary>
+	static void BuildSuburb()
 	{
 		GameSettings settings = BuildSettings();
 		Add<CursorLockManager>("CursorLockManager");
@@ -235,8 +224,8 @@ public static partial class GameScenes
 		wm.PlayerPrefab = PlayerPrefab();
 		wm.enviro = Add<EnviroManager>("Enviro");
 		wm.enviro.Time.SetTimeOfDay(22f);
-		wm.setLocationSecurityPref = "residence_security";
-		wm.locations.Add(RunLocation(Location, "residence"));
+		wm.setLocationSecurityPref = "suburb_security";
+		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.lobbyCamera = Child("LobbyCamera", world);
 		wm.lobbyCamera.tag = "MainCamera";
 		wm.lobbyCamera.AddComponent<Camera>();
@@ -299,9 +288,9 @@ public static partial class GameScenes
 		Engine.Resources["Alert NPC Local"] = Engine.CreatePrefab("Alert NPC Local").AddComponent<RangeSensor>().gameObject;
 
 		Blanked(Add<StreetLamp>("StreetLamp"));
-		BuildResidenceHouse();
-		BuildResidenceSecurity();
-		BuildResidenceStreet();
+		BuildSuburbHouse();
+		BuildSuburbSecurity();
+		BuildSuburbStreet();
 	}
 
 	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>
@@ -320,7 +309,7 @@ public static partial class GameScenes
 	static GameObject NetworkPrefab(string name) => Prefab<NetworkObject>(name).gameObject;
 
 	/// <summary>The house "010": its residence with a job, its trigger, doors, a window, a light switch, a garage, the loot and its spawners.</summary>
-	static void BuildResidenceHouse()
+	static void BuildSuburbHouse()
 	{
 		Posession house = Add<Posession>("Posession 010");
 		house.gameObject.tag = "PosessionScript";
@@ -425,7 +414,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>The house's alarm: a keypad that a camera, a motion sensor, a laser beam, a smoke detector and the back door's alarm report to.</summary>
-	static void BuildResidenceSecurity()
+	static void BuildSuburbSecurity()
 	{
 		Keypad keypad = Station<Keypad>("Keypad", 7, new Vector3(0.2f, 0.3f, 0.05f));
 		keypad.posessionNr = "010";
@@ -477,7 +466,7 @@ public static partial class GameScenes
 	static AudioClip Alarm() => new AudioClip { name = "Alarm", length = 5f };
 
 	/// <summary>The street: the residence's car, the buyer's sell point, the drop-off box, the beeper for timed jobs and the run's pinboard.</summary>
-	static void BuildResidenceStreet()
+	static void BuildSuburbStreet()
 	{
 		CarController car = Add<CarController>("Car");
 		car.gameObject.AddComponent<NetworkObject>();

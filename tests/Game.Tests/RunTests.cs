@@ -29,7 +29,7 @@ public class RunTests : GameTest
 		Travel();
 	}
 
-	/// <summary>From the hideout, the host picks the residence on the pinboard and starts the job; the location loads.</summary>
+	/// <summary>From the hideout, the host picks the suburb on the pinboard and starts the job; the location loads.</summary>
 	static void Travel()
 	{
 		Pinboard pinboard = Pinboard.Instance;

@@ -1,0 +1,301 @@
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class PlayerWorldAndNpcTests : GameTest
+{
+	const int Second = 60;
+
+	static WorldManager WM => WorldManager.Instance;
+	static FPP_Player Player => WM.localPlayer;
+	static PoliceManager Police => WM.policeManager;
+	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
+
+	/// <summary>The residence opened as a heist location: until the local player is spawned and the tenant loaded.</summary>
+	static NPC EnterResidence()
+	{
+		SceneManager.LoadScene("Residence");
+		Assert.True(Engine.RunUntil(() => WM != null && Player != null && Player.spawnedAndReady && Tenant.isReady, 10 * Second));
+		return Tenant;
+	}
+
+	static void EnterHideout()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+	}
+
+	/// <summary>The player steps to a place, facing the given heading (degrees around the vertical).</summary>
+	static void StandAt(Vector3 place, float heading)
+	{
+		Player.SetPlayerPosition(place, new Vector3(0f, heading, 0f));
+		Engine.RunFrames(2);
+	}
+
+	[Fact]
+	public void ATenantWhoSeesThePlayerInHisHomeTakesFrightRunsAwayAndCallsThePolice()
+	{
+		NPC dave = EnterResidence();
+		Engine.RunFrames(Second);
+		Assert.Equal(0f, dave.currentAnger);
+
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.runAway, 10 * Second));
+		Assert.Equal(dave.maxAnger, dave.currentAnger);
+		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 10 * Second));
+		Assert.Equal(1, Police.currentChaseLevel);
+		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantHome) > 2f);
+	}
+
+	[Fact]
+	public void ACallToThePoliceRaisesTheWantedLevelAndSendsACarWhosePolicemanSearchesWhereThePlayerWasSeen()
+	{
+		EnterResidence();
+		Vector3 seen = Player.transform.position;
+		Police.RPC_UpdateLastPosition(seen);
+		Police.PoliceCalled(1);
+		Assert.Equal(1, Police.currentChaseLevel);
+
+		Assert.True(Engine.RunUntil(() => Police.spawnedPolice.Count > 0, 5 * Second));
+		PoliceCar car = Police.spawnedPolice[0];
+		Assert.True(Vector3.Distance(car.transform.position, GameScenes.PoliceSpawn) < 1f);
+		Assert.True(Engine.RunUntil(() => car.spawnedPoliceman != null, 5 * Second));
+		Assert.True(Vector3.Distance(car.transform.position, seen) < Vector3.Distance(GameScenes.PoliceSpawn, seen) - 10f);
+		NPC cop = car.spawnedPoliceman.GetComponent<NPC>();
+		Assert.True(cop.isPolice);
+		float away = Vector3.Distance(cop.transform.position, seen);
+		Engine.RunFrames(2 * Second);
+		Assert.True(cop.checkOut || cop.runAtPlayer);
+		Assert.True(Vector3.Distance(cop.transform.position, seen) < away - 3f);
+		Assert.Single(Police.spawnedPolice);
+	}
+
+	[Fact]
+	public void AtTheHourOfAnotherRoutineTheTenantWalksToItsPlace()
+	{
+		NPC dave = EnterResidence();
+		Assert.Equal("living room", dave.currentBehaviour.locationName);
+		WM.enviro.Time.SetTimeOfDay(GameScenes.KitchenHour - 0.01f);
+		Assert.True(Engine.RunUntil(() => dave.currentBehaviour.locationName == "kitchen", 2 * Second));
+		Assert.True(dave.moveToDestination);
+		Assert.True(Engine.RunUntil(() => dave.atDestination, 6 * Second));
+		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantKitchen) < 1f);
+	}
+
+	[Fact]
+	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractOnlyWithZipTiesInHand()
+	{
+		NPC dave = EnterResidence();
+		dave.hitboxList.First(h => h.dmgMultiplier > 1f).DealDamage(50f);
+		Assert.True(dave.knockedDown);
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 1.5f), 180f);
+		ReInput.SetButton("Interact", true);
+		Engine.RunFrames(2 * Second);
+		ReInput.SetButton("Interact", false);
+		Assert.False(dave.isTiedUp);
+
+		Player.inventory.AddItem(Player.zipTies);
+		Player.inventory.ActivateCurrentSlot();
+		Engine.Frame();
+		ReInput.SetButton("Interact", true);
+		Assert.True(Engine.RunUntil(() => dave.isTiedUp, 3 * Second));
+		ReInput.SetButton("Interact", false);
+		Assert.InRange(dave.breakTiesTimer, 90f, 120f);
+		Engine.RunFrames(Second);
+		Assert.True(dave.isTiedUp);
+	}
+
+	[Fact]
+	public void APlayerKilledAloneOnAJobFallsAsARagdollThenPaysTheHospitalAndWakesInTheHideoutNextDay()
+	{
+		EnterResidence();
+		int money = (int)WM.sharedMoneySecured, day = WM.currentDay;
+		Player.RPC_DealDamage(40f);
+		Assert.Equal(40f, Player.damage);
+		Engine.RunFrames(Second);
+		Assert.False(Player.isDead);
+
+		Player.RPC_DealDamage(70f);
+		Engine.Frame();
+		Assert.True(Player.isDead);
+		Assert.NotNull(Object.FindObjectOfType<RagdollBody>());
+		Assert.False(Player.cameraObject.activeSelf);
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
+		int bill = WM.hospitalBill;
+		Assert.True(bill > 0);
+		Assert.Equal(money - bill, (int)WM.sharedMoneySecured);
+		Assert.Equal(day + 1, WM.currentDay);
+
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && Player != null && Player.spawnedAndReady, 20 * Second));
+		Assert.False(Player.isDead);
+		Assert.Equal(money - bill, (int)WM.sharedMoneySecured);
+		Assert.Equal(day + 1, WM.currentDay);
+	}
+
+	[Fact]
+	public void OnceTheQuotaIsFailedTheHideoutSnipersShootThePlayerInSight()
+	{
+		EnterHideout();
+		NPC_Sniper sniper = Object.FindObjectOfType<NPC_Sniper>();
+		Engine.RunFrames(8 * Second);
+		Assert.Equal(0f, Player.damage);
+
+		WM.QuotaFailed();
+		Assert.True(Engine.RunUntil(() => Player.isDead, 15 * Second));
+		Assert.Same(Player, sniper.nearestPlayer);
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
+		Assert.True(WM.victoryManager.isActive);
+	}
+
+	[Fact]
+	public void APlayerWhoStaysPastTheMapEdgeIsWarnedThenShotByTheBoundsSniper()
+	{
+		EnterResidence();
+		StandAt(GameScenes.MapEdge, 180f);
+		Assert.True(Player.showMapExitWarning);
+		Engine.RunFrames(2 * Second);
+		Assert.Equal("7s", Player.mapWarningTimerTxt.text);
+		Assert.True(Engine.RunUntil(() => Player.subtitles.subtitlesTxt.text == "map bounds warning", 2 * Second));
+
+		Assert.True(Engine.RunUntil(() => Player.isDead, 12 * Second));
+		Assert.True(Object.FindObjectOfType<BoundsSniper>().killedPlayer);
+	}
+
+	[Fact]
+	public void InteractOnALadderClimbsItWithMovementForwardOntoTheRoof()
+	{
+		EnterResidence();
+		StandAt(GameScenes.LadderFoot + new Vector3(0f, 0f, -1.5f), 0f);
+		ReInput.SetButton("Interact", true);
+		Engine.Frame();
+		ReInput.SetButton("Interact", false);
+		Assert.True(Player.isClimbing);
+
+		ReInput.SetAxis("Movement forward", 1f);
+		Engine.RunFrames(Second);
+		Assert.InRange(Player.transform.position.y, 1f, 3f);
+		Assert.True(Engine.RunUntil(() => !Player.isClimbing, 4 * Second));
+		ReInput.SetAxis("Movement forward", 0f);
+		Engine.RunFrames(Second);
+		Assert.True(Vector3.Distance(Player.transform.position, GameScenes.RoofTop) < 0.5f);
+	}
+
+	[Fact]
+	public void APlayerStandingStillBehindTheTenantIsSilentButPacingThereIsHeardAndCheckedOut()
+	{
+		NPC dave = EnterResidence();
+		StandAt(GameScenes.TenantHome + new Vector3(-2f, 0f, -3f), 0f);
+		Engine.RunFrames(2 * Second);
+		Assert.Equal(0f, Player.noiseRange);
+		Assert.Equal(0f, dave.currentAnger);
+
+		bool heard = false;
+		for (int i = 0; i < 10 && !heard; i++)
+		{
+			Input.SetAxis("Horizontal", i % 2 == 0 ? 1f : -1f);
+			heard = Engine.RunUntil(() => dave.checkOut, Second * 4 / 5);
+		}
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(heard);
+		Assert.True(dave.hearsPlayer);
+		Assert.True(Engine.RunUntil(() => Vector3.Angle(dave.transform.forward, Player.transform.position - dave.transform.position) < 30f, 2 * Second));
+		Assert.True(Engine.RunUntil(() => Player.messageTxt.text == "you were heard", Second));
+	}
+
+	[Fact]
+	public void InsideAResidenceTheHudShowsItsPanelWithTheTenantsAndSecurityAndHidesItOutside()
+	{
+		NPC dave = EnterResidence();
+		PosessionUI panel = Player.posessionUI;
+		Assert.Equal(GameScenes.ResidenceNumber + " - Dave's", panel.posessionNameTxt.text);
+		Assert.Same(dave, Assert.Single(panel.spawnedPersonInfos).assignedNPC);
+		Assert.Contains("normal", Assert.Single(panel.posessionHints).GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+		Engine.RunFrames(Second / 2);
+		Assert.Equal(1f, panel.mainInfoObj.alpha);
+
+		StandAt(new Vector3(40f, 0.1f, 40f), 0f);
+		Engine.RunFrames(Second / 2);
+		Assert.Null(Player.currentPosessionInfo);
+		Assert.Equal(0f, panel.mainInfoObj.alpha);
+		Assert.Equal("", Player.currentPosessionNumber);
+	}
+
+	[Fact]
+	public void TheHardPresetChosenInTheHideoutWidensTheTenantsSightAtTheLocation()
+	{
+		EnterHideout();
+		WM.difficultyManager.currentPreset = 2;
+		WM.RPC_TriggerLoad("Residence");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		NPC dave = Tenant;
+		Assert.Equal(2, WM.difficultyManager.currentPreset);
+
+		StandAt(GameScenes.TenantHome + new Vector3(6f, 0f, 1f), 270f);
+		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
+		Assert.InRange(dave.angleToPlayer, 75f, 85f);
+	}
+
+	[Fact]
+	public void TheDroneInHandIsLaunchedFliesUpOnTheFlyButtonAndEscapeBringsItBackToTheHand()
+	{
+		EnterResidence();
+		Weapon droneInHand = Player.weaponManager.weapons.First(w => w.name == "Drone");
+		Player.inventory.AddItem(droneInHand.assignedItem);
+		Player.inventory.ActivateCurrentSlot();
+		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
+
+		ReInput.SetButton("Use", true);
+		Engine.Frame();
+		ReInput.SetButton("Use", false);
+		Engine.Frame();
+		DroneController drone = Object.FindObjectOfType<DroneController>();
+		Assert.True(Player.droneManager.droneActive);
+		Assert.Equal("Drone Gamepad", Player.weaponManager.currentEquipped);
+		Assert.Contains(drone.gameObject, WM.allDrones);
+		float height = drone.transform.position.y;
+		ReInput.SetButton("fly up drone", true);
+		Engine.RunFrames(Second / 2);
+		ReInput.SetButton("fly up drone", false);
+		Assert.True(drone.transform.position.y > height + 0.3f);
+		Assert.True(Vector3.Distance(drone.transform.position, Player.transform.position) < 5f);
+
+		ReInput.SetButton("Escape", true);
+		Engine.Frame();
+		ReInput.SetButton("Escape", false);
+		Engine.Frame();
+		Assert.False(Player.droneManager.droneActive);
+		Assert.True(drone == null);
+		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
+	}
+
+	[Fact]
+	public void TheTenantIgnoresAPlayerHeSeesInTheStreetButNotOnceThePlayerIsOnHisGrounds()
+	{
+		NPC dave = EnterResidence();
+		float edge = GameScenes.ResidenceCenter.z + GameScenes.ResidenceSize.z / 2f;
+		StandAt(new Vector3(0f, 0.1f, edge + 1f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
+		Engine.RunFrames(2 * Second);
+		Assert.True(dave.seesPlayer);
+		Assert.Equal(0f, dave.currentAnger);
+
+		StandAt(new Vector3(0f, 0.1f, edge - 1f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.currentAnger > 10f, 2 * Second));
+	}
+
+	[Fact]
+	public void AStepBackFromPastTheMapEdgeBeforeTheWarningRunsOutCallsOffTheSniper()
+	{
+		EnterResidence();
+		StandAt(GameScenes.MapEdge, 180f);
+		Assert.True(Player.showMapExitWarning);
+		Engine.RunFrames(3 * Second);
+		StandAt(Vector3.up * 0.1f, 0f);
+		Assert.False(Player.showMapExitWarning);
+		Engine.RunFrames(9 * Second);
+		Assert.False(Player.isDead);
+		Assert.Null(Object.FindObjectOfType<BoundsSniper>());
+	}
+}
