@@ -59,9 +59,9 @@ public class ItemRequestUI : MonoBehaviour
     // The list's deliver button: once every requested item is here, they are handed over for the reward.
     public void CompleteRequest()
     {
+        if (isCompleted) return;
         Refresh();
         RequestedItemUI[] rows = GetComponentsInChildren<RequestedItemUI>(true);
-        if (isCompleted) return;
         foreach (RequestedItemUI row in rows)
         {
             if (!row.hasItem) return;
