@@ -54,5 +54,6 @@ public static partial class GameScenes
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";
+		BuildHideoutExtras(wm);
 	}
 }

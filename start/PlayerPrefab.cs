@@ -94,6 +94,7 @@ public static partial class GameScenes
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
+		BuildPlayerExtras(player);
 		return root;
 	}
 

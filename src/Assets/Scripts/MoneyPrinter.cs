@@ -22,7 +22,7 @@ public class MoneyPrinter : NetworkBehaviour
         {
             float reward = (float)currentQuotaValue;
             reward *= 0.25f;
-            WM.sharedMoney += Mathf.RoundToInt(reward);
+            WM.sharedMoneySecured += Mathf.RoundToInt(reward);
             Debug.Log("Got credits: " + Mathf.RoundToInt(reward).ToString());
         }
 

@@ -1,0 +1,190 @@
+// Group G/I/M content of the hideout: the intro camera, the expansion, the furniture that the player uses with their minigames,
+// the items they take, the player's skills and special abilities, and the tutorial's run of jobs.
+using System.Collections.Generic;
+using ES3Internal;
+using Fusion;
+using Micosmo.SensorToolkit;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameScenes
+{
+	/// <summary>Items are assets: one of each per run of the program (a reset starts anew), registered for saving by their drop prefab.</summary>
+	static readonly Dictionary<string, Item> s_Items = ClearedOnReset(new Dictionary<string, Item>());
+
+	static Dictionary<string, Item> ClearedOnReset(Dictionary<string, Item> items)
+	{
+		Engine.OnReset += items.Clear;
+		return items;
+	}
+
+	public static Item ItemAsset(string name, int value = 0)
+	{
+		if (s_Items.TryGetValue(name, out Item item)) return item;
+		item = s_Items[name] = ScriptableObject.CreateInstance<Item>();
+		item.name = item.itemName = name;
+		item.value = value;
+		NetworkObject drop = Prefab<NetworkObject>(name);
+		drop.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		drop.gameObject.AddComponent<Pickupable>().assignedItem = item;
+		ES3ReferenceMgrBase.AddPrefab(drop.gameObject.AddComponent<ES3Prefab>());
+		item.itemDropPrefab = drop.gameObject;
+		item.itemHoldingPrefab = Engine.CreatePrefab(name + " held");
+		return item;
+	}
+
+	static void BuildHideoutExtras(WorldManager wm)
+	{
+		if (Object.FindObjectOfType<UICursorManager>() == null)
+		{
+			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		}
+		wm.fakeHour = true;
+		wm.hourToDisplay = 18;
+		GameObject rewardSpawn = Child("RewardSpawn", null);
+		rewardSpawn.tag = "RewardSpawn";
+		rewardSpawn.transform.position = new Vector3(3f, 1f, 3f);
+
+		HideoutIntro intro = Add<HideoutIntro>("HideoutIntro");
+		intro.lobbyCamera = wm.lobbyCamera;
+		intro.introCamera = Child("IntroCamera", intro.gameObject, false).AddComponent<Animation>();
+		intro.introCamera.clip = new AnimationClip { name = "HideoutIntro", length = 10f };
+		intro.introPlayer = Child("IntroPlayer", intro.gameObject, false);
+
+		HideoutExpansion expansion = Add<HideoutExpansion>("HideoutExpansion");
+		expansion.gameObject.AddComponent<NetworkObject>();
+		expansion.standardHideout = Child("StandardHideout", expansion.gameObject);
+		expansion.expandedHideout = Child("ExpandedHideout", expansion.gameObject, false);
+		Child("ExtraRoomDoor", expansion.expandedHideout).AddComponent<NetworkObject>().gameObject.SetActive(false);
+		expansion.expandTrigger = Child("ExpandTrigger", expansion.standardHideout);
+		expansion.expandTrigger.transform.position = new Vector3(8f, 1.5f, 12f);
+		expansion.expandTrigger.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		InteractTrigger buy = expansion.expandTrigger.AddComponent<InteractTrigger>();
+		buy.promptDisplay = "expand hideout";
+		buy.triggerEvent.AddListener(expansion.PurchaseExpansion);
+		Blanked(expansion);
+
+		wm.tutorialJobs = Add<TutorialJobs>("TutorialJobs");
+
+		Furniture<Terminal>("Terminal", 0);
+
+		RepairBench bench = Furniture<RepairBench>("RepairBench", 1);
+		bench.sensor = Add<TriggerSensor>("BenchTop", bench.gameObject);
+
+		WeedRack rack = Blanked(Furniture<WeedRack>("WeedRack", 2));
+		rack.requiredWeedSeeds = ItemAsset("weed seeds", 50);
+		rack.harvestedPackage = ItemAsset("weed package", 400);
+		rack.harvestedPackage.isLoot = true;
+
+		Radio radio = Furniture<Radio>("Radio", 3);
+		radio.radioSource = radio.gameObject.AddComponent<AudioSource>();
+		radio.musicClips = ListOf(new AudioClip { name = "Song", length = 120f });
+		radio.clickClip = new AudioClip { name = "Click" };
+
+		Furniture<ReusableFirstAid>("FirstAid", 4);
+		Furniture<CandyBowl>("CandyBowl", 5);
+		Furniture<MoneyPrinter>("MoneyPrinter", 6);
+	}
+
+	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>
+	static T Furniture<T>(string name, int slot) where T : Component
+	{
+		GameObject go = Child(name, null);
+		go.transform.position = new Vector3(-8f + slot * 2f, 1.5f, 12f);
+		go.AddComponent<NetworkObject>();
+		FurnitureObject furniture = go.AddComponent<FurnitureObject>();
+		furniture.assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
+		furniture.assignedFurniture.furnitureName = name;
+		go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>The player's skills, special abilities with their radial menu, and the minigames of the hideout's furniture.</summary>
+	static void BuildPlayerExtras(FPP_Player player)
+	{
+		GameObject root = player.gameObject;
+		if (player.interactUI.prompt == null)
+		{
+			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", player.interactUI.gameObject));
+			player.interactUI.prompt.player = player;
+			player.interactUI.prompt.gameObject.SetActive(false);
+		}
+		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = player.inventory.itemInfoObj.AddComponent<RefreshLayoutUI>();
+		if (!player.messageAnimation.GetComponent<RefreshLayoutUI>()) player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
+		foreach (string id in new[] { "hackerSkill", "weedKeeperSkill", "masterLockpickSkill" })
+		{
+			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
+			skill.skillID = id;
+			skill.skillName = id + " name";
+			player.skillManager.skills.Add(skill);
+		}
+		player.skillManager.skills[2].otherSkillRequired = player.skillManager.skills[0];
+
+		RadialMenuManager radial = Add<RadialMenuManager>("RadialMenus", player.mainCanvas.gameObject);
+		radial.player = player;
+		player.radialMenuManager = radial;
+		UltimateRadialMenu menu = Add<UltimateRadialMenu>("AbilitiesMenu", radial.gameObject);
+		radial.radialMenus.Add(menu);
+		AbilitiesSelector selector = Blanked(menu.gameObject.AddComponent<AbilitiesSelector>());
+		selector.radialMenu = menu;
+		foreach (string id in new[] { "silence", "markLoot" })
+		{
+			SpecialAbility ability = Add<SpecialAbility>(id, player.abilitiesManager.gameObject);
+			ability.abilityID = id;
+			ability.abilityName = id + " name";
+			ability.abilityDesc = id + " desc";
+			ability.resetPerQuota = true;
+			player.abilitiesManager.abilities.Add(ability);
+			selector.buttons.Add(new AbilityButton { assignedAbility = ability });
+			menu.UltimateRadialButtonList.Add(new UltimateRadialMenu.UltimateRadialButton());
+		}
+		player.abilitiesManager.abilities[0].onActivateDisableNoise = true;
+		player.abilitiesManager.abilities[1].markLootOver500 = true;
+
+		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", root);
+		MinigameManager minigames = player.minigameManager;
+		minigames.player = player;
+		minigames.terminalMinigame ??= TerminalMinigamePrefab();
+		minigames.clickMinigame ??= ClickMinigamePrefab();
+		minigames.weedMinigame ??= WeedMinigamePrefab();
+	}
+
+	static GameObject TerminalMinigamePrefab()
+	{
+		TerminalMinigame terminal = Prefab<TerminalMinigame>("TerminalMinigame");
+		GameObject root = terminal.gameObject;
+		for (int i = 0; i < 7; i++) terminal.pages.Add(Child("Page" + i, root, i == 0));
+		terminal.hideoutItemButton = Add<HideoutItemButton>("HideoutItem", terminal.pages[1]);
+		terminal.hideoutItemButton.terminal = terminal;
+		terminal.hideoutItemButton.gameObject.SetActive(false);
+		Blanked(terminal.hideoutItemButton);
+		return Blanked(terminal).gameObject;
+	}
+
+	static GameObject ClickMinigamePrefab()
+	{
+		ClickMinigame click = Prefab<ClickMinigame>("ClickMinigame");
+		GameObject root = click.gameObject;
+		click.clickArea = Add<ClickArea>("ClickArea", root);
+		click.clickArea.gameObject.AddComponent<RectTransform>();
+		click.clickArea.triggerSensor = click.clickArea.gameObject.AddComponent<TriggerSensor2D>();
+		click.clickUI = Blanked(Add<ClickUI>("ClickUI", root));
+		click.clickUI.gameObject.SetActive(false);
+		for (int i = 0; i < 3; i++) click.lockIcons.Add(new Sprite { name = "Lock" + i });
+		click.arrowRotate = Child("Arrow", root).AddComponent<RectTransform>();
+		Add<BoxCollider>("Tip", click.arrowRotate.gameObject);
+		return Blanked(click).gameObject;
+	}
+
+	static GameObject WeedMinigamePrefab()
+	{
+		WeedMinigame weed = Prefab<WeedMinigame>("WeedMinigame");
+		Blanked(weed);
+		weed.imageToMatch.rectTransform.sizeDelta = new Vector2(100f, 100f);
+		weed.weedImage.rectTransform.sizeDelta = Vector2.zero;
+		return weed.gameObject;
+	}
+}

@@ -1,0 +1,262 @@
+using System.Collections.Generic;
+using Fusion;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+public class HideoutAndProgressTests : GameTest
+{
+	static WorldManager WM => WorldManager.Instance;
+	static FPP_Player Player => WorldManager.Instance.localPlayer;
+
+	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+	/// <summary>The hideout scene opened as a load brings it up, until the player is spawned.</summary>
+	static void OpenHideout()
+	{
+		Load(System.Array.IndexOf(GameScenes.Build, "PlayerHideout"));
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+	}
+
+	/// <summary>In the hideout with the player spawned; the intro camera of the first visit is skipped with Esc.</summary>
+	static void ReachHideout()
+	{
+		OpenHideout();
+		HideoutIntro intro = Find<HideoutIntro>();
+		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.RunUntil(() => !intro.enabled, 10);
+		Input.SetKey(KeyCode.Escape, false);
+		Engine.RunFrames(20);
+	}
+
+	/// <summary>The player walks up to the object and looks at it, until the interaction hub has it as the detected object.</summary>
+	static void LookAt(Component target)
+	{
+		Player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
+		Assert.True(Engine.RunUntil(() => Player.currentDetected == target.gameObject, 30));
+	}
+
+	static void Press(string action, int frames = 1)
+	{
+		ReInput.SetButton(action, true);
+		Engine.RunFrames(frames);
+		ReInput.SetButton(action, false);
+		Engine.RunFrames(2);
+	}
+
+	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
+
+	static Pickupable SpawnItem(Item item, Vector3 at) => WM.Runner.Spawn(item.itemDropPrefab, at, Quaternion.identity).GetComponent<Pickupable>();
+
+	[Fact]
+	public void TheFirstVisitPlaysTheIntroCameraUntilEscapeThenThePlayerStandsAtTheSpawn()
+	{
+		OpenHideout();
+		HideoutIntro intro = Find<HideoutIntro>();
+		Assert.True(Engine.RunUntil(() => intro.introCamera.gameObject.activeSelf, 60));
+		Assert.True(intro.introPlayer.activeSelf);
+		Assert.Equal(-10f, Player.transform.position.y);
+		Assert.True(ES3.KeyExists("HideoutIntroComplete", new ES3Settings(ES3.Location.Cache)));
+		Engine.RunFrames(30);
+		Assert.True(intro.introCamera.isPlaying);
+
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.RunFrames(5);
+		Assert.False(intro.introCamera.gameObject.activeSelf);
+		Assert.False(intro.introPlayer.activeSelf);
+		Assert.Equal(WM.spawnPoints[0].playerSpawns[0].position.x, Player.transform.position.x);
+		Assert.True(Player.transform.position.y > -1f);
+		Assert.False(Player.characterController.pause);
+	}
+
+	[Fact]
+	public void BuyingTheExpansionPays15000AndSwapsInTheBiggerHideoutForGood()
+	{
+		ReachHideout();
+		HideoutExpansion expansion = Find<HideoutExpansion>();
+		GameObject door = expansion.expandedHideout.transform.GetChild(0).gameObject;
+		WM.RPC_AddMoney(16000 - WM.sharedMoney);
+		Engine.Frame();
+		LookAt(expansion.expandTrigger.transform);
+		Press("Interact");
+
+		Assert.Equal(1000, WM.sharedMoney);
+		Assert.False(expansion.standardHideout.activeSelf);
+		Assert.True(expansion.expandedHideout.activeSelf);
+		Assert.True(door.activeSelf);
+		Assert.True(ES3.Load("HideoutExpansion", false, new ES3Settings(ES3.Location.Cache)));
+	}
+
+	[Fact]
+	public void TheTerminalExchangesCreditsRefundsLostToolsAndBringsBackItems()
+	{
+		ReachHideout();
+		Item crowbar = GameScenes.ItemAsset("crowbar", 400);
+		WM.lostTools.Add(crowbar.itemDropPrefab.GetComponent<ES3Internal.ES3Prefab>().prefabId.ToString());
+		Pickupable vase = SpawnItem(GameScenes.ItemAsset("vase", 300), new Vector3(-15f, 0.5f, -15f));
+		WM.RPC_AddMoney(1000 - WM.sharedMoney);
+		Engine.Frame();
+		LookAt(Find<Terminal>());
+		Press("Interact");
+		TerminalMinigame terminal = Find<TerminalMinigame>();
+		Assert.NotNull(terminal);
+		Assert.True(Player.minigameActive);
+		Assert.Contains("crowbar (₡400)", terminal.lostToolsTxt.text);
+
+		terminal.ExchangeCredits(0);
+		Engine.RunFrames(10);
+		Assert.Equal(500, WM.sharedMoney);
+		Assert.Equal(200, WM.quotaManager.currentQuota);
+
+		terminal.RefundLostTools();
+		Engine.Frame();
+		Assert.Equal(600, WM.sharedMoney);
+		Assert.Empty(WM.lostTools);
+
+		terminal.GetHideoutItems();
+		terminal.hideoutItems.Find(b => b.item == vase).Click();
+		Assert.Equal("vase", terminal.selectedItemTxt.text);
+		terminal.RetrieveItem();
+		Assert.Equal(GameObject.FindGameObjectWithTag("RewardSpawn").transform.position, vase.transform.position);
+
+		Press("Escape");
+		Assert.Null(Find<TerminalMinigame>());
+		Assert.False(Player.minigameActive);
+	}
+
+	[Fact]
+	public void TheRepairBenchRepairsTheDamagedLootOnItForAQuarterOfItsValueByDamage()
+	{
+		ReachHideout();
+		RepairBench bench = Find<RepairBench>();
+		Pickupable vase = SpawnItem(GameScenes.ItemAsset("golden vase", 1000), bench.transform.position + Vector3.up);
+		vase.currentDamage = 40f;
+		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
+		WM.RPC_AddMoney(500 - WM.sharedMoney);
+		Engine.Frame();
+		LookAt(bench);
+		Press("Interact");
+		ClickMinigame click = Find<ClickMinigame>();
+		Assert.NotNull(click);
+
+		click.clickArea.triggerSensor.OnTriggerEnter(click.arrowRotate.GetComponentInChildren<Collider>());
+		for (int i = 0; i < 3; i++) Press("Minigame click");
+		Assert.Equal(0f, vase.currentDamage);
+		Assert.Equal(400, WM.sharedMoney);
+		Engine.RunFrames(60);
+		Assert.Null(Find<ClickMinigame>());
+	}
+
+	[Fact]
+	public void SeedsPlantedOnTheWeedRackGrowOvernightAndAreHarvestedAsAPackage()
+	{
+		ReachHideout();
+		Player.skillManager.skills.Find(s => s.skillID == "weedKeeperSkill").isLearned = true;
+		WeedRack rack = Find<WeedRack>();
+		Player.inventory.AddItem(rack.requiredWeedSeeds);
+		Player.inventory.ActivateCurrentSlot();
+		LookAt(rack);
+		Press("Interact");
+		Assert.True(rack.seedsPlanted);
+		Assert.True(rack.plantedObj.activeSelf);
+		Assert.False(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
+
+		WM.AdvanceTime();
+		WM.RPC_TriggerLoad("PlayerHideout");
+		Assert.True(Engine.RunUntil(() => Find<WeedRack>() != rack && GameScenes.Reached(), Program.MaxFrames));
+		rack = Find<WeedRack>();
+		Assert.True(Engine.RunUntil(() => rack.grownObj.activeSelf, 120));
+		Assert.True(rack.readyToBeHarvested);
+		Assert.False(rack.plantedObj.activeSelf);
+		LookAt(rack);
+		Press("Interact");
+		WeedMinigame weed = Find<WeedMinigame>();
+		ReInput.SetButton("Minigame click", true);
+		Engine.RunUntil(() => weed.weedImage.rectTransform.sizeDelta.y >= 98f, 120);
+		ReInput.SetButton("Minigame click", false);
+		Engine.RunFrames(2);
+		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.harvestedPackage));
+		Assert.False(rack.readyToBeHarvested);
+	}
+
+	[Fact]
+	public void TheRadioFirstAidAndCandyBowlServeThePlayer()
+	{
+		ReachHideout();
+		Radio radio = Find<Radio>();
+		LookAt(radio);
+		Press("Interact");
+		Assert.True(radio.radioActive);
+		Assert.True(radio.radioSource.isPlaying);
+
+		Player.damage = 40f;
+		int money = WM.sharedMoney;
+		LookAt(Find<ReusableFirstAid>());
+		Press("Interact");
+		Assert.Equal(0f, Player.damage);
+		Assert.Equal(money - 10, WM.sharedMoney);
+
+		Player.damage = 40f;
+		CandyBowl bowl = Find<CandyBowl>();
+		LookAt(bowl);
+		Press("Interact");
+		Assert.Equal(15f, Player.damage);
+		Assert.Equal(10, Player.skillManager.currentExperience);
+		Engine.RunFrames(20);
+		Press("Interact");
+		Assert.Equal(15f, Player.damage);
+		Assert.True(Said("candy bowl used today"));
+	}
+
+	[Fact]
+	public void TheMoneyPrinterPaysAQuarterOfTheQuotaWhenTheTierChanges()
+	{
+		OpenHideout();
+		Engine.RunFrames(70);
+		int money = WM.sharedMoney;
+		WM.quotaManager.currentTier++;
+		WM.quotaManager.requiredQuotaSecured = 1500;
+		Engine.RunFrames(5);
+		Assert.Equal(money + 250, WM.sharedMoney);
+		Engine.RunFrames(5);
+		Assert.Equal(money + 250, WM.sharedMoney);
+	}
+
+	[Fact]
+	public void FurnitureRefusesWhenCreditsItemsOrSkillsAreMissing()
+	{
+		ReachHideout();
+		WM.RPC_AddMoney(14999 - WM.sharedMoney);
+		Engine.Frame();
+		HideoutExpansion expansion = Find<HideoutExpansion>();
+		LookAt(expansion.expandTrigger.transform);
+		Press("Interact");
+		Assert.Equal(14999, WM.sharedMoney);
+		Assert.False(expansion.expandedHideout.activeSelf);
+		Assert.True(Said("not enough credits"));
+
+		RepairBench bench = Find<RepairBench>();
+		LookAt(bench);
+		Press("Interact");
+		Assert.Null(Find<ClickMinigame>());
+		Assert.True(Said("no damaged items detected"));
+		Pickupable vase = SpawnItem(GameScenes.ItemAsset("golden vase", 1000), bench.transform.position + Vector3.up);
+		vase.currentDamage = 100f;
+		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
+		WM.RPC_AddMoney(249 - WM.sharedMoney);
+		Engine.RunFrames(30);
+		Player.queuedMessageList.Clear();
+		Press("Interact");
+		Assert.Null(Find<ClickMinigame>());
+		Assert.True(Said("not enough credits"));
+
+		WeedRack rack = Find<WeedRack>();
+		Player.inventory.AddItem(rack.requiredWeedSeeds);
+		Player.inventory.ActivateCurrentSlot();
+		LookAt(rack);
+		Press("Interact");
+		Assert.False(rack.seedsPlanted);
+		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
+	}
+}
