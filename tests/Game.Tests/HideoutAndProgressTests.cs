@@ -259,4 +259,112 @@ public class HideoutAndProgressTests : GameTest
 		Assert.False(rack.seedsPlanted);
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
 	}
+
+	static Item SkillBook(string skillID)
+	{
+		Item book = GameScenes.ItemAsset(skillID + " book", 100);
+		book.isSkillBook = true;
+		book.skillLearnID = skillID;
+		return book;
+	}
+
+	[Fact]
+	public void XPLevelsThePlayerUpAndTheSkillPointLearnsTheSkillOfABook()
+	{
+		ReachHideout();
+		PlayerSkills skills = Player.skillManager;
+		Item book = SkillBook("hackerSkill");
+		Player.inventory.AddItem(book);
+		Player.inventory.ActivateCurrentSlot();
+		WM.RPC_AddXP(30);
+		Engine.Frame();
+		Assert.Equal(2, skills.currentLevel);
+		Assert.Equal(1, skills.skillPoints);
+		Assert.Equal(5, skills.currentExperience);
+		Assert.Equal(75, skills.nextLevelExperience);
+		Assert.True(Said("leveled up"));
+
+		Press("Use");
+		Assert.True(skills.CheckIfSkillLearned("hackerSkill"));
+		Assert.Equal(0, skills.skillPoints);
+		Assert.False(Player.inventory.CheckIfHasInAnySlot(book));
+		Assert.True(Said("new skill learned: hackerSkill name"));
+
+		WM.RPC_TriggerLoad("PlayerHideout");
+		Assert.True(Engine.RunUntil(() => Player != null && Player.skillManager != skills && GameScenes.Reached(), Program.MaxFrames));
+		Assert.True(Player.skillManager.CheckIfSkillLearned("hackerSkill"));
+		Assert.Equal(2, Player.skillManager.currentLevel);
+		Assert.Equal(5, Player.skillManager.currentExperience);
+	}
+
+	[Fact]
+	public void ABookTeachesNothingWithoutAPointTheRequiredSkillOrWhenAlreadyKnown()
+	{
+		ReachHideout();
+		PlayerSkills skills = Player.skillManager;
+		Item master = SkillBook("masterLockpickSkill");
+		Player.inventory.AddItem(master);
+		Player.inventory.ActivateCurrentSlot();
+		Press("Use");
+		Assert.True(Said("you have no skill points"));
+
+		skills.skillPoints = 2;
+		Press("Use");
+		Assert.False(skills.CheckIfSkillLearned("masterLockpickSkill"));
+		Assert.True(Said("required skill: hackerSkill name"));
+		Assert.Equal(2, skills.skillPoints);
+
+		skills.skills.Find(s => s.skillID == "masterLockpickSkill").isLearned = true;
+		Press("Use");
+		Assert.True(Said("skill already learned"));
+		Assert.Equal(2, skills.skillPoints);
+		Assert.True(Player.inventory.CheckIfHasInAnySlot(master));
+	}
+
+	[Fact]
+	public void HoldingTheAbilityMenuOpensTheRadialMenuWherePickingAnUnlockedAbilityUsesItUp()
+	{
+		ReachHideout();
+		AbilitiesManager abilities = Player.abilitiesManager;
+		abilities.UnlockAbility("markLoot");
+		Pickupable necklace = SpawnItem(GameScenes.ItemAsset("diamond necklace", 800), new Vector3(5f, 0.5f, 5f));
+		necklace.assignedItem.isLoot = true;
+		Pickupable spoon = SpawnItem(GameScenes.ItemAsset("spoon", 20), new Vector3(6f, 0.5f, 5f));
+		spoon.assignedItem.isLoot = true;
+		RadialMenuManager radial = Player.radialMenuManager;
+		UltimateRadialMenu menu = radial.radialMenus[0];
+		AbilitiesSelector selector = menu.GetComponent<AbilitiesSelector>();
+		Engine.Frame();
+
+		ReInput.SetButton("abilityMenu", true);
+		Engine.RunFrames(2);
+		Assert.True(menu.IsEnabled);
+		Assert.True(radial.anyMenuActive);
+		Assert.False(Player.CheckIfCanInteract());
+		Assert.True(menu.UltimateRadialButtonList[0].buttonDisabled);
+		Assert.False(menu.UltimateRadialButtonList[1].buttonDisabled);
+		menu.CurrentButtonIndex = 0;
+		Engine.Frame();
+		Assert.Equal("abilities locked desc", selector.descTxt.text);
+		menu.CurrentButtonIndex = 1;
+		Engine.Frame();
+		Assert.Equal("markLoot desc", selector.descTxt.text);
+
+		abilities.ActivateAbility(selector.buttons[menu.CurrentButtonIndex].assignedAbility.abilityID);
+		radial.Clicked();
+		ReInput.SetButton("abilityMenu", false);
+		Engine.RunFrames(2);
+		Assert.False(menu.IsEnabled);
+		Assert.False(radial.anyMenuActive);
+		Assert.True(abilities.GetAbility("markLoot").usedUp);
+		Assert.True(necklace.alwaysSpawnMarker);
+		Assert.Equal(Color.green, necklace.markerColor);
+		Assert.False(spoon.alwaysSpawnMarker);
+		Assert.True(Said("ability activated: markLoot name"));
+
+		Engine.RunFrames(20);
+		ReInput.SetButton("abilityMenu", true);
+		Engine.RunFrames(2);
+		Assert.True(menu.UltimateRadialButtonList[1].buttonDisabled);
+	}
 }
