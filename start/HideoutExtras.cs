@@ -84,9 +84,55 @@ public static partial class GameScenes
 		radio.musicClips = ListOf(new AudioClip { name = "Song", length = 120f });
 		radio.clickClip = new AudioClip { name = "Click" };
 
+		BuildVictoryScreen(wm.victoryManager);
+		wm.gameModes.quotaFailSequences.AddRange(Voices("quota failed"));
+		if (Object.FindObjectOfType<Computer>() == null) BuildComputer();
+
 		Furniture<ReusableFirstAid>("FirstAid", 4);
 		Furniture<CandyBowl>("CandyBowl", 5);
 		Furniture<MoneyPrinter>("MoneyPrinter", 6);
+		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
+		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
+	}
+
+	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card, the stats texts.</summary>
+	static void BuildVictoryScreen(VictoryManager victory)
+	{
+		victory.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "Click" };
+		victory.refreshLayout = victory.canvasObject.AddComponent<RefreshLayoutUI>();
+		foreach (string pref in new[] { "keepCreditsReward", "extraSlotReward", "cheaperToolsReward", "fasterDroneReward" })
+		{
+			VictoryReward reward = Add<VictoryReward>(pref, victory.gameObject);
+			reward.rewardPref = pref;
+			reward.rewardDesc = pref + " desc";
+			victory.rewards.Add(reward);
+		}
+		victory.rewards[3].requiredRewardToUnlock = "keepCreditsReward";
+		victory.victoryRewardUI = Blanked(Add<VictoryRewardUI>("RewardCard", victory.rewardsObj));
+		victory.victoryRewardUI.victoryManager = victory;
+		victory.victoryRewardUI.gameObject.AddComponent<Animation>();
+		victory.victoryRewardUI.gameObject.SetActive(false);
+		TextMeshProUGUI stats = Add<TextMeshProUGUI>("GlobalScore", victory.canvasObject);
+		stats.gameObject.AddComponent<CanvasGroup>();
+		stats.gameObject.AddComponent<FadeCanvasGroup>();
+		victory.globalScoreTexts.Add(stats);
+		victory.titleTxts.Add(Add<TextMeshProUGUI>("Title", victory.canvasObject));
+		victory.headerBGs.Add(Add<Image>("Header", victory.canvasObject));
+		foreach (GameObject hidden in new[] { victory.continueButton, victory.selectRewardObj, victory.rewardsObj, victory.victoryPP, victory.deadPP, victory.victoryBG, victory.deadBG }) hidden.SetActive(false);
+	}
+
+	/// <summary>The hideout's computer, with its request page and shop (pages closed until the player sits at it).</summary>
+	static void BuildComputer()
+	{
+		Computer computer = Add<Computer>("Computer");
+		computer.gameObject.AddComponent<NetworkObject>();
+		computer.transform.position = new Vector3(-10f, 1.5f, 12f);
+		computer.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		foreach (string name in new[] { "Store", "Requests" }) computer.pages.Add(Child(name, computer.gameObject, false));
+		computer.requests = Blanked(computer.pages[1].AddComponent<RequestPage>());
+		computer.requests.computer = computer;
+		Blanked(computer.pages[0].AddComponent<ComputerStore>());
+		Blanked(computer);
 	}
 
 	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>

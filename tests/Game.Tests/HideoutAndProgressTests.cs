@@ -367,4 +367,89 @@ public class HideoutAndProgressTests : GameTest
 		Engine.RunFrames(2);
 		Assert.True(menu.UltimateRadialButtonList[1].buttonDisabled);
 	}
+
+	static ES3Settings WorldRewards => new ES3Settings(BackupManager.WORLD_REWARDS_FILE_NAME);
+
+	/// <summary>The main menu first (it brings up Steam, which the victory screen's leaderboard goes through), then the hideout.</summary>
+	static void ReachHideoutFromTheMenu()
+	{
+		Load(1);
+		Engine.Frame();
+		ReachHideout();
+	}
+
+	static void RunUntilReloaded(WorldManager before) => Assert.True(Engine.RunUntil(() => WM != before && GameScenes.Reached(), Program.MaxFrames));
+
+	[Fact]
+	public void PayingTheDebtShowsTheVictoryScreenWhereAChosenWorldRewardIsKeptAndContinueStartsANewRun()
+	{
+		ReachHideoutFromTheMenu();
+		WM.gainedWorldXP = 40f;
+		WM.RPC_AddMoney(2000 - WM.sharedMoney);
+		VictoryManager victory = WM.victoryManager;
+		Engine.Frame();
+		victory.RPC_ActivateVictory();
+		Assert.True(victory.canvasObject.activeSelf);
+		Assert.True(victory.victoryBG.activeSelf);
+		Assert.False(victory.deadBG.activeSelf);
+		Assert.Equal("victory", victory.titleTxts[0].text);
+		Assert.Same(victory.victoryMusic, victory.musicSource.clip);
+		Assert.True(Player.characterController.pause);
+		Assert.Equal(1, ES3.Load("Victories Standard mode", 0, WorldRewards));
+
+		Assert.True(Engine.RunUntil(() => victory.spawnedUIs.Count > 0, 600));
+		Assert.Equal(2, WM.worldLevel);
+		Assert.Equal(3, victory.spawnedUIs.Count);
+		Assert.DoesNotContain(victory.spawnedUIs, ui => ui.assignedReward.rewardPref == "fasterDroneReward");
+		victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == "keepCreditsReward").SelectReward();
+		Assert.Empty(victory.spawnedUIs);
+		Assert.True(victory.CheckIfRewardUnlocked("keepCreditsReward"));
+		Assert.True(ES3.Load("keepCreditsReward", false, WorldRewards));
+
+		Assert.True(Engine.RunUntil(() => victory.globalScoreTexts[0].text.Contains("rewards unlocked"), 600));
+		Assert.True(victory.continueButton.activeSelf);
+		Assert.Equal(80f, WM.currentWorldXP);
+		Assert.Contains("global rank: #1", victory.globalScoreTexts[0].text);
+		Assert.Contains("rewards unlocked: 1/4", victory.globalScoreTexts[0].text);
+
+		WorldManager before = WM;
+		victory.Continue();
+		RunUntilReloaded(before);
+		Assert.False(WM.victoryManager.canvasObject.activeSelf);
+		Assert.Equal(2, WM.worldLevel);
+		Assert.Equal(80f, WM.currentWorldXP);
+		Assert.True(WM.victoryManager.CheckIfRewardUnlocked("keepCreditsReward"));
+		Assert.Equal(2000, WM.sharedMoney);
+		Assert.Equal(1, WM.currentDay);
+	}
+
+	[Fact]
+	public void AFailedQuotaEndsInGameOverAndTheNewRunKeepsThreeQuartersOfTheCreditsAndTheRefundChest()
+	{
+		ReachHideoutFromTheMenu();
+		WM.gainedWorldXP = 20f;
+		WM.RPC_AddMoney(2000 - WM.sharedMoney);
+		RefundChest chest = Find<RefundChest>();
+		Pickupable crowbar = SpawnItem(GameScenes.ItemAsset("crowbar", 400), chest.transform.position);
+		chest.sensor.OnTriggerEnter(crowbar.GetComponent<Collider>());
+		Engine.Frame();
+		VictoryManager victory = WM.victoryManager;
+		WM.QuotaFailed();
+		Assert.Same(victory.gameOverMusic, victory.musicSource.clip);
+		WM.GameOver();
+		Assert.True(victory.canvasObject.activeSelf);
+		Assert.True(victory.deadBG.activeSelf);
+		Assert.False(victory.victoryBG.activeSelf);
+		Assert.Equal("game over", victory.titleTxts[0].text);
+		Assert.False(ES3.KeyExists("Victories Standard mode", WorldRewards));
+
+		Assert.True(Engine.RunUntil(() => victory.continueButton.activeSelf, 600));
+		Assert.Equal(20f, WM.currentWorldXP);
+		Assert.Empty(victory.spawnedUIs);
+		WorldManager before = WM;
+		victory.Continue();
+		RunUntilReloaded(before);
+		Assert.Equal((2000 + 300) * 3 / 4, WM.sharedMoney);
+		Assert.Equal(1, WM.currentDay);
+	}
 }
