@@ -1,6 +1,7 @@
 // Group G/I/M content of the hideout: the intro camera, the expansion, the furniture that the player uses with their minigames,
 // the items they take, the player's skills and special abilities, and the tutorial's run of jobs.
 using System.Collections.Generic;
+using System.Reflection;
 using ES3Internal;
 using Fusion;
 using Micosmo.SensorToolkit;
@@ -31,6 +32,8 @@ public static partial class GameScenes
 		ES3ReferenceMgrBase.AddPrefab(drop.gameObject.AddComponent<ES3Prefab>());
 		item.itemDropPrefab = drop.gameObject;
 		item.itemHoldingPrefab = Engine.CreatePrefab(name + " held");
+		item.itemHoldingPrefab.AddComponent<CarriedLoot>();
+		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
 		return item;
 	}
 
@@ -67,7 +70,6 @@ public static partial class GameScenes
 		buy.triggerEvent.AddListener(expansion.PurchaseExpansion);
 		Blanked(expansion);
 
-		wm.tutorialJobs = Add<TutorialJobs>("TutorialJobs");
 
 		Furniture<Terminal>("Terminal", 0);
 
@@ -87,6 +89,8 @@ public static partial class GameScenes
 		BuildVictoryScreen(wm.victoryManager);
 		wm.gameModes.quotaFailSequences.AddRange(Voices("quota failed"));
 		if (Object.FindObjectOfType<Computer>() == null) BuildComputer();
+		if (Object.FindObjectOfType<Pinboard>() == null) BuildPinboard();
+		BuildTutorial(wm);
 
 		Furniture<ReusableFirstAid>("FirstAid", 4);
 		Furniture<CandyBowl>("CandyBowl", 5);
@@ -133,6 +137,102 @@ public static partial class GameScenes
 		computer.requests.computer = computer;
 		Blanked(computer.pages[0].AddComponent<ComputerStore>());
 		Blanked(computer);
+	}
+
+	/// <summary>The pinboard on the hideout's wall, when no other builder made it: a still one (its Update needs the heist locations,
+	/// which are the pinboard job's content), enough for the tutorial to lock and unlock it.</summary>
+	static void BuildPinboard()
+	{
+		Pinboard pinboard = Add<Pinboard>("Pinboard");
+		pinboard.gameObject.tag = "Pinboard";
+		pinboard.gameObject.AddComponent<NetworkObject>();
+		pinboard.transform.position = new Vector3(-12f, 1.5f, 12f);
+		pinboard.locationCategoryPages.Add(Child("Category", pinboard.gameObject));
+		pinboard.locationCategoryBGs.Add(Add<Image>("CategoryBG", pinboard.gameObject));
+		Blanked(pinboard);
+		pinboard.enabled = false;
+	}
+
+	/// <summary>The tutorial's run: learn the hacker skill from the book, walk to the truck, done. Each step locks features of the
+	/// computer and the pinboard; the task list shows on the HUD; an arrow shows the way to the truck in the second step.</summary>
+	static void BuildTutorial(WorldManager wm)
+	{
+		TutorialJobs tutorial = Add<TutorialJobs>("TutorialJobs");
+		wm.tutorialJobs = tutorial;
+		tutorial.computer = Object.FindObjectOfType<Computer>();
+		tutorial.pinboard = Object.FindObjectOfType<Pinboard>();
+		WebsiteButton Website(string name)
+		{
+			WebsiteButton website = Blanked(Add<WebsiteButton>(name, tutorial.computer.gameObject));
+			website.lockedObj.SetActive(false);
+			return website;
+		}
+		tutorial.storeButton = Website("StoreButton");
+		tutorial.jobsButton = Website("JobsButton");
+		tutorial.itemRequestsButton = Website("ItemRequestsButton");
+		tutorial.tipsButton = Website("TipsButton");
+		tutorial.furnitureButton = Website("FurnitureButton");
+
+		TutorialJob Step(string id, params string[] tasks)
+		{
+			TutorialJob job = Add<TutorialJob>(id, tutorial.gameObject);
+			job.mainScript = tutorial;
+			job.jobID = id;
+			foreach (string task in tasks) job.tasks.Add(new TutorialTask { taskDesc = task, jobToAccept = new List<JobInstance>() });
+			tutorial.tutorialJobs.Add(job);
+			return job;
+		}
+		TutorialJob learn = Step("learn", "learn the hacker skill");
+		learn.tasks[0].completeIfSkillLearned = true;
+		learn.tasks[0].skillID = "hackerSkill";
+		learn.blockPinboard = learn.blockStore = learn.blockJobs = learn.blockItemRequests = learn.blockTips = learn.blockFurniture = true;
+		learn.voiceSequences = Voices("tutorial welcome");
+		Step("truck", "walk to the truck").blockStore = true;
+		Step("end", "tutorial completed").endOfTutorial = true;
+
+		Pickupable book = SceneItem(ItemAsset("hackerSkill book", 100), new Vector3(4f, 1.5f, 6f));
+		book.assignedItem.isSkillBook = true;
+		book.assignedItem.skillLearnID = "hackerSkill";
+
+		TutorialTrigger zone = Add<TutorialTrigger>("TruckZone");
+		zone.transform.position = new Vector3(-4f, 1f, -6f);
+		BoxCollider area = zone.gameObject.AddComponent<BoxCollider>();
+		area.size = new Vector3(3f, 3f, 3f);
+		area.isTrigger = true;
+		zone.requiredJobID = "truck";
+		zone.onPlayerEnter = zone.showMessage = true;
+		zone.messageToShow = "this is your truck";
+
+		TutorialObject arrow = Add<TutorialObject>("TruckArrow");
+		arrow.requiredJobID.Add("truck");
+		arrow.objects.Add(Child("Arrow", arrow.gameObject, false));
+
+		GameObject hud = Child("TutorialHUD", null);
+		hud.AddComponent<Canvas>();
+		TutorialJobsUI list = Add<TutorialJobsUI>("TaskList", hud);
+		list.refreshLayout = list.gameObject.AddComponent<RefreshLayoutUI>();
+		list.uiObj = Blanked(Add<TutorialJobUI>("Task", list.gameObject));
+		list.uiObj.gameObject.SetActive(false);
+		Blanked(list);
+	}
+
+	/// <summary>An item lying in the scene, as a scene object of the session.</summary>
+	static Pickupable SceneItem(Item item, Vector3 at)
+	{
+		GameObject go = Child(item.name, null);
+		go.transform.position = at;
+		go.AddComponent<NetworkObject>();
+		go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		Pickupable pickup = go.AddComponent<Pickupable>();
+		pickup.assignedItem = item;
+		return pickup;
+	}
+
+	/// <summary>What the physics engine does when a collider enters a trigger: the trigger's components get OnTriggerEnter.</summary>
+	public static void TriggerEnter(Collider trigger, Collider other)
+	{
+		foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
+			behaviour.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null)?.Invoke(behaviour, new object[] { other });
 	}
 
 	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>
@@ -190,6 +290,8 @@ public static partial class GameScenes
 		player.abilitiesManager.abilities[0].onActivateDisableNoise = true;
 		player.abilitiesManager.abilities[1].markLootOver500 = true;
 
+		BuildTutorialsPage(player.mainCanvas.gameObject);
+
 		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", root);
 		MinigameManager minigames = player.minigameManager;
 		minigames.player = player;
@@ -198,11 +300,49 @@ public static partial class GameScenes
 		minigames.weedMinigame ??= WeedMinigamePrefab();
 	}
 
+	/// <summary>The tutorials page of the HUD (opened from the pause menu): the categories with their tutorials, and the selected one shown.</summary>
+	static void BuildTutorialsPage(GameObject hud)
+	{
+		TutorialsPageUI page = Add<TutorialsPageUI>("TutorialsPage", hud);
+		page.tutorialCategoryObj = Child("Category", page.gameObject);
+		Add<TextMeshProUGUI>("Name", page.tutorialCategoryObj);
+		page.tutorialButton = Blanked(Add<TutorialButtonUI>("TutorialButton", page.gameObject));
+		page.tutorialButton.pageScript = page;
+		page.tutorialButton.gameObject.SetActive(false);
+		page.tutorialDescTxts.Add(Add<TextMeshProUGUI>("Desc", page.gameObject));
+		Blanked(page);
+		TutorialCategory Category(string name, params Tutorial[] tutorials)
+		{
+			TutorialCategory category = ScriptableObject.CreateInstance<TutorialCategory>();
+			category.categoryName = name;
+			category.tutorials.AddRange(tutorials);
+			return category;
+		}
+		Tutorial Entry(string name, Sprite image, params string[] keys)
+		{
+			Tutorial tutorial = ScriptableObject.CreateInstance<Tutorial>();
+			tutorial.tutorialName = name;
+			tutorial.tutorialDesc = name + " desc";
+			tutorial.tutorialImage = image;
+			for (int i = 0; i < keys.Length; i++) tutorial.promptsToReplace.Add(new MinigameKey { key = "{key" + (i + 1) + "}", keyToReplaceWith = keys[i] });
+			return tutorial;
+		}
+		page.categories.Add(Category("Basics", Entry("items", new Sprite { name = "Items" }, "Interact", "Drop"), Entry("moving", null)));
+		page.categories.Add(Category("Minigames", Entry("lockpicking", null)));
+		page.gameObject.SetActive(false);
+	}
+
 	static GameObject TerminalMinigamePrefab()
 	{
 		TerminalMinigame terminal = Prefab<TerminalMinigame>("TerminalMinigame");
 		GameObject root = terminal.gameObject;
 		for (int i = 0; i < 7; i++) terminal.pages.Add(Child("Page" + i, root, i == 0));
+		MinigameTutorialUI hint = Add<MinigameTutorialUI>("Hint", root);
+		hint.gameObject.AddComponent<CanvasGroup>();
+		hint.gameObject.AddComponent<RefreshLayoutUI>();
+		hint.minigameDescTxt = Add<TextMeshProUGUI>("HintText", hint.gameObject);
+		hint.minigameDesc = "terminal hint";
+		hint.keysToReplace.Add(new MinigameKey { key = "{key1}", keyToReplaceWith = "Escape" });
 		terminal.hideoutItemButton = Add<HideoutItemButton>("HideoutItem", terminal.pages[1]);
 		terminal.hideoutItemButton.terminal = terminal;
 		terminal.hideoutItemButton.gameObject.SetActive(false);

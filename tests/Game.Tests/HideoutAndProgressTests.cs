@@ -452,4 +452,87 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal((2000 + 300) * 3 / 4, WM.sharedMoney);
 		Assert.Equal(1, WM.currentDay);
 	}
+
+	[Fact]
+	public void TheTutorialFromTheMenuGuidesStepByStepThenSavesItsCompletionAndReturnsToTheMenu()
+	{
+		Load(1);
+		GameObject page = Find<MainMenu>().pages.Find(p => p.name == "TRY TUTORIAL");
+		Assert.True(Engine.RunUntil(() => page.activeSelf, 600));
+		page.transform.Find("Play tutorial").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		Assert.True(ES3.FileExists("TutorialSaveBeta.es3"));
+		TutorialJobs tutorial = WM.tutorialJobs;
+		TutorialJobsUI tasks = Find<TutorialJobsUI>();
+		GameObject arrow = Find<TutorialObject>().objects[0];
+		Engine.RunFrames(70);
+		Assert.True(tutorial.tutorialActive);
+		Assert.Equal(0, tutorial.currentActiveJob);
+		Assert.False(Find<HideoutIntro>().introCamera.gameObject.activeSelf);
+		Assert.True(tutorial.pinboard.blockUsage);
+		Assert.True(tutorial.storeButton.lockedObj.activeSelf);
+		Assert.False(tutorial.storeButton.button.interactable);
+		Assert.Equal("tutorial welcome", Player.subtitles.subtitlesTxt.text);
+		Assert.Equal("learn the hacker skill", tasks.spawnedTasks[0].mainTxt.text);
+		Assert.False(arrow.activeSelf);
+		Assert.Equal(1, Player.skillManager.skillPoints);
+
+		Pickupable book = Find<Pickupable>();
+		LookAt(book);
+		Press("Interact");
+		Assert.True(Player.inventory.CheckIfHasInAnySlot(book.assignedItem));
+		Assert.True(Engine.RunUntil(Player.CheckIfCanInteract, 60));
+		Press("Use");
+		Assert.True(Engine.RunUntil(() => tutorial.currentActiveJob == 1, 60));
+		Engine.RunFrames(70);
+		Assert.False(tutorial.pinboard.blockUsage);
+		Assert.True(tutorial.storeButton.lockedObj.activeSelf);
+		Assert.False(tutorial.jobsButton.lockedObj.activeSelf);
+		Assert.Equal("walk to the truck", tasks.spawnedTasks[0].mainTxt.text);
+		Assert.True(arrow.activeSelf);
+
+		TutorialTrigger zone = Find<TutorialTrigger>();
+		Assert.True(Engine.RunUntil(() => !Player.messageShow && Player.queuedMessageList.Count == 0, 600));
+		Player.SetPlayerPosition(zone.transform.position, Vector3.zero);
+		Engine.RunFrames(5);
+		GameScenes.TriggerEnter(zone.GetComponent<Collider>(), Player.GetComponent<Collider>());
+		Assert.True(Said("this is your truck"));
+		Assert.True(Engine.RunUntil(() => tutorial.currentActiveJob == 2, 60));
+		Engine.RunFrames(40);
+		Assert.True(ES3.Load("TutorialCompleted", false, WorldRewards));
+		Steamworks.SteamUserStats.GetAchievement("COMPLETE_TUTORIAL", out bool achieved);
+		Assert.True(achieved);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60 * 25));
+	}
+
+	[Fact]
+	public void TheTutorialsPageListsTutorialsByCategoryWithTheBoundKeysAndMinigamesShowTheirHint()
+	{
+		I2.Loc.LocalizationManager.AddTranslations("English", new Dictionary<string, string>
+		{
+			["items desc"] = "Press {key1} to pick up, {key2} to drop",
+			["terminal hint"] = "Leave with {key1}",
+		});
+		ReachHideout();
+		TutorialsPageUI page = Player.GetComponentInChildren<TutorialsPageUI>(true);
+		page.gameObject.SetActive(true);
+		Engine.Frame();
+		Assert.Equal(3, page.tutorialButtons.Count);
+		Assert.Equal(new[] { "items", "moving", "lockpicking" }, page.tutorialButtons.ConvertAll(b => b.tutorialNameTxt.text));
+		Assert.Equal("items", page.tutorialNameTxt.text);
+		Assert.Equal("Press E to pick up, G to drop", page.tutorialDescTxts[0].text);
+		Assert.True(page.tutorialWithImgObj.activeSelf);
+
+		page.tutorialButtons[2].Click();
+		Assert.Equal("lockpicking", page.tutorialNameTxt.text);
+		Assert.Equal("lockpicking desc", page.tutorialDescTxts[0].text);
+		Assert.False(page.tutorialWithImgObj.activeSelf);
+		Assert.True(page.tutorialNoImgObj.activeSelf);
+
+		LookAt(Find<Terminal>());
+		Press("Interact");
+		MinigameTutorialUI hint = Find<TerminalMinigame>().GetComponentInChildren<MinigameTutorialUI>();
+		Assert.Equal("Leave with Esc", hint.minigameDescTxt.text);
+		Assert.Equal(1f, hint.GetComponent<CanvasGroup>().alpha);
+	}
 }
