@@ -63,7 +63,7 @@ public static partial class GameScenes
 		expansion.expandedHideout = Child("ExpandedHideout", expansion.gameObject, false);
 		Child("ExtraRoomDoor", expansion.expandedHideout).AddComponent<NetworkObject>().gameObject.SetActive(false);
 		expansion.expandTrigger = Child("ExpandTrigger", expansion.standardHideout);
-		expansion.expandTrigger.transform.position = new Vector3(8f, 1.5f, 12f);
+		expansion.expandTrigger.transform.position = new Vector3(14f, 1.5f, 12f);
 		expansion.expandTrigger.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
 		InteractTrigger buy = expansion.expandTrigger.AddComponent<InteractTrigger>();
 		buy.promptDisplay = "expand hideout";
@@ -95,6 +95,11 @@ public static partial class GameScenes
 		Furniture<ReusableFirstAid>("FirstAid", 4);
 		Furniture<CandyBowl>("CandyBowl", 5);
 		Furniture<MoneyPrinter>("MoneyPrinter", 6);
+		HackermansTable table = Furniture<HackermansTable>("HackermansTable", 8);
+		table.itemSensor = Add<TriggerSensor>("TableTop", table.gameObject);
+		table.itemSensor.OnDetected.AddListener(item => table.OnDetect());
+		table.itemSensor.OnLostDetection.AddListener(item => table.OnDetect());
+		table.detectedImage = Add<CanvasGroup>("DetectedImage", table.gameObject);
 		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
 		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
 	}

@@ -258,6 +258,22 @@ public class HideoutAndProgressTests : GameTest
 		Press("Interact");
 		Assert.False(rack.seedsPlanted);
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
+
+		HackermansTable table = Find<HackermansTable>();
+		LookAt(table);
+		Press("Interact");
+		Assert.True(Said("no items detected"));
+		Pickupable laptop = SpawnItem(GameScenes.ItemAsset("locked laptop", 600), table.transform.position + Vector3.up);
+		laptop.assignedItem.isElectronicallyLocked = true;
+		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
+		Engine.RunFrames(60);
+		Assert.True(table.detectedLockedElectronic);
+		Assert.True(table.detectedImage.alpha > 0.9f);
+		Player.queuedMessageList.Clear();
+		Press("Interact");
+		Assert.True(Said("required skill") && Said(">hackerSkill name<"));
+		table.itemSensor.OnTriggerExit(laptop.GetComponent<Collider>());
+		Assert.False(table.detectedLockedElectronic);
 	}
 
 	static Item SkillBook(string skillID)
