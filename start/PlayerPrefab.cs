@@ -90,12 +90,14 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		BuildPauseMenu(player);
 		BuildPlayerChat(player);
 		Blanked(weapons);
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
 		BuildPlayerExtras(player);
+		BuildPlayerTools(player);
 		return root;
 	}
 
