@@ -2,7 +2,6 @@
 // the items they take, the player's skills and special abilities, and the tutorial's run of jobs.
 using System.Collections.Generic;
 using System.Reflection;
-using ES3Internal;
 using Fusion;
 using Micosmo.SensorToolkit;
 using TMPro;
@@ -11,27 +10,14 @@ using UnityEngine.UI;
 
 public static partial class GameScenes
 {
-	/// <summary>Items are assets: one of each per run of the program (a reset starts anew), registered for saving by their drop prefab.</summary>
-	static readonly Dictionary<string, Item> s_Items = ClearedOnReset(new Dictionary<string, Item>());
-
-	static Dictionary<string, Item> ClearedOnReset(Dictionary<string, Item> items)
-	{
-		Engine.OnReset += items.Clear;
-		return items;
-	}
-
-	public static Item ItemAsset(string name, int value = 0)
+	/// <summary>An item asset of this build of the scenes, made once by name (the items of the player's prefab are among them), with its value
+	/// and the model that the hands hold.</summary>
+	public static Item HideoutItem(string name, int value)
 	{
 		if (s_Items.TryGetValue(name, out Item item)) return item;
-		item = s_Items[name] = ScriptableObject.CreateInstance<Item>();
-		item.name = item.itemName = name;
+		item = ItemAsset(name);
 		item.value = value;
-		NetworkObject drop = Prefab<NetworkObject>(name);
-		drop.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
-		drop.gameObject.AddComponent<Pickupable>().assignedItem = item;
-		ES3ReferenceMgrBase.AddPrefab(drop.gameObject.AddComponent<ES3Prefab>());
-		item.itemDropPrefab = drop.gameObject;
-		item.itemHoldingPrefab = Engine.CreatePrefab(name + " held");
+		item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
 		item.itemHoldingPrefab.AddComponent<CarriedLoot>();
 		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
 		return item;
@@ -70,15 +56,14 @@ public static partial class GameScenes
 		buy.triggerEvent.AddListener(expansion.PurchaseExpansion);
 		Blanked(expansion);
 
-
 		Furniture<Terminal>("Terminal", 0);
 
 		RepairBench bench = Furniture<RepairBench>("RepairBench", 1);
 		bench.sensor = Add<TriggerSensor>("BenchTop", bench.gameObject);
 
 		WeedRack rack = Blanked(Furniture<WeedRack>("WeedRack", 2));
-		rack.requiredWeedSeeds = ItemAsset("weed seeds", 50);
-		rack.harvestedPackage = ItemAsset("weed package", 400);
+		rack.requiredWeedSeeds = HideoutItem("weed seeds", 50);
+		rack.harvestedPackage = HideoutItem("weed package", 400);
 		rack.harvestedPackage.isLoot = true;
 
 		Radio radio = Furniture<Radio>("Radio", 3);
@@ -195,12 +180,12 @@ public static partial class GameScenes
 		Step("truck", "walk to the truck").blockStore = true;
 		Step("end", "tutorial completed").endOfTutorial = true;
 
-		Pickupable book = SceneItem(ItemAsset("hackerSkill book", 100), new Vector3(4f, 1.5f, 6f));
+		Pickupable book = SceneItem(HideoutItem("hackerSkill book", 100), new Vector3(4f, 1.5f, 6f));
 		book.assignedItem.isSkillBook = true;
 		book.assignedItem.skillLearnID = "hackerSkill";
 
 		TutorialTrigger zone = Add<TutorialTrigger>("TruckZone");
-		zone.transform.position = new Vector3(-4f, 1f, -6f);
+		zone.transform.position = new Vector3(12f, 1f, -12f);
 		BoxCollider area = zone.gameObject.AddComponent<BoxCollider>();
 		area.size = new Vector3(3f, 3f, 3f);
 		area.isTrigger = true;
@@ -257,14 +242,6 @@ public static partial class GameScenes
 	static void BuildPlayerExtras(FPP_Player player)
 	{
 		GameObject root = player.gameObject;
-		if (player.interactUI.prompt == null)
-		{
-			player.interactUI.prompt = Blanked(Add<InteractPrompt>("Prompt", player.interactUI.gameObject));
-			player.interactUI.prompt.player = player;
-			player.interactUI.prompt.gameObject.SetActive(false);
-		}
-		if (player.inventory.refreshLayoutInfo == null) player.inventory.refreshLayoutInfo = player.inventory.itemInfoObj.AddComponent<RefreshLayoutUI>();
-		if (!player.messageAnimation.GetComponent<RefreshLayoutUI>()) player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
 		foreach (string id in new[] { "hackerSkill", "weedKeeperSkill", "masterLockpickSkill" })
 		{
 			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
@@ -274,9 +251,12 @@ public static partial class GameScenes
 		}
 		player.skillManager.skills[2].otherSkillRequired = player.skillManager.skills[0];
 
-		RadialMenuManager radial = Add<RadialMenuManager>("RadialMenus", player.mainCanvas.gameObject);
-		radial.player = player;
-		player.radialMenuManager = radial;
+		if (player.radialMenuManager == null)
+		{
+			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
+			player.radialMenuManager.player = player;
+		}
+		RadialMenuManager radial = player.radialMenuManager;
 		UltimateRadialMenu menu = Add<UltimateRadialMenu>("AbilitiesMenu", radial.gameObject);
 		radial.radialMenus.Add(menu);
 		AbilitiesSelector selector = Blanked(menu.gameObject.AddComponent<AbilitiesSelector>());

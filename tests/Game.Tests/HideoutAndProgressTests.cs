@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Fusion;
 using Rewired;
 using UnityEngine;
 using Xunit;
@@ -92,9 +91,9 @@ public class HideoutAndProgressTests : GameTest
 	public void TheTerminalExchangesCreditsRefundsLostToolsAndBringsBackItems()
 	{
 		ReachHideout();
-		Item crowbar = GameScenes.ItemAsset("crowbar", 400);
+		Item crowbar = GameScenes.HideoutItem("crowbar", 400);
 		WM.lostTools.Add(crowbar.itemDropPrefab.GetComponent<ES3Internal.ES3Prefab>().prefabId.ToString());
-		Pickupable vase = SpawnItem(GameScenes.ItemAsset("vase", 300), new Vector3(-15f, 0.5f, -15f));
+		Pickupable vase = SpawnItem(GameScenes.HideoutItem("vase", 300), new Vector3(-15f, 0.5f, -15f));
 		WM.RPC_AddMoney(1000 - WM.sharedMoney);
 		Engine.Frame();
 		LookAt(Find<Terminal>());
@@ -130,7 +129,7 @@ public class HideoutAndProgressTests : GameTest
 	{
 		ReachHideout();
 		RepairBench bench = Find<RepairBench>();
-		Pickupable vase = SpawnItem(GameScenes.ItemAsset("golden vase", 1000), bench.transform.position + Vector3.up);
+		Pickupable vase = SpawnItem(GameScenes.HideoutItem("golden vase", 1000), bench.transform.position + Vector3.up);
 		vase.currentDamage = 40f;
 		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
 		WM.RPC_AddMoney(500 - WM.sharedMoney);
@@ -241,7 +240,7 @@ public class HideoutAndProgressTests : GameTest
 		Press("Interact");
 		Assert.Null(Find<ClickMinigame>());
 		Assert.True(Said("no damaged items detected"));
-		Pickupable vase = SpawnItem(GameScenes.ItemAsset("golden vase", 1000), bench.transform.position + Vector3.up);
+		Pickupable vase = SpawnItem(GameScenes.HideoutItem("golden vase", 1000), bench.transform.position + Vector3.up);
 		vase.currentDamage = 100f;
 		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
 		WM.RPC_AddMoney(249 - WM.sharedMoney);
@@ -263,7 +262,7 @@ public class HideoutAndProgressTests : GameTest
 		LookAt(table);
 		Press("Interact");
 		Assert.True(Said("no items detected"));
-		Pickupable laptop = SpawnItem(GameScenes.ItemAsset("locked laptop", 600), table.transform.position + Vector3.up);
+		Pickupable laptop = SpawnItem(GameScenes.HideoutItem("locked laptop", 600), table.transform.position + Vector3.up);
 		laptop.assignedItem.isElectronicallyLocked = true;
 		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
 		Engine.RunFrames(60);
@@ -278,7 +277,7 @@ public class HideoutAndProgressTests : GameTest
 
 	static Item SkillBook(string skillID)
 	{
-		Item book = GameScenes.ItemAsset(skillID + " book", 100);
+		Item book = GameScenes.HideoutItem(skillID + " book", 100);
 		book.isSkillBook = true;
 		book.skillLearnID = skillID;
 		return book;
@@ -343,9 +342,9 @@ public class HideoutAndProgressTests : GameTest
 		ReachHideout();
 		AbilitiesManager abilities = Player.abilitiesManager;
 		abilities.UnlockAbility("markLoot");
-		Pickupable necklace = SpawnItem(GameScenes.ItemAsset("diamond necklace", 800), new Vector3(5f, 0.5f, 5f));
+		Pickupable necklace = SpawnItem(GameScenes.HideoutItem("diamond necklace", 800), new Vector3(5f, 0.5f, 5f));
 		necklace.assignedItem.isLoot = true;
-		Pickupable spoon = SpawnItem(GameScenes.ItemAsset("spoon", 20), new Vector3(6f, 0.5f, 5f));
+		Pickupable spoon = SpawnItem(GameScenes.HideoutItem("spoon", 20), new Vector3(6f, 0.5f, 5f));
 		spoon.assignedItem.isLoot = true;
 		RadialMenuManager radial = Player.radialMenuManager;
 		UltimateRadialMenu menu = radial.radialMenus[0];
@@ -446,7 +445,7 @@ public class HideoutAndProgressTests : GameTest
 		WM.gainedWorldXP = 20f;
 		WM.RPC_AddMoney(2000 - WM.sharedMoney);
 		RefundChest chest = Find<RefundChest>();
-		Pickupable crowbar = SpawnItem(GameScenes.ItemAsset("crowbar", 400), chest.transform.position);
+		Pickupable crowbar = SpawnItem(GameScenes.HideoutItem("crowbar", 400), chest.transform.position);
 		chest.sensor.OnTriggerEnter(crowbar.GetComponent<Collider>());
 		Engine.Frame();
 		VictoryManager victory = WM.victoryManager;

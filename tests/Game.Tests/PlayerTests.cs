@@ -6,11 +6,17 @@ using Xunit;
 /// <summary>The player's controls in the hideout: moving and getting unstuck, the interaction hub, the inventory, melee, the pistol and the card skimmer.</summary>
 public class PlayerTests : GameTest
 {
+	/// <summary>In the hideout from the start; the intro camera of the first visit is skipped with Esc, as a player does.</summary>
 	static FPP_Player Hideout()
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
-		Engine.RunFrames(5);
+		HideoutIntro intro = Object.FindObjectOfType<HideoutIntro>();
+		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.RunFrames(2);
+		Input.SetKey(KeyCode.Escape, false);
+		Engine.RunFrames(30);
 		return WorldManager.Instance.localPlayer;
 	}
 
