@@ -102,6 +102,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.NotNull(terminal);
 		Assert.True(Player.minigameActive);
 		Assert.Contains("crowbar (₡400)", terminal.lostToolsTxt.text);
+		Assert.StartsWith("item slots: 0\nhealth: 0", terminal.furnitureUpgradesTxt.text);
 
 		terminal.ExchangeCredits(0);
 		Engine.RunFrames(10);
