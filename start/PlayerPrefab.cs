@@ -90,6 +90,7 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		BuildPlayerMinigames(player);
 		BuildPauseMenu(player);
 		BuildPlayerChat(player);
 		Blanked(weapons);
