@@ -80,11 +80,6 @@ public static partial class GameScenes
 		Furniture<ReusableFirstAid>("FirstAid", 4);
 		Furniture<CandyBowl>("CandyBowl", 5);
 		Furniture<MoneyPrinter>("MoneyPrinter", 6);
-		HackermansTable table = Furniture<HackermansTable>("HackermansTable", 8);
-		table.itemSensor = Add<TriggerSensor>("TableTop", table.gameObject);
-		table.itemSensor.OnDetected.AddListener(item => table.OnDetect());
-		table.itemSensor.OnLostDetection.AddListener(item => table.OnDetect());
-		table.detectedImage = Add<CanvasGroup>("DetectedImage", table.gameObject);
 		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
 		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
 	}
@@ -242,14 +237,18 @@ public static partial class GameScenes
 	static void BuildPlayerExtras(FPP_Player player)
 	{
 		GameObject root = player.gameObject;
-		foreach (string id in new[] { "hackerSkill", "weedKeeperSkill", "masterLockpickSkill" })
+		Skill SkillOf(string id)
 		{
-			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
-			skill.skillID = id;
-			skill.skillName = id + " name";
+			Skill skill = player.skillManager.skills.Find(s => s.skillID == id);
+			if (skill != null) return skill;
+			skill = Add<Skill>(id, player.skillManager.gameObject);
+			skill.skillID = skill.skillName = id;
 			player.skillManager.skills.Add(skill);
+			return skill;
 		}
-		player.skillManager.skills[2].otherSkillRequired = player.skillManager.skills[0];
+		SkillOf("hackerSkill");
+		SkillOf("weedKeeperSkill");
+		SkillOf("masterLockpickSkill").otherSkillRequired = SkillOf("advancedLockpickSkill");
 
 		if (player.radialMenuManager == null)
 		{

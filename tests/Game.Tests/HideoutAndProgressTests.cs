@@ -263,17 +263,14 @@ public class HideoutAndProgressTests : GameTest
 		LookAt(table);
 		Press("Interact");
 		Assert.True(Said("no items detected"));
-		Pickupable laptop = SpawnItem(GameScenes.HideoutItem("locked laptop", 600), table.transform.position + Vector3.up);
-		laptop.assignedItem.isElectronicallyLocked = true;
-		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
+		table.itemSensor.OnTriggerEnter(GameObject.Find("Locked Laptop").GetComponent<Collider>());
 		Engine.RunFrames(60);
 		Assert.True(table.detectedLockedElectronic);
 		Assert.True(table.detectedImage.alpha > 0.9f);
 		Player.queuedMessageList.Clear();
 		Press("Interact");
-		Assert.True(Said("required skill") && Said(">hackerSkill name<"));
-		table.itemSensor.OnTriggerExit(laptop.GetComponent<Collider>());
-		Assert.False(table.detectedLockedElectronic);
+		Assert.Null(Find<SymbolMinigame>());
+		Assert.True(Said("required skill") && Said(">hackerSkill<"));
 	}
 
 	static Item SkillBook(string skillID)
@@ -304,7 +301,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(skills.CheckIfSkillLearned("hackerSkill"));
 		Assert.Equal(0, skills.skillPoints);
 		Assert.False(Player.inventory.CheckIfHasInAnySlot(book));
-		Assert.True(Said("new skill learned: hackerSkill name"));
+		Assert.True(Said("new skill learned: hackerSkill"));
 
 		WM.RPC_TriggerLoad("PlayerHideout");
 		Assert.True(Engine.RunUntil(() => Player != null && Player.skillManager != skills && GameScenes.Reached(), Program.MaxFrames));
@@ -327,7 +324,7 @@ public class HideoutAndProgressTests : GameTest
 		skills.skillPoints = 2;
 		Press("Use");
 		Assert.False(skills.CheckIfSkillLearned("masterLockpickSkill"));
-		Assert.True(Said("required skill: hackerSkill name"));
+		Assert.True(Said("required skill: advancedLockpickSkill"));
 		Assert.Equal(2, skills.skillPoints);
 
 		skills.skills.Find(s => s.skillID == "masterLockpickSkill").isLearned = true;

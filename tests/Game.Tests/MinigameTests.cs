@@ -11,11 +11,15 @@ public class MinigameTests : GameTest
 
 	MinigameManager Tools => player.minigameManager;
 
-	/// <summary>In the hideout with the player spawned and ready.</summary>
+	/// <summary>In the hideout with the player spawned and ready; the intro camera of the first visit is skipped with Esc, as a player does.</summary>
 	void ReachHideout()
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		HideoutIntro intro = UnityEngine.Object.FindObjectOfType<HideoutIntro>();
+		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
+		Key(KeyCode.Escape);
+		Engine.RunFrames(30);
 		player = WorldManager.Instance.localPlayer;
 	}
 
@@ -31,6 +35,8 @@ public class MinigameTests : GameTest
 		T target = GameObject.Find(name).GetComponentInChildren<T>();
 		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
 		Assert.True(Engine.RunUntil(() => player.currentDetected == target.gameObject && player.CheckIfCanInteract(), 60));
+		Engine.RunFrames(5);
+		Assert.Same(target.gameObject, player.currentDetected);
 		return target;
 	}
 
@@ -366,6 +372,7 @@ public class MinigameTests : GameTest
 	[Fact]
 	public void TheRemoteHackToolStopsItsBarsOnTheMarksAndUnlocksTheChosenKeypad()
 	{
+		UnityEngine.Random.InitState(1);
 		ReachHideout();
 		Weapon tool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool");
 		Hold(tool.assignedItem);
