@@ -1,7 +1,6 @@
 // Group G/I/M content of the hideout: the intro camera, the expansion, the furniture that the player uses with their minigames,
 // the items they take, the player's skills and special abilities, and the tutorial's run of jobs.
 using System.Collections.Generic;
-using System.Reflection;
 using Fusion;
 using Micosmo.SensorToolkit;
 using TMPro;
@@ -211,13 +210,6 @@ public static partial class GameScenes
 		Pickupable pickup = go.AddComponent<Pickupable>();
 		pickup.assignedItem = item;
 		return pickup;
-	}
-
-	/// <summary>What the physics engine does when a collider enters a trigger: the trigger's components get OnTriggerEnter.</summary>
-	public static void TriggerEnter(Collider trigger, Collider other)
-	{
-		foreach (MonoBehaviour behaviour in trigger.GetComponents<MonoBehaviour>())
-			behaviour.GetType().GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null)?.Invoke(behaviour, new object[] { other });
 	}
 
 	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>

@@ -507,9 +507,7 @@ public class HideoutAndProgressTests : GameTest
 		TutorialTrigger zone = Find<TutorialTrigger>();
 		Assert.True(Engine.RunUntil(() => !Player.messageShow && Player.queuedMessageList.Count == 0, 600));
 		Player.SetPlayerPosition(zone.transform.position, Vector3.zero);
-		Engine.RunFrames(5);
-		GameScenes.TriggerEnter(zone.GetComponent<Collider>(), Player.GetComponent<Collider>());
-		Assert.True(Said("this is your truck"));
+		Assert.True(Engine.RunUntil(() => Said("this is your truck"), 30));
 		Assert.True(Engine.RunUntil(() => tutorial.currentActiveJob == 2, 60));
 		Engine.RunFrames(40);
 		Assert.True(ES3.Load("TutorialCompleted", false, WorldRewards));
