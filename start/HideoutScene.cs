@@ -57,6 +57,7 @@ public static partial class GameScenes
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";
 		BuildRunHideout(wm);
+		BuildHideoutExtras(wm);
 		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
 	}

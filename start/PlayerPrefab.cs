@@ -99,6 +99,7 @@ public static partial class GameScenes
 		Blanked(player);
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
+		BuildPlayerExtras(player);
 		BuildPlayerTools(player);
 		return root;
 	}
