@@ -16,10 +16,7 @@ public class MinigameTests : GameTest
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
-		HideoutIntro intro = UnityEngine.Object.FindObjectOfType<HideoutIntro>();
-		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
-		Key(KeyCode.Escape);
-		Engine.RunFrames(30);
+		SkipHideoutIntro();
 		player = WorldManager.Instance.localPlayer;
 	}
 

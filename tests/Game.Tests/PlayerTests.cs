@@ -11,12 +11,7 @@ public class PlayerTests : GameTest
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
-		HideoutIntro intro = Object.FindObjectOfType<HideoutIntro>();
-		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
-		Input.SetKey(KeyCode.Escape, true);
-		Engine.RunFrames(2);
-		Input.SetKey(KeyCode.Escape, false);
-		Engine.RunFrames(30);
+		SkipHideoutIntro();
 		return WorldManager.Instance.localPlayer;
 	}
 

@@ -20,7 +20,9 @@ public class RunTests : GameTest
 	static void Hideout()
 	{
 		Load(4);
-		Assert.True(Engine.RunUntil(() => GameScenes.Reached() && Pinboard.Instance.player != null, Program.MaxFrames));
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		SkipHideoutIntro();
+		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, 60));
 	}
 
 	static void Heist()
@@ -210,7 +212,7 @@ public class RunTests : GameTest
 		Face(Object.FindObjectOfType<FinalizeButton>());
 		Hold("Interact", 1.2f);
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentTier == 2, 120));
-		int cut = Mathf.RoundToInt(3 * (1000 / 10) + 2000 * 0.25f);
+		int cut = Mathf.RoundToInt(3 * (1000 / 10) + 2000 * 0.25f) + 1000 / 4; // and the hideout's money printer pays a quarter of the quota
 		Engine.RunFrames(2);
 		Assert.Equal(credits + cut, WM.sharedMoney);
 		Assert.Equal(0, WM.quotaManager.currentQuota);
