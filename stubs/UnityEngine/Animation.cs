@@ -36,8 +36,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void AddClip(AnimationClip clip, string newName) => m_States.Add(new AnimationState { name = newName, clip = clip });
-
 		public bool isPlaying => m_Current != null && isActiveAndEnabled && (Time.time - m_Start) * Mathf.Abs(m_Current.speed) < (m_Current.clip != null ? m_Current.clip.length : 0f);
 
 		public bool Play() => clip != null && Play(clip.name);
@@ -100,11 +98,8 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) => m_Floats[name] = value;
 
-		public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
-
 		public void SetInteger(string name, int value) => m_Ints[name] = value;
 
-		public int GetInteger(string name) => m_Ints.TryGetValue(name, out int v) ? v : 0;
 
 		public int layerCount => m_Layers.Count;
 

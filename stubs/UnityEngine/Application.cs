@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
-	public enum RuntimePlatform { LinuxPlayer = 13 }
-
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -24,10 +22,6 @@ namespace UnityEngine
 		public static string productName => "Game";
 
 		public static string companyName => "DefaultCompany";
-
-		public static bool isEditor => false;
-
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 
 		/// <summary>A folder of this machine's user; the environment variable GAME_DATA_PATH points it elsewhere.</summary>
 		public static string persistentDataPath
@@ -84,10 +78,6 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) => Write(message, LogType.Error);
 
 		public static void LogException(Exception exception) => Write(exception, LogType.Exception);
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
 	}
 
 	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }

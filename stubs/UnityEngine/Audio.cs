@@ -119,8 +119,6 @@ namespace UnityEngine.Audio
 			m_Values[name] = value;
 			return true;
 		}
-
-		public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
 	}
 
 	public class AudioMixerGroup : Object

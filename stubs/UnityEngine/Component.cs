@@ -83,10 +83,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
 
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, routine);
-
-		public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
-		public static void print(object message) => Debug.Log(message);
 	}
 
 	public class YieldInstruction { }

@@ -147,8 +147,6 @@ namespace UnityEngine
 
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
 		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 }

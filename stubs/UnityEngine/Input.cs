@@ -37,8 +37,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(string name) => name.Length == 1 && char.IsDigit(name[0]) && GetKeyDown(KeyCode.Alpha0 + (name[0] - '0'));
 
-		public static bool GetKey(KeyCode key) => s_Keys.TryGetValue(key, out var k) && k.held && k.frame <= Time.frameCount;
-
 		public static bool GetMouseButtonDown(int button) => s_Buttons.TryGetValue(button, out var b) && b.held && b.frame == Time.frameCount;
 
 		public static bool anyKeyDown => s_AnyKeyFrame == Time.frameCount;

@@ -19,8 +19,6 @@ namespace UnityEngine
 			set { m_Name = value ?? ""; }
 		}
 
-		public int GetInstanceID() => m_Id;
-
 		public override int GetHashCode() => m_Id;
 
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && this == null;

@@ -62,7 +62,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
-		public bool useGravity = true;
 		public float mass = 1f;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;

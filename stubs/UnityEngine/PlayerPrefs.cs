@@ -10,7 +10,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -41,14 +40,6 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) => Data.Ints.TryGetValue(key, out int v) ? v : defaultValue;
 
-		public static void SetFloat(string key, float value)
-		{
-			Data.Floats[key] = value;
-			Write();
-		}
-
-		public static float GetFloat(string key, float defaultValue = 0f) => Data.Floats.TryGetValue(key, out float v) ? v : defaultValue;
-
 		public static void SetString(string key, string value)
 		{
 			Data.Strings[key] = value;
@@ -57,16 +48,6 @@ namespace UnityEngine
 
 		public static string GetString(string key, string defaultValue = "") => Data.Strings.TryGetValue(key, out string v) ? v : defaultValue;
 
-		public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
-
-		public static void DeleteKey(string key)
-		{
-			Data.Ints.Remove(key);
-			Data.Floats.Remove(key);
-			Data.Strings.Remove(key);
-			Write();
-		}
-
-		public static void Save() { }
+		public static bool HasKey(string key) => Data.Ints.ContainsKey(key) || Data.Strings.ContainsKey(key);
 	}
 }

@@ -48,8 +48,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		public static int sceneCountInBuildSettings => Engine.Scenes.Count;
-
 		public static Scene GetActiveScene() => Engine.ActiveScene;
 
 		public static void LoadScene(int sceneBuildIndex) => Engine.RequestLoad(sceneBuildIndex);

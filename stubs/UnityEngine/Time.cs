@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		public static float deltaTime => s_InFixed ? fixedDeltaTime : s_DeltaTime;
 
-		public static float smoothDeltaTime => deltaTime;
-
 		internal static void BeginFrame(float step)
 		{
 			frameCount++;

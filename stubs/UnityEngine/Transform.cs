@@ -65,8 +65,6 @@ namespace UnityEngine
 
 		public Transform root => m_Parent == null ? this : m_Parent.root;
 
-		public int childCount => m_Children.Count;
-
 		public Transform GetChild(int index) => m_Children[index];
 
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
@@ -117,10 +115,6 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-
-		public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
@@ -143,13 +137,6 @@ namespace UnityEngine
 		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-			rotation = q * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
 
@@ -176,13 +163,6 @@ namespace UnityEngine
 			for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true;
 			return false;
 		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-		}
-
-		public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 
 		public void SetSiblingIndex(int index)
 		{
