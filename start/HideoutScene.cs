@@ -57,6 +57,8 @@ public static partial class GameScenes
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
 		delivery.gameObject.tag = "DroneDelivery";
 		BuildShop(wm);
+		BuildRunHideout(wm);
+		BuildHideoutExtras(wm);
 		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
 	}

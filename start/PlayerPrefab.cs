@@ -90,6 +90,7 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		BuildRunPlayer(player);
 		BuildPlayerWorldParts(player);
 		BuildPlayerMinigames(player);
 		BuildPauseMenu(player);
@@ -99,6 +100,7 @@ public static partial class GameScenes
 		player.fadeUI.gameObject.AddComponent<CanvasGroup>();
 		player.crosshair.gameObject.AddComponent<CanvasGroup>();
 		BuildShopPlayerParts(player);
+		BuildPlayerExtras(player);
 		BuildPlayerTools(player);
 		return root;
 	}

@@ -1,0 +1,352 @@
+// Group G/I/M content of the hideout: the intro camera, the expansion, the furniture that the player uses with their minigames,
+// the items they take, the player's skills and special abilities, and the tutorial's run of jobs.
+using System.Collections.Generic;
+using Fusion;
+using Micosmo.SensorToolkit;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class GameScenes
+{
+	/// <summary>An item asset of this build of the scenes, made once by name (the items of the player's prefab are among them), with its value
+	/// and the model that the hands hold.</summary>
+	public static Item HideoutItem(string name, int value)
+	{
+		if (s_Items.TryGetValue(name, out Item item)) return item;
+		item = ItemAsset(name);
+		item.value = value;
+		item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
+		item.itemHoldingPrefab.AddComponent<CarriedLoot>();
+		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
+		return item;
+	}
+
+	static void BuildHideoutExtras(WorldManager wm)
+	{
+		if (Object.FindObjectOfType<UICursorManager>() == null)
+		{
+			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		}
+		wm.fakeHour = true;
+		wm.hourToDisplay = 18;
+		GameObject rewardSpawn = Child("RewardSpawn", null);
+		rewardSpawn.tag = "RewardSpawn";
+		rewardSpawn.transform.position = new Vector3(3f, 1f, 3f);
+
+		HideoutIntro intro = Add<HideoutIntro>("HideoutIntro");
+		intro.lobbyCamera = wm.lobbyCamera;
+		intro.introCamera = Child("IntroCamera", intro.gameObject, false).AddComponent<Animation>();
+		intro.introCamera.clip = new AnimationClip { name = "HideoutIntro", length = 10f };
+		intro.introPlayer = Child("IntroPlayer", intro.gameObject, false);
+
+		HideoutExpansion expansion = Add<HideoutExpansion>("HideoutExpansion");
+		expansion.gameObject.AddComponent<NetworkObject>();
+		expansion.standardHideout = Child("StandardHideout", expansion.gameObject);
+		expansion.expandedHideout = Child("ExpandedHideout", expansion.gameObject, false);
+		Child("ExtraRoomDoor", expansion.expandedHideout).AddComponent<NetworkObject>().gameObject.SetActive(false);
+		expansion.expandTrigger = Child("ExpandTrigger", expansion.standardHideout);
+		expansion.expandTrigger.transform.position = new Vector3(14f, 1.5f, 12f);
+		expansion.expandTrigger.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		InteractTrigger buy = expansion.expandTrigger.AddComponent<InteractTrigger>();
+		buy.promptDisplay = "expand hideout";
+		buy.triggerEvent.AddListener(expansion.PurchaseExpansion);
+		Blanked(expansion);
+
+		Furniture<Terminal>("Terminal", 0);
+
+		RepairBench bench = Furniture<RepairBench>("RepairBench", 1);
+		bench.sensor = Add<TriggerSensor>("BenchTop", bench.gameObject);
+
+		WeedRack rack = Blanked(Furniture<WeedRack>("WeedRack", 2));
+		rack.requiredWeedSeeds = HideoutItem("weed seeds", 50);
+		rack.harvestedPackage = HideoutItem("weed package", 400);
+		rack.harvestedPackage.isLoot = true;
+
+		Radio radio = Furniture<Radio>("Radio", 3);
+		radio.radioSource = radio.gameObject.AddComponent<AudioSource>();
+		radio.musicClips = ListOf(new AudioClip { name = "Song", length = 120f });
+		radio.clickClip = new AudioClip { name = "Click" };
+
+		BuildVictoryScreen(wm.victoryManager);
+		wm.gameModes.quotaFailSequences.AddRange(Voices("quota failed"));
+		if (Object.FindObjectOfType<Computer>() == null) BuildComputer();
+		if (Object.FindObjectOfType<Pinboard>() == null) BuildPinboard();
+		BuildTutorial(wm);
+
+		Furniture<ReusableFirstAid>("FirstAid", 4);
+		Furniture<CandyBowl>("CandyBowl", 5);
+		Furniture<MoneyPrinter>("MoneyPrinter", 6);
+		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
+		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
+	}
+
+	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card, the stats texts.</summary>
+	static void BuildVictoryScreen(VictoryManager victory)
+	{
+		victory.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "Click" };
+		victory.refreshLayout = victory.canvasObject.AddComponent<RefreshLayoutUI>();
+		foreach (string pref in new[] { "keepCreditsReward", "extraSlotReward", "cheaperToolsReward", "fasterDroneReward" })
+		{
+			VictoryReward reward = Add<VictoryReward>(pref, victory.gameObject);
+			reward.rewardPref = pref;
+			reward.rewardDesc = pref + " desc";
+			victory.rewards.Add(reward);
+		}
+		victory.rewards[3].requiredRewardToUnlock = "keepCreditsReward";
+		victory.victoryRewardUI = Blanked(Add<VictoryRewardUI>("RewardCard", victory.rewardsObj));
+		victory.victoryRewardUI.victoryManager = victory;
+		victory.victoryRewardUI.gameObject.AddComponent<Animation>();
+		victory.victoryRewardUI.gameObject.SetActive(false);
+		TextMeshProUGUI stats = Add<TextMeshProUGUI>("GlobalScore", victory.canvasObject);
+		stats.gameObject.AddComponent<CanvasGroup>();
+		stats.gameObject.AddComponent<FadeCanvasGroup>();
+		victory.globalScoreTexts.Add(stats);
+		victory.titleTxts.Add(Add<TextMeshProUGUI>("Title", victory.canvasObject));
+		victory.headerBGs.Add(Add<Image>("Header", victory.canvasObject));
+		foreach (GameObject hidden in new[] { victory.continueButton, victory.selectRewardObj, victory.rewardsObj, victory.victoryPP, victory.deadPP, victory.victoryBG, victory.deadBG }) hidden.SetActive(false);
+	}
+
+	/// <summary>The hideout's computer, with its request page and shop (pages closed until the player sits at it).</summary>
+	static void BuildComputer()
+	{
+		Computer computer = Add<Computer>("Computer");
+		computer.gameObject.AddComponent<NetworkObject>();
+		computer.transform.position = new Vector3(-10f, 1.5f, 12f);
+		computer.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		foreach (string name in new[] { "Store", "Requests" }) computer.pages.Add(Child(name, computer.gameObject, false));
+		computer.requests = Blanked(computer.pages[1].AddComponent<RequestPage>());
+		computer.requests.computer = computer;
+		Blanked(computer.pages[0].AddComponent<ComputerStore>());
+		Blanked(computer);
+	}
+
+	/// <summary>The pinboard on the hideout's wall, when no other builder made it: a still one (its Update needs the heist locations,
+	/// which are the pinboard job's content), enough for the tutorial to lock and unlock it.</summary>
+	static void BuildPinboard()
+	{
+		Pinboard pinboard = Add<Pinboard>("Pinboard");
+		pinboard.gameObject.tag = "Pinboard";
+		pinboard.gameObject.AddComponent<NetworkObject>();
+		pinboard.transform.position = new Vector3(-12f, 1.5f, 12f);
+		pinboard.locationCategoryPages.Add(Child("Category", pinboard.gameObject));
+		pinboard.locationCategoryBGs.Add(Add<Image>("CategoryBG", pinboard.gameObject));
+		Blanked(pinboard);
+		pinboard.enabled = false;
+	}
+
+	/// <summary>The tutorial's run: learn the hacker skill from the book, walk to the truck, done. Each step locks features of the
+	/// computer and the pinboard; the task list shows on the HUD; an arrow shows the way to the truck in the second step.</summary>
+	static void BuildTutorial(WorldManager wm)
+	{
+		TutorialJobs tutorial = Add<TutorialJobs>("TutorialJobs");
+		wm.tutorialJobs = tutorial;
+		tutorial.computer = Object.FindObjectOfType<Computer>();
+		tutorial.pinboard = Object.FindObjectOfType<Pinboard>();
+		WebsiteButton Website(string name)
+		{
+			WebsiteButton website = Blanked(Add<WebsiteButton>(name, tutorial.computer.gameObject));
+			website.lockedObj.SetActive(false);
+			return website;
+		}
+		tutorial.storeButton = Website("StoreButton");
+		tutorial.jobsButton = Website("JobsButton");
+		tutorial.itemRequestsButton = Website("ItemRequestsButton");
+		tutorial.tipsButton = Website("TipsButton");
+		tutorial.furnitureButton = Website("FurnitureButton");
+
+		TutorialJob Step(string id, params string[] tasks)
+		{
+			TutorialJob job = Add<TutorialJob>(id, tutorial.gameObject);
+			job.mainScript = tutorial;
+			job.jobID = id;
+			foreach (string task in tasks) job.tasks.Add(new TutorialTask { taskDesc = task, jobToAccept = new List<JobInstance>() });
+			tutorial.tutorialJobs.Add(job);
+			return job;
+		}
+		TutorialJob learn = Step("learn", "learn the hacker skill");
+		learn.tasks[0].completeIfSkillLearned = true;
+		learn.tasks[0].skillID = "hackerSkill";
+		learn.blockPinboard = learn.blockStore = learn.blockJobs = learn.blockItemRequests = learn.blockTips = learn.blockFurniture = true;
+		learn.voiceSequences = Voices("tutorial welcome");
+		Step("truck", "walk to the truck").blockStore = true;
+		Step("end", "tutorial completed").endOfTutorial = true;
+
+		Pickupable book = SceneItem(HideoutItem("hackerSkill book", 100), new Vector3(4f, 1.5f, 6f));
+		book.assignedItem.isSkillBook = true;
+		book.assignedItem.skillLearnID = "hackerSkill";
+
+		TutorialTrigger zone = Add<TutorialTrigger>("TruckZone");
+		zone.transform.position = new Vector3(12f, 1f, -12f);
+		BoxCollider area = zone.gameObject.AddComponent<BoxCollider>();
+		area.size = new Vector3(3f, 3f, 3f);
+		area.isTrigger = true;
+		zone.requiredJobID = "truck";
+		zone.onPlayerEnter = zone.showMessage = true;
+		zone.messageToShow = "this is your truck";
+
+		TutorialObject arrow = Add<TutorialObject>("TruckArrow");
+		arrow.requiredJobID.Add("truck");
+		arrow.objects.Add(Child("Arrow", arrow.gameObject, false));
+
+		GameObject hud = Child("TutorialHUD", null);
+		hud.AddComponent<Canvas>();
+		TutorialJobsUI list = Add<TutorialJobsUI>("TaskList", hud);
+		list.refreshLayout = list.gameObject.AddComponent<RefreshLayoutUI>();
+		list.uiObj = Blanked(Add<TutorialJobUI>("Task", list.gameObject));
+		list.uiObj.gameObject.SetActive(false);
+		Blanked(list);
+	}
+
+	/// <summary>An item lying in the scene, as a scene object of the session.</summary>
+	static Pickupable SceneItem(Item item, Vector3 at)
+	{
+		GameObject go = Child(item.name, null);
+		go.transform.position = at;
+		go.AddComponent<NetworkObject>();
+		go.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		Pickupable pickup = go.AddComponent<Pickupable>();
+		pickup.assignedItem = item;
+		return pickup;
+	}
+
+	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>
+	static T Furniture<T>(string name, int slot) where T : Component
+	{
+		GameObject go = Child(name, null);
+		go.transform.position = new Vector3(-8f + slot * 2f, 1.5f, 12f);
+		go.AddComponent<NetworkObject>();
+		FurnitureObject furniture = go.AddComponent<FurnitureObject>();
+		furniture.assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
+		furniture.assignedFurniture.furnitureName = name;
+		go.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>The player's skills, special abilities with their radial menu, and the minigames of the hideout's furniture.</summary>
+	static void BuildPlayerExtras(FPP_Player player)
+	{
+		GameObject root = player.gameObject;
+		Skill SkillOf(string id)
+		{
+			Skill skill = player.skillManager.skills.Find(s => s.skillID == id);
+			if (skill != null) return skill;
+			skill = Add<Skill>(id, player.skillManager.gameObject);
+			skill.skillID = skill.skillName = id;
+			player.skillManager.skills.Add(skill);
+			return skill;
+		}
+		SkillOf("hackerSkill");
+		SkillOf("weedKeeperSkill");
+		SkillOf("masterLockpickSkill").otherSkillRequired = SkillOf("advancedLockpickSkill");
+
+		if (player.radialMenuManager == null)
+		{
+			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
+			player.radialMenuManager.player = player;
+		}
+		RadialMenuManager radial = player.radialMenuManager;
+		UltimateRadialMenu menu = Add<UltimateRadialMenu>("AbilitiesMenu", radial.gameObject);
+		radial.radialMenus.Add(menu);
+		AbilitiesSelector selector = Blanked(menu.gameObject.AddComponent<AbilitiesSelector>());
+		selector.radialMenu = menu;
+		foreach (string id in new[] { "silence", "markLoot" })
+		{
+			SpecialAbility ability = Add<SpecialAbility>(id, player.abilitiesManager.gameObject);
+			ability.abilityID = id;
+			ability.abilityName = id + " name";
+			ability.abilityDesc = id + " desc";
+			ability.resetPerQuota = true;
+			player.abilitiesManager.abilities.Add(ability);
+			selector.buttons.Add(new AbilityButton { assignedAbility = ability });
+			menu.UltimateRadialButtonList.Add(new UltimateRadialMenu.UltimateRadialButton());
+		}
+		player.abilitiesManager.abilities[0].onActivateDisableNoise = true;
+		player.abilitiesManager.abilities[1].markLootOver500 = true;
+
+		BuildTutorialsPage(player.mainCanvas.gameObject);
+
+		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", root);
+		MinigameManager minigames = player.minigameManager;
+		minigames.player = player;
+		minigames.terminalMinigame ??= TerminalMinigamePrefab();
+		minigames.clickMinigame ??= ClickMinigamePrefab();
+		minigames.weedMinigame ??= WeedMinigamePrefab();
+	}
+
+	/// <summary>The tutorials page of the HUD (opened from the pause menu): the categories with their tutorials, and the selected one shown.</summary>
+	static void BuildTutorialsPage(GameObject hud)
+	{
+		TutorialsPageUI page = Add<TutorialsPageUI>("TutorialsPage", hud);
+		page.tutorialCategoryObj = Child("Category", page.gameObject);
+		Add<TextMeshProUGUI>("Name", page.tutorialCategoryObj);
+		page.tutorialButton = Blanked(Add<TutorialButtonUI>("TutorialButton", page.gameObject));
+		page.tutorialButton.pageScript = page;
+		page.tutorialButton.gameObject.SetActive(false);
+		page.tutorialDescTxts.Add(Add<TextMeshProUGUI>("Desc", page.gameObject));
+		Blanked(page);
+		TutorialCategory Category(string name, params Tutorial[] tutorials)
+		{
+			TutorialCategory category = ScriptableObject.CreateInstance<TutorialCategory>();
+			category.categoryName = name;
+			category.tutorials.AddRange(tutorials);
+			return category;
+		}
+		Tutorial Entry(string name, Sprite image, params string[] keys)
+		{
+			Tutorial tutorial = ScriptableObject.CreateInstance<Tutorial>();
+			tutorial.tutorialName = name;
+			tutorial.tutorialDesc = name + " desc";
+			tutorial.tutorialImage = image;
+			for (int i = 0; i < keys.Length; i++) tutorial.promptsToReplace.Add(new MinigameKey { key = "{key" + (i + 1) + "}", keyToReplaceWith = keys[i] });
+			return tutorial;
+		}
+		page.categories.Add(Category("Basics", Entry("items", new Sprite { name = "Items" }, "Interact", "Drop"), Entry("moving", null)));
+		page.categories.Add(Category("Minigames", Entry("lockpicking", null)));
+		page.gameObject.SetActive(false);
+	}
+
+	static GameObject TerminalMinigamePrefab()
+	{
+		TerminalMinigame terminal = Prefab<TerminalMinigame>("TerminalMinigame");
+		GameObject root = terminal.gameObject;
+		for (int i = 0; i < 7; i++) terminal.pages.Add(Child("Page" + i, root, i == 0));
+		MinigameTutorialUI hint = Add<MinigameTutorialUI>("Hint", root);
+		hint.gameObject.AddComponent<CanvasGroup>();
+		hint.gameObject.AddComponent<RefreshLayoutUI>();
+		hint.minigameDescTxt = Add<TextMeshProUGUI>("HintText", hint.gameObject);
+		hint.minigameDesc = "terminal hint";
+		hint.keysToReplace.Add(new MinigameKey { key = "{key1}", keyToReplaceWith = "Escape" });
+		terminal.hideoutItemButton = Add<HideoutItemButton>("HideoutItem", terminal.pages[1]);
+		terminal.hideoutItemButton.terminal = terminal;
+		terminal.hideoutItemButton.gameObject.SetActive(false);
+		Blanked(terminal.hideoutItemButton);
+		return Blanked(terminal).gameObject;
+	}
+
+	static GameObject ClickMinigamePrefab()
+	{
+		ClickMinigame click = Prefab<ClickMinigame>("ClickMinigame");
+		GameObject root = click.gameObject;
+		click.clickArea = Add<ClickArea>("ClickArea", root);
+		click.clickArea.gameObject.AddComponent<RectTransform>();
+		click.clickArea.triggerSensor = click.clickArea.gameObject.AddComponent<TriggerSensor2D>();
+		click.clickUI = Blanked(Add<ClickUI>("ClickUI", root));
+		click.clickUI.gameObject.SetActive(false);
+		for (int i = 0; i < 3; i++) click.lockIcons.Add(new Sprite { name = "Lock" + i });
+		click.arrowRotate = Child("Arrow", root).AddComponent<RectTransform>();
+		Add<BoxCollider>("Tip", click.arrowRotate.gameObject);
+		return Blanked(click).gameObject;
+	}
+
+	static GameObject WeedMinigamePrefab()
+	{
+		WeedMinigame weed = Prefab<WeedMinigame>("WeedMinigame");
+		Blanked(weed);
+		weed.imageToMatch.rectTransform.sizeDelta = new Vector2(100f, 100f);
+		weed.weedImage.rectTransform.sizeDelta = Vector2.zero;
+		return weed.gameObject;
+	}
+}
