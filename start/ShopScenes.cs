@@ -16,7 +16,7 @@ public static partial class GameScenes
 	public const uint ShopDlc = 2412340;
 
 	/// <summary>Where the shop corner of the hideout stands: things in a row along x, at eye height.</summary>
-	static Vector3 ShopSpot(int i) => new Vector3(-12f + i * 1.5f, 1.7f, 12f);
+	static Vector3 ShopSpot(int i) => new Vector3(-17f + i * 1.5f, 1.7f, 3f);
 
 	static void BuildShop(WorldManager wm)
 	{
@@ -117,10 +117,10 @@ public static partial class GameScenes
 	static void BuildShopDelivery()
 	{
 		DroneDeliverySystem delivery = Object.FindObjectOfType<DroneDeliverySystem>();
-		delivery.normalSpawnPosition.position = new Vector3(4f, 15f, 30f);
-		delivery.fastDeliverySpawn.position = new Vector3(4f, 10f, 20f);
-		delivery.deliveryPoint.position = new Vector3(4f, 1.5f, 6f);
-		delivery.leavePoint.position = new Vector3(4f, 6f, 2f);
+		delivery.normalSpawnPosition.position = new Vector3(-10f, 15f, 30f);
+		delivery.fastDeliverySpawn.position = new Vector3(-10f, 10f, 20f);
+		delivery.deliveryPoint.position = new Vector3(-10f, 1.5f, 7f);
+		delivery.leavePoint.position = new Vector3(-10f, 6f, 3f);
 		DeliveryDrone drone = Prefab<NetworkObject>("DeliveryDrone").gameObject.AddComponent<DeliveryDrone>();
 		drone.gameObject.tag = "DeliveryDrone";
 		drone.gameObject.AddComponent<NetworkTransform>();
@@ -249,7 +249,7 @@ public static partial class GameScenes
 	{
 		if (!Engine.Resources.ContainsKey("Alert NPC Local")) Engine.Resources["Alert NPC Local"] = Prefab<RangeSensor>("Alert NPC Local").gameObject;
 		JewelryTable bench = ShopMachine<JewelryTable>("Jewellery bench", 4);
-		ShopLying(ShopJewel("silver bracelet", 300), new Vector3(bench.transform.position.x, 0.25f, 10.5f), "fake");
+		ShopLying(ShopJewel("silver bracelet", 300), new Vector3(bench.transform.position.x, 0.25f, bench.transform.position.z - 1.5f), "fake");
 
 		JewelryFurnace furnace = Add<JewelryFurnace>("Furnace");
 		furnace.transform.position = ShopSpot(5);
@@ -294,7 +294,10 @@ public static partial class GameScenes
 		pc.controlsCanvas = Child("ControlsCanvas", root, false);
 		for (int i = 0; i < 3; i++) pc.screenMoveTo.Add(Child("Screen" + i, root).transform);
 		pc.pages.Add(Child("Desktop", Child("Screen", root)));
-		pc.requests = Add<RequestPage>("RequestsPage", Child("Requests", root, false));
+		pc.requests = Add<RequestPage>("RequestsPage", root);
+		pc.requests.computer = pc;
+		pc.requests.refreshLayout = pc.requests.gameObject.AddComponent<RefreshLayoutUI>();
+		Blanked(pc.requests);
 		pc.mainClicker = Child("MainClicker", root, false);
 		pc.statsClicker = Child("StatsClicker", root, false);
 		pc.radarClicker = Child("RadarClicker", root, false);
@@ -329,7 +332,7 @@ public static partial class GameScenes
 	static void BuildShopCustomization(GameObject page, ShopButton crowbar)
 	{
 		TruckCustomization truck = Add<TruckCustomization>("Truck");
-		truck.transform.position = new Vector3(-16f, 1f, 4f);
+		truck.transform.position = new Vector3(-17f, 1f, -17f);
 		truck.gameObject.AddComponent<NetworkObject>();
 		for (int i = 0; i < 2; i++) truck.truckRenderers.Add(Add<MeshRenderer>("Body" + i, truck.gameObject));
 		truck.leftStickerRenderer = Add<MeshRenderer>("LeftSticker", truck.gameObject);
@@ -407,7 +410,7 @@ public static partial class GameScenes
 		Item ring = ShopGoods("Gold ring", 300);
 		ring.itemDropPrefab.AddComponent<RadarObject>().enabled = false;
 		ring.itemDropPrefab.AddComponent<RadarIcon>();
-		ShopLying(ring, new Vector3(-6f, 0.25f, 8f));
+		ShopLying(ring, new Vector3(-14f, 0.25f, 7f));
 	}
 
 	/// <summary>The spy-camera website: the feeds of the spy cameras placed around.</summary>

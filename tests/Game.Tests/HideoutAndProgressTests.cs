@@ -490,7 +490,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.False(arrow.activeSelf);
 		Assert.Equal(1, Player.skillManager.skillPoints);
 
-		Pickupable book = Find<Pickupable>();
+		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.isSkillBook);
 		LookAt(book);
 		Press("Interact");
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(book.assignedItem));

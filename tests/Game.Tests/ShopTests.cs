@@ -13,11 +13,12 @@ using Object = UnityEngine.Object;
 /// <summary>The hideout's computer and its websites, the arcade machines, the jewellery chain and the wardrobe (jobs F1-F10, H1, H2).</summary>
 public class ShopTests : GameTest
 {
-	/// <summary>Opens the hideout as the game does when it loads it, and waits for the local player.</summary>
-	static FPP_Player EnterHideout()
+	/// <summary>Opens the hideout as the game does when it loads it, waits for the local player and, on a first visit, skips the intro.</summary>
+	static FPP_Player EnterHideout(bool firstVisit = true)
 	{
 		Load(Array.IndexOf(GameScenes.Build, "PlayerHideout"));
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 600));
+		if (firstVisit) SkipHideoutIntro();
 		Engine.RunFrames(90);
 		return WorldManager.Instance.localPlayer;
 	}
@@ -483,7 +484,7 @@ public class ShopTests : GameTest
 		Engine.RunFrames(20);
 		Assert.False(player.minigameActive);
 
-		player = EnterHideout();
+		player = EnterHideout(firstVisit: false);
 		Assert.Equal(new[] { "Head beard" }, Shown(player.characterCustomization.heads));
 		Assert.Equal(new[] { "Torso suit" }, Shown(player.characterCustomization.torsos));
 		Assert.Equal(new[] { "Gloves latex" }, Shown(player.glovesCustomization.glovesRenderers));
@@ -542,6 +543,7 @@ public class ShopTests : GameTest
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		SkipHideoutIntro();
 		Engine.RunFrames(90);
 		FPP_Player player = WorldManager.Instance.localPlayer;
 		Computer pc = UseComputer(player);
