@@ -20,14 +20,6 @@ public static partial class GameScenes
 
 	static void BuildShop(WorldManager wm)
 	{
-		if (Object.FindObjectOfType<UICursorManager>() == null)
-		{
-			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
-		}
-		// The store reads the pinboard's run state; the pinboard's own content belongs to the run loop.
-		if (Object.FindObjectOfType<Pinboard>() == null) Add<Pinboard>("Pinboard").enabled = false;
 		wm.furnitureManager.saveOnThisScene = true;
 		ShopButton crowbar = BuildShopComputer();
 		BuildShopDelivery();
