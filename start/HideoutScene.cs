@@ -7,19 +7,19 @@ using UnityEngine.EventSystems;
 
 public static partial class GameScenes
 {
-	static void BuildHideout()
+	/// <summary>What every scene of the game world holds: the settings, the cursor lock, the event system, the ground, and the world manager with its managers, lobby camera and one spawn point of <paramref name="places"/> places.</summary>
+	static WorldManager BuildWorld(string ground, float size, Vector3 firstPlace, int places)
 	{
 		GameSettings settings = BuildSettings();
 		Add<CursorLockManager>("CursorLockManager");
 		Add<EventSystem>("EventSystem");
-		Add<BoxCollider>("Floor").size = new Vector3(40f, 0.2f, 40f);
+		Add<BoxCollider>(ground).size = new Vector3(size, 0.2f, size);
 
 		WorldManager wm = Add<WorldManager>("WorldManager");
 		GameObject world = wm.gameObject;
 		world.tag = "WorldManager";
 		world.AddComponent<NetworkObject>();
 		wm.gameSettings = settings;
-		wm.saveOnQuit = true;
 		wm.networkPrefab = NetworkManagerPrefab();
 		wm.loadManager = LoadManagerPrefab();
 		wm.PlayerPrefab = PlayerPrefab();
@@ -31,10 +31,10 @@ public static partial class GameScenes
 		wm.lobbyCamera.AddComponent<AudioListener>();
 
 		var spawn = new LocationSpawnPoint { truckSpawnPoint = Child("TruckSpawn", world).transform, playerSpawns = new List<Transform>() };
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < places; i++)
 		{
-			Transform place = Child("PlayerSpawn" + i, world).transform;
-			place.position = new Vector3(i * 1.5f, 1f, 0f);
+			Transform place = Child(places == 1 ? "PlayerSpawn" : "PlayerSpawn" + i, world).transform;
+			place.position = firstPlace + new Vector3(i * 1.5f, 0f, 0f);
 			spawn.playerSpawns.Add(place);
 		}
 		wm.spawnPoints.Add(spawn);
@@ -43,13 +43,20 @@ public static partial class GameScenes
 		wm.gameModes.gameModes.Add(StandardMode());
 		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
 		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
-		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });
 		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
 		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
 		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
 		wm.victoryManager.canvasObject.SetActive(false);
 		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
 		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
+		return wm;
+	}
+
+	static void BuildHideout()
+	{
+		WorldManager wm = BuildWorld("Floor", 40f, new Vector3(0f, 1f, 0f), 4);
+		wm.saveOnQuit = true;
+		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });
 		Blanked(wm);
 		BuildHideoutSnipers(wm);
 		BuildHideoutScoreboard(wm);

@@ -30,45 +30,13 @@ public static partial class GameScenes
 
 	static void BuildResidence()
 	{
-		GameSettings settings = BuildSettings();
-		Add<CursorLockManager>("CursorLockManager");
-		Add<EventSystem>("EventSystem");
+		WorldManager wm = BuildWorld("Ground", 200f, new Vector3(0f, 1f, 0f), 1);
+		GameObject world = wm.gameObject;
 		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
 		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
 		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
-		Add<BoxCollider>("Ground").size = new Vector3(200f, 0.2f, 200f);
 		Add<AstarPath>("Pathfinding");
-
-		WorldManager wm = Add<WorldManager>("WorldManager");
-		GameObject world = wm.gameObject;
-		world.tag = "WorldManager";
-		world.AddComponent<NetworkObject>();
-		wm.gameSettings = settings;
-		wm.networkPrefab = NetworkManagerPrefab();
-		wm.loadManager = LoadManagerPrefab();
-		wm.PlayerPrefab = PlayerPrefab();
-		wm.enviro = Add<EnviroManager>("Enviro");
-		wm.lobbyCamera = Child("LobbyCamera", world);
-		wm.lobbyCamera.tag = "MainCamera";
-		wm.lobbyCamera.AddComponent<Camera>();
-		wm.lobbyCamera.AddComponent<AudioListener>();
-		var spawn = new LocationSpawnPoint { truckSpawnPoint = Child("TruckSpawn", world).transform, playerSpawns = new List<Transform>() };
-		Transform place = Child("PlayerSpawn", world).transform;
-		place.position = new Vector3(0f, 1f, 0f);
-		spawn.playerSpawns.Add(place);
-		wm.spawnPoints.Add(spawn);
-
-		wm.gameModes = Add<GameModes>("GameModes", world);
-		wm.gameModes.gameModes.Add(StandardMode());
-		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
-		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
 		wm.difficultyManager.presets.AddRange(DifficultyPresets());
-		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
-		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
-		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
-		wm.victoryManager.canvasObject.SetActive(false);
-		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
-		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		wm.musicManager = Blanked(Add<MusicManager>("MusicManager", world));
 		wm.musicManager.suspenseMusic.Add(new AudioClip { name = "Suspense" });
 		wm.musicManager.volumesPerMusic.Add(0.2f);

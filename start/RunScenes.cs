@@ -206,54 +206,19 @@ public static partial class GameScenes
 	/// <summary>The heist location "Suburb": a world manager like the hideout's with the run's managers, the truck, and a residence.</summary>
 	static void BuildSuburb()
 	{
-		GameSettings settings = BuildSettings();
-		Add<CursorLockManager>("CursorLockManager");
-		Add<EventSystem>("EventSystem");
-		RunCursor();
-		Add<BoxCollider>("Ground").size = new Vector3(200f, 0.2f, 200f);
-
-		WorldManager wm = Add<WorldManager>("WorldManager");
+		WorldManager wm = BuildWorld("Ground", 200f, new Vector3(0f, 1f, -10f), 4);
 		GameObject world = wm.gameObject;
-		world.tag = "WorldManager";
-		world.AddComponent<NetworkObject>();
-		wm.gameSettings = settings;
+		RunCursor();
 		wm.saveOnQuit = true;
-		wm.networkPrefab = NetworkManagerPrefab();
-		wm.loadManager = LoadManagerPrefab();
 		wm.loadManager.cam.tag = "MainCamera";
-		wm.PlayerPrefab = PlayerPrefab();
-		wm.enviro = Add<EnviroManager>("Enviro");
 		wm.enviro.Time.SetTimeOfDay(22f);
 		wm.setLocationSecurityPref = "suburb_security";
 		wm.locations.Add(RunLocation(Location, "suburb"));
-		wm.lobbyCamera = Child("LobbyCamera", world);
-		wm.lobbyCamera.tag = "MainCamera";
-		wm.lobbyCamera.AddComponent<Camera>();
-		wm.lobbyCamera.AddComponent<AudioListener>();
-
-		var spawn = new LocationSpawnPoint { truckSpawnPoint = Child("TruckSpawn", world).transform, playerSpawns = new List<Transform>(), lobbyCamPosOnLeave = Child("LeaveCamera", world).transform };
-		for (int i = 0; i < 4; i++)
-		{
-			Transform place = Child("PlayerSpawn" + i, world).transform;
-			place.position = new Vector3(i * 1.5f, 1f, -10f);
-			spawn.playerSpawns.Add(place);
-		}
-		wm.spawnPoints.Add(spawn);
-
-		wm.gameModes = Add<GameModes>("GameModes", world);
-		wm.gameModes.gameModes.Add(StandardMode());
-		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
+		wm.spawnPoints[0].lobbyCamPosOnLeave = Child("LeaveCamera", world).transform;
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
-		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
 		int[] goldenCardChance = { 0, 15, 80 };
 		string[] names = { "Casual", "Normal", "Hard" };
 		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i] });
-		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
-		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
-		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
-		wm.victoryManager.canvasObject.SetActive(false);
-		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
-		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		RunChallenges(wm.challengesManager);
 		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
 		Blanked(wm);
