@@ -24,6 +24,15 @@ public abstract class GameTest : IDisposable
 		Engine.Frame();
 	}
 
+	/// <summary>The player presses a Rewired action for some frames, lets go, and the game runs on.</summary>
+	protected static void PressAction(string action, int frames = 1, int after = 1)
+	{
+		Rewired.ReInput.SetButton(action, true);
+		Engine.RunFrames(frames);
+		Rewired.ReInput.SetButton(action, false);
+		Engine.RunFrames(after);
+	}
+
 	/// <summary>A first visit plays the hideout's intro camera: the player skips it with Escape.</summary>
 	protected static void SkipHideoutIntro()
 	{

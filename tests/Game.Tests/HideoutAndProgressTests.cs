@@ -36,13 +36,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(Engine.RunUntil(() => Player.currentDetected == target.gameObject, 30));
 	}
 
-	static void Press(string action, int frames = 1)
-	{
-		ReInput.SetButton(action, true);
-		Engine.RunFrames(frames);
-		ReInput.SetButton(action, false);
-		Engine.RunFrames(2);
-	}
+	static void Press(string action, int frames = 1) => PressAction(action, frames, 2);
 
 	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
 

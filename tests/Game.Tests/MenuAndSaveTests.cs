@@ -185,13 +185,7 @@ public class MenuAndSaveTests : GameTest
 		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
 	}
 
-	static void Tap(string action)
-	{
-		ReInput.SetButton(action, true);
-		Engine.Frame();
-		ReInput.SetButton(action, false);
-		Engine.Frame();
-	}
+	static void Tap(string action) => PressAction(action);
 
 	[Fact]
 	public void EscapeOpensAndClosesThePauseMenuAndItsQuitButtonLeavesForTheMenu()

@@ -37,13 +37,7 @@ public class MinigameTests : GameTest
 		return target;
 	}
 
-	static void Press(string action)
-	{
-		ReInput.SetButton(action, true);
-		Engine.Frame();
-		ReInput.SetButton(action, false);
-		Engine.Frame();
-	}
+	static void Press(string action) => PressAction(action);
 
 	static void Key(KeyCode key)
 	{

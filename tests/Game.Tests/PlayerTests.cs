@@ -31,13 +31,7 @@ public class PlayerTests : GameTest
 		Engine.RunFrames(3);
 	}
 
-	static void Hold(string action, float seconds)
-	{
-		ReInput.SetButton(action, true);
-		Engine.RunFrames(Mathf.RoundToInt(seconds * 60f));
-		ReInput.SetButton(action, false);
-		Engine.RunFrames(2);
-	}
+	static void Hold(string action, float seconds) => PressAction(action, Mathf.RoundToInt(seconds * 60f), 2);
 
 	static void Press(string action) => Hold(action, 2f / 60f);
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Micosmo.SensorToolkit;
-using Rewired;
 using UnityEngine;
 using Xunit;
 
@@ -68,21 +67,9 @@ public class RunTests : GameTest
 
 	static void Click(UnityEngine.UI.Button button) => button.onClick.Invoke();
 
-	static void Tap(string action)
-	{
-		ReInput.SetButton(action, true);
-		Engine.Frame();
-		ReInput.SetButton(action, false);
-		Engine.RunFrames(2);
-	}
+	static void Tap(string action) => PressAction(action, 1, 2);
 
-	static void Hold(string action, float seconds)
-	{
-		ReInput.SetButton(action, true);
-		Engine.RunFrames(Mathf.CeilToInt(seconds * 60f));
-		ReInput.SetButton(action, false);
-		Engine.RunFrames(2);
-	}
+	static void Hold(string action, float seconds) => PressAction(action, Mathf.CeilToInt(seconds * 60f), 2);
 
 	[Fact]
 	public void ThePinboardSendsTheCrewToTheChosenLocationAndItsRunInfoBringsThemBack()

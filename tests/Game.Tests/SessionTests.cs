@@ -286,13 +286,7 @@ public class SessionTests : GameTest
 		return found;
 	}
 
-	static void Press(string action)
-	{
-		ReInput.SetButton(action, true);
-		Engine.Frame();
-		ReInput.SetButton(action, false);
-		Engine.Frame();
-	}
+	static void Press(string action) => PressAction(action);
 
 	/// <summary>Types into the open chat field and presses Enter.</summary>
 	static void Send(FPP_Player player, string text)

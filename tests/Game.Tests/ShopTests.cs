@@ -33,13 +33,7 @@ public class ShopTests : GameTest
 		Engine.RunUntil(() => player.canInteract, 60);
 	}
 
-	static void Press(string action, int frames = 1)
-	{
-		ReInput.SetButton(action, true);
-		Engine.RunFrames(frames);
-		ReInput.SetButton(action, false);
-		Engine.Frame();
-	}
+	static void Press(string action, int frames = 1) => PressAction(action, frames);
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
 	static void Click(Component under, string name) => PointerClick(under.GetComponentsInChildren<Button>(true).First(b => b.name == name).gameObject, PointerEventData.InputButton.Left);
