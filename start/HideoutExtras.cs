@@ -24,12 +24,6 @@ public static partial class GameScenes
 
 	static void BuildHideoutExtras(WorldManager wm)
 	{
-		if (Object.FindObjectOfType<UICursorManager>() == null)
-		{
-			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
-		}
 		wm.fakeHour = true;
 		wm.hourToDisplay = 18;
 		GameObject rewardSpawn = Child("RewardSpawn", null);

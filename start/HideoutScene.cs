@@ -14,6 +14,7 @@ public static partial class GameScenes
 		Add<CursorLockManager>("CursorLockManager");
 		Add<EventSystem>("EventSystem");
 		Add<BoxCollider>(ground).size = new Vector3(size, 0.2f, size);
+		UICursor();
 
 		WorldManager wm = Add<WorldManager>("WorldManager");
 		GameObject world = wm.gameObject;
@@ -50,6 +51,15 @@ public static partial class GameScenes
 		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
 		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		return wm;
+	}
+
+	/// <summary>The virtual cursor that menus and screens of a scene switch on.</summary>
+	static UICursorManager UICursor()
+	{
+		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
+		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
+		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		return cursor;
 	}
 
 	static void BuildHideout()

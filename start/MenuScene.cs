@@ -21,9 +21,7 @@ public static partial class GameScenes
 		Add<CursorLockManager>("CursorLockManager");
 		Add<EventSystem>("EventSystem");
 
-		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
+		UICursorManager cursor = UICursor();
 
 		MainMenu menu = Add<MainMenu>("MainMenu");
 		menu.gameSettings = settings;

@@ -260,12 +260,6 @@ public static partial class GameScenes
 	static void BuildHideoutMinigames(WorldManager wm)
 	{
 		MinigameManager tools = wm.PlayerPrefab.GetComponent<FPP_Player>().minigameManager;
-		if (UICursorManager.Instance == null)
-		{
-			UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-			cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-			cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
-		}
 		if (wm.carManager == null)
 		{
 			wm.carManager = Add<CarManager>("CarManager", wm.gameObject);

@@ -32,9 +32,6 @@ public static partial class GameScenes
 	{
 		WorldManager wm = BuildWorld("Ground", 200f, new Vector3(0f, 1f, 0f), 1);
 		GameObject world = wm.gameObject;
-		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
 		Add<AstarPath>("Pathfinding");
 		wm.difficultyManager.presets.AddRange(DifficultyPresets());
 		wm.musicManager = Blanked(Add<MusicManager>("MusicManager", world));

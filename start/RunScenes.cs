@@ -53,17 +53,8 @@ public static partial class GameScenes
 		player.timeTxt.gameObject.AddComponent<Animation>();
 	}
 
-	static void RunCursor()
-	{
-		if (Object.FindObjectOfType<UICursorManager>() != null) return;
-		UICursorManager cursor = Add<UICursorManager>("UICursorManager");
-		cursor.cursorCanvas = Child("CursorCanvas", cursor.gameObject, false);
-		cursor.cursorController = Blanked(cursor.cursorCanvas.AddComponent<UICursorController>());
-	}
-
 	static void BuildRunHideout(WorldManager wm)
 	{
-		RunCursor();
 		wm.loadManager.cam.tag = "MainCamera";
 		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.locations.Add(RunLocation("Mansion", "mansion"));
@@ -208,7 +199,6 @@ public static partial class GameScenes
 	{
 		WorldManager wm = BuildWorld("Ground", 200f, new Vector3(0f, 1f, -10f), 4);
 		GameObject world = wm.gameObject;
-		RunCursor();
 		wm.saveOnQuit = true;
 		wm.loadManager.cam.tag = "MainCamera";
 		wm.enviro.Time.SetTimeOfDay(22f);
