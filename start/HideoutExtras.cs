@@ -236,11 +236,6 @@ public static partial class GameScenes
 		SkillOf("weedKeeperSkill");
 		SkillOf("masterLockpickSkill").otherSkillRequired = SkillOf("advancedLockpickSkill");
 
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
-			player.radialMenuManager.player = player;
-		}
 		RadialMenuManager radial = player.radialMenuManager;
 		UltimateRadialMenu menu = Add<UltimateRadialMenu>("AbilitiesMenu", radial.gameObject);
 		radial.radialMenus.Add(menu);

@@ -79,11 +79,6 @@ public static partial class GameScenes
 	static void BuildPauseMenu(FPP_Player player)
 	{
 		GameObject root = player.gameObject;
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
-			player.radialMenuManager.player = player;
-		}
 		player.pauseMainObj = Child("Pause", root, false);
 		player.pauseCanvas = Child("PauseCanvas", player.pauseMainObj, false);
 		player.pauseCanvas.AddComponent<Canvas>();

@@ -90,6 +90,8 @@ public static partial class GameScenes
 		checker.gameObject.AddComponent<MasterClientChecker>();
 		player.masterClientChecker = checker.gameObject;
 
+		player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", root);
+		player.radialMenuManager.player = player;
 		BuildRunPlayer(player);
 		BuildPlayerWorldParts(player);
 		BuildPlayerMinigames(player);

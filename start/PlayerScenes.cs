@@ -16,11 +16,6 @@ public static partial class GameScenes
 		prompt.player = player;
 		prompt.gameObject.SetActive(false);
 		player.interactUI.prompt = prompt;
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
-			player.radialMenuManager.player = player;
-		}
 		player.messageAnimation.gameObject.AddComponent<RefreshLayoutUI>();
 		player.cameraShake = Add<CameraShake>("CameraShake", player.cameraObject);
 		player.footstepManager = Blanked(Add<FootstepManager>("Footsteps", player.gameObject));

@@ -71,11 +71,6 @@ public static partial class GameScenes
 		player.othersColor = new Color32(120, 180, 255, 255);
 		player.joinedColor = new Color32(255, 220, 120, 255);
 		player.leftColor = new Color32(255, 120, 120, 255);
-		if (player.radialMenuManager == null)
-		{
-			player.radialMenuManager = Add<RadialMenuManager>("RadialMenus", player.gameObject);
-			player.radialMenuManager.player = player;
-		}
 	}
 
 	/// <summary>The PvP scoreboard by the truck: a competition mode to pick, and the players' score lines.</summary>
