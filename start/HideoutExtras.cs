@@ -66,8 +66,6 @@ public static partial class GameScenes
 
 		BuildVictoryScreen(wm.victoryManager);
 		wm.gameModes.quotaFailSequences.AddRange(Voices("quota failed"));
-		if (Object.FindObjectOfType<Computer>() == null) BuildComputer();
-		if (Object.FindObjectOfType<Pinboard>() == null) BuildPinboard();
 		BuildTutorial(wm);
 
 		Furniture<ReusableFirstAid>("FirstAid", 4);
@@ -101,34 +99,6 @@ public static partial class GameScenes
 		victory.titleTxts.Add(Add<TextMeshProUGUI>("Title", victory.canvasObject));
 		victory.headerBGs.Add(Add<Image>("Header", victory.canvasObject));
 		foreach (GameObject hidden in new[] { victory.continueButton, victory.selectRewardObj, victory.rewardsObj, victory.victoryPP, victory.deadPP, victory.victoryBG, victory.deadBG }) hidden.SetActive(false);
-	}
-
-	/// <summary>The hideout's computer, with its request page and shop (pages closed until the player sits at it).</summary>
-	static void BuildComputer()
-	{
-		Computer computer = Add<Computer>("Computer");
-		computer.gameObject.AddComponent<NetworkObject>();
-		computer.transform.position = new Vector3(-10f, 1.5f, 12f);
-		computer.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.8f, 0.8f);
-		foreach (string name in new[] { "Store", "Requests" }) computer.pages.Add(Child(name, computer.gameObject, false));
-		computer.requests = Blanked(computer.pages[1].AddComponent<RequestPage>());
-		computer.requests.computer = computer;
-		Blanked(computer.pages[0].AddComponent<ComputerStore>());
-		Blanked(computer);
-	}
-
-	/// <summary>The pinboard on the hideout's wall, when no other builder made it: a still one (its Update needs the heist locations,
-	/// which are the pinboard job's content), enough for the tutorial to lock and unlock it.</summary>
-	static void BuildPinboard()
-	{
-		Pinboard pinboard = Add<Pinboard>("Pinboard");
-		pinboard.gameObject.tag = "Pinboard";
-		pinboard.gameObject.AddComponent<NetworkObject>();
-		pinboard.transform.position = new Vector3(-12f, 1.5f, 12f);
-		pinboard.locationCategoryPages.Add(Child("Category", pinboard.gameObject));
-		pinboard.locationCategoryBGs.Add(Add<Image>("CategoryBG", pinboard.gameObject));
-		Blanked(pinboard);
-		pinboard.enabled = false;
 	}
 
 	/// <summary>The tutorial's run: learn the hacker skill from the book, walk to the truck, done. Each step locks features of the

@@ -260,11 +260,8 @@ public static partial class GameScenes
 	static void BuildHideoutMinigames(WorldManager wm)
 	{
 		MinigameManager tools = wm.PlayerPrefab.GetComponent<FPP_Player>().minigameManager;
-		if (wm.carManager == null)
-		{
-			wm.carManager = Add<CarManager>("CarManager", wm.gameObject);
-			wm.carManager.carCamera = Blank<SCC_Camera>("CarCamera", wm.carManager.gameObject, false);
-		}
+		wm.carManager = Add<CarManager>("CarManager", wm.gameObject);
+		wm.carManager.carCamera = Blank<SCC_Camera>("CarCamera", wm.carManager.gameObject, false);
 		GameObject corner = Child("PracticeCorner", null);
 		corner.transform.position = new Vector3(-18f, 0f, 15f);
 

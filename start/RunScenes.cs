@@ -123,22 +123,10 @@ public static partial class GameScenes
 		Blanked(finalize);
 	}
 
-	/// <summary>The collector's request lists on the hideout's computer (a computer with its shop closed if the hideout has none yet).</summary>
+	/// <summary>The collector's request lists on the hideout's computer.</summary>
 	static void BuildRunComputer()
 	{
 		Computer computer = Object.FindObjectOfType<Computer>();
-		if (computer == null)
-		{
-			computer = Add<Computer>("Computer");
-			computer.gameObject.AddComponent<NetworkObject>();
-			for (int i = 0; i < 3; i++) computer.screenMoveTo.Add(Child("Screen" + i, computer.gameObject).transform);
-			computer.pages.Add(Child("Home", computer.gameObject));
-			Add<ComputerStore>("Shop", Child("ShopPage", computer.gameObject, false));
-			computer.requests = Add<RequestPage>("Requests", computer.gameObject);
-			Blanked(computer);
-			computer.cameraObj.gameObject.SetActive(false);
-			computer.controlsCanvas.SetActive(false);
-		}
 		computer.gameObject.tag = "Computer";
 		RequestPage page = computer.requests;
 		page.computer = computer;
