@@ -84,9 +84,8 @@ public static partial class GameScenes
 		card.creditCardValue = 100;
 		card.itemDropPrefab.AddComponent<MeshRenderer>();
 
-		PlayerEvents events = player.gameObject.AddComponent<PlayerEvents>();
-		events.player = player;
-		events.pistol = pistol;
+		pistol.triggerEventOnUse.AddListener(pistol.FPP_Object.GetComponent<SilencedPistol>().TriggerAttack);
+		player.gameObject.AddComponent<PlayerEvents>().player = player;
 	}
 
 	static void Aim(Component sensor, float height, float pitch)
@@ -188,15 +187,10 @@ public sealed class AttackClip : MonoBehaviour
 	}
 }
 
-/// <summary>The listeners that the player prefab's events hold, which every copy of the prefab keeps: a copy wires its own on Awake.</summary>
+/// <summary>The interact sensor's lost-detection event calls the player's InteractSensorLost(), which takes no argument, so each copy of the prefab wires it on Awake.</summary>
 public sealed class PlayerEvents : MonoBehaviour
 {
 	public FPP_Player player;
-	public Weapon pistol;
 
-	void Awake()
-	{
-		player.interactSensor.OnLostDetection.AddListener(lost => player.InteractSensorLost());
-		pistol.triggerEventOnUse.AddListener(pistol.FPP_Object.GetComponent<SilencedPistol>().TriggerAttack);
-	}
+	void Awake() => player.interactSensor.OnLostDetection.AddListener(lost => player.InteractSensorLost());
 }
