@@ -42,7 +42,7 @@ public class FindBestRegion : MonoBehaviour
                 return;
             }
 
-            regions.OrderBy((r) => r.RegionPing).First();
+            regions = regions.OrderBy((r) => r.RegionPing).ToList();
 
             mainMenu.regions = regions;
             Destroy(gameObject);
