@@ -53,9 +53,19 @@ namespace Fusion
 
         public static NetworkRunner GetRunnerForGameObject(GameObject gameObject) => Current;
 
-        // No Photon Cloud region can be reached from this machine.
+        // The Photon Cloud regions that the game's app is set up for (those the menu offers), in the name server's order, with the UTC offset of their servers' city.
+        static readonly (string code, double utcHours)[] AppRegions = { ("asia", 8), ("eu", 1), ("us", -5) };
+
+        // Answers the app's regions, each with a ping estimated from how many hours its servers' time zone lies from this machine's.
         public static Task<List<RegionInfo>> GetAvailableRegions(FusionAppSettings appSettings = null, CancellationToken cancellationToken = default)
-            => Task.FromResult(new List<RegionInfo>());
+        {
+            double here = TimeZoneInfo.Local.BaseUtcOffset.TotalHours;
+            return Task.FromResult(AppRegions.Select(r =>
+            {
+                double hours = Math.Abs(r.utcHours - here) % 24;
+                return new RegionInfo(r.code, 20 + (int)(12 * Math.Min(hours, 24 - hours)));
+            }).ToList());
+        }
 
         // Starts the session at once: the local player connects (Shared), joins, and the loaded scenes' NetworkObjects are attached.
         public Task<StartGameResult> StartGame(StartGameArgs args)

@@ -36,6 +36,12 @@ namespace Fusion.Photon.Realtime
 
     public class RegionInfo
     {
+        internal RegionInfo(string code, int ping)
+        {
+            RegionCode = code;
+            RegionPing = ping;
+        }
+
         public string RegionCode { get; }
         public int RegionPing { get; }
     }
