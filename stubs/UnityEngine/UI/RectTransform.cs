@@ -68,9 +68,10 @@ namespace UnityEngine
 			foreach (Transform child in t.m_Children) Collect(child, kept);
 		}
 
-		internal bool Contains(Vector2 screenPoint)
+		internal bool Contains(Vector2 screenPoint) => Holds(InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, position.z)));
+
+		internal bool Holds(Vector3 local)
 		{
-			Vector3 local = InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, position.z));
 			Rect r = rect;
 			return local.x >= r.x && local.x <= r.x + r.width && local.y >= r.y && local.y <= r.y + r.height;
 		}
