@@ -86,9 +86,9 @@ public static partial class GameScenes
 	static GameSettings BuildSettings()
 	{
 		GameSettings settings = Add<GameSettings>("GameSettings");
-		Blanked(settings);
-		settings.volume = null;
-		return settings;
+		settings.gameObject.tag = "GameSettings";
+		settings.volume = SettingsVolume(settings.gameObject);
+		return Blanked(settings);
 	}
 
 	static void BuildLogos()

@@ -1,4 +1,4 @@
-// The lobby of an online session: the players' places, the lobby player prefab, and a host who starts the game once the lobby shows.
+// The lobby of an online session: the players' places, the lobby player prefab, the host's and everyone's buttons, and a host who starts the game once the lobby shows.
 using Fusion;
 using TMPro;
 using UnityEngine;
@@ -35,6 +35,11 @@ public static partial class GameScenes
 		lobby.refreshLayout = lobby.mainCanvas.AddComponent<RefreshLayoutUI>();
 		lobby.masterClientUI = Child("MasterClientUI", lobby.mainCanvas, false);
 		Button play = MenuButton("Start game", lobby.masterClientUI, lobby.PlayGame);
+		lobby.publicPrivateButton = MenuButton("Public or private", lobby.masterClientUI, lobby.ToggleRoomVisibility);
+		lobby.publicPrivateButtonTxt = lobby.publicPrivateButton.GetComponentInChildren<TextMeshProUGUI>();
+		MenuButton("Invite", lobby.mainCanvas, lobby.InviteFriendsOverlay);
+		MenuButton("Copy code", lobby.mainCanvas, lobby.CopySessionName);
+		MenuButton("Quit", lobby.mainCanvas, lobby.Quit);
 		lobby.startingGameUI = Child("StartingGameUI", lobby.mainCanvas, false);
 		lobby.kickButton = Add<LobbyKickButton>("KickButton", lobby.mainCanvas);
 		lobby.kickButton.lobby = lobby;

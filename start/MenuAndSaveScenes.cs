@@ -5,6 +5,7 @@ using Rewired;
 using Rewired.UI.ControlMapper;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -13,7 +14,7 @@ public static partial class GameScenes
 	/// <summary>The test plays the active scene itself: the scripted player stops until the next scene.</summary>
 	public static void TakeOver() => s_Player = null;
 
-	/// <summary>The menu's settings page and benchmark button, and its canvas laid out on the screen for the virtual cursor.</summary>
+	/// <summary>The menu's settings page (with its defaults and the key-binding screen) and benchmark button, and its canvas laid out on the screen for the virtual cursor.</summary>
 	static void BuildMenuExtras(MainMenu menu)
 	{
 		menu.raycaster = menu.mainCanvas.AddComponent<GraphicRaycaster>();
@@ -29,7 +30,11 @@ public static partial class GameScenes
 		SettingsUI ui = Add<SettingsUI>("SettingsUI", page);
 		ui.pages.Add(Child("Graphics", ui.gameObject));
 		ui.selectedButtonImgs.Add(Add<Image>("GraphicsSelected", ui.gameObject));
-		ui.controlMapper = Add<ControlMapper>("ControlMapper", ui.gameObject);
+		ui.myGroup = ui.gameObject.AddComponent<CanvasGroup>();
+		MenuButton("Restore defaults", ui.gameObject, ui.RestoreDefaults);
+		MenuButton("Controls", ui.gameObject, () => ui.OpenMapper(true));
+		ui.controlMapper = Add<ControlMapper>("ControlMapper", page);
+		MenuButton("Close", ui.controlMapper.gameObject, () => ui.OpenMapper(false));
 		Blanked(ui);
 		Options(ui.fullscreenModeDropdown, "windowed", "fullscreen", "exclusive fullscreen");
 		Options(ui.vsyncDropdown, "off", "on", "half");
@@ -59,7 +64,7 @@ public static partial class GameScenes
 		slider.maxValue = max;
 	}
 
-	/// <summary>The benchmark: a camera flight over a lit world while the frame rate is measured, then the results.</summary>
+	/// <summary>The benchmark: a camera flight over a lit world while the frame rate is measured, then the results with the way back to the menu.</summary>
 	static void BuildBenchmark()
 	{
 		BuildSettings();
@@ -70,12 +75,15 @@ public static partial class GameScenes
 		bench.cameraAnim.clip = new AnimationClip { name = "Flight", length = 5f };
 		bench.resultCanvasUI = Child("ResultCanvas", bench.gameObject, false);
 		bench.resultCanvasUI.AddComponent<RefreshLayoutUI>();
+		MenuButton("Menu", bench.resultCanvasUI, bench.QuitMenu);
+		Add<EventSystem>("EventSystem");
 		Blanked(bench);
 		bench.blurPP.SetActive(false);
 		bench.cameraAnim.Play();
 	}
 
-	/// <summary>The pause menu on the player prefab, under its pause canvas, with its main page and buttons.</summary>
+	/// <summary>The pause menu on the player prefab, under its pause canvas, with its main page and buttons; online, the session's code
+	/// and invite buttons and a row per player (copied from a hidden one) with the host's kick button.</summary>
 	static void BuildPauseMenu(FPP_Player player)
 	{
 		GameObject root = player.gameObject;
@@ -91,6 +99,17 @@ public static partial class GameScenes
 		pause.quitGameButton = MenuButton("Quit", main, pause.QuitClick);
 		pause.quitGameButton.gameObject.AddComponent<ButtonInformation>();
 		pause.returnToLobbyButton = MenuButton("Return to lobby", main, pause.ReturnToLobby);
+		pause.onlineObj = Child("Online", main);
+		pause.copyRoomNameButton = MenuButton("Copy code", pause.onlineObj, pause.CopySessionName).gameObject;
+		MenuButton("Invite", pause.onlineObj, pause.OpenInviteOverlay);
+		PausePlayerInfo row = Add<PausePlayerInfo>("PlayerRow", Child("Players", pause.onlineObj));
+		row.myPlayer = player;
+		row.pauseMenu = pause;
+		Button kick = MenuButton("Kick", row.gameObject, row.KickPlayer);
+		row.kickTxt = kick.GetComponentInChildren<TextMeshProUGUI>();
+		row.buttons.Add(kick.gameObject);
+		Blanked(row).gameObject.SetActive(false);
+		pause.playerInfoObj = row;
 		Blanked(pause);
 	}
 

@@ -62,6 +62,7 @@ public static partial class GameScenes
 			slot.saveSlotIndex = i;
 			slot.gameModes = menu.gameModesPrefab;
 			slot.refreshLayout = slot.gameObject.AddComponent<RefreshLayoutUI>();
+			SlotDelete(slot);
 			Blanked(slot);
 			Button card = MenuButton("Card", slot.gameObject, slot.ClickOnSlot);
 			if (i == 0) choices[slots] = card;
@@ -99,6 +100,7 @@ public static partial class GameScenes
 
 		BuildMenuExtras(menu);
 		BuildMenuSession(menu);
+		BuildMenuPages(menu);
 		Blanked(menu);
 		menu.controllerUI.SetActive(false);
 		menu.corruptedSaveFileInfo.SetActive(false);

@@ -30,6 +30,7 @@ public static partial class GameScenes
 		player.cameraTransform = player.cameraObject.transform;
 		player.cameraTransform.localPosition = new Vector3(0f, 1.6f, 0f);
 		player.myCamera = player.cameraObject.AddComponent<Camera>();
+		SettingsCamera(player.cameraObject);
 		player.cameraObject.AddComponent<AudioListener>();
 		player.cameraAnimator = player.cameraObject.AddComponent<Animator>();
 		player.bleedEffect = player.cameraObject.AddComponent<BleedBehavior>();

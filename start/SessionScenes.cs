@@ -1,5 +1,5 @@
-// The online parts of the scenes: joining by invite code, the region page and the public lobby browser in the menu,
-// the player's chat, and the PvP scoreboard in the hideout.
+// The online parts of the scenes: joining by invite code, the region page, the public lobby browser and a friend's game in the menu,
+// the player's chat, and the PvP scoreboard in the hideout, a world-space screen that the player clicks by looking at it.
 using Fusion;
 using TMPro;
 using UnityEngine;
@@ -16,7 +16,8 @@ public static partial class GameScenes
 		menu.inviteCodeField.onValueChanged.AddListener(code => menu.CheckJoinInputField());
 		menu.joinViaCodeButton = MenuButton("Join", join, menu.JoinViaCode);
 		menu.joinViaCodeButton.interactable = false;
-		menu.openKeyboardButton = Child("Open keyboard", join, false);
+		menu.openKeyboardButton = MenuButton("Open keyboard", join, menu.OpenKeyboardJoinViaCode).gameObject;
+		menu.screenKeyboard = Keyboard(menu.mainCanvas);
 		MenuButton("Game lobbies", join, () => menu.ActivatePage("GAME LOBBIES"));
 		MenuButton("Region", main, () => menu.ActivatePage("REGION"));
 
@@ -44,6 +45,12 @@ public static partial class GameScenes
 		Blanked(browser.lobbyButton).gameObject.SetActive(false);
 		browser.refreshButton = MenuButton("Refresh", lobbies, browser.RefreshLobbyList);
 		Blanked(browser);
+		Add<Scrollbar>("Scrollbar", lobbies).gameObject.AddComponent<GamepadScroll>();
+		FriendsGameUI friend = Add<FriendsGameUI>("FriendsGame", Child("Friends", lobbies));
+		friend.mainMenu = menu;
+		friend.txt = Add<TextMeshProUGUI>("Text", friend.gameObject);
+		friend.gameObject.AddComponent<Button>().onClick.AddListener(friend.JoinGame);
+		friend.gameObject.SetActive(false);
 	}
 
 	static GameObject MenuPage(MainMenu menu, string name)
@@ -73,7 +80,8 @@ public static partial class GameScenes
 		player.leftColor = new Color32(255, 120, 120, 255);
 	}
 
-	/// <summary>The PvP scoreboard by the truck: a competition mode to pick, and the players' score lines.</summary>
+	/// <summary>The PvP scoreboard by the truck: its world-space screen, clicked by looking at it and pressing "Interact", with the competition modes
+	/// (the second one rewards the gold trophy, a networked item that shows its winner's name) and the players' score lines.</summary>
 	static void BuildHideoutScoreboard(WorldManager wm)
 	{
 		PVP_Scoreboard board = Add<PVP_Scoreboard>("PVP_Scoreboard");
@@ -81,16 +89,44 @@ public static partial class GameScenes
 		board.transform.position = wm.spawnPoints[0].truckSpawnPoint.position;
 		board.scoreCol = new Color32(255, 210, 80, 255);
 		board.xpRewardCol = new Color32(120, 200, 255, 255);
-		GameObject modes = Child("ModesPage", board.gameObject);
-		GameObject competition = Child("CompetitionPage", board.gameObject, false);
+		board.itemRewardCol = new Color32(255, 180, 40, 255);
+		GazeUICursor gaze = Add<GazeUICursor>("Screen", board.gameObject);
+		gaze.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+		gaze.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+		gaze.worldCanvas = gaze.gameObject.AddComponent<Canvas>();
+		gaze.worldCanvas.renderMode = RenderMode.WorldSpace;
+		gaze.raycaster = gaze.gameObject.AddComponent<GraphicRaycaster>();
+		gaze.canvasGroup = gaze.gameObject.AddComponent<CanvasGroup>();
+		Image cursor = Add<Image>("Cursor", gaze.gameObject);
+		cursor.raycastTarget = false;
+		cursor.gameObject.SetActive(false);
+		gaze.uiCursor = cursor.rectTransform;
+		gaze.rewiredKey = "Interact";
+		GameObject modes = Child("ModesPage", gaze.gameObject);
+		GameObject competition = Child("CompetitionPage", gaze.gameObject, false);
 		board.pagesUI = ListOf(modes, competition);
-		PVP_ModeButton mode = Add<PVP_ModeButton>("Score 5000", modes);
-		mode.scoreboard = board;
-		mode.scoreGoal = 5000;
-		mode.rewardIsXP = true;
-		mode.xpReward = 500;
-		Blanked(mode);
-		mode.gameObject.AddComponent<Button>().onClick.AddListener(mode.Click);
+		Item trophy = ItemAsset("Gold Trophy");
+		GoldTrophy goldTrophy = trophy.itemDropPrefab.AddComponent<GoldTrophy>();
+		goldTrophy.nicknameTxt = Add<TextMeshPro>("Nickname", goldTrophy.gameObject);
+		for (int i = 0; i < 2; i++)
+		{
+			PVP_ModeButton mode = Add<PVP_ModeButton>(i == 0 ? "Score 5000" : "Score 10000", modes);
+			mode.scoreboard = board;
+			mode.scoreGoal = 5000 * (i + 1);
+			mode.rewardIsXP = i == 0;
+			mode.xpReward = 500;
+			mode.rewardIsItem = i == 1;
+			if (mode.rewardIsItem)
+			{
+				mode.itemDesc = "gold trophy";
+				mode.itemRewards.Add(trophy.itemDropPrefab.GetComponent<Pickupable>());
+			}
+			Blanked(mode);
+			Image face = mode.gameObject.AddComponent<Image>();
+			face.rectTransform.sizeDelta = new Vector2(160f, 60f);
+			face.rectTransform.anchoredPosition = new Vector2(i * 200f - 100f, 0f);
+			mode.gameObject.AddComponent<Button>().onClick.AddListener(mode.Click);
+		}
 		for (int i = 0; i < 4; i++)
 		{
 			PVP_PlayerScore score = Add<PVP_PlayerScore>("Score" + i, competition);
