@@ -2,8 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Rewired;
+using HorizonBasedAmbientOcclusion;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -37,8 +39,8 @@ public class MenuAndSaveTests : GameTest
 
 	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
 
-	/// <summary>The player's left click on a button.</summary>
-	static void Click(Button button) => button.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
+	/// <summary>The player's left click on a button or toggle.</summary>
+	static void Click(IPointerClickHandler target) => target.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
 
 	/// <summary>Clicks the shown button of that name.</summary>
 	static void Press(string name)
@@ -49,16 +51,23 @@ public class MenuAndSaveTests : GameTest
 
 	static WorldManager WM => WorldManager.Instance;
 
+	static SaveSlotInfo Slot(int index) => Object.FindObjectsOfType<SaveSlotInfo>().Single(s => s.saveSlotIndex == index);
+
+	/// <summary>A button of a slot card by name (the card itself is "Card").</summary>
+	static Button Card(int index, string name = "Card") => Slot(index).GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
 	[Fact]
 	public void TheMenuChoicesPickTheSaveSlotAndModeThatANewOfflineGameStartsIn()
 	{
+		I2.Loc.LocalizationManager.AddTranslations("German", new Dictionary<string, string> { ["offline mode"] = "Offline-Modus" });
 		MainMenu menu = AtMenu();
 		Assert.Equal("SELECT LANGUAGE", Page(menu));
-		Press("English");
+		Press("German");
 		Assert.Equal("OFFLINE OR ONLINE", Page(menu));
 		Press("Offline");
+		Assert.Equal("Offline-Modus", menu.modeTxt.text);
 		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
-		Object.FindObjectsOfType<SaveSlotInfo>().Single(s => s.saveSlotIndex == 2).ClickOnSlot();
+		Click(Card(2));
 		Assert.Equal("NEW GAME", Page(menu));
 		Press("Standard mode");
 		Assert.Equal("MAIN", Page(menu));
@@ -70,7 +79,8 @@ public class MenuAndSaveTests : GameTest
 		Assert.True(NetworkManager.Instance.runner.IsSinglePlayer);
 		Assert.Equal(2, PlayerPrefs.GetInt("SaveSlot"));
 		Assert.Equal(2, PlayerPrefs.GetInt("SetOnlineOffline"));
-		Assert.Equal("English", PlayerPrefs.GetString("LanguageCode"));
+		Assert.Equal("German", PlayerPrefs.GetString("LanguageCode"));
+		Assert.Equal("German", I2.Loc.LocalizationManager.CurrentLanguage);
 		Assert.True(ES3.KeyExists("GameMode", "GameSave2.es3"));
 		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
 	}
@@ -166,6 +176,82 @@ public class MenuAndSaveTests : GameTest
 	}
 
 	[Fact]
+	public void TheSettingsTurnThePostProcessingTheCameraAndTheUIScaleAndTheirDefaultsComeBack()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Settings");
+		SettingsUI ui = Object.FindObjectOfType<SettingsUI>();
+		GameSettings.Instance.volume.profile.TryGetSettings(out ColorGrading grading);
+		GameSettings.Instance.volume.profile.TryGetSettings(out Vignette vignette);
+		PostProcessLayer layer = menu.mainCam.GetComponent<PostProcessLayer>();
+		HBAO hbao = menu.mainCam.GetComponent<HBAO>();
+		CanvasScaler scaler = menu.mainCanvas.GetComponent<CanvasScaler>();
+		Assert.Equal(1f, grading.postExposure.value);
+		Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, layer.antialiasingMode);
+
+		ui.brightnessSlider.value = 1.5f;
+		ui.contrastSlider.value = 10f;
+		Click(ui.vignetteToggle);
+		Click(ui.hbaoToggle);
+		ui.antiAliasingDropdown.value = 3;
+		ui.UIScaleDropdown.value = 2;
+		Engine.RunFrames(10);
+		Assert.Equal(1.5f, grading.postExposure.value);
+		Assert.Equal(10f, grading.contrast.value);
+		Assert.False(vignette.enabled.value);
+		Assert.False(hbao.enabled);
+		Assert.Equal(PostProcessLayer.Antialiasing.FSR3, layer.antialiasingMode);
+		Assert.Equal(1728f, scaler.referenceResolution.x, 2);
+
+		Press("Controls");
+		Assert.True(ui.controlMapper.isOpen);
+		Assert.Equal(0f, ui.myGroup.alpha);
+		Press("Restore defaults");
+		Assert.Equal(1.5f, grading.postExposure.value);
+		Press("Close");
+		Assert.False(ui.controlMapper.isOpen);
+		Press("Restore defaults");
+		Assert.Equal(1f, grading.postExposure.value);
+		Assert.Equal(1f, ui.brightnessSlider.value);
+		Assert.True(vignette.enabled.value);
+		Assert.True(hbao.enabled);
+		Assert.Equal(PostProcessLayer.Antialiasing.TemporalAntialiasing, layer.antialiasingMode);
+		Assert.Equal(1920f, scaler.referenceResolution.x, 2);
+	}
+
+	[Fact]
+	public void WithAGamepadTheOnScreenKeyboardTypesTheInviteCodeAndTheRightStickScrollsTheLobbyList()
+	{
+		MainMenu menu = AtMenu();
+		Press("English");
+		Press("Online");
+		menu.ActivatePage("MAIN");
+		ReInput.ConnectController("Xbox Wireless Controller");
+		Engine.RunFrames(3);
+		Press("Open keyboard");
+		Assert.True(menu.screenKeyboard.gameObject.activeSelf);
+		Engine.RunFrames(10);
+		Tap("A Button");
+		Tap("dpad right");
+		Tap("A Button");
+		Assert.Equal("12", menu.inviteCodeField.text);
+		for (int i = 0; i < 3; i++) Tap("dpad left");
+		Tap("A Button");
+		Assert.Equal("1", menu.inviteCodeField.text);
+		Tap("dpad right");
+		Tap("A Button");
+		Assert.False(menu.screenKeyboard.gameObject.activeSelf);
+
+		Press("Game lobbies");
+		Scrollbar list = Object.FindObjectOfType<GamepadScroll>().GetComponent<Scrollbar>();
+		ReInput.SetAxis("Right Joystick Y", 1f);
+		Engine.RunFrames(10);
+		ReInput.SetAxis("Right Joystick Y", 0f);
+		Assert.Equal(0.5f, list.value, 2);
+	}
+
+	[Fact]
 	public void WithAGamepadTheVirtualCursorMovesOntoAButtonAndSubmitClicksIt()
 	{
 		MainMenu menu = AtMenu();
@@ -238,7 +324,7 @@ public class MenuAndSaveTests : GameTest
 		Assert.Equal("graphics quality: low", bench.qualityTxt.text);
 		Assert.False(bench.mainCanvasUI.activeSelf);
 
-		bench.QuitMenu();
+		Press("Menu");
 		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
 	}
 
@@ -309,22 +395,66 @@ public class MenuAndSaveTests : GameTest
 		ES3.Save("Level", 3, "GameSave1.es3");
 		MainMenu menu = AtMenu();
 		menu.ActivatePage("CHANGE SAVE SLOT");
-		SaveSlotInfo[] slots = Object.FindObjectsOfType<SaveSlotInfo>().OrderBy(s => s.saveSlotIndex).ToArray();
-		Assert.True(slots[0].emptyObj.activeSelf);
-		Assert.Contains("credits: ₡1250", slots[1].modeDescTxt.text);
-		Assert.Contains("player level: 3", slots[1].modeDescTxt.text);
-		slots[1].ClickOnSlot();
+		Assert.True(Slot(0).emptyObj.activeSelf);
+		Assert.False(Card(0, "Delete").gameObject.activeInHierarchy);
+		Assert.Contains("credits: ₡1250", Slot(1).modeDescTxt.text);
+		Assert.Contains("player level: 3", Slot(1).modeDescTxt.text);
+		Click(Card(1));
 		Assert.Equal("MAIN", Page(menu));
 
 		menu.ActivatePage("CHANGE SAVE SLOT");
-		slots[1].deleteObj.SetActive(true);
-		slots[1].ClickOnSlot();
+		Click(Card(1, "Delete"));
+		Click(Card(1));
 		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
-		slots[1].DeleteSaveFile();
+		Click(Card(1, "No"));
+		Assert.True(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
+		Click(Card(1, "Delete"));
+		Click(Card(1, "Yes"));
 		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
-		Assert.True(slots[1].emptyObj.activeSelf);
-		slots[1].ClickOnSlot();
+		Assert.True(Slot(1).emptyObj.activeSelf);
+		Assert.False(Slot(1).deleteObj.activeSelf);
+		Click(Card(1));
 		Assert.Equal("NEW GAME", Page(menu));
+	}
+
+	[Fact]
+	public void TheStatsPageLooksUpThePlayersRankAndScoreOnTheModesLeaderboard()
+	{
+		var log = new List<string>();
+		Application.LogCallback keep = (text, stack, type) => log.Add(text);
+		Application.logMessageReceived += keep;
+		try
+		{
+			MainMenu menu = AtMenu();
+			menu.ActivatePage("MAIN");
+			Press("Stats");
+			Engine.RunFrames(3);
+			Assert.Equal("Standard mode", Object.FindObjectOfType<MenuModeStats>().nameTxt.text);
+			Assert.Contains("Failed to retrieve leaderboard entry or no entry exists.", log);
+
+			// A game won before put its score on the mode's board, as the victory screen does.
+			SteamLeaderboard board = SteamManager.Instance.GetComponent<SteamLeaderboard>();
+			board.UploadScore(4200, "CRIME_SCORE");
+			Assert.True(Engine.RunUntil(() => board.receivedRankAndScore, 10));
+			menu.ActivatePage("MAIN");
+			Press("Stats");
+			Engine.RunFrames(3);
+			Assert.Contains("User Rank: 1, Score: 4200", log);
+		}
+		finally
+		{
+			Application.logMessageReceived -= keep;
+		}
+	}
+
+	[Fact]
+	public void TheRefundButtonOpensSteamsHelpPageAndQuitsTheGame()
+	{
+		MainMenu menu = AtMenu();
+		menu.ActivatePage("MAIN");
+		Press("Refund");
+		Assert.Equal("https://help.steampowered.com/", Application.lastOpenedURL);
+		Assert.True(Application.isQuitting);
 	}
 
 	[Fact]

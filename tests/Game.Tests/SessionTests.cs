@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Fusion;
 using Photon.Voice.Unity;
 using Rewired;
 using Steamworks;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -37,6 +39,23 @@ public class SessionTests : GameTest
 		Assert.Equal(runner.SessionInfo.Name, SteamMatchmaking.GetLobbyData(lobby, "roomName"));
 		Assert.Equal("asia", SteamMatchmaking.GetLobbyData(lobby, "region"));
 		Assert.Equal(SteamUser.GetSteamID().ToString(), SteamMatchmaking.GetLobbyData(lobby, "hostSteamID"));
+	}
+
+	[Fact]
+	public void TheRegionPageShowsEachRegionsPingAndAutoPicksTheLowest()
+	{
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		ClickOnPage("MAIN", "Region");
+		Engine.RunFrames(40);
+		var pings = Object.FindObjectsOfType<RegionButton>().ToDictionary(r => r.regionCode, r => int.Parse(Regex.Match(r.regionPingTxt.text, @"^Ping: <color=#\w{6}>(\d+)</color>$").Groups[1].Value));
+		Assert.Equal(new[] { "asia", "eu", "us" }, pings.Keys.OrderBy(k => k));
+		Assert.Equal(pings.Count, pings.Values.Distinct().Count());
+		ClickOnPage("REGION", "Auto");
+		MainMenu menu = Object.FindObjectOfType<MainMenu>();
+		Assert.Equal(pings.OrderBy(p => p.Value).First().Key, menu.preferredRegion);
+		Assert.Equal(menu.preferredRegion, PlayerPrefs.GetString("Region"));
+		Assert.True(menu.pages.Find(p => p.name == "MAIN").activeSelf);
 	}
 
 	[Fact]
@@ -105,13 +124,15 @@ public class SessionTests : GameTest
 		Assert.Equal("1/999", SteamMatchmaking.GetLobbyData(steamLobby, "playerCount"));
 		Assert.Empty(PublicLobbies());
 
-		lobby.ToggleRoomVisibility();
-		Engine.Frame();
+		Assert.Equal("set as public", lobby.publicPrivateButtonTxt.text);
+		Click(lobby.publicPrivateButton);
 		Assert.Equal(new[] { steamLobby.m_SteamID }, PublicLobbies());
 		Assert.Equal("[public session]", lobby.publicPrivateTxt.text);
+		Assert.Equal("set as private", lobby.publicPrivateButtonTxt.text);
 		Assert.False(lobby.publicPrivateButton.interactable);
+		Click(lobby.publicPrivateButton);
 		Assert.Equal(1, PlayerPrefs.GetInt("PublicRoom"));
-		lobby.CopySessionName();
+		Click(Named(lobby, "Copy code"));
 		Assert.Equal(runner.SessionInfo.Name, GUIUtility.systemCopyBuffer);
 
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
@@ -158,11 +179,37 @@ public class SessionTests : GameTest
 	public void TheHostQuittingTheLobbyEndsTheSessionAndItsSteamLobbyAndShowsTheMainPage()
 	{
 		Lobby lobby = HostOnlineToLobby();
-		lobby.Quit();
+		Click(Named(lobby, "Quit"));
 		WaitForPage("MAIN");
 		Assert.Equal("", Object.FindObjectOfType<MainMenu>().quitReasonTxt.text);
 		Assert.DoesNotContain(Object.FindObjectsOfType<NetworkRunner>(), r => r.IsRunning);
 		Assert.Equal(0UL, SteamManager.Instance.current_lobbyID);
+	}
+
+	[Fact]
+	public void OnlineThePauseMenuShowsTheClosedSessionItsPlayersAndPingAndReturnsToTheLobby()
+	{
+		HostOnlineToLobby();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		NetworkRunner runner = NetworkManager.Instance.runner;
+		FPP_Player player = WorldManager.Instance.localPlayer;
+		PauseMenu pause = player.pauseMenu;
+		Press("Escape");
+		Assert.True(pause.onlineObj.activeInHierarchy);
+		Assert.False(pause.offlineObj.activeSelf);
+		Assert.Equal("closed session", pause.sessionNameTxt.text);
+		Assert.False(pause.copyRoomNameButton.activeSelf);
+		Assert.Equal("players: 1/999", pause.limitTxt.text);
+		Assert.Equal("0ms", pause.pingTxt.text);
+		PausePlayerInfo row = Assert.Single(pause.GetComponentsInChildren<PausePlayerInfo>());
+		Assert.Same(player, row.assignedPlayer);
+		Assert.Equal(player.nickname, row.nickTxt.text);
+		Assert.Equal("level 1", row.levelTxt.text);
+		Assert.False(row.buttons[0].activeSelf);
+
+		Click(pause.returnToLobbyButton);
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Lobby", 60 * 5));
+		Assert.True(runner.IsRunning);
 	}
 
 	[Fact]
@@ -228,22 +275,26 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
-	public void TheScoreboardRefusesACompetitionForOnePlayerAndBetweenMidnightAndSix()
+	public void TheScoreboardScreenClickedByLookingRefusesACompetitionForOnePlayerAndBetweenMidnightAndSix()
 	{
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		SkipHideoutIntro();
 		FPP_Player player = WorldManager.Instance.localPlayer;
 		PVP_Scoreboard board = PVP_Scoreboard.Instance;
-		Button mode = board.GetComponentInChildren<PVP_ModeButton>().GetComponent<Button>();
+		PVP_ModeButton[] modes = board.GetComponentsInChildren<PVP_ModeButton>();
+		Assert.Contains("reward: <color=#FFB428FF>gold trophy</color>", modes[1].infoTxt.text);
 		player.queuedMessageList.Clear();
-		mode.onClick.Invoke();
+		LookAt(player, modes[0]);
+		Press("Interact");
 		Assert.False(board.competitionActive);
-		Assert.Equal("at least 2 players required", player.queuedMessageList.Last().message);
+		Assert.True(Told(player, "at least 2 players required"));
 
 		WorldManager.Instance.enviro.Time.SetTimeOfDay(2f);
-		mode.onClick.Invoke();
+		LookAt(player, modes[1]);
+		Press("Interact");
 		Assert.False(board.competitionActive);
-		Assert.Equal("competitions before midnight", player.queuedMessageList.Last().message);
+		Assert.True(Told(player, "competitions before midnight"));
 		Assert.True(board.pagesUI[0].activeSelf);
 		Assert.All(board.competitionPlayerScores, s => Assert.Null(s.assignedPlayer));
 	}
@@ -302,10 +353,30 @@ public class SessionTests : GameTest
 		.Select(e => e.GetComponentInChildren<TextMeshProUGUI>().text).ToList();
 
 	/// <summary>Waits for a menu page and clicks one of its buttons, before the scripted player picks its own.</summary>
-	static void ClickOnPage(string page, string button)
+	static void ClickOnPage(string page, string button) => Click(Named(WaitForPage(page), button));
+
+	static Button Named(Component under, string name) => Named(under.gameObject, name);
+
+	static Button Named(GameObject under, string name) => under.GetComponentsInChildren<Button>(true).First(b => b.name == name);
+
+	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
+	static void Click(Selectable target)
 	{
-		WaitForPage(page).GetComponentsInChildren<Button>().First(b => b.name == button).onClick.Invoke();
+		ExecuteEvents.ExecuteHierarchy(target.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
 		Engine.Frame();
+	}
+
+	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
+
+	/// <summary>The player stands two steps in front of a screen's button and looks at its middle.</summary>
+	static void LookAt(FPP_Player player, Component target)
+	{
+		Vector3 at = target.transform.position;
+		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 2f), Vector3.zero);
+		Engine.RunFrames(2);
+		Vector3 eye = player.cameraTransform.position;
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(eye.y - at.y, at.z - eye.z) * 180.0 / System.Math.PI), 0f, 0f);
+		Engine.RunFrames(2);
 	}
 
 	static GameObject WaitForPage(string page)
