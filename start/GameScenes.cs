@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 public static partial class GameScenes
 {
-	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark", "Residence", Location };
+	public static readonly string[] Build = { "Logos", "MainMenu", "PrisonScene", "Lobby", "PlayerHideout", "Benchmark", Residence, Location };
 
 	/// <summary>What a run of the start goes for: the local player spawned in the hideout, its save loaded.</summary>
 	public static string Goal => "PlayerHideout";
@@ -50,7 +50,7 @@ public static partial class GameScenes
 					break;
 				case Location: BuildSuburb(); break;
 				case "Benchmark": BuildBenchmark(); break;
-				case "Residence": BuildResidence(); break;
+				case Residence: BuildResidence(); break;
 			}
 		};
 	}

@@ -40,6 +40,8 @@ public static partial class GameScenes
 		wm.policeManager = BuildPolice(world);
 		wm.gameModes.sequenceOnMapBounds = Voices("map bounds warning");
 		wm.gameModes.sequenceOnMapBoundsDeath = Voices("map bounds sniper");
+		wm.setLocationSecurityPref = "residence_security";
+		wm.spawnPoints[0].lobbyCamPosOnLeave = Child("LeaveCamera", world).transform;
 		Blanked(wm);
 		Blanked(Add<DroneDeliverySystem>("DroneDelivery")).gameObject.tag = "DroneDelivery";
 

@@ -12,6 +12,8 @@ using UnityEngine.UI;
 public static partial class GameScenes
 {
 	public const string Location = "Suburb";
+	/// <summary>The heist location with a resident, police and a ladder, offered on the hideout's pinboard beside the Suburb.</summary>
+	public const string Residence = "Residence";
 	static readonly Dictionary<string, Item> s_RunItems = new Dictionary<string, Item>();
 
 	/// <summary>An item of the game (one asset for every scene) and its world prefab, found by name.</summary>
@@ -58,6 +60,7 @@ public static partial class GameScenes
 		wm.loadManager.cam.tag = "MainCamera";
 		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.locations.Add(RunLocation("Mansion", "mansion"));
+		wm.locations.Add(RunLocation(Residence, "residence", Residence));
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		wm.gameModes.quotaFailSequences.AddRange(Voices("boss quota failed"));
 		RunChallenges(wm.challengesManager);
@@ -91,7 +94,7 @@ public static partial class GameScenes
 			LocationButton button = Add<LocationButton>(location.locationName, pinboard.locationCategoryPages[0]);
 			button.locationName = location.locationName;
 			button.pinboard = pinboard;
-			button.isLocked = location.locationName != Location;
+			button.isLocked = location.locationName == "Mansion";
 			button.unlockID = location.locationName + "_unlocked";
 			Blanked(button);
 		}
@@ -154,12 +157,12 @@ public static partial class GameScenes
 		Blanked(page);
 	}
 
-	static Location RunLocation(string name, string pref) => new Location
+	static Location RunLocation(string name, string pref, string scene = Location) => new Location
 	{
 		locationName = name,
 		locationDesc = name + " desc",
 		securityPref = pref + "_security",
-		sceneLoad = Location,
+		sceneLoad = scene,
 		locationImages = ListOf(new Sprite { name = name }),
 		spawnPointImages = new List<Sprite>(),
 		spawnPointNames = new List<string>(),

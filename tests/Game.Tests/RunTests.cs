@@ -30,13 +30,13 @@ public class RunTests : GameTest
 		Travel();
 	}
 
-	/// <summary>From the hideout, the host picks the suburb on the pinboard and starts the job; the location loads.</summary>
-	static void Travel()
+	/// <summary>From the hideout, the host picks a location (the suburb unless told) on the pinboard and starts the job; the location loads.</summary>
+	static void Travel(string location = GameScenes.Location)
 	{
 		Pinboard pinboard = Pinboard.Instance;
-		pinboard.SelectLocation(GameScenes.Location);
+		pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location).Clicked();
 		pinboard.BeginJobCooldown();
-		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Ready(), 3000));
+		Assert.True(Engine.RunUntil(() => ActiveScene == location && Ready(), 3000));
 		Engine.RunFrames(60); // the crew gets out of the truck
 	}
 
@@ -542,5 +542,30 @@ public class RunTests : GameTest
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
 		Engine.RunFrames(90);
 		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.isGoldenCard));
+	}
+
+	[Fact]
+	public void TheResidenceOnThePinboardHasATenantWhoseFrightRaisesItsSecurityAndThePoliceAlertForTheNextRun()
+	{
+		Hideout();
+		LocationButton residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		Assert.True(residence.normalObj.activeSelf);
+		Travel(GameScenes.Residence);
+		NPC tenant = Object.FindObjectsOfType<NPC>().Single(n => !n.isPolice);
+		Posession home = tenant.assignedPosession;
+		Assert.Equal(0, home.currentSecurityLevel);
+		Player.SetPlayerPosition(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), new Vector3(0f, 180f, 0f));
+		Assert.True(Engine.RunUntil(() => tenant.runAway, 600));
+		Assert.Equal(1, home.currentSecurityLevel);
+		Assert.True(Engine.RunUntil(() => WM.policeManager.currentChaseLevel > 0, 600));
+
+		WM.enviro.Time.SetTimeOfDay(5.98f);
+		Assert.True(Engine.RunUntil(() => WM.returnHomeInTime, 120));
+		WM.returnHomeTimer = 1f; // the minute to get away passes
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Assert.Equal(1, ES3.Load(GameScenes.ResidenceNumber + "_security", 0, new ES3Settings(ES3.Location.Cache)));
+		Engine.RunFrames(2);
+		residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		Assert.True(residence.policeAlertImg.enabled);
 	}
 }
