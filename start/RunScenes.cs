@@ -457,7 +457,9 @@ public static partial class GameScenes
 		beeper.voices.Add(new AudioClip { name = "Boss" });
 		Blanked(beeper);
 
-		Pinboard pinboard = Station<Pinboard>("Run pinboard", 16, new Vector3(2f, 1.2f, 0.1f));
+		Pinboard pinboard = Add<Pinboard>("Run pinboard");
+		pinboard.gameObject.AddComponent<NetworkObject>();
+		pinboard.transform.position = RunSpot(16);
 		pinboard.displayOnlyRunInfo = true;
 		foreach (string page in new[] { "Main Page", "Run Info" }) pinboard.allPages.Add(Child(page, pinboard.gameObject));
 		pinboard.locationCategoryPages.Add(Child("Houses", pinboard.gameObject));
@@ -467,5 +469,9 @@ public static partial class GameScenes
 		Blanked(pinboard);
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
+		pinboard.controlsCanvas.SetActive(false);
+		PinboardActivator activator = Add<PinboardActivator>("PinboardActivator", pinboard.gameObject);
+		activator.pinboard = pinboard;
+		activator.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 0.1f);
 	}
 }

@@ -94,6 +94,10 @@ public class RunTests : GameTest
 		Engine.RunFrames(90);
 		Assert.True(runInfo.allPages.Single(p => p.name == "Run Info").activeSelf);
 		Assert.Contains("$0/1000", runInfo.runQuotaTxt.text);
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		Assert.True(runInfo.pinboardActive);
+		Assert.True(runInfo.cameraObj.gameObject.activeSelf);
 		runInfo.BeginReturnCooldown();
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 700));
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
