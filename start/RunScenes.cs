@@ -2,6 +2,7 @@
 // (a house with its doors, alarms, car and loot), which the pinboard loads and whose summary sends the players home.
 using System.Collections.Generic;
 using Enviro;
+using ES3Internal;
 using Fusion;
 using Micosmo.SensorToolkit;
 using TMPro;
@@ -34,6 +35,7 @@ public static partial class GameScenes
 		pick.assignedItem = item;
 		pick.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		pick.gameObject.AddComponent<Rigidbody>();
+		ES3ReferenceMgrBase.AddPrefab(pick.gameObject.AddComponent<ES3Prefab>());
 		item.itemDropPrefab = pick.gameObject;
 		return s_RunItems[name] = item;
 	}
@@ -67,6 +69,7 @@ public static partial class GameScenes
 		BuildRunComputer();
 
 		BuildDeliveryBox(wm);
+		BuildHideoutTruck(wm);
 		Pinboard pinboard = Add<Pinboard>("Pinboard");
 		pinboard.gameObject.tag = "Pinboard";
 		pinboard.gameObject.AddComponent<NetworkObject>();
@@ -111,6 +114,8 @@ public static partial class GameScenes
 		box.transform.position = HideoutSpot(1) + new Vector3(0f, -1f, 2f);
 		box.quotaManager = wm.quotaManager;
 		box.itemsSensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Trigger(box.itemsSensor.gameObject, new Vector3(0.8f, 0.8f, 0.8f));
+		Child("ItemsSpawn", box.gameObject).tag = "DeliveryBoxSpawn";
 		Blanked(box);
 		LootLever lever = Add<LootLever>("Loot lever");
 		lever.gameObject.AddComponent<NetworkObject>();
@@ -124,6 +129,20 @@ public static partial class GameScenes
 		finalize.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
 		finalize.deliveryBox = box;
 		Blanked(finalize);
+	}
+
+	/// <summary>The hideout's truck (the one the customization paints) with its cargo space, whose loot the magic lever pulls into the delivery box.</summary>
+	static void BuildHideoutTruck(WorldManager wm)
+	{
+		GameObject body = Object.FindObjectOfType<TruckCustomization>().gameObject;
+		wm.truckItemsSaver = body.AddComponent<SaveTruckItems>();
+		wm.truckItemsSaver.sensor = Add<TriggerSensor>("Cargo", body);
+		Trigger(wm.truckItemsSaver.sensor.gameObject, new Vector3(2f, 3f, 4f));
+		MagicLever lever = Add<MagicLever>("Magic lever");
+		lever.gameObject.AddComponent<NetworkObject>();
+		lever.transform.position = new Vector3(-9f, 1.6f, -16f);
+		lever.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.5f, 0.2f);
+		Blanked(lever).anim.clip = new AnimationClip { name = "Pull", length = 1f };
 	}
 
 	/// <summary>The collector's request lists on the hideout's computer.</summary>
@@ -210,6 +229,7 @@ public static partial class GameScenes
 		SaveTruckItems truck = Add<SaveTruckItems>("Truck");
 		truck.gameObject.AddComponent<NetworkObject>();
 		truck.sensor = Add<TriggerSensor>("TruckSensor", truck.gameObject);
+		Trigger(truck.sensor.gameObject, new Vector3(2f, 3f, 4f));
 		wm.truckObj = truck.transform;
 		wm.truckItemsSaver = truck;
 		Child("LootSpawn", truck.gameObject).tag = "SpawnLootTruck";
@@ -448,6 +468,7 @@ public static partial class GameScenes
 
 		DropOffBox box = Station<DropOffBox>("Drop-off box", 14, new Vector3(0.8f, 0.8f, 0.8f));
 		box.sensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Trigger(box.sensor.gameObject, new Vector3(0.8f, 0.8f, 0.8f));
 		Blanked(box);
 
 		TimedJobsManager timedJobs = Add<TimedJobsManager>("TimedJobsManager");

@@ -191,7 +191,6 @@ public class RunTests : GameTest
 		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
 		Item hot = WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem];
 		Pickupable[] loot = { Drop(hot.itemName, box.transform.position), Drop("Vase", box.transform.position) };
-		foreach (Pickupable item in loot) box.itemsSensor.OnTriggerEnter(item.GetComponent<Collider>());
 		Face(Object.FindObjectOfType<LootLever>());
 		Tap("Interact");
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
@@ -323,7 +322,6 @@ public class RunTests : GameTest
 
 		Pickupable loot = Drop("Golden statue", box.transform.position);
 		loot.RPC_SetDamage(20f);
-		box.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
 		Assert.True(Engine.RunUntil(() => loot == null, 60 * 16));
 		Pickupable sent = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Golden statue");
 		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, sent.transform.position);
@@ -571,5 +569,43 @@ public class RunTests : GameTest
 		Engine.RunFrames(2);
 		residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
 		Assert.True(residence.policeAlertImg.enabled);
+	}
+
+	[Fact]
+	public void LootLeftInTheTruckComesHomeInItAndTheMagicLeverPullsItIntoTheDeliveryBox()
+	{
+		Heist();
+		Face(Find<Pickupable>("Vase"));
+		Tap("Interact");
+		Assert.Equal("Vase", Player.inventory.itemSlots[Player.inventory.currentItemIndex].assignedItem.itemName);
+		SaveTruckItems truck = WM.truckItemsSaver;
+		Engine.RunUntil(() =>
+		{
+			Player.transform.position = truck.transform.position + new Vector3(0f, 0.1f, -2.5f); // behind the truck, looking down into it
+			Player.transform.rotation = Quaternion.identity;
+			Player.cameraTransform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+			return false;
+		}, 50);
+		Tap("Drop");
+		Engine.RunFrames(5);
+		Assert.Contains(truck.sensor.Detections, g => g.name.StartsWith("Vase"));
+
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		truck = WM.truckItemsSaver;
+		Assert.True(Engine.RunUntil(() => truck.sensor.Detections.Any(g => g.name.StartsWith("Vase")), 120));
+
+		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
+		Face(Object.FindObjectOfType<MagicLever>());
+		Tap("Interact");
+		Engine.RunFrames(5);
+		Assert.Contains(box.itemsSensor.Detections, g => g.name.StartsWith("Vase"));
+		Face(Object.FindObjectOfType<LootLever>());
+		Tap("Interact");
+		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
+		Assert.Equal(400, WM.quotaManager.currentQuota);
 	}
 }
