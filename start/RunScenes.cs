@@ -336,6 +336,7 @@ public static partial class GameScenes
 		window.health = 50f;
 		window.deactivate = Child("Glass", window.gameObject);
 		window.spawnOnDestroy = NetworkPrefab("Glass shards");
+		window.impactObj = NetworkPrefab("Glass impact");
 		window.advanceJobOnDestroy = true;
 		window.challengeMessagesOnDestroyed.Add("window_broken");
 		window.gameObject.AddComponent<JobAdvance>().job = breakJob;

@@ -477,10 +477,12 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void LightsGarageAndAWindowBrokenForAJob()
+	public void LightsGarageAndAWindowBrokenForAJobWithTheCrowbarBroughtFromTheHideout()
 	{
 		Hideout();
 		ES3.Save("010_job1_accepted", true, new ES3Settings(ES3.Location.Cache));
+		Face(Find<Pickupable>("Crowbar"));
+		Tap("Interact");
 		Travel();
 		LightSwitch lightSwitch = Object.FindObjectOfType<LightSwitch>();
 		Face(lightSwitch);
@@ -497,9 +499,19 @@ public class RunTests : GameTest
 
 		Destroyable window = Find<Destroyable>("Window");
 		GameObject glass = window.deactivate;
-		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.Equal("Crowbar", Player.weaponManager.currentWeapon.name);
+		Face(window);
+		for (int blow = 1; blow <= 2; blow++)
+		{
+			Tap("Use");
+			Engine.RunFrames(45);
+		}
+		Assert.Equal(10f, window.health);
 		Assert.True(glass.activeSelf);
-		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.Equal(10f, Player.inventory.itemSlots[Player.inventory.currentItemIndex].ReturnCurrentDamage());
+		Assert.Equal(2, Object.FindObjectsOfType<Fusion.NetworkObject>().Count(o => o.name.StartsWith("Glass impact")));
+		Tap("Use");
+		Engine.RunFrames(45);
 		Assert.False(glass.activeSelf);
 		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Glass shards"));
 		Engine.Frame();
