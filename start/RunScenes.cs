@@ -27,9 +27,17 @@ public static partial class GameScenes
 		{
 			case "Golden statue": item.value = 800; item.isLoot = true; break;
 			case "Vase": item.value = 400; item.isLoot = true; break;
+			case "Silver vase": item.value = 300; item.isLoot = true; break;
+			case "Diamond": item.value = 1500; item.isLoot = item.isVIPItem = true; break;
 			case "Ring": case "Necklace": item.value = 150; item.isLoot = true; item.isJewelry = true; break;
 			case "Golden card": item.isGoldenCard = true; break;
 			case "Fuel can": item.isCarFuel = true; break;
+		}
+		if (item.isLoot)
+		{
+			item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
+			item.itemHoldingPrefab.AddComponent<CarriedLoot>();
+			Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
 		}
 		Pickupable pick = Prefab<NetworkObject>(name).gameObject.AddComponent<Pickupable>();
 		pick.assignedItem = item;
@@ -216,9 +224,9 @@ public static partial class GameScenes
 		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.spawnPoints[0].lobbyCamPosOnLeave = Child("LeaveCamera", world).transform;
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
-		int[] goldenCardChance = { 0, 15, 80 };
+		int[] goldenCardChance = { 0, 15, 80 }, vipChance = { 0, 5, 100 };
 		string[] names = { "Casual", "Normal", "Hard" };
-		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i] });
+		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i] });
 		RunChallenges(wm.challengesManager);
 		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
 		Blanked(wm);
@@ -257,6 +265,32 @@ public static partial class GameScenes
 		BuildSuburbHouse();
 		BuildSuburbSecurity();
 		BuildSuburbStreet();
+		BuildSuburbRandomLoot();
+	}
+
+	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
+	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or an upgrade module.</summary>
+	static void BuildSuburbRandomLoot()
+	{
+		ItemActivator stand = Add<ItemActivator>("Loot stand");
+		stand.gameObject.AddComponent<NetworkObject>();
+		stand.transform.position = new Vector3(-4f, 0.9f, -40f);
+		stand.normalItemActivate = Hidden(Loot("Silver vase", stand.transform.position, "010_loot_silver"), stand);
+		stand.betterItemActivate = Hidden(Loot("Diamond", stand.transform.position, "010_vip_diamond"), stand);
+
+		RandomItemActivate shelf = Add<RandomItemActivate>("Magazine shelf");
+		shelf.gameObject.AddComponent<NetworkObject>();
+		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
+		shelf.chanceToActivate = 50;
+		foreach (string name in new[] { "Skill magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+	}
+
+	/// <summary>A thing put away under its activator until the activator shows it.</summary>
+	static GameObject Hidden(Component thing, Component activator)
+	{
+		thing.transform.SetParent(activator.transform, true);
+		thing.gameObject.SetActive(false);
+		return thing.gameObject;
 	}
 
 	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>

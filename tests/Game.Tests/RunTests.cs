@@ -34,6 +34,8 @@ public class RunTests : GameTest
 	static void Travel(string location = GameScenes.Location)
 	{
 		Pinboard pinboard = Pinboard.Instance;
+		Assert.True(Engine.RunUntil(() => pinboard.player != null, 60));
+		Engine.Frame(); // the location buttons load once the pinboard has found the player
 		pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location).Clicked();
 		pinboard.BeginJobCooldown();
 		Assert.True(Engine.RunUntil(() => ActiveScene == location && Ready(), 3000));
@@ -120,7 +122,7 @@ public class RunTests : GameTest
 
 		WM.returnHomeTimer = 1f; // the rest of the minute passes
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 120));
-		Assert.Equal("0/1", SummaryManager.Instance.lootTxt.text);
+		Assert.Equal("0/2", SummaryManager.Instance.lootTxt.text); // the vase and the loot stand's piece
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
 		Assert.Equal(2, WM.quotaManager.daysRemaining);
@@ -544,7 +546,7 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void HardDifficultyPickedOnThePinboardBringsTheGoldenCards()
+	public void HardDifficultyPickedOnThePinboardBringsTheGoldenCardsTheVipLootAndAMagazineOrModule()
 	{
 		Random.InitState(11);
 		Hideout();
@@ -556,6 +558,33 @@ public class RunTests : GameTest
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
 		Engine.RunFrames(90);
 		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.isGoldenCard));
+		ItemActivator stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(stand.betterItemActivate.activeSelf);
+		Assert.False(stand.normalItemActivate.activeSelf);
+		Assert.Single(Object.FindObjectOfType<RandomItemActivate>().randoms, thing => thing.activeSelf);
+	}
+
+	[Fact]
+	public void ANormalLootStolenOnAnEarlierVisitLeavesItsStandToTheVipLoot()
+	{
+		Random.InitState(5);
+		Heist();
+		ItemActivator stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(Engine.RunUntil(() => stand.normalItemActivate.activeSelf, 120));
+		Assert.False(stand.betterItemActivate.activeSelf);
+		Face(stand.normalItemActivate.GetComponent<Pickupable>());
+		Tap("Interact");
+		Assert.Contains("010_loot_silver", WM.pickedItemPrefsToReset);
+
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Travel();
+		stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(Engine.RunUntil(() => stand.betterItemActivate.activeSelf, 120));
+		Assert.False(stand.normalItemActivate.activeSelf);
 	}
 
 	[Fact]
