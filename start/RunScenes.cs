@@ -282,7 +282,7 @@ public static partial class GameScenes
 		shelf.gameObject.AddComponent<NetworkObject>();
 		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
 		shelf.chanceToActivate = 50;
-		foreach (string name in new[] { "Skill magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
 	}
 
 	/// <summary>A thing put away under its activator until the activator shows it.</summary>

@@ -109,6 +109,7 @@ public class RunTests : GameTest
 	[Fact]
 	public void AtDawnTheCrewMustLeaveAndTheSummaryTakesThemHomeADayLater()
 	{
+		Random.InitState(5); // the loot stand shows its normal loot
 		Heist();
 		StreetLamp lamp = Object.FindObjectOfType<StreetLamp>();
 		Assert.True(lamp.lightsObj.activeSelf);
