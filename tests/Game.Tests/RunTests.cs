@@ -30,13 +30,15 @@ public class RunTests : GameTest
 		Travel();
 	}
 
-	/// <summary>From the hideout, the host picks the suburb on the pinboard and starts the job; the location loads.</summary>
-	static void Travel()
+	/// <summary>From the hideout, the host picks a location (the suburb unless told) on the pinboard and starts the job; the location loads.</summary>
+	static void Travel(string location = GameScenes.Location)
 	{
 		Pinboard pinboard = Pinboard.Instance;
-		pinboard.SelectLocation(GameScenes.Location);
+		Assert.True(Engine.RunUntil(() => pinboard.player != null, 60));
+		Engine.Frame(); // the location buttons load once the pinboard has found the player
+		pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location).Clicked();
 		pinboard.BeginJobCooldown();
-		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Ready(), 3000));
+		Assert.True(Engine.RunUntil(() => ActiveScene == location && Ready(), 3000));
 		Engine.RunFrames(60); // the crew gets out of the truck
 	}
 
@@ -94,6 +96,10 @@ public class RunTests : GameTest
 		Engine.RunFrames(90);
 		Assert.True(runInfo.allPages.Single(p => p.name == "Run Info").activeSelf);
 		Assert.Contains("$0/1000", runInfo.runQuotaTxt.text);
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		Assert.True(runInfo.pinboardActive);
+		Assert.True(runInfo.cameraObj.gameObject.activeSelf);
 		runInfo.BeginReturnCooldown();
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 700));
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
@@ -103,6 +109,7 @@ public class RunTests : GameTest
 	[Fact]
 	public void AtDawnTheCrewMustLeaveAndTheSummaryTakesThemHomeADayLater()
 	{
+		Random.InitState(5); // the loot stand shows its normal loot
 		Heist();
 		StreetLamp lamp = Object.FindObjectOfType<StreetLamp>();
 		Assert.True(lamp.lightsObj.activeSelf);
@@ -116,7 +123,7 @@ public class RunTests : GameTest
 
 		WM.returnHomeTimer = 1f; // the rest of the minute passes
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 120));
-		Assert.Equal("0/1", SummaryManager.Instance.lootTxt.text);
+		Assert.Equal("0/2", SummaryManager.Instance.lootTxt.text); // the vase and the loot stand's piece
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
 		Assert.Equal(2, WM.quotaManager.daysRemaining);
@@ -187,7 +194,6 @@ public class RunTests : GameTest
 		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
 		Item hot = WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem];
 		Pickupable[] loot = { Drop(hot.itemName, box.transform.position), Drop("Vase", box.transform.position) };
-		foreach (Pickupable item in loot) box.itemsSensor.OnTriggerEnter(item.GetComponent<Collider>());
 		Face(Object.FindObjectOfType<LootLever>());
 		Tap("Interact");
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
@@ -319,7 +325,6 @@ public class RunTests : GameTest
 
 		Pickupable loot = Drop("Golden statue", box.transform.position);
 		loot.RPC_SetDamage(20f);
-		box.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
 		Assert.True(Engine.RunUntil(() => loot == null, 60 * 16));
 		Pickupable sent = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Golden statue");
 		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, sent.transform.position);
@@ -475,10 +480,12 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void LightsGarageAndAWindowBrokenForAJob()
+	public void LightsGarageAndAWindowBrokenForAJobWithTheCrowbarBroughtFromTheHideout()
 	{
 		Hideout();
 		ES3.Save("010_job1_accepted", true, new ES3Settings(ES3.Location.Cache));
+		Face(Find<Pickupable>("Crowbar"));
+		Tap("Interact");
 		Travel();
 		LightSwitch lightSwitch = Object.FindObjectOfType<LightSwitch>();
 		Face(lightSwitch);
@@ -495,9 +502,19 @@ public class RunTests : GameTest
 
 		Destroyable window = Find<Destroyable>("Window");
 		GameObject glass = window.deactivate;
-		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.Equal("Crowbar", Player.weaponManager.currentWeapon.name);
+		Face(window);
+		for (int blow = 1; blow <= 2; blow++)
+		{
+			Tap("Use");
+			Engine.RunFrames(45);
+		}
+		Assert.Equal(10f, window.health);
 		Assert.True(glass.activeSelf);
-		window.RPC_DealDamage(30f, Player.Object.Id);
+		Assert.Equal(10f, Player.inventory.itemSlots[Player.inventory.currentItemIndex].ReturnCurrentDamage());
+		Assert.Equal(2, Object.FindObjectsOfType<Fusion.NetworkObject>().Count(o => o.name.StartsWith("Glass impact")));
+		Tap("Use");
+		Engine.RunFrames(45);
 		Assert.False(glass.activeSelf);
 		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Glass shards"));
 		Engine.Frame();
@@ -530,7 +547,7 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void HardDifficultyPickedOnThePinboardBringsTheGoldenCards()
+	public void HardDifficultyPickedOnThePinboardBringsTheGoldenCardsTheVipLootAndAMagazineOrModule()
 	{
 		Random.InitState(11);
 		Hideout();
@@ -542,5 +559,95 @@ public class RunTests : GameTest
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
 		Engine.RunFrames(90);
 		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.isGoldenCard));
+		ItemActivator stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(stand.betterItemActivate.activeSelf);
+		Assert.False(stand.normalItemActivate.activeSelf);
+		Assert.Single(Object.FindObjectOfType<RandomItemActivate>().randoms, thing => thing.activeSelf);
+	}
+
+	[Fact]
+	public void ANormalLootStolenOnAnEarlierVisitLeavesItsStandToTheVipLoot()
+	{
+		Random.InitState(5);
+		Heist();
+		ItemActivator stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(Engine.RunUntil(() => stand.normalItemActivate.activeSelf, 120));
+		Assert.False(stand.betterItemActivate.activeSelf);
+		Face(stand.normalItemActivate.GetComponent<Pickupable>());
+		Tap("Interact");
+		Assert.Contains("010_loot_silver", WM.pickedItemPrefsToReset);
+
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Travel();
+		stand = Object.FindObjectOfType<ItemActivator>();
+		Assert.True(Engine.RunUntil(() => stand.betterItemActivate.activeSelf, 120));
+		Assert.False(stand.normalItemActivate.activeSelf);
+	}
+
+	[Fact]
+	public void TheResidenceOnThePinboardHasATenantWhoseFrightRaisesItsSecurityAndThePoliceAlertForTheNextRun()
+	{
+		Hideout();
+		LocationButton residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		Assert.True(residence.normalObj.activeSelf);
+		Travel(GameScenes.Residence);
+		NPC tenant = Object.FindObjectsOfType<NPC>().Single(n => !n.isPolice);
+		Posession home = tenant.assignedPosession;
+		Assert.Equal(0, home.currentSecurityLevel);
+		Player.SetPlayerPosition(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), new Vector3(0f, 180f, 0f));
+		Assert.True(Engine.RunUntil(() => tenant.runAway, 600));
+		Assert.Equal(1, home.currentSecurityLevel);
+		Assert.True(Engine.RunUntil(() => WM.policeManager.currentChaseLevel > 0, 600));
+
+		WM.enviro.Time.SetTimeOfDay(5.98f);
+		Assert.True(Engine.RunUntil(() => WM.returnHomeInTime, 120));
+		WM.returnHomeTimer = 1f; // the minute to get away passes
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Assert.Equal(1, ES3.Load(GameScenes.ResidenceNumber + "_security", 0, new ES3Settings(ES3.Location.Cache)));
+		Engine.RunFrames(2);
+		residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		Assert.True(residence.policeAlertImg.enabled);
+	}
+
+	[Fact]
+	public void LootLeftInTheTruckComesHomeInItAndTheMagicLeverPullsItIntoTheDeliveryBox()
+	{
+		Heist();
+		Face(Find<Pickupable>("Vase"));
+		Tap("Interact");
+		Assert.Equal("Vase", Player.inventory.itemSlots[Player.inventory.currentItemIndex].assignedItem.itemName);
+		SaveTruckItems truck = WM.truckItemsSaver;
+		Engine.RunUntil(() =>
+		{
+			Player.transform.position = truck.transform.position + new Vector3(0f, 0.1f, -2.5f); // behind the truck, looking down into it
+			Player.transform.rotation = Quaternion.identity;
+			Player.cameraTransform.localRotation = Quaternion.Euler(50f, 0f, 0f);
+			return false;
+		}, 50);
+		Tap("Drop");
+		Engine.RunFrames(5);
+		Assert.Contains(truck.sensor.Detections, g => g.name.StartsWith("Vase"));
+
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		truck = WM.truckItemsSaver;
+		Assert.True(Engine.RunUntil(() => truck.sensor.Detections.Any(g => g.name.StartsWith("Vase")), 120));
+
+		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
+		Face(Object.FindObjectOfType<MagicLever>());
+		Tap("Interact");
+		Engine.RunFrames(5);
+		Assert.Contains(box.itemsSensor.Detections, g => g.name.StartsWith("Vase"));
+		Face(Object.FindObjectOfType<LootLever>());
+		Tap("Interact");
+		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
+		Assert.Equal(400, WM.quotaManager.currentQuota);
 	}
 }
