@@ -33,6 +33,8 @@ public static partial class GameScenes
 		HideoutIntro intro = Add<HideoutIntro>("HideoutIntro");
 		intro.lobbyCamera = wm.lobbyCamera;
 		intro.introCamera = Child("IntroCamera", intro.gameObject, false).AddComponent<Animation>();
+		intro.introCamera.tag = "MainCamera";
+		intro.introCamera.gameObject.AddComponent<Camera>();
 		intro.introCamera.clip = new AnimationClip { name = "HideoutIntro", length = 10f };
 		intro.introPlayer = Child("IntroPlayer", intro.gameObject, false);
 

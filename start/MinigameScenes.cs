@@ -88,18 +88,33 @@ public static partial class GameScenes
 		return Blanked(game).gameObject;
 	}
 
+	/// <summary>A minigame's camera, tagged main and drawn over the player's view; the minigame's parts lie in front of it.</summary>
+	static GameObject Viewed(Camera cam)
+	{
+		cam.tag = "MainCamera";
+		cam.depth = 1f;
+		return cam.transform.root.gameObject;
+	}
+
+	/// <summary>A part that the player clicks, in a grid of columns a metre in front of its minigame's camera.</summary>
+	static void Lay(Component part, int i, int columns)
+	{
+		part.transform.localPosition = new Vector3((i % columns - (columns - 1) * 0.5f) * 0.15f, 0.2f - i / columns * 0.15f, 1f);
+		part.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.02f);
+	}
+
 	static GameObject KeypadPrefab()
 	{
 		KeypadMinigame game = Prefab<KeypadMinigame>("KeypadMinigame");
 		foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0" })
 		{
 			KeypadButton button = Add<HighlightEffect>("Key" + key, game.gameObject).gameObject.AddComponent<KeypadButton>();
-			button.gameObject.AddComponent<BoxCollider>();
+			Lay(button, game.keypadButtonsInOrder.Count, 3);
 			button.key = key;
 			button.minigame = game;
 			game.keypadButtonsInOrder.Add(button);
 		}
-		return Blanked(game).gameObject;
+		return Viewed(Blanked(game).mainCam);
 	}
 
 	static GameObject ElectronicSafePrefab()
@@ -109,14 +124,14 @@ public static partial class GameScenes
 		foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "Cancel", "0", "Enter" })
 		{
 			ElectronicSafeKey button = Add<HighlightEffect>("Key" + key, game.keysObj).gameObject.AddComponent<ElectronicSafeKey>();
-			button.gameObject.AddComponent<BoxCollider>();
+			Lay(button, game.keypadButtonsInOrder.Count, 3);
 			button.cancelKey = key == "Cancel";
 			button.enterKey = key == "Enter";
 			button.key = key.Length == 1 ? key : "";
 			button.minigame = game;
 			game.keypadButtonsInOrder.Add(button);
 		}
-		return Blanked(game).gameObject;
+		return Viewed(Blanked(game).mainCam);
 	}
 
 	static GameObject SafePrefab(Item stethoscope)
@@ -141,14 +156,14 @@ public static partial class GameScenes
 		for (int i = 0; i < 4; i++)
 		{
 			Fuse fuse = Add<Fuse>("Fuse" + i, game.gameObject);
-			fuse.gameObject.AddComponent<BoxCollider>();
+			Lay(fuse, i, 4);
 			fuse.minigame = game;
 			fuse.highlight = fuse.gameObject.AddComponent<HighlightEffect>();
 			fuse.fuseLight = Add<MeshRenderer>("Light", fuse.gameObject).gameObject.AddComponent<FuseLight>();
 			game.fuses.Add(Blanked(fuse));
 			game.fusesByOrder.Add(fuse);
 		}
-		return Blanked(game).gameObject;
+		return Viewed(Blanked(game).mainCam);
 	}
 
 	static GameObject ClickPrefab()
@@ -176,12 +191,13 @@ public static partial class GameScenes
 		for (int i = 0; i < 6; i++)
 		{
 			HotwireHole hole = Add<HotwireHole>("Hole" + i, game.gameObject);
-			hole.gameObject.AddComponent<BoxCollider>();
+			Lay(hole, i, 3);
 			hole.minigame = game;
 			game.holes.Add(Blanked(hole));
 		}
 		for (int i = 0; i < 3; i++) game.cables.Add(Blanked(Add<MeshRenderer>("Cable" + i, game.gameObject).gameObject.AddComponent<HotwireCable>()));
-		return Blanked(game).gameObject;
+		Blanked(game);
+		return Viewed(Add<Camera>("Camera", game.gameObject));
 	}
 
 	static GameObject SymbolPrefab()

@@ -229,7 +229,11 @@ public static partial class GameScenes
 		RagdollBody ragdoll = Prefab<RagdollBody>("Ragdoll");
 		ragdoll.gameObject.AddComponent<NetworkObject>();
 		ragdoll.pelvis = Add<Rigidbody>("Pelvis", ragdoll.gameObject);
+		ragdoll.pelvis.transform.localPosition = new Vector3(0f, 1f, 0f);
+		ragdoll.pelvis.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.35f, 0.25f, 0.2f);
 		ragdoll.head = Add<Rigidbody>("Head", ragdoll.pelvis.gameObject);
+		ragdoll.head.transform.localPosition = new Vector3(0f, 0.6f, 0f);
+		ragdoll.head.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
 		ragdoll.cameraFollow = ragdoll.head.transform;
 		player.ragdollPrefab = ragdoll.gameObject;
 		SpectateManager spectate = Prefab<SpectateManager>("DeathCamera");
@@ -277,7 +281,7 @@ public static partial class GameScenes
 		item.isWeapon = true;
 		DroneController drone = Prefab<DroneController>("Drone");
 		drone.gameObject.AddComponent<NetworkObject>();
-		drone.gameObject.AddComponent<Rigidbody>();
+		drone.gameObject.AddComponent<Rigidbody>().useGravity = false;
 		drone.camTransform = Add<Camera>("DroneCamera", drone.gameObject).transform;
 		drone.sensor = Add<RaySensor>("SpotSensor", drone.camTransform.gameObject);
 		drone.sensor.Length = 30f;

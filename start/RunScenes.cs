@@ -445,6 +445,8 @@ public static partial class GameScenes
 
 		DropOffBox box = Station<DropOffBox>("Drop-off box", 14, new Vector3(0.8f, 0.8f, 0.8f));
 		box.sensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Add<BoxCollider>("Floor", box.gameObject).size = new Vector3(0.8f, 0.05f, 0.8f);
+		box.transform.Find("Floor").localPosition = new Vector3(0f, -0.375f, 0f);
 		Blanked(box);
 
 		TimedJobsManager timedJobs = Add<TimedJobsManager>("TimedJobsManager");

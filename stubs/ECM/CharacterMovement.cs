@@ -28,6 +28,12 @@ namespace ECM.Components
 
 		Rigidbody Body => m_Rigidbody != null ? m_Rigidbody : m_Rigidbody = GetComponent<Rigidbody>();
 
+		// the character moves its own body, so the physics step leaves it be
+		void Awake()
+		{
+			if (Body != null) Body.m_MovedByCharacter = true;
+		}
+
 		void Start() => m_LastGroundY = transform.position.y;
 
 		public void ApplyForce(Vector3 force, ForceMode forceMode = ForceMode.Force)

@@ -85,9 +85,10 @@ namespace UnityEngine
 			while (Time.StepFixed())
 			{
 				Call(Msg.FixedUpdate);
-				Triggers.Step();
+				Triggers.Step(Collisions.Step());
 			}
 			Time.EndFixed();
+			Input.SendMouseEvents();
 			Call(Msg.Update);
 			ResumeCoroutines(false);
 			Call(Msg.LateUpdate);

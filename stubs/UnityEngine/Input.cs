@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (the legacy input): keys, mouse buttons and axes read a state that the start or a test sets.
+// Stand-in for UnityEngine.Input (the legacy input): keys, mouse buttons and axes read a state that the start or a test sets; a click sends OnMouseDown to the collider under the pointer.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -38,6 +38,26 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) => name.Length == 1 && char.IsDigit(name[0]) && GetKeyDown(KeyCode.Alpha0 + (name[0] - '0'));
 
 		public static bool GetMouseButtonDown(int button) => s_Buttons.TryGetValue(button, out var b) && b.held && b.frame == Time.frameCount;
+
+		/// <summary>Unity's part before Update: the left button pressed over a collider on the main camera's ray sends OnMouseDown to the behaviours of its object.</summary>
+		internal static void SendMouseEvents()
+		{
+			Camera cam = Camera.main;
+			if (!GetMouseButtonDown(0) || cam == null) return;
+			Ray ray = cam.ScreenPointToRay(mousePosition);
+			Collider under = null;
+			float nearest = float.MaxValue;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				Bounds b = c.bounds;
+				if (c.enabled && c.gameObject.layer != 2 && !b.Contains(ray.origin) && b.IntersectRay(ray, out float d) && d < nearest)
+				{
+					nearest = d;
+					under = c;
+				}
+			}
+			if (under != null) Triggers.Invoke(under.gameObject, "OnMouseDown");
+		}
 
 		public static bool anyKeyDown => s_AnyKeyFrame == Time.frameCount;
 

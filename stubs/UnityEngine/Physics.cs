@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: colliders with bounds, joints and materials that hold their settings, rigidbodies that hold their state, and casts answered from the live colliders. Nothing is simulated.
+// Stand-in for Unity's physics: colliders with bounds, joints and materials that hold their settings, rigidbodies that fall and collide in the physics step (Collisions), and casts answered from the live colliders.
 using System.Linq;
 
 namespace UnityEngine
@@ -62,11 +62,13 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool isKinematic;
+		public bool useGravity = true;
 		public float mass = 1f;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
 		public RigidbodyInterpolation interpolation;
 		public CollisionDetectionMode collisionDetectionMode;
+		[System.NonSerialized] internal bool m_MovedByCharacter;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{

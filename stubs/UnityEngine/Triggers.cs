@@ -1,4 +1,5 @@
 // Stand-in for the trigger part of Unity's physics step: OnTriggerEnter/OnTriggerExit between overlapping colliders, one of them a trigger, one with a rigidbody.
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -8,13 +9,8 @@ namespace UnityEngine
 	{
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
-		internal static void Step()
+		internal static void Step(List<(Collider collider, Rigidbody body, Bounds bounds)> all)
 		{
-			var all = new List<(Collider collider, Rigidbody body, Bounds bounds)>();
-			foreach (Collider c in Object.FindObjectsOfType<Collider>())
-			{
-				if (c.enabled) all.Add((c, c.attachedRigidbody, c.bounds));
-			}
 			var now = new HashSet<(Collider, Collider)>();
 			for (int i = 0; i < all.Count; i++)
 			{
@@ -42,25 +38,27 @@ namespace UnityEngine
 		}
 
 		// Unity sends the message to the collider's object and to its rigidbody's object, disabled behaviours included.
-		static void Send(Collider to, string message, Collider other)
+		internal static void Send(Collider to, string message, object arg)
 		{
-			var targets = new List<GameObject> { to.gameObject };
+			Invoke(to.gameObject, message, arg);
 			Rigidbody body = to.attachedRigidbody;
-			if (body != null && body.gameObject != to.gameObject) targets.Add(body.gameObject);
-			foreach (GameObject go in targets)
+			if (body != null && body.gameObject != to.gameObject) Invoke(body.gameObject, message, arg);
+		}
+
+		/// <summary>Calls the message with its argument (if any) on each behaviour of the object that has it.</summary>
+		internal static void Invoke(GameObject go, string message, params object[] args)
+		{
+			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
 			{
-				foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>())
+				MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Array.ConvertAll(args, a => a.GetType()), null);
+				if (m == null || b == null) continue;
+				try
 				{
-					MethodInfo m = b.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { typeof(Collider) }, null);
-					if (m == null || b == null) continue;
-					try
-					{
-						m.Invoke(b, new object[] { other });
-					}
-					catch (TargetInvocationException e)
-					{
-						Debug.LogException(e.InnerException);
-					}
+					m.Invoke(b, args);
+				}
+				catch (TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException);
 				}
 			}
 		}

@@ -53,6 +53,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(ES3.KeyExists("HideoutIntroComplete", new ES3Settings(ES3.Location.Cache)));
 		Engine.RunFrames(30);
 		Assert.True(intro.introCamera.isPlaying);
+		Assert.Same(intro.introCamera.gameObject, Camera.main.gameObject);
 
 		Input.SetKey(KeyCode.Escape, true);
 		Engine.RunFrames(5);

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Micosmo.SensorToolkit;
 using Rewired;
 using UnityEngine;
@@ -47,11 +46,16 @@ public class MinigameTests : GameTest
 		Engine.Frame();
 	}
 
-	/// <summary>A mouse click on a thing of a minigame: Unity sends OnMouseDown to the behaviours of the collider under the pointer.</summary>
+	/// <summary>A mouse click on a thing of a minigame: the pointer over its middle as the main camera sees it, then the left button pressed and let go.</summary>
 	static void Click(Component target)
 	{
-		foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
-			b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, null);
+		Camera cam = Camera.main;
+		Vector3 at = cam.transform.InverseTransformPoint(target.GetComponent<Collider>().bounds.center);
+		float focal = Screen.height * 0.5f / (float)Math.Tan(cam.fieldOfView * Math.PI / 360.0);
+		Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x / at.z * focal, Screen.height * 0.5f + at.y / at.z * focal, 0f);
+		Input.SetMouseButton(0, true);
+		Engine.Frame();
+		Input.SetMouseButton(0, false);
 		Engine.Frame();
 	}
 

@@ -151,7 +151,8 @@ public class PlayerTests : GameTest
 		Vector3 lookedAt = player.inventory.itemPlacementSensor.GetObstructionRayHit().Point;
 		Press("Drop");
 		Pickupable dropped = Lying("Golden Watch").Single();
-		Assert.True(Vector3.Distance(lookedAt, dropped.transform.position) < 0.01f);
+		Bounds lies = dropped.GetComponent<Collider>().bounds;
+		Assert.True(Vector3.Distance(lookedAt, new Vector3(lies.center.x, lies.min.y, lies.center.z)) < 0.01f);
 		Assert.Contains("playerDrop", dropped.customProperty);
 		Assert.Null(InHand(player).assignedItem);
 		Assert.Equal("", player.weaponManager.currentLootItem);

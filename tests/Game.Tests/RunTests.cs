@@ -389,7 +389,9 @@ public class RunTests : GameTest
 		Tap("Interact");
 		Assert.True(crate == null);
 		Pickupable reward = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Skill magazine");
-		Assert.Equal(at + new Vector3(0f, 0.25f, 0f), reward.transform.position);
+		// it comes out a little above where the crate stood, and falls
+		Assert.Equal((at.x, at.z), (reward.transform.position.x, reward.transform.position.z));
+		Assert.InRange(reward.transform.position.y, at.y, at.y + 0.25f);
 	}
 
 	[Fact]

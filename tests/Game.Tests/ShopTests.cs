@@ -47,31 +47,13 @@ public class ShopTests : GameTest
 		return pc;
 	}
 
-	/// <summary>What the physics engine does when a falling body hits the floor: it sends the body OnCollisionEnter.</summary>
-	static void Land(GameObject body)
-	{
-		var hit = new Collision { collider = GameObject.Find("Floor").GetComponent<Collider>(), relativeVelocity = Vector3.down * 6f };
-		foreach (MonoBehaviour b in body.GetComponents<MonoBehaviour>())
-		{
-			b.GetType().GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, new object[] { hit });
-		}
-	}
-
-	/// <summary>What gravity does to a delivered thing: it comes to rest on the floor where it fell.</summary>
-	static void Settle(Component thing)
-	{
-		Bounds b = thing.GetComponent<Collider>().bounds;
-		thing.transform.position = new Vector3(b.center.x, 0.1f + b.extents.y, b.center.z);
-	}
-
-	/// <summary>Waits for the drone's box, lands it, and lets the named thing that breaks out of it fall to the floor.</summary>
+	/// <summary>Waits for the drone's box to fall and break open on the floor, and for the named thing that breaks out of it to fall there too.</summary>
 	static T Delivered<T>(string name) where T : Component
 	{
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
-		Land(Object.FindObjectOfType<DropBox>().gameObject);
-		Engine.RunFrames(10);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() == null, 300));
 		T thing = Object.FindObjectsOfType<T>().Single(t => t.name == name + "(Clone)");
-		Settle(thing);
+		Engine.RunFrames(60);
 		return thing;
 	}
 
@@ -162,10 +144,12 @@ public class ShopTests : GameTest
 
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
 		Assert.DoesNotContain(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.itemName == "Lockpick");
-		Land(Object.FindObjectOfType<DropBox>().gameObject);
-		Engine.RunFrames(10);
-		Assert.Equal(2, Object.FindObjectsOfType<Pickupable>().Count(p => p.assignedItem.itemName == "Lockpick"));
-		Assert.Null(Object.FindObjectOfType<DropBox>());
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() == null, 300));
+		Engine.RunFrames(60);
+		Pickupable[] picks = Object.FindObjectsOfType<Pickupable>().Where(p => p.assignedItem.itemName == "Lockpick").ToArray();
+		Assert.Equal(2, picks.Length);
+		// they broke out above the box and fell to rest on the floor (or on each other)
+		Assert.All(picks, p => Assert.True(p.GetComponent<Rigidbody>().IsSleeping() && p.transform.position.y < 0.8f));
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 900));
 	}
 
@@ -386,7 +370,10 @@ public class ShopTests : GameTest
 		Pickupable prize = Object.FindObjectsOfType<Pickupable>().Single(p => p.name.EndsWith("(Clone)"));
 		Assert.Contains(machine.randomRewards, r => r.GetComponent<Pickupable>().assignedItem == prize.assignedItem);
 		Assert.Equal(prize.assignedItem.itemName, machine.whatWonTxt.text);
-		Assert.Equal(machine.winSpawnPos.position, prize.transform.position);
+		// it drops out of the machine to the floor at the player's feet
+		Bounds lies = prize.GetComponent<Collider>().bounds;
+		Assert.Equal(0.1f, lies.min.y, 3);
+		Assert.True(Vector3.Distance(machine.winSpawnPos.position, new Vector3(lies.center.x, machine.winSpawnPos.position.y, lies.center.z)) < 0.5f);
 		Engine.RunFrames(250);
 		Assert.True(machine.mainPage.activeSelf);
 		Assert.False(machine.blocked);
