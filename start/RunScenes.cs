@@ -395,7 +395,7 @@ public static partial class GameScenes
 		extraLock.posessionNr = "010";
 		extraLock.objectsToActivateOnIncreased.Add(Child("Padlock", extraLock.gameObject, false));
 
-		Loot("Vase", RunSpot(5), "010_loot_vase");
+		Loot("Vase", new Vector3(RunSpot(5).x, 0.25f, RunSpot(5).z), "010_loot_vase");
 		RandomItemReward crate = Station<RandomItemReward>("Reward crate", 6, new Vector3(0.5f, 0.5f, 0.5f));
 		crate.gameObject.AddComponent<Pickupable>().assignedItem = RunItem("Reward crate");
 		crate.randomItemsInside.Add(RunItem("Skill magazine"));

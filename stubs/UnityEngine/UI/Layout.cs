@@ -48,9 +48,8 @@ namespace UnityEngine.UI
 		/// <summary>Where the camera's ray through the screen point meets the rectangle's plane, if that point lies in the rectangle.</summary>
 		static bool Meets(Camera camera, Vector2 screenPoint, RectTransform rect, out Vector3 at)
 		{
-			float tan = (float)System.Math.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad);
-			Vector3 view = new Vector3((screenPoint.x / Screen.width * 2f - 1f) * tan * Screen.width / Screen.height, (screenPoint.y / Screen.height * 2f - 1f) * tan, 1f);
-			Vector3 from = camera.transform.position, ray = camera.transform.TransformDirection(view), normal = rect.forward;
+			Ray view = camera.ScreenPointToRay(screenPoint);
+			Vector3 from = view.origin, ray = view.direction, normal = rect.forward;
 			float along = Vector3.Dot(ray, normal);
 			at = Vector3.zero;
 			if (Mathf.Abs(along) < 1e-6f) return false;
