@@ -78,5 +78,6 @@ public static partial class GameScenes
 		BuildHideoutExtras(wm);
 		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
+		BuildHideoutRoutinesBook();
 	}
 }

@@ -69,7 +69,9 @@ public static partial class GameScenes
 		Ladder ladder = Add<Ladder>("GarageLadder");
 		ladder.gameObject.AddComponent<NetworkObject>();
 		ladder.transform.position = LadderFoot + new Vector3(0f, 2f, 0f);
-		ladder.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 4f, 0.2f);
+		BoxCollider rails = ladder.gameObject.AddComponent<BoxCollider>();
+		rails.size = new Vector3(0.6f, 5f, 0.2f);
+		rails.center = new Vector3(0f, 0.5f, 0f);
 		ladder.startClimbPosition = Child("ClimbStart", ladder.gameObject).transform;
 		ladder.startClimbPosition.position = LadderFoot + new Vector3(0f, 0f, -0.5f);
 		ladder.endClimbPosition = Child("ClimbEnd", ladder.gameObject).transform;
@@ -93,6 +95,7 @@ public static partial class GameScenes
 		summary.truckItems = Add<SaveTruckItems>("TruckItems", summary.gameObject);
 		summary.truckItems.sensor = summary.truckItems.gameObject.AddComponent<TriggerSensor>();
 		summary.canvasObj.SetActive(false);
+		BuildResidenceGarage();
 	}
 
 	static void Trigger(GameObject owner, Vector3 size)
@@ -148,6 +151,7 @@ public static partial class GameScenes
 		Blanked(npc.worthwhileMarker.AddComponent<ExclamationMarker>());
 		Blanked(npc);
 		npc.weaponObject.SetActive(false);
+		BuildNpcMarkers(npc);
 		return npc;
 	}
 
@@ -250,6 +254,7 @@ public static partial class GameScenes
 		BoundsSniper sniper = Prefab<BoundsSniper>("BoundsSniper");
 		sniper.gameObject.AddComponent<NetworkObject>();
 		player.boundsSniper = Blanked(sniper).gameObject;
+		BuildPlayerBodyParts(player);
 	}
 
 	/// <summary>The hideout's snipers, on the hill over it: they shoot the players once the quota is failed.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes.
+// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes, running while the "Run" action is held.
 using ECM.Components;
 using UnityEngine;
 
@@ -92,6 +92,12 @@ namespace ECM.Controllers
 		float m_MovementPause = -1f;
 
 		public bool isMoving => movement != null && new Vector3(movement.velocity.x, 0f, movement.velocity.z).magnitude > 0.1f;
+
+		protected override void Update()
+		{
+			base.Update();
+			run = Rewired.ReInput.players.GetPlayer(0).GetButton("Run");
+		}
 
 		// The game's addition: the controller stops driving the character for the given seconds (0: this step; negative: resumes).
 		public void PauseMovement(float seconds) => m_MovementPause = seconds;
