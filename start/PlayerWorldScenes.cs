@@ -1,6 +1,6 @@
 // The player's body, stealth, HUD, ladders and the map's bounds: the revive spot on the ragdoll, the minimap and the markers that face the player,
 // the skill that shows an NPC's routines and its book, the residence's garage whose noise alerts the tenant, and the Suburb's far strip
-// (z 40..50): bushes on a terrain, a banana, a ladder to carry to a shed, a pit that puts the fallen back and a deadly zone past the map's edge.
+// (z 40..50): bushes on a terrain, a banana, a ladder too short for a barn to carry to a shed, a pit that puts the fallen back and a deadly zone past the map's edge.
 using Fusion;
 using Micosmo.SensorToolkit;
 using MinimapRadar;
@@ -15,9 +15,9 @@ public static partial class GameScenes
 	public static readonly Vector3 RoutinesBookSpot = new Vector3(17f, 0.25f, -17f);
 	/// <summary>The residence's garage door and its switch (by the garage's north end), and the marker over the door.</summary>
 	public static readonly Vector3 GarageSwitchSpot = new Vector3(-3.8f, 1.5f, 6f), GarageMarkerSpot = new Vector3(-6f, 3f, 6f);
-	/// <summary>The Suburb's far strip: the bushes of its terrain, a banana, a ladder lying by a low shed and a high barn, the pit and the deadly zone.</summary>
+	/// <summary>The Suburb's far strip: the bushes of its terrain, a banana, a low shed and a high barn with a ladder leaning on it, the pit and the deadly zone.</summary>
 	public static readonly Vector3 BushTerrainCorner = new Vector3(-15f, 0f, 40f), BananaSpot = new Vector3(0f, 0.25f, 45f);
-	public static readonly Vector3 LadderSpot = new Vector3(-44f, 0.25f, 42f), Shed = new Vector3(-38f, 1.55f, 47f), Barn = new Vector3(-32f, 3.05f, 47f);
+	public static readonly Vector3 LadderSpot = new Vector3(-32f, 0.1f, 44.7f), Shed = new Vector3(-38f, 1.55f, 47f), Barn = new Vector3(-32f, 3.05f, 47f);
 	public static readonly Vector3 FallPit = new Vector3(-97f, -5f, 45f), DeadlyZone = new Vector3(97f, 1f, 45f);
 
 	/// <summary>The player prefab's parts for these jobs: the revive spot of the ragdoll, the bush sounds, the routines skill,
@@ -139,7 +139,7 @@ public static partial class GameScenes
 		ladder.topSensor.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		ladder.topSensor.Length = 1.5f;
 		ladder.climbFootsteps.Add(new AudioClip { name = "Ladder step" });
-		Object.Instantiate(ladderDrop, LadderSpot, Quaternion.identity).name = "Ladder";
+		Object.Instantiate(ladderDrop, LadderSpot, Quaternion.Euler(0f, 180f, 0f)).name = "Ladder";
 		foreach (var (name, at, size) in new[] { ("Shed", Shed, new Vector3(4f, 2.9f, 4f)), ("Barn", Barn, new Vector3(6f, 5.9f, 4f)) })
 		{
 			BoxCollider wall = Add<BoxCollider>(name);

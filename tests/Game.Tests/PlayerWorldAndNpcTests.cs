@@ -27,11 +27,44 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
 	}
 
+	/// <summary>From the hideout, the host picks the Suburb on the pinboard and starts the job; the crew gets out of the truck.</summary>
+	static void EnterSuburb()
+	{
+		EnterHideout();
+		SkipHideoutIntro();
+		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
+		Pinboard.Instance.SelectLocation(GameScenes.Location);
+		Pinboard.Instance.BeginJobCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
+		Engine.RunFrames(Second);
+	}
+
 	/// <summary>The player steps to a place, facing the given heading (degrees around the vertical).</summary>
 	static void StandAt(Vector3 place, float heading)
 	{
 		Player.SetPlayerPosition(place, new Vector3(0f, heading, 0f));
 		Engine.RunFrames(2);
+	}
+
+	/// <summary>The player steps to the given distance in front of a thing and looks at its middle.</summary>
+	static void LookAt(GameObject target, float distance)
+	{
+		Vector3 at = target.GetComponent<Collider>().bounds.center, flat = at - Player.transform.position;
+		flat.y = 0f;
+		StandAt(Player.transform.position + flat - flat.normalized * distance, Quaternion.LookRotation(flat).eulerAngles.y);
+		float drop = Player.cameraTransform.position.y - at.y;
+		Player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(drop, distance) * 180.0 / System.Math.PI), 0f, 0f);
+		Engine.RunFrames(3);
+	}
+
+	/// <summary>The player walks (or runs, holding Run) forward for some frames and stops.</summary>
+	static void Walk(int frames, bool run = false)
+	{
+		ReInput.SetButton("Run", run);
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(frames);
+		Input.SetAxis("Vertical", 0f);
+		ReInput.SetButton("Run", false);
 	}
 
 	[Fact]
@@ -120,7 +153,8 @@ public class PlayerWorldAndNpcTests : GameTest
 		Player.RPC_DealDamage(70f);
 		Engine.Frame();
 		Assert.True(Player.isDead);
-		Assert.NotNull(Object.FindObjectOfType<RagdollBody>());
+		RagdollBody body = Object.FindObjectOfType<RagdollBody>();
+		Assert.Same(body, body.GetComponentInChildren<RessurectTrigger>().body); // where a teammate would hold Interact to revive
 		Assert.False(Player.cameraObject.activeSelf);
 		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
 		int bill = WM.hospitalBill;
@@ -164,7 +198,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void InteractOnALadderClimbsItWithMovementForwardOntoTheRoof()
+	public void InteractOnALadderClimbsItWithMovementForwardOntoTheRoofAndBackDown()
 	{
 		EnterResidence();
 		StandAt(GameScenes.LadderFoot + new Vector3(0f, 0f, -1.5f), 0f);
@@ -180,6 +214,19 @@ public class PlayerWorldAndNpcTests : GameTest
 		ReInput.SetAxis("Movement forward", 0f);
 		Engine.RunFrames(Second);
 		Assert.True(Vector3.Distance(Player.transform.position, GameScenes.RoofTop) < 0.5f);
+
+		Player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		Walk(6);
+		Player.cameraTransform.localRotation = Quaternion.Euler(30f, 0f, 0f);
+		Engine.RunFrames(Second / 2);
+		Assert.Equal("GarageLadder", Player.currentDetected.name);
+		PressAction("Interact");
+		Assert.True(Player.isClimbing);
+		ReInput.SetAxis("Movement forward", -1f);
+		Assert.True(Engine.RunUntil(() => !Player.isClimbing, 4 * Second));
+		ReInput.SetAxis("Movement forward", 0f);
+		Engine.RunFrames(Second);
+		Assert.True(Vector3.Distance(Player.transform.position, GameScenes.LadderFoot + new Vector3(0f, 0f, -0.5f)) < 0.1f);
 	}
 
 	[Fact]
@@ -297,5 +344,189 @@ public class PlayerWorldAndNpcTests : GameTest
 		Engine.RunFrames(9 * Second);
 		Assert.False(Player.isDead);
 		Assert.Null(Object.FindObjectOfType<BoundsSniper>());
+	}
+
+	[Fact]
+	public void TheNoiseOfTheGarageSwitchAlertsTheTenantOfTheResidence()
+	{
+		NPC dave = EnterResidence();
+		Engine.RunFrames(Second);
+		StandAt(GameScenes.GarageSwitchSpot + new Vector3(0f, -1.4f, -1f), 0f);
+		LookAt(GameObject.Find("Garage switch"), 1f);
+		Assert.Equal(0f, dave.currentAnger);
+
+		PressAction("Interact");
+		Assert.True(Engine.RunUntil(() => dave.currentAnger > 0f, Second / 2));
+		Assert.InRange(dave.currentAnger, 25f, 50f);
+		Assert.True(dave.checkOut);
+		Assert.True(Engine.RunUntil(() => Player.messageTxt.text == "you were heard", Second));
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<AlertToLocation>() == null, 2 * Second));
+	}
+
+	[Fact]
+	public void TheMinimapTurnsWithThePlayerAndShowsTheTenantOnceSpottedNearby()
+	{
+		NPC dave = EnterResidence();
+		MinimapRadar.MinimapRadar radar = Player.mainCanvas.GetComponentInChildren<MinimapRadar.MinimapRadar>();
+		MinimapRadar.MinimapItem icon = dave.GetComponentInChildren<MinimapRadar.MinimapItem>();
+		Engine.RunFrames(Second);
+		Assert.Equal(Vector2.zero, Player.GetComponent<MinimapRadar.MRPlayer>().mDisplayItem.rectTrans.anchoredPosition);
+		Assert.Null(icon.mDisplayItem);
+
+		StandAt(GameScenes.TenantHome + new Vector3(-1f, 0f, -1f), 90f);
+		Assert.True(Engine.RunUntil(() => icon.mDisplayItem != null, 2 * Second));
+		Assert.True(dave.isHighlighted);
+		Assert.True(Vector2.Distance(new Vector2(1f, 1f) * 100f / 30f, icon.mDisplayItem.rectTrans.anchoredPosition) < 0.01f);
+		Assert.InRange(radar.mItemContainer.localRotation.eulerAngles.z, 89.9f, 90.1f);
+	}
+
+	[Fact]
+	public void MarkersFaceThePlayerAndGrowWithTheDistance()
+	{
+		NPC dave = EnterResidence();
+		GameObject marker = GameObject.Find("Garage marker");
+		foreach (float away in new[] { 2f, 6f })
+		{
+			StandAt(new Vector3(GameScenes.GarageMarkerSpot.x, 0.1f, GameScenes.GarageMarkerSpot.z - away), 0f);
+			LookAt(marker, away);
+			Assert.True(Engine.RunUntil(() => Player.markerTxt.text == "garage", Second));
+			Engine.RunFrames(5);
+			Assert.InRange(marker.transform.localScale.x - Vector3.Distance(marker.transform.position, Player.cameraTransform.position) * 0.1f, 0.95f, 1.05f);
+			Assert.True(Vector3.Dot(marker.transform.forward, Vector3.forward) < -0.99f);
+		}
+
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		Assert.True(Engine.RunUntil(() => dave.currentAnger > 10f, 2 * Second));
+		NPC_Canvas canvas = dave.GetComponentInChildren<NPC_Canvas>();
+		Engine.RunFrames(Second / 2);
+		Assert.True(canvas.angerUI.activeInHierarchy);
+		Assert.True(Vector3.Dot(canvas.canvasObj.transform.forward, Vector3.forward) > 0.9f);
+		Assert.InRange(((RectTransform)canvas.angerUI.transform).sizeDelta.x, 1.2f, 1.4f);
+	}
+
+	[Fact]
+	public void TheStalkerBookInTheHideoutTeachesMarkingAnNPCToSeeItsRoutines()
+	{
+		EnterHideout();
+		SkipHideoutIntro();
+		WM.RPC_AddXP(30);
+		Engine.Frame();
+		GameObject book = GameObject.Find(GameScenes.RoutinesSkill + " book");
+		StandAt(GameScenes.RoutinesBookSpot + new Vector3(0f, -0.15f, 1.5f), 180f);
+		LookAt(book, 1f);
+		PressAction("Interact", 2, Second);
+		PressAction("Use", 2, 5);
+		Assert.True(Player.skillManager.canViewNPCRoutines);
+		Assert.Equal(0, Player.skillManager.skillPoints);
+
+		WM.RPC_TriggerLoad("Residence");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		NPC dave = Tenant;
+		Assert.True(Player.skillManager.canViewNPCRoutines);
+		StandAt(GameScenes.TenantHome + new Vector3(-1f, 0f, -1.5f), 0f);
+		Assert.True(Engine.RunUntil(() => dave.isHighlighted, 2 * Second));
+		LookAt(dave.hitboxList[0].gameObject, 1.2f);
+		Assert.True(dave.canViewRoutines);
+		Assert.True(Player.displayingMarkNPC);
+	}
+
+	[Fact]
+	public void ABushOnTheTerrainHidesThePlayerWhoRustlesItWalkingIn()
+	{
+		EnterSuburb();
+		Assert.Equal(2, Object.FindObjectsOfType<BushHide>().Length);
+		StandAt(GameScenes.BushTerrainCorner + new Vector3(2f, 0.1f, 1.5f), 0f);
+		Engine.RunFrames(Second / 2);
+		float seenSpeed = Player.detectionSpeed;
+		Assert.Equal(0f, Player.noiseRange);
+
+		Walk(40);
+		BushHide bush = Assert.Single(Player.bushesInfo);
+		Assert.True(Vector3.Distance(bush.transform.position, GameScenes.BushTerrainCorner + new Vector3(2f, 0f, 5f)) < 0.01f);
+		Engine.RunFrames(Second / 2);
+		Assert.Equal(10f, Player.noiseRange);
+		Assert.Equal(seenSpeed * 0.75f, Player.detectionSpeed, 2);
+		Engine.RunFrames(Second);
+		Assert.Equal(0f, Player.noiseRange);
+	}
+
+	[Fact]
+	public void ARunningPlayerSlipsOnTheBananaToDeathButAWalkingOneStepsOverIt()
+	{
+		EnterSuburb();
+		StandAt(GameScenes.BananaSpot + new Vector3(0f, -0.15f, -2f), 0f);
+		Walk(Second);
+		Assert.False(Player.isDead);
+		Assert.NotNull(GameObject.Find("Banana"));
+
+		Player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		Walk(Second / 2, run: true);
+		Assert.True(Player.isDead);
+		Assert.Null(GameObject.Find("Banana"));
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
+	}
+
+	[Fact]
+	public void ALadderTooShortForTheBarnIsCarriedToTheShedAndClimbedOntoItsRoof()
+	{
+		EnterSuburb();
+		StandAt(GameScenes.LadderSpot + new Vector3(0f, 0f, -1.5f), 0f);
+		Engine.RunFrames(Second / 4);
+		Assert.Equal("Ladder", Player.currentDetected.name);
+		PressAction("Relock");
+		Assert.False(Player.isClimbing);
+		Assert.True(Engine.RunUntil(() => Player.messageTxt.text == "place ladder correctly", Second));
+
+		PressAction("Interact", 2, Second);
+		Assert.Null(GameObject.Find("Ladder"));
+		StandAt(new Vector3(GameScenes.Shed.x, 0.1f, 43f), 0f);
+		Player.cameraTransform.localRotation = Quaternion.Euler(55f, 0f, 0f);
+		Engine.RunFrames(3);
+		PressAction("Drop");
+		Player.cameraTransform.localRotation = Quaternion.identity;
+		Engine.RunFrames(Second / 2);
+		Ladder placed = Player.currentDetected.GetComponent<Ladder>();
+		Assert.InRange(placed.transform.position.z, 43.8f, 44.8f);
+		PressAction("Relock");
+		Assert.True(Player.isClimbing);
+		ReInput.SetAxis("Movement forward", 1f);
+		Assert.True(Engine.RunUntil(() => !Player.isClimbing, 4 * Second));
+		ReInput.SetAxis("Movement forward", 0f);
+		Engine.RunFrames(Second);
+		Assert.Equal(GameScenes.Shed.y * 2f - 0.1f, Player.transform.position.y, 2);
+		Assert.True(Player.transform.position.z > 45f);
+	}
+
+	[Fact]
+	public void WhoFallsIntoThePitIsPutBackAtTheSpawnAndLootDroppedInItAtTheTruck()
+	{
+		EnterSuburb();
+		Vector3 spawn = WM.spawnPoints[0].playerSpawns[0].position;
+		LookAt(GameObject.Find("Vase"), 1f);
+		PressAction("Interact", 2, Second);
+		StandAt(GameScenes.FallPit + new Vector3(4f, 5.1f, 0f), 270f);
+		Player.cameraTransform.localRotation = Quaternion.Euler(55f, 0f, 0f);
+		Engine.RunFrames(3);
+		PressAction("Drop", 2, 5);
+		Pickupable vase = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Vase");
+		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, vase.transform.position);
+
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Engine.RunUntil(() => Vector3.Distance(Player.transform.position, spawn) < 0.1f, Second / 2));
+		Input.SetAxis("Vertical", 0f);
+		Assert.False(Player.isDead);
+	}
+
+	[Fact]
+	public void APlayerWhoWalksPastTheMapsEdgeIsWarnedThenShot()
+	{
+		EnterSuburb();
+		StandAt(GameScenes.DeadlyZone + new Vector3(-4f, -0.9f, 0f), 90f);
+		Walk(Second / 2);
+		Assert.True(Engine.RunUntil(() => Player.subtitles.subtitlesTxt.text == "turn back or be shot", Second));
+		Engine.RunFrames(3 * Second);
+		Assert.False(Player.isDead);
+		Assert.True(Engine.RunUntil(() => Player.isDead, 2 * Second));
+		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
 	}
 }
