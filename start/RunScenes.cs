@@ -266,6 +266,7 @@ public static partial class GameScenes
 		BuildSuburbSecurity();
 		BuildSuburbStreet();
 		BuildSuburbRandomLoot();
+		BuildSuburbFarStrip();
 	}
 
 	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
