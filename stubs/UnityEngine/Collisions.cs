@@ -77,7 +77,7 @@ namespace UnityEngine
 			return all;
 		}
 
-		// A body put into a solid collider is pushed out of it the shortest way (upwards on a tie), as Unity's depenetration does.
+		// A body put into a solid collider is pushed out of it the shortest way (upwards on a tie), as Unity's depenetration does; the character's body, whose contacts are not simulated, pushes nothing.
 		static Vector3 OutOf(List<(Collider collider, Rigidbody body, Bounds bounds)> all, Rigidbody body)
 		{
 			Vector3 push = Vector3.zero;
@@ -87,7 +87,7 @@ namespace UnityEngine
 				foreach ((Collider other, Rigidbody otherBody, Bounds ob) in all)
 				{
 					Bounds at = new Bounds(b.center + push, b.size);
-					if (otherBody == body || other.isTrigger || !Inside(at, ob)) continue;
+					if (otherBody == body || other.isTrigger || (otherBody != null && otherBody.m_MovedByCharacter) || !Inside(at, ob)) continue;
 					float best = float.MaxValue;
 					Vector3 way = Vector3.zero;
 					foreach (int axis in new[] { 1, 0, 2 })

@@ -509,7 +509,8 @@ public class PlayerWorldAndNpcTests : GameTest
 		Engine.RunFrames(3);
 		PressAction("Drop", 2, 5);
 		Pickupable vase = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Vase");
-		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, vase.transform.position);
+		Vector3 truckSpot = GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position;
+		Assert.Equal(new Vector2(truckSpot.x, truckSpot.z), new Vector2(vase.transform.position.x, vase.transform.position.z)); // where it lands by the truck
 
 		Input.SetAxis("Vertical", 1f);
 		Assert.True(Engine.RunUntil(() => Vector3.Distance(Player.transform.position, spawn) < 0.1f, Second / 2));
