@@ -13,7 +13,9 @@ public static partial class GameScenes
 		GameSettings settings = BuildSettings();
 		Add<CursorLockManager>("CursorLockManager");
 		Add<EventSystem>("EventSystem");
-		Add<BoxCollider>(ground).size = new Vector3(size, 0.2f, size);
+		BoxCollider floor = Add<BoxCollider>(ground);
+		floor.size = new Vector3(size, 0.2f, size);
+		floor.gameObject.isStatic = true;
 		UICursor();
 
 		WorldManager wm = Add<WorldManager>("WorldManager");

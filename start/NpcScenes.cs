@@ -38,6 +38,7 @@ public static partial class GameScenes
 		wm.musicManager.suspenseMusic.Add(new AudioClip { name = "Suspense" });
 		wm.musicManager.volumesPerMusic.Add(0.2f);
 		wm.policeManager = BuildPolice(world);
+		wm.thermalProfile = ThermalProfile();
 		wm.gameModes.sequenceOnMapBounds = Voices("map bounds warning");
 		wm.gameModes.sequenceOnMapBoundsDeath = Voices("map bounds sniper");
 		Blanked(wm);
@@ -137,6 +138,7 @@ public static partial class GameScenes
 		npc.backSensor.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 
 		Blanked(Add<NPC_Canvas>("Canvas", root));
+		Add<ThermalObject>("Heat", root);
 		Add<MinimapItem>("MinimapIcon", root).enabled = false;
 
 		npc.voiceAsset = ScriptableObject.CreateInstance<NPC_Voices>();
@@ -269,11 +271,10 @@ public static partial class GameScenes
 		sniper.sniperFlare.SetActive(false);
 	}
 
-	/// <summary>The drone in the player's hands (its item, whose use launches the drone) and the gamepad held while flying it.</summary>
+	/// <summary>The drone in the player's hands (its item, whose use launches the drone, and its drop prefab left where a far drone is called back), the markers that it places and the gamepad held while flying it.</summary>
 	static void BuildPlayerDrone(FPP_Player player)
 	{
-		Item item = ScriptableObject.CreateInstance<Item>();
-		item.itemName = "Drone";
+		Item item = ItemAsset("Drone");
 		item.isWeapon = true;
 		DroneController drone = Prefab<DroneController>("Drone");
 		drone.gameObject.AddComponent<NetworkObject>();
@@ -285,6 +286,8 @@ public static partial class GameScenes
 		drone.backSensor = Add<RaySensor>("BackSensor", drone.gameObject);
 		drone.backSensor.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
 		drone.interactSensor = Add<RaySensor>("InteractSensor", drone.camTransform.gameObject);
+		drone.interactSensor.Length = 2.5f;
+		drone.gameObject.AddComponent<GadgetEvents>().drone = drone;
 		drone.scannerSensor = Add<RangeSensor>("ScannerSensor", drone.gameObject);
 		drone.noiseEffect = drone.camTransform.gameObject.AddComponent<CameraFilterPack_NewGlitch4>();
 		drone.glitchEffect = drone.camTransform.gameObject.AddComponent<CameraFilterPack_FX_Glitch1>();
@@ -293,6 +296,12 @@ public static partial class GameScenes
 		Blanked(drone);
 		drone.upgradesObject.AddComponent<RefreshLayoutUI>();
 		drone.upgradesObject.SetActive(false);
+		DroneMarker marker = Prefab<DroneMarker>("DroneMarker");
+		marker.gameObject.tag = "DroneMarker";
+		marker.gameObject.AddComponent<NetworkObject>();
+		marker.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		drone.markerPrefab = Blanked(marker).gameObject;
+		drone.markerColors.AddRange(new Color32[] { Color.red, Color.green, Color.blue });
 		item.droneSpawnPrefab = drone.gameObject;
 
 		Weapon hands = Add<Weapon>("Drone", player.weaponManager.gameObject);

@@ -11,6 +11,7 @@ public static partial class GameScenes
 {
 	static GameObject PlayerPrefab()
 	{
+		s_Items.Clear();
 		NetworkObject body = Prefab<NetworkObject>("FPP_Player");
 		GameObject root = body.gameObject;
 		root.AddComponent<Rigidbody>();

@@ -38,7 +38,6 @@ public static partial class GameScenes
 		weapons.attackSensor = Sensor("AttackSensor", player.cameraObject);
 		foreach (string name in new[] { "Loot", "Loot Alternative", "Heavy Loot" }) weapons.weapons.Add(Add<Weapon>(name, weapons.gameObject));
 
-		s_Items.Clear();
 		LootItem("Golden Watch", 250, false);
 		LootItem("Television", 600, true);
 		player.firstAidItem = ItemAsset("First Aid Kit");
@@ -51,6 +50,8 @@ public static partial class GameScenes
 		crowbar.attacks = 2;
 		crowbar.attackTimes = ListOf(0.6f, 0.6f);
 		crowbar.canDodge = true;
+		crowbar.canThrowHard = true;
+		Child("Spin", crowbar.assignedItem.itemDropPrefab).AddComponent<ThrownRotate>().enabled = false;
 		AttackClip clip = crowbar.FPP_Object.AddComponent<AttackClip>();
 		clip.hands = weapons.handAnimator;
 		clip.hit = Child("Hit", crowbar.FPP_Object, false);
@@ -60,6 +61,7 @@ public static partial class GameScenes
 		pistol.oneClick = true;
 		pistol.externalScriptAttack = true;
 		pistol.attackSensorRange = 25f;
+		pistol.canZoomIn = true;
 		Item ammo = ItemAsset("Pistol Ammo");
 		ammo.isAmmo = true;
 		ammo.itemDropPrefab.GetComponent<Pickupable>().addAmount = 6;
@@ -86,6 +88,7 @@ public static partial class GameScenes
 
 		pistol.triggerEventOnUse.AddListener(pistol.FPP_Object.GetComponent<SilencedPistol>().TriggerAttack);
 		player.gameObject.AddComponent<PlayerEvents>().player = player;
+		BuildPlayerGadgets(player);
 	}
 
 	static void Aim(Component sensor, float height, float pitch)
@@ -159,6 +162,7 @@ public static partial class GameScenes
 		AudioSource music = musicBox.gameObject.AddComponent<AudioSource>();
 		music.clip = new AudioClip { name = "Music Box Tune", length = 20f };
 		musicBox.triggerEvent.AddListener(music.Play);
+		BuildHideoutGadgets();
 	}
 }
 

@@ -1,5 +1,7 @@
-// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes.
+// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes;
+// the game's Rewired player runs while "Run" is held, jumps while "Jump" is held and toggles crouching with "Crouch".
 using ECM.Components;
+using Rewired;
 using UnityEngine;
 
 namespace ECM.Controllers
@@ -57,6 +59,13 @@ namespace ECM.Controllers
 		{
 			Vector3 input = new Vector3(Input.GetAxisRaw("Horizontal"), 0f, Input.GetAxisRaw("Vertical"));
 			moveDirection = input.magnitude > 1f ? input.normalized : input;
+			if (!pause)
+			{
+				Player actions = ReInput.players.GetPlayer(0);
+				run = actions.GetButton("Run");
+				jump = actions.GetButton("Jump");
+				if (actions.GetButtonDown("Crouch")) crouch = !crouch;
+			}
 			isCrouching = crouch;
 		}
 

@@ -1,0 +1,162 @@
+using System.Linq;
+using Rewired;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Running, crouching and vaulting, throwing and aiming, and the gadgets and break-in tools (jobs C1, C3-C7): each tool is taken where it lies in the hideout
+/// and used with the player's own input, at home or at the location that the pinboard sends the crew to.</summary>
+public class GadgetTests : GameTest
+{
+	const int Second = 60;
+
+	static WorldManager WM => WorldManager.Instance;
+
+	static FPP_Player Player => WM.localPlayer;
+
+	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
+
+	static ItemSlot InHand => Player.inventory.itemSlots[Player.inventory.currentItemIndex];
+
+	static void Hideout()
+	{
+		Load(4);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		SkipHideoutIntro();
+		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
+	}
+
+	/// <summary>From the hideout, the pinboard sends the crew to the location; it loads with the player's inventory.</summary>
+	static void Travel(string location)
+	{
+		Pinboard.Instance.SelectLocation(location);
+		Pinboard.Instance.BeginJobCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
+		Engine.RunFrames(Second);
+	}
+
+	/// <summary>The player stands at the place facing along the heading (degrees around the vertical), the camera level.</summary>
+	static void Stand(Vector3 place, float heading)
+	{
+		Player.transform.position = place;
+		Player.transform.rotation = Quaternion.Euler(0f, heading, 0f);
+		Player.cameraTransform.localRotation = Quaternion.identity;
+		Engine.RunFrames(2);
+	}
+
+	/// <summary>The player steps to the given distance from the point (coming from where they stand) and looks at it.</summary>
+	static void LookAt(Vector3 at, float distance)
+	{
+		Vector3 flat = at - Player.transform.position;
+		flat.y = 0f;
+		Player.transform.position += flat - flat.normalized * distance;
+		Player.transform.rotation = Quaternion.LookRotation(flat);
+		float drop = Player.cameraTransform.position.y - at.y;
+		Player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(drop, distance) * 180.0 / System.Math.PI), 0f, 0f);
+		Engine.RunFrames(3);
+	}
+
+	/// <summary>The player takes the thing lying in the scene by name: looks at it and presses Interact.</summary>
+	static void Take(string name)
+	{
+		LookAt(Object.FindObjectsOfType<Pickupable>().First(p => p.assignedItem.itemName == name).GetComponent<Collider>().bounds.center, 1f);
+		PressAction("Interact", 2, 50);
+	}
+
+	static void Press(string action) => PressAction(action, 2, 2);
+
+	static void Hold(string action, float seconds) => PressAction(action, Mathf.RoundToInt(seconds * Second), 2);
+
+	/// <summary>How far the player walks in half a second, once up to speed.</summary>
+	static float Stride()
+	{
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(15);
+		Vector3 from = Player.transform.position;
+		Engine.RunFrames(Second / 2);
+		Input.SetAxis("Vertical", 0f);
+		float stride = Vector3.Distance(from, Player.transform.position);
+		Engine.RunFrames(15);
+		return stride;
+	}
+
+	static bool Told(string message) => Player.messageTxt.text == message || Player.queuedMessageList.Exists(m => m.message == message);
+
+	[Fact]
+	public void RunningIsFasterCrouchingSlowerAndAJumpAtTheFenceVaultsIt()
+	{
+		Hideout();
+		Stand(new Vector3(-15f, 0.1f, -10f), 90f);
+		float walk = Stride();
+		ReInput.SetButton("Run", true);
+		float run = Stride();
+		ReInput.SetButton("Run", false);
+		Press("Crouch");
+		Assert.True(Player.characterController.isCrouching);
+		float crouch = Stride();
+		Press("Crouch");
+		Assert.False(Player.characterController.isCrouching);
+		Assert.InRange(run / walk, 1.8f, 2f);
+		Assert.InRange(crouch / walk, 0.7f, 0.8f);
+
+		Stand(new Vector3(15f, 0.1f, -17f), 90f);
+		float top = 0f, stamina = Player.currentStamina;
+		Input.SetAxis("Vertical", 1f);
+		ReInput.SetButton("Jump", true);
+		Engine.RunUntil(() =>
+		{
+			top = Mathf.Max(top, Player.transform.position.y);
+			stamina = Mathf.Min(stamina, Player.currentStamina);
+			return false;
+		}, Second);
+		ReInput.SetButton("Jump", false);
+		Input.SetAxis("Vertical", 0f);
+		Engine.RunFrames(Second);
+		Assert.True(top > 0.65f);
+		Assert.True(stamina <= 76f);
+		Assert.True(Player.transform.position.x > 17f);
+		Assert.True(Player.characterController.isGrounded);
+	}
+
+	[Fact]
+	public void ACrowbarIsThrownHardOnlyWithStaminaToSpare()
+	{
+		Hideout();
+		Take("Crowbar");
+		Stand(new Vector3(4f, 0.1f, -14f), 90f);
+		Press("Throw");
+		Assert.False(Told("cant throw here"));
+		Assert.Null(InHand.assignedItem);
+		Assert.InRange(Player.currentStamina, 20f, 30f);
+		Pickupable thrown = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Crowbar");
+		Assert.True(thrown.GetComponentInChildren<ThrownRotate>().enabled);
+		Assert.True(thrown.GetComponent<Rigidbody>().velocity.x > 10f);
+
+		Take("Crowbar");
+		Stand(new Vector3(4f, 0.1f, -14f), 90f);
+		Press("Throw");
+		Assert.Equal("Crowbar", InHand.assignedItem.itemName);
+		Assert.True(Told("not enough stamina"));
+	}
+
+	[Fact]
+	public void ZoomInAimsTheSilencedPistolButNotTheCrowbar()
+	{
+		Hideout();
+		Take("Silenced Pistol");
+		ReInput.SetButton("ZoomIn", true);
+		Engine.RunFrames(Second);
+		Assert.True(Player.weaponManager.isAiming);
+		Assert.InRange(Player.myCamera.fieldOfView, 50f, 52f);
+		ReInput.SetButton("ZoomIn", false);
+		Engine.RunFrames(Second);
+		Assert.InRange(Player.myCamera.fieldOfView, 59f, 60f);
+
+		Take("Crowbar");
+		Press("next item");
+		Assert.Equal("Crowbar", InHand.assignedItem.itemName);
+		ReInput.SetButton("ZoomIn", true);
+		Engine.RunFrames(Second / 2);
+		ReInput.SetButton("ZoomIn", false);
+		Assert.False(Player.weaponManager.isAiming);
+	}
+}
