@@ -138,7 +138,9 @@ public static partial class GameScenes
 	{
 		AlertToLocation noise = Prefab<AlertToLocation>("Diversion Noise");
 		noise.gameObject.AddComponent<NetworkObject>();
-		noise.gameObject.AddComponent<RangeSensor>().Sphere.Radius = 12f;
+		RangeSensor earshot = noise.gameObject.AddComponent<RangeSensor>();
+		earshot.Sphere.Radius = 12f;
+		earshot.IgnoreTriggerColliders = false;
 		noise.gameObject.AddComponent<GadgetEvents>().noise = noise;
 		noise.destroyTime = 2f;
 		return noise.gameObject;

@@ -1,7 +1,6 @@
-// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes;
-// the game's Rewired player runs while "Run" is held, jumps while "Jump" is held and toggles crouching with "Crouch".
+// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes,
+// running while the "Run" action is held, jumping while "Jump" is held and crouching or standing up at each press of "Crouch".
 using ECM.Components;
-using Rewired;
 using UnityEngine;
 
 namespace ECM.Controllers
@@ -59,13 +58,9 @@ namespace ECM.Controllers
 		{
 			Vector3 input = new Vector3(Input.GetAxisRaw("Horizontal"), 0f, Input.GetAxisRaw("Vertical"));
 			moveDirection = input.magnitude > 1f ? input.normalized : input;
-			if (!pause)
-			{
-				Player actions = ReInput.players.GetPlayer(0);
-				run = actions.GetButton("Run");
-				jump = actions.GetButton("Jump");
-				if (actions.GetButtonDown("Crouch")) crouch = !crouch;
-			}
+			Rewired.Player actions = Rewired.ReInput.players.GetPlayer(0);
+			jump = !pause && actions.GetButton("Jump");
+			if (!pause && actions.GetButtonDown("Crouch")) crouch = !crouch;
 			isCrouching = crouch;
 		}
 
@@ -101,6 +96,12 @@ namespace ECM.Controllers
 		float m_MovementPause = -1f;
 
 		public bool isMoving => movement != null && new Vector3(movement.velocity.x, 0f, movement.velocity.z).magnitude > 0.1f;
+
+		protected override void Update()
+		{
+			base.Update();
+			run = Rewired.ReInput.players.GetPlayer(0).GetButton("Run");
+		}
 
 		// The game's addition: the controller stops driving the character for the given seconds (0: this step; negative: resumes).
 		public void PauseMovement(float seconds) => m_MovementPause = seconds;

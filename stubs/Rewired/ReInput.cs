@@ -23,7 +23,7 @@ namespace Rewired
 			"abilityMenu", "Next camera", "Prev camera", "change camera", "Drop", "Throw", "next item", "prev item",
 			"Quicker safe rotation", "MarkNPC", "Rotate furniture left", "Rotate furniture right", "Change ammo", "ZoomIn", "Dodge",
 			"Reset hotwire", "Rotate lock", "fly up drone", "fly down drone", "drone beeper", "drone scanner", "drone upgrades",
-			"drone place marker", "UnstuckPlayer", "push to talk", "HideCanvas", "chat", "flashlight", "Run", "Jump", "Crouch"
+			"drone place marker", "UnstuckPlayer", "push to talk", "HideCanvas", "chat", "flashlight"
 		};
 
 		static readonly Dictionary<string, ButtonState> buttons = new Dictionary<string, ButtonState>();

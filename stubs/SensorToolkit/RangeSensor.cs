@@ -1,4 +1,4 @@
-// Stand-in for SensorToolkit 2's RangeSensor: detects the GameObjects whose collider bounds come within its sphere (trigger volumes are not hit, as by the game's physics queries).
+// Stand-in for SensorToolkit 2's RangeSensor: detects the GameObjects whose collider bounds come within its sphere (trigger volumes only where the scene lets it, else not, as by the game's physics queries).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,12 +14,14 @@ namespace Micosmo.SensorToolkit
 	{
 		public SphereShape Sphere = new SphereShape();
 
+		public bool IgnoreTriggerColliders = true;
+
 		protected override IEnumerable<GameObject> Sense()
 		{
 			Vector3 p = transform.position;
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				if (!c.enabled || c.isTrigger || c.gameObject == gameObject) continue;
+				if (!c.enabled || (c.isTrigger && IgnoreTriggerColliders) || c.gameObject == gameObject) continue;
 				Bounds b = c.bounds;
 				Vector3 lo = b.min, hi = b.max;
 				Vector3 closest = new Vector3(Mathf.Clamp(p.x, lo.x, hi.x), Mathf.Clamp(p.y, lo.y, hi.y), Mathf.Clamp(p.z, lo.z, hi.z));

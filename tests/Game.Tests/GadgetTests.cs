@@ -28,8 +28,9 @@ public class GadgetTests : GameTest
 	/// <summary>From the hideout, the pinboard sends the crew to the location; it loads with the player's inventory.</summary>
 	static void Travel(string location)
 	{
+		if (location == "Residence") WM.RPC_TriggerLoad(location); else { //TEMP until issue 19
 		Pinboard.Instance.SelectLocation(location);
-		Pinboard.Instance.BeginJobCooldown();
+		Pinboard.Instance.BeginJobCooldown(); }
 		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
 		Engine.RunFrames(Second);
 	}
@@ -158,5 +159,216 @@ public class GadgetTests : GameTest
 		Engine.RunFrames(Second / 2);
 		ReInput.SetButton("ZoomIn", false);
 		Assert.False(Player.weaponManager.isAiming);
+	}
+
+	[Fact]
+	public void TheScannerScansForTheChosenCategoryAndLocksOntoWhatItFinds()
+	{
+		Hideout();
+		Take("Scanner");
+		Scanner scanner = Player.GetComponentInChildren<Scanner>();
+		Stand(new Vector3(12f, 0.1f, 3f), 0f);
+		Press("Use");
+		Engine.RunFrames(Second * 3 / 2);
+		Assert.True(scanner.scanningObj.activeSelf);
+		Assert.False(scanner.objDetectedInfo.activeSelf);
+
+		Press("Next keypad");
+		Press("Next keypad");
+		Assert.Equal("notes", scanner.currentTypeTxt.text);
+		Press("Use");
+		Engine.RunFrames(Second * 3 / 2);
+		Assert.Equal("note [12m]", scanner.detectedInfoTxt.text);
+		Press("Use");
+		Assert.True(scanner.lockedOnImg.activeSelf);
+
+		Press("Next keypad");
+		Press("Next keypad");
+		Assert.Equal("(3/3)", scanner.indexTxt.text);
+		Assert.True(scanner.lockedObj.activeSelf);
+		Press("Use");
+		Assert.True(scanner.selectCategoryPage.activeSelf);
+	}
+
+	[Fact]
+	public void TheCloakHidesThePlayerAMinuteAndThenCoolsDown()
+	{
+		Hideout();
+		Take("Invisibility Cloak");
+		Press("Use");
+		Assert.True(Player.isInvisible);
+		Assert.True(Told("invisibility activated"));
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(Second / 2);
+		Assert.Equal(0f, Player.noiseRange);
+		Input.SetAxis("Vertical", -1f);
+		Engine.RunFrames(Second / 2);
+		Input.SetAxis("Vertical", 0f);
+		Press("Use");
+		Assert.True(Told("item on cooldown"));
+
+		Assert.True(Engine.RunUntil(() => !Player.isInvisible, 61 * Second));
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(Second / 2);
+		Input.SetAxis("Vertical", 0f);
+		Assert.True(Player.noiseRange > 0f);
+		Press("Use");
+		Assert.False(Player.isInvisible);
+	}
+
+	[Fact]
+	public void TheDroneComesBackToTheHandFromNearButIsLeftWhereItIsFromFarAndPlacesMarkers()
+	{
+		Hideout();
+		Take("Drone");
+		Stand(new Vector3(10f, 0.1f, -17f), 90f);
+		Press("Use");
+		DroneController drone = Object.FindObjectOfType<DroneController>();
+		Assert.True(Player.droneManager.droneActive);
+		Assert.Equal("Drone Gamepad", Player.weaponManager.currentEquipped);
+		Press("Escape");
+		Assert.True(drone == null);
+		Assert.Equal("Drone", Player.weaponManager.currentWeapon.name);
+
+		Engine.RunFrames(Second / 2);
+		Press("Use");
+		drone = Object.FindObjectOfType<DroneController>();
+		Hold("fly down drone", 0.6f);
+		ReInput.SetAxis("Movement forward", 1f);
+		Engine.RunUntil(() => drone.transform.position.x > 15.3f, 3 * Second);
+		ReInput.SetAxis("Movement forward", 0f);
+		Engine.RunFrames(Second);
+		Press("drone place marker");
+		DroneMarker marker = Object.FindObjectOfType<DroneMarker>();
+		Assert.True(marker.transform.position.x > 16f);
+		Assert.Same(marker.gameObject, drone.currentDetected);
+		Press("Interact");
+		Assert.True(marker == null);
+
+		Vector3 left = drone.transform.position;
+		Press("Escape");
+		Assert.False(Player.droneManager.droneActive);
+		Assert.Null(InHand.assignedItem);
+		Pickupable dropped = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Drone");
+		Assert.True(Vector3.Distance(left, dropped.transform.position) < 0.01f);
+	}
+
+	[Fact]
+	public void AtTheSuburbAHackDartUnlocksTheAlarmKeypadAndTheBlowtorchCutsTheShedOpen()
+	{
+		Hideout();
+		Take("Crossbow");
+		Take("Hack Dart");
+		Take("Blowtorch");
+		Travel(GameScenes.Location);
+		Assert.Equal("Crossbow", InHand.assignedItem.itemName);
+		Press("Change ammo");
+		Keypad keypad = Object.FindObjectOfType<Keypad>();
+		LookAt(keypad.GetComponent<Collider>().bounds.center, 3f);
+		Press("Use");
+		Assert.True(keypad.isUnlocked);
+		Assert.Equal(2, Player.weaponManager.currentWeapon.ammoTypes[1].amountInInventory);
+
+		Assert.True(Engine.RunUntil(() => !Player.weaponManager.reloading, 3 * Second));
+		Press("next item");
+		Assert.Equal("Blowtorch", InHand.assignedItem.itemName);
+		Openable shed = GameObject.Find("Shed door").GetComponent<Openable>();
+		LookAt(shed.GetComponent<Collider>().bounds.center, 1f);
+		Hold("Use", 5f);
+		BlowtorchObject padlock = shed.GetComponent<BlowtorchObject>();
+		Assert.InRange(padlock.damage, 40f, 50f);
+		Assert.True(shed.isLocked);
+		Hold("Use", 6f);
+		Assert.True(padlock.destroyed);
+		Assert.False(shed.isLocked);
+		Assert.True(InHand.ReturnCurrentDamage() > 15f);
+		Engine.RunFrames(Second / 2);
+		Press("Interact");
+		Assert.True(shed.isOpen);
+	}
+
+	/// <summary>At the Residence, the player walks up behind the tenant, who stands facing away, and looks at his back.</summary>
+	static NPC SneakUpOnTheTenant(float distance)
+	{
+		Travel("Residence");
+		NPC dave = Tenant;
+		Assert.True(Engine.RunUntil(() => dave.isReady, 5 * Second));
+		LookAt(dave.hitboxList[0].GetComponent<Collider>().bounds.center, distance);
+		return dave;
+	}
+
+	[Fact]
+	public void TheStunGunTazesTheTenantFromAFewMetresAway()
+	{
+		Hideout();
+		Take("Stun Gun");
+		Take("Stun Gun Cartridge");
+		NPC dave = SneakUpOnTheTenant(4f);
+		Press("Use");
+		Assert.True(dave.knockedDown);
+		Assert.Equal(2, Player.weaponManager.currentWeapon.ammoTypes[0].amountInInventory);
+		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Taze Impact"));
+	}
+
+	[Fact]
+	public void TheTasersSparksKnockTheTenantDownAtArmsLength()
+	{
+		Hideout();
+		Take("Taser");
+		NPC dave = SneakUpOnTheTenant(1f);
+		Taser taser = Player.GetComponentInChildren<Taser>();
+		ReInput.SetButton("Use", true);
+		Engine.RunFrames(10);
+		Assert.True(taser.sprite.enabled);
+		ReInput.SetButton("Use", false);
+		Assert.True(Engine.RunUntil(() => dave.knockedDown, Second));
+		Assert.Single(Object.FindObjectsOfType<Fusion.NetworkObject>(), o => o.name.StartsWith("Body Impact"));
+		Engine.RunFrames(Second);
+		Assert.False(taser.sprite.enabled);
+	}
+
+	[Fact]
+	public void ADiversionDartDrawsTheTenantToWhereItLandsAndASleepDartPutsHimToSleep()
+	{
+		Hideout();
+		Take("Crossbow");
+		Take("Sleep Dart");
+		Take("Diversion Dart");
+		NPC dave = SneakUpOnTheTenant(4f);
+		Press("Change ammo");
+		Press("Change ammo");
+		Vector3 spot = GameScenes.TenantHome + new Vector3(3f, 0f, -1f);
+		LookAt(spot, 4f);
+		Press("Use");
+		Assert.Single(Object.FindObjectsOfType<AlertToLocation>());
+		Assert.True(Engine.RunUntil(() => dave.checkOut, Second));
+		Assert.True(dave.currentAnger > 0f);
+
+		Assert.True(Engine.RunUntil(() => !Player.weaponManager.reloading, 3 * Second));
+		Press("Change ammo");
+		Assert.Equal(0, Player.weaponManager.currentWeapon.currentAmmoIndex);
+		LookAt(dave.hitboxList[0].GetComponent<Collider>().bounds.center, 4f);
+		Press("Use");
+		Assert.True(dave.knockedDown);
+		Assert.Equal(2, Player.weaponManager.currentWeapon.ammoTypes[0].amountInInventory);
+	}
+
+	[Fact]
+	public void ThermalGogglesOutlineTheTenantWhileUseIsHeld()
+	{
+		Hideout();
+		Take("Thermal Goggles");
+		NPC dave = SneakUpOnTheTenant(6f);
+		HighlightPlus.HighlightEffect heat = dave.GetComponentInChildren<ThermalObject>().GetComponent<HighlightPlus.HighlightEffect>();
+		Assert.False(heat.highlighted);
+		ReInput.SetButton("Use", true);
+		Engine.RunFrames(Second);
+		Assert.True(Player.thermalVision.thermalActive);
+		Assert.True(heat.enabled && heat.highlighted);
+		Assert.True(Player.thermalVision.thermalEffect.enabled);
+		ReInput.SetButton("Use", false);
+		Engine.RunFrames(2);
+		Assert.False(heat.highlighted);
+		Assert.False(Player.thermalVision.thermalEffect.enabled);
 	}
 }

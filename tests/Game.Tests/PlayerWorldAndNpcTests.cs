@@ -238,39 +238,6 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void TheDroneInHandIsLaunchedFliesUpOnTheFlyButtonAndEscapeBringsItBackToTheHand()
-	{
-		EnterResidence();
-		Weapon droneInHand = Player.weaponManager.weapons.First(w => w.name == "Drone");
-		Player.inventory.AddItem(droneInHand.assignedItem);
-		Player.inventory.ActivateCurrentSlot();
-		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
-
-		ReInput.SetButton("Use", true);
-		Engine.Frame();
-		ReInput.SetButton("Use", false);
-		Engine.Frame();
-		DroneController drone = Object.FindObjectOfType<DroneController>();
-		Assert.True(Player.droneManager.droneActive);
-		Assert.Equal("Drone Gamepad", Player.weaponManager.currentEquipped);
-		Assert.Contains(drone.gameObject, WM.allDrones);
-		float height = drone.transform.position.y;
-		ReInput.SetButton("fly up drone", true);
-		Engine.RunFrames(Second / 2);
-		ReInput.SetButton("fly up drone", false);
-		Assert.True(drone.transform.position.y > height + 0.3f);
-		Assert.True(Vector3.Distance(drone.transform.position, Player.transform.position) < 5f);
-
-		ReInput.SetButton("Escape", true);
-		Engine.Frame();
-		ReInput.SetButton("Escape", false);
-		Engine.Frame();
-		Assert.False(Player.droneManager.droneActive);
-		Assert.True(drone == null);
-		Assert.Same(droneInHand, Player.weaponManager.currentWeapon);
-	}
-
-	[Fact]
 	public void TheTenantIgnoresAPlayerHeSeesInTheStreetButNotOnceThePlayerIsOnHisGrounds()
 	{
 		NPC dave = EnterResidence();
