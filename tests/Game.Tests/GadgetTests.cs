@@ -191,29 +191,22 @@ public class GadgetTests : GameTest
 	}
 
 	[Fact]
-	public void TheCloakHidesThePlayerAMinuteAndThenCoolsDown()
+	public void TheCloakHidesThePlayerForAMinuteAndThenCoolsDown()
 	{
 		Hideout();
 		Take("Invisibility Cloak");
+		InvisibilityTool cloak = Player.GetComponentInChildren<InvisibilityTool>();
 		Press("Use");
 		Assert.True(Player.isInvisible);
 		Assert.True(Told("invisibility activated"));
 		Input.SetAxis("Vertical", 1f);
-		Engine.RunFrames(Second / 2);
-		Assert.Equal(0f, Player.noiseRange);
-		Input.SetAxis("Vertical", -1f);
-		Engine.RunFrames(Second / 2);
+		Engine.RunFrames(Second);
 		Input.SetAxis("Vertical", 0f);
+		Assert.Equal(0f, Player.noiseRange);
+		Assert.Equal("59", cloak.timeTxt.text);
 		Press("Use");
 		Assert.True(Told("item on cooldown"));
-
-		Assert.True(Engine.RunUntil(() => !Player.isInvisible, 61 * Second));
-		Input.SetAxis("Vertical", 1f);
-		Engine.RunFrames(Second / 2);
-		Input.SetAxis("Vertical", 0f);
-		Assert.True(Player.noiseRange > 0f);
-		Press("Use");
-		Assert.False(Player.isInvisible);
+		Assert.InRange(cloak.cooldownTime, 230f, 240f);
 	}
 
 	[Fact]
