@@ -28,9 +28,8 @@ public class GadgetTests : GameTest
 	/// <summary>From the hideout, the pinboard sends the crew to the location; it loads with the player's inventory.</summary>
 	static void Travel(string location)
 	{
-		if (location == "Residence") WM.RPC_TriggerLoad(location); else { //TEMP until issue 19
 		Pinboard.Instance.SelectLocation(location);
-		Pinboard.Instance.BeginJobCooldown(); }
+		Pinboard.Instance.BeginJobCooldown();
 		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
 		Engine.RunFrames(Second);
 	}
@@ -283,7 +282,7 @@ public class GadgetTests : GameTest
 	/// <summary>At the Residence, the player walks up behind the tenant, who stands facing away, and looks at his back.</summary>
 	static NPC SneakUpOnTheTenant(float distance)
 	{
-		Travel("Residence");
+		Travel(GameScenes.Residence);
 		NPC dave = Tenant;
 		Assert.True(Engine.RunUntil(() => dave.isReady, 5 * Second));
 		LookAt(dave.hitboxList[0].GetComponent<Collider>().bounds.center, distance);
