@@ -118,27 +118,6 @@ public class GadgetTests : GameTest
 	}
 
 	[Fact]
-	public void ACrowbarIsThrownHardOnlyWithStaminaToSpare()
-	{
-		Hideout();
-		Take("Crowbar");
-		Stand(new Vector3(4f, 0.1f, -14f), 90f);
-		Press("Throw");
-		Assert.False(Told("cant throw here"));
-		Assert.Null(InHand.assignedItem);
-		Assert.InRange(Player.currentStamina, 20f, 30f);
-		Pickupable thrown = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Crowbar");
-		Assert.True(thrown.GetComponentInChildren<ThrownRotate>().enabled);
-		Assert.True(thrown.GetComponent<Rigidbody>().velocity.x > 10f);
-
-		Take("Crowbar");
-		Stand(new Vector3(4f, 0.1f, -14f), 90f);
-		Press("Throw");
-		Assert.Equal("Crowbar", InHand.assignedItem.itemName);
-		Assert.True(Told("not enough stamina"));
-	}
-
-	[Fact]
 	public void ZoomInAimsTheSilencedPistolButNotTheCrowbar()
 	{
 		Hideout();
@@ -242,7 +221,9 @@ public class GadgetTests : GameTest
 		Assert.False(Player.droneManager.droneActive);
 		Assert.Null(InHand.assignedItem);
 		Pickupable dropped = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Drone");
-		Assert.True(Vector3.Distance(left, dropped.transform.position) < 0.01f);
+		Engine.RunFrames(Second);
+		Assert.True(new Vector2(left.x - dropped.transform.position.x, left.z - dropped.transform.position.z).magnitude < 0.01f);
+		Assert.InRange(dropped.transform.position.y, 0.2f, 0.3f);
 	}
 
 	[Fact]
@@ -362,5 +343,28 @@ public class GadgetTests : GameTest
 		Engine.RunFrames(2);
 		Assert.False(heat.highlighted);
 		Assert.False(Player.thermalVision.thermalEffect.enabled);
+	}
+
+	[Fact]
+	public void ACrowbarThrownHardAtTheTenantsBackKnocksHimDownButNotWhenSomethingIsInTheWay()
+	{
+		Hideout();
+		Take("Crowbar");
+		NPC dave = SneakUpOnTheTenant(4f);
+		Press("Throw");
+		Assert.Null(InHand.assignedItem);
+		Assert.InRange(Player.currentStamina, 20f, 30f);
+		Pickupable thrown = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Crowbar");
+		Assert.True(thrown.GetComponentInChildren<ThrownRotate>().enabled);
+		Assert.True(Engine.RunUntil(() => dave.knockedDown, Second));
+		Engine.RunFrames(Second);
+		Assert.False(thrown.GetComponentInChildren<ThrownRotate>().enabled);
+		Assert.InRange(thrown.transform.position.y, 0.2f, 0.3f);
+
+		Take("Crowbar");
+		Engine.RunFrames(2 * Second);
+		Press("Throw");
+		Assert.Equal("Crowbar", InHand.assignedItem.itemName);
+		Assert.True(Told("cant throw here"));
 	}
 }
