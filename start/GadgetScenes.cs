@@ -166,8 +166,8 @@ public static partial class GameScenes
 
 		BoxCollider fence = Add<BoxCollider>("Garden Fence");
 		fence.gameObject.tag = "Fence";
-		fence.transform.position = new Vector3(16.5f, 0.8f, -17f);
-		fence.size = new Vector3(0.1f, 1.4f, 4f);
+		fence.transform.position = new Vector3(14f, 0.8f, -18.5f);
+		fence.size = new Vector3(0.1f, 1.4f, 1f);
 	}
 
 	/// <summary>At the Suburb's far end, a garden shed whose door is padlocked: only a blowtorch cuts the lock.</summary>

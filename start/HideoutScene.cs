@@ -80,5 +80,6 @@ public static partial class GameScenes
 		BuildHideoutExtras(wm);
 		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
+		BuildHideoutRoutinesBook();
 	}
 }

@@ -98,7 +98,7 @@ public class GadgetTests : GameTest
 		Assert.InRange(run / walk, 1.8f, 2f);
 		Assert.InRange(crouch / walk, 0.7f, 0.8f);
 
-		Stand(new Vector3(15f, 0.1f, -17f), 90f);
+		Stand(new Vector3(12.5f, 0.1f, -18.5f), 90f);
 		float top = 0f, stamina = Player.currentStamina;
 		Input.SetAxis("Vertical", 1f);
 		ReInput.SetButton("Jump", true);
@@ -113,7 +113,7 @@ public class GadgetTests : GameTest
 		Engine.RunFrames(Second);
 		Assert.True(top > 0.65f);
 		Assert.True(stamina <= 76f);
-		Assert.True(Player.transform.position.x > 17f);
+		Assert.True(Player.transform.position.x > 14.5f);
 		Assert.True(Player.characterController.isGrounded);
 	}
 
@@ -192,7 +192,7 @@ public class GadgetTests : GameTest
 	{
 		Hideout();
 		Take("Drone");
-		Stand(new Vector3(10f, 0.1f, -17f), 90f);
+		Stand(new Vector3(7f, 0.1f, -18.5f), 90f);
 		Press("Use");
 		DroneController drone = Object.FindObjectOfType<DroneController>();
 		Assert.True(Player.droneManager.droneActive);
@@ -206,12 +206,12 @@ public class GadgetTests : GameTest
 		drone = Object.FindObjectOfType<DroneController>();
 		Hold("fly down drone", 0.6f);
 		ReInput.SetAxis("Movement forward", 1f);
-		Engine.RunUntil(() => drone.transform.position.x > 15.3f, 3 * Second);
+		Engine.RunUntil(() => drone.transform.position.x > 12.8f, 3 * Second);
 		ReInput.SetAxis("Movement forward", 0f);
 		Engine.RunFrames(Second);
 		Press("drone place marker");
 		DroneMarker marker = Object.FindObjectOfType<DroneMarker>();
-		Assert.True(marker.transform.position.x > 16f);
+		Assert.True(marker.transform.position.x > 13.5f);
 		Assert.Same(marker.gameObject, drone.currentDetected);
 		Press("Interact");
 		Assert.True(marker == null);
