@@ -1,4 +1,5 @@
-// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes, running while the "Run" action is held.
+// Stand-in for Easy Character Movement's character controllers (with the game's additions): drive the CharacterMovement toward the move direction of the "Horizontal"/"Vertical" input axes,
+// running while the "Run" action is held, jumping while "Jump" is held and crouching or standing up at each press of "Crouch".
 using ECM.Components;
 using UnityEngine;
 
@@ -57,6 +58,9 @@ namespace ECM.Controllers
 		{
 			Vector3 input = new Vector3(Input.GetAxisRaw("Horizontal"), 0f, Input.GetAxisRaw("Vertical"));
 			moveDirection = input.magnitude > 1f ? input.normalized : input;
+			Rewired.Player actions = Rewired.ReInput.players.GetPlayer(0);
+			jump = !pause && actions.GetButton("Jump");
+			if (!pause && actions.GetButtonDown("Crouch")) crouch = !crouch;
 			isCrouching = crouch;
 		}
 
