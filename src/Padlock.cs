@@ -38,7 +38,7 @@ public class Padlock : NetworkBehaviour
         {
             GenerateRandomCode();
         }
-        oriPosition = transform.position;
+        oriPosition = transform.localPosition;
     }
 
     [Rpc]

@@ -3,6 +3,7 @@ using Fusion;
 using HighlightPlus;
 using Micosmo.SensorToolkit;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static partial class GameScenes
 {
@@ -18,12 +19,14 @@ public static partial class GameScenes
 		MinigameManager manager = Add<MinigameManager>("MinigameManager", root);
 		player.minigameManager = manager;
 		manager.player = player;
-		foreach (string id in new[] { "masterLockpickSkill", "hackerSkill", "carTheftSkill" })
+		foreach (string id in new[] { "masterLockpickSkill", "hackerSkill", "carTheftSkill", "hackerSkill2" })
 		{
 			Skill skill = Add<Skill>(id, player.skillManager.gameObject);
 			skill.skillID = skill.skillName = id;
 			player.skillManager.skills.Add(skill);
 		}
+		player.skillManager.skills[3].otherSkillRequired = player.skillManager.skills[1];
+		player.weaponManager.genericDustImpact = Prefab<NetworkObject>("Dust Impact").gameObject;
 
 		manager.simpleLockpickItem = ItemAsset("Simple Lockpick");
 		manager.simpleLockpickMinigame = BasicLockpickPrefab();
@@ -33,7 +36,8 @@ public static partial class GameScenes
 		manager.glassKnifeItem = ItemAsset("Glass Knife");
 		manager.windowMinigame = WindowPrefab();
 		manager.padlockMinigame = PadlockPrefab();
-		manager.keypadMinigame = KeypadPrefab();
+		manager.keypadMinigame = KeypadPrefab("KeypadMinigame");
+		manager.advancedKeypadMinigame = KeypadPrefab("AdvancedKeypadMinigame");
 		manager.electronicSafeMinigame = ElectronicSafePrefab();
 		manager.safeMinigame = SafePrefab(ItemAsset("Stethoscope"));
 		manager.drillMinigame = DrillPrefab();
@@ -88,9 +92,9 @@ public static partial class GameScenes
 		return Blanked(game).gameObject;
 	}
 
-	static GameObject KeypadPrefab()
+	static GameObject KeypadPrefab(string name)
 	{
-		KeypadMinigame game = Prefab<KeypadMinigame>("KeypadMinigame");
+		KeypadMinigame game = Prefab<KeypadMinigame>(name);
 		foreach (string key in new[] { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0" })
 		{
 			KeypadButton button = Add<HighlightEffect>("Key" + key, game.gameObject).gameObject.AddComponent<KeypadButton>();
@@ -159,6 +163,7 @@ public static partial class GameScenes
 		game.clickArea = Child("ClickArea", canvas).AddComponent<ClickArea>();
 		game.clickArea.gameObject.AddComponent<RectTransform>();
 		game.clickArea.triggerSensor = game.clickArea.gameObject.AddComponent<TriggerSensor2D>();
+		game.clickArea.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 		BoxCollider zone = Add<BoxCollider>("Zone", game.clickArea.gameObject);
 		zone.isTrigger = true;
 		zone.transform.localPosition = new Vector3(0f, 100f, 0f);
@@ -197,6 +202,7 @@ public static partial class GameScenes
 		{
 			RandomSymbol symbol = Add<RandomSymbol>("Symbol" + i, canvas);
 			symbol.gameObject.AddComponent<Animation>();
+			symbol.gameObject.AddComponent<Button>().onClick.AddListener(symbol.OnClicked);
 			symbol.minigame = game;
 			symbol.symbolIndex = i;
 			symbol.allSymbols = game.allSymbols;
@@ -275,6 +281,7 @@ public static partial class GameScenes
 		padlock.transform.localPosition += new Vector3(0f, 0f, -0.2f);
 		padlock.assignedDoors.Add(PracticeDoor("PadlockDoor", corner, 3));
 		padlock.impactSounds.Add(new AudioClip { name = "Padlock hit" });
+		padlock.impactObj = Prefab<NetworkObject>("Padlock Impact").gameObject;
 		padlock.destroyedObj = Prefab<NetworkObject>("DestroyedPadlock").gameObject.AddComponent<AddForceDestroyed>().gameObject;
 
 		Keypad front = PracticeKeypad("FrontDoorKeypad", corner, 5, PracticeDoor("FrontDoor", corner, 4));
@@ -285,6 +292,7 @@ public static partial class GameScenes
 		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
 		electronic.mainObj = electronic.gameObject;
 		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
+		Inside(electronic.itemTrigger, new Vector3(0f, 0f, 0.3f));
 		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));
 
 		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
@@ -303,7 +311,9 @@ public static partial class GameScenes
 		table.gameObject.AddComponent<FurnitureObject>().assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
 		table.GetComponent<FurnitureObject>().assignedFurniture.furnitureName = "hackerman's table";
 		table.itemSensor = Add<TriggerSensor>("ItemSensor", table.gameObject);
+		Inside(table.itemSensor, new Vector3(0f, 0.6f, 0f));
 		table.itemSensor.OnDetected.AddListener(g => table.OnDetect());
+		table.itemSensor.OnLostDetection.AddListener(g => table.OnDetect());
 		Item laptop = ItemAsset("Locked Laptop");
 		laptop.isElectronicallyLocked = true;
 		laptop.unlockedItem = ItemAsset("Laptop");
@@ -323,6 +333,32 @@ public static partial class GameScenes
 		note.gameObject.tag = "Note";
 		note.containKeypadCode = true;
 		note.assignedKeypad = front;
+
+		Openable vault = PracticeDoor("VaultDoor", corner, 0);
+		Keypad advanced = PracticeKeypad("AdvancedKeypad", corner, 1, vault);
+		advanced.keypadName = "Vault";
+		advanced.isAdvancedKeypad = true;
+		string[] books = { "advancedLockpickSkill", "masterLockpickSkill", "carTheftSkill", "hackerSkill2" };
+		for (int i = 0; i < books.Length; i++)
+		{
+			Item book = HideoutItem(books[i] + " book", 100);
+			book.isSkillBook = true;
+			book.skillLearnID = books[i];
+			SceneItem(book, corner.transform.position + new Vector3(4.5f + i, 1.5f, 0f)).transform.position += SecondRow;
+		}
+		foreach (Component thing in new Component[] { vault, advanced }) thing.transform.localPosition += SecondRow;
+	}
+
+	/// <summary>The practice corner's second row, behind the first: the vault's advanced keypad and a shelf of skill books.</summary>
+	static readonly Vector3 SecondRow = new Vector3(0f, 0f, 3f);
+
+	/// <summary>A sensor's trigger box around the place where the loot lies.</summary>
+	static void Inside(TriggerSensor sensor, Vector3 center)
+	{
+		BoxCollider box = sensor.gameObject.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = center;
+		box.size = new Vector3(0.6f, 0.4f, 0.4f);
 	}
 
 	/// <summary>A thing of the practice corner at its place along the wall, with a collider of the given size that the player looks at.</summary>
@@ -363,12 +399,42 @@ public static partial class GameScenes
 		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
 		car.roofSensor = Add<RaySensor>("RoofSensor", car.gameObject);
 		car.alarmAlertNPCs = Prefab<NetworkObject>("CarAlarmAlert").gameObject;
-		car.requiredItem = ItemAsset("Car Drill");
+		car.requiredItem = MinigameTool("Car Drill");
 		car.requiresIgnitionHack = car.hasAlarm = true;
 		CarTrigger door = Add<CarTrigger>("Door", car.gameObject);
 		door.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 0.1f);
 		door.carScript = car;
+		CarAlarm alarm = Add<CarAlarm>("AlarmPanel", car.gameObject);
+		alarm.transform.localPosition = new Vector3(0f, -0.9f, 0f);
+		alarm.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 0.1f);
+		alarm.carScript = car;
+		car.alarmTrigger = alarm.gameObject;
 		return car;
+	}
+
+	/// <summary>A minigame's tool of this build of the scenes that no minigame manager field holds, made once by name.</summary>
+	static Item MinigameTool(string name) => s_Items.TryGetValue(name, out Item item) ? item : ItemAsset(name);
+
+	/// <summary>The minigames' tools on the computer store's main page: the player's minigame manager's and hands' own item assets, so a bought tool starts its minigame.</summary>
+	static void BuildMinigameStore(Computer pc, ComputerStore store)
+	{
+		FPP_Player player = Object.FindObjectOfType<WorldManager>().PlayerPrefab.GetComponent<FPP_Player>();
+		MinigameManager tools = player.minigameManager;
+		Item hackTool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool").assignedItem;
+		foreach (var (item, price, stock) in new[] { (tools.simpleLockpickItem, 60, 5), (tools.bobbyPinItem, 90, 5), (tools.glassKnifeItem, 150, 3),
+			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1) })
+		{
+			item.value = price;
+			ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
+			button.store = store;
+			button.assignedItem = item;
+			button.maxStockAmount = stock;
+			button.displayPrefab = item.itemDropPrefab;
+			button.reviews.Add(new ItemReview { stars = 5, review = "Does the job" });
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
+			store.shopButtons.Add(button);
+			pc.itemScripts.Add(item);
+		}
 	}
 
 	/// <summary>An item lying in or on a thing of the corner.</summary>

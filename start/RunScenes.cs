@@ -301,12 +301,13 @@ public static partial class GameScenes
 		back.openByRotation = true;
 		back.openedEulerAngles = new Vector3(0f, -90f, 0f);
 		back.isLocked = true;
-		back.requiredLockpickItem = RunItem("Lockpick");
+		MinigameManager tools = Object.FindObjectOfType<WorldManager>().PlayerPrefab.GetComponent<FPP_Player>().minigameManager;
+		back.requiredLockpickItem = tools.simpleLockpickItem;
 		IncreaseLockSecurity security = back.gameObject.AddComponent<IncreaseLockSecurity>();
 		security.normalSecurityIsLocked = true;
 		security.normalSecurityItem = back.requiredLockpickItem;
 		security.increasedSecurityIsLocked = true;
-		security.increasedSecurityItem = RunItem("Advanced lockpick");
+		security.increasedSecurityItem = tools.bobbyPinItem;
 		Blanked(back).windowEnterables = null;
 
 		Destroyable window = Station<Destroyable>("Window", 2, new Vector3(1f, 1f, 0.1f));

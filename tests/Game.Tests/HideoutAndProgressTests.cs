@@ -255,9 +255,6 @@ public class HideoutAndProgressTests : GameTest
 
 		HackermansTable table = Find<HackermansTable>();
 		LookAt(table);
-		Press("Interact");
-		Assert.True(Said("no items detected"));
-		table.itemSensor.OnTriggerEnter(GameObject.Find("Locked Laptop").GetComponent<Collider>());
 		Engine.RunFrames(60);
 		Assert.True(table.detectedLockedElectronic);
 		Assert.True(table.detectedImage.alpha > 0.9f);

@@ -464,7 +464,7 @@ public class RunTests : GameTest
 		Travel();
 		Engine.RunFrames(90);
 		Openable back = Find<Openable>("Back door");
-		Assert.Equal("Advanced lockpick", back.requiredLockpickItem.itemName);
+		Assert.Equal("Bobby Pin", back.requiredLockpickItem.itemName);
 		Assert.True(GameObject.Find("Extra locks 010").transform.GetChild(0).gameObject.activeSelf);
 
 		JobInstance job = Find<JobInstance>("Job: plant the package");
