@@ -344,7 +344,7 @@ public static partial class GameScenes
 			Item book = HideoutItem(books[i] + " book", 100);
 			book.isSkillBook = true;
 			book.skillLearnID = books[i];
-			SceneItem(book, corner.transform.position + new Vector3(4.5f + i, 1.5f, 0f)).transform.position += SecondRow;
+			SceneItem(book, corner.transform.position + SecondRow + new Vector3(4.5f + i, 1.5f, 0f));
 		}
 		foreach (Component thing in new Component[] { vault, advanced }) thing.transform.localPosition += SecondRow;
 	}
