@@ -3,6 +3,8 @@ using System.Reflection;
 using Micosmo.SensorToolkit;
 using Rewired;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 public class MinigameTests : GameTest
@@ -20,24 +22,95 @@ public class MinigameTests : GameTest
 		player = WorldManager.Instance.localPlayer;
 	}
 
-	void Hold(Item tool)
+	static WorldManager WM => WorldManager.Instance;
+
+	/// <summary>The thing lying in the scene whose item this is, if any.</summary>
+	static Pickupable Lying(Item item) => Array.Find(UnityEngine.Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem == item);
+
+	/// <summary>The player looks at what lies there and picks it up with Interact.</summary>
+	void PickUp(Pickupable thing)
 	{
-		player.inventory.AddItem(tool);
-		player.inventory.ActivateCurrentSlot();
+		LookAt(thing);
+		Press("Interact");
+		Assert.True(Engine.RunUntil(() => player.CheckIfCanInteract(), 120));
+		Assert.True(thing == null);
+	}
+
+	/// <summary>The player's click on a button of a screen, as the event system delivers it.</summary>
+	static void UIClick(Component under, string name)
+	{
+		Button button = Array.Find(under.GetComponentsInChildren<Button>(true), b => b.name == name);
+		ExecuteEvents.ExecuteHierarchy(button.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
+		Engine.Frame();
+	}
+
+	/// <summary>Orders the tools on the computer store's page with money that the test gives, waits for the drone's box to land
+	/// and break open, and picks up each tool.</summary>
+	void Buy(params Item[] tools)
+	{
+		WM.RPC_AddMoney(2000);
+		Computer pc = Face<Computer>("Computer");
+		Press("Interact");
+		UIClick(pc, "Store");
+		foreach (Item tool in tools)
+		{
+			UIClick(pc, tool.itemName);
+			UIClick(pc, "Add to cart");
+		}
+		UIClick(pc, "Checkout");
+		UIClick(pc, "Order");
+		Press("Escape");
+		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropBox>() != null, 60 * 30)); // TEMP
+		UnityEngine.Object.FindObjectOfType<DropBox>().GetType().GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UnityEngine.Object.FindObjectOfType<DropBox>(), new object[] { new Collision { collider = GameObject.Find("Floor").GetComponent<Collider>() } }); // TEMP
+		Assert.True(Engine.RunUntil(() => Array.TrueForAll(tools, t => Lying(t) != null), 60 * 30));
+		Engine.RunFrames(60);
+		foreach (Item tool in tools) PickUp(Lying(tool));
+	}
+
+	/// <summary>Takes the item in hand with its slot's number key.</summary>
+	void Hold(Item item)
+	{
+		int slot = player.inventory.itemSlots.FindIndex(s => s.assignedItem == item);
+		Assert.True(Engine.RunUntil(() => player.CheckIfCanInteract(), 120));
+		Key(KeyCode.Alpha1 + slot);
+		Assert.Same(item, player.inventory.itemSlots[player.inventory.currentItemIndex].assignedItem);
+	}
+
+	/// <summary>Picks up the skill's book where it lies and reads it with the point of a level that the test's XP brings.</summary>
+	void Learn(string skill)
+	{
+		WM.RPC_AddXP(player.skillManager.nextLevelExperience - player.skillManager.currentExperience);
+		Engine.RunFrames(2);
+		Pickupable book = GameObject.Find(skill + " book").GetComponent<Pickupable>();
+		Item item = book.assignedItem;
+		PickUp(book);
+		Hold(item);
+		Press("Use");
+		Assert.True(player.skillManager.CheckIfSkillLearned(skill));
 	}
 
 	/// <summary>Walks up to a thing of the scene and looks at it.</summary>
 	T Face<T>(string name) where T : Component
 	{
 		T target = GameObject.Find(name).GetComponentInChildren<T>();
-		player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
-		Assert.True(Engine.RunUntil(() => player.currentDetected == target.gameObject && player.CheckIfCanInteract(), 60));
-		Engine.RunFrames(5);
-		Assert.Same(target.gameObject, player.currentDetected);
+		LookAt(target);
 		return target;
 	}
 
-	static void Press(string action) => PressAction(action);
+	/// <summary>Stands the player on the floor a step in front of the thing (on its near side along z), looking at its middle, until the interaction hub has it.</summary>
+	void LookAt(Component target)
+	{
+		Vector3 at = target.GetComponent<Collider>().bounds.center;
+		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1.2f), Vector3.zero);
+		Engine.Frame();
+		float drop = player.cameraTransform.position.y - at.y;
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(Math.Atan2(drop, 1.2) * 180.0 / Math.PI), 0f, 0f);
+		Assert.True(Engine.RunUntil(() => player.currentDetected == target.gameObject && player.CheckIfCanInteract(), 60));
+		Engine.RunFrames(5);
+		Assert.Same(target.gameObject, player.currentDetected);
+	}
+
+	static void Press(string action, int frames = 1, int after = 1) => PressAction(action, frames, after);
 
 	static void Key(KeyCode key)
 	{
@@ -57,12 +130,25 @@ public class MinigameTests : GameTest
 
 	static T Running<T>() where T : MonoBehaviour => UnityEngine.Object.FindObjectOfType<T>();
 
+	/// <summary>From the hideout, the host picks the suburb on the pinboard and starts the job; the location loads with the player's items.</summary>
+	void TravelToTheSuburb()
+	{
+		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, 60));
+		Pinboard.Instance.SelectLocation(GameScenes.Location);
+		Pinboard.Instance.BeginJobCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && WM != null && WM.localPlayer != null && WM.localPlayer.spawnedAndReady && WM.isReadyToPlay(), 3000));
+		Engine.RunFrames(120);
+		player = WM.localPlayer;
+	}
+
 	[Fact]
-	public void TheSimpleLockpickFindsTheSweetSpotAndUnlocksTheDoor()
+	public void TheSimpleLockpickBoughtAtHomeFindsTheSweetSpotOfTheSuburbsBackDoor()
 	{
 		ReachHideout();
-		Hold(Tools.simpleLockpickItem);
-		Openable door = Face<Openable>("SimpleLockDoor");
+		Buy(Tools.simpleLockpickItem);
+		TravelToTheSuburb();
+		Openable door = Face<Openable>("Back door");
+		Assert.Same(player.minigameManager.simpleLockpickItem, player.inventory.itemSlots[player.inventory.currentItemIndex].assignedItem);
 		Press("Interact");
 		BasicLockpickMinigame game = Running<BasicLockpickMinigame>();
 		Assert.True(player.minigameActive);
@@ -82,15 +168,23 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
-	public void TheBobbyPinSetsEachPinAtItsTensionAndUnlocksTheDoor()
+	public void TheBobbyPinSetsEachPinAtItsTensionAndPushedTooFarItSlipsAndWears()
 	{
 		ReachHideout();
-		Hold(Tools.bobbyPinItem);
+		Buy(Tools.bobbyPinItem);
 		Openable door = Face<Openable>("BobbyPinDoor");
 		Press("Interact");
 		AdvancedLockpickMinigame game = Running<AdvancedLockpickMinigame>();
 		Assert.Equal(3, game.maxPins);
 		Engine.Frame();
+		ReInput.SetButton("Use", true);
+		ReInput.SetAxis("Mouse Y", -1f);
+		Assert.True(Engine.RunUntil(() => !game.pins[0].isActive, 300));
+		ReInput.SetAxis("Mouse Y", 0f);
+		ReInput.SetButton("Use", false);
+		Assert.InRange(player.inventory.itemSlots[0].ReturnCurrentDamage(), 20f, 25f);
+		Assert.True(Engine.RunUntil(() => game.pins[0].isActive, 120));
+		Engine.RunFrames(30);
 		for (int i = 0; i < game.maxPins; i++)
 		{
 			AdvancedPin pin = game.pins[i];
@@ -103,14 +197,15 @@ public class MinigameTests : GameTest
 			Assert.True(pin.isUnlocked);
 		}
 		Assert.False(door.isLocked);
-		Assert.Equal(0f, player.inventory.itemSlots[0].ReturnCurrentDamage());
 	}
 
 	[Fact]
 	public void TheMasterLockIsPickedByLearningEachTurnFromTheFailures()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("masterLockpickSkill");
+		Buy(Tools.bobbyPinItem);
+		Learn("advancedLockpickSkill");
+		Learn("masterLockpickSkill");
 		Hold(Tools.bobbyPinItem);
 		Openable door = Face<Openable>("MasterLockDoor");
 		Press("Interact");
@@ -153,7 +248,7 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
-	public void TheKeypadCodeUnlocksTheDoorsItGuards()
+	public void TheKeypadCodeUnlocksTheDoorsItGuardsAndTheVaultsAdvancedKeypadHasItsOwnPad()
 	{
 		ReachHideout();
 		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
@@ -167,13 +262,22 @@ public class MinigameTests : GameTest
 		Engine.RunFrames(60);
 		Assert.Null(Running<KeypadMinigame>());
 		Assert.False(player.minigameActive);
+
+		Keypad vault = Face<Keypad>("AdvancedKeypad");
+		Assert.Equal(4, vault.attemptsLeftForFuse);
+		Press("Relock");
+		game = Running<KeypadMinigame>();
+		Assert.Equal("AdvancedKeypadMinigame(Clone)", game.name);
+		foreach (char digit in vault.code) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+		Assert.True(vault.isUnlocked);
+		Assert.False(vault.assignedDoors[0].isLocked);
 	}
 
 	[Fact]
 	public void PullingTheFusesInTheirOrderCutsTheKeypadsPower()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("hackerSkill");
+		Learn("hackerSkill");
 		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
@@ -184,20 +288,14 @@ public class MinigameTests : GameTest
 		Assert.Equal(6, keypad.attemptsLeftForFuse);
 	}
 
-	/// <summary>Physics' part when a safe's item trigger is switched on: it reports the loot lying inside.</summary>
-	static void LootSensedIn(TriggerSensor trigger, string loot)
-	{
-		Assert.True(Engine.RunUntil(() => trigger.gameObject.activeSelf, 600));
-		trigger.OnTriggerEnter(GameObject.Find(loot).GetComponent<Collider>());
-	}
-
 	[Fact]
 	public void TheElectronicSafesCodeOpensIt()
 	{
 		ReachHideout();
 		ElectronicSafe safe = GameObject.Find("ElectronicSafe").GetComponent<ElectronicSafe>();
-		LootSensedIn(safe.itemTrigger, "Cash");
-		Engine.RunFrames(90);
+		Assert.True(Engine.RunUntil(() => safe.itemTrigger.gameObject.activeSelf, 600));
+		Assert.True(Engine.RunUntil(() => !safe.itemTrigger.gameObject.activeSelf, 120));
+		Assert.True(safe.mainObj.activeSelf);
 		Face<ElectronicSafe>("ElectronicSafe");
 		Press("Relock");
 		ElectronicSafeMinigame game = Running<ElectronicSafeMinigame>();
@@ -213,14 +311,51 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
-	public void TheSafesDialTurnsRightLeftRightToItsThreeNumbers()
+	public void TheElectronicSafesFuseBoxTakesTheSecondHackerSkillWhichTheFirstOneComesBefore()
 	{
 		ReachHideout();
+		WM.RPC_AddXP(30);
+		Engine.RunFrames(2);
+		Pickupable book = GameObject.Find("hackerSkill2 book").GetComponent<Pickupable>();
+		Item second = book.assignedItem;
+		PickUp(book);
+		Hold(second);
+		Press("Use");
+		Assert.False(player.skillManager.CheckIfSkillLearned("hackerSkill2"));
+		Learn("hackerSkill");
+		ElectronicSafe safe = Face<ElectronicSafe>("ElectronicSafe");
+		Assert.True(player.currentObjectBlockInteract);
+		Press("Interact");
+		Assert.Null(Running<FuseMinigame>());
+
+		Hold(second);
+		Press("Use");
+		Assert.True(player.skillManager.CheckIfSkillLearned("hackerSkill2"));
+		Face<ElectronicSafe>("ElectronicSafe");
+		Press("Interact");
+		FuseMinigame game = Running<FuseMinigame>();
+		Click(game.fuses[1]);
+		Assert.Equal(3, safe.attemptsLeftForFuse);
+		Engine.RunFrames(60);
+		foreach (Fuse fuse in game.fuses.ToArray()) Click(fuse);
+		Assert.True(safe == null);
+	}
+
+	[Fact]
+	public void TheSafesDialTurnsRightLeftRightToItsThreeNumbersWithTheStethoscopeOnIt()
+	{
+		ReachHideout();
+		Item stethoscope = Tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem;
+		Buy(stethoscope);
 		Safe safe = Face<Safe>("PracticeSafe");
 		Assert.True(Engine.RunUntil(() => safe.values.Count == 3, 300));
 		int[] combination = safe.values.ToArray();
 		Press("Interact");
 		SafeMinigame game = Running<SafeMinigame>();
+		Assert.True(game.usingStetho);
+		Press("Minigame left", 2, 0);
+		Assert.False(game.arrowLeft.enabled || game.arrowRight.enabled);
+		Engine.RunFrames(60);
 		ReInput.SetButton("Quicker safe rotation", true);
 		for (int i = 0; i < 3; i++)
 		{
@@ -237,16 +372,14 @@ public class MinigameTests : GameTest
 		Assert.Null(Running<SafeMinigame>());
 	}
 
-	/// <summary>Waits until the click minigame's arrow points into its area (or out of it), doing physics' part for the 2D trigger each frame, then clicks.</summary>
+	/// <summary>Waits until the click minigame's arrow points into its area (or away from it), then clicks; the engine's trigger tells the area.</summary>
 	static void ClickInArea(ClickMinigame game, bool inArea = true)
 	{
 		Collider zone = game.clickArea.GetComponentInChildren<Collider>(), tip = game.arrowRotate.GetComponentInChildren<Collider>();
 		Assert.True(Engine.RunUntil(() =>
 		{
-			bool inside = zone.bounds.Contains(tip.bounds.center);
-			if (inside) game.clickArea.triggerSensor.OnTriggerEnter(tip);
-			else game.clickArea.triggerSensor.OnTriggerExit(tip);
-			return inside == inArea;
+			Vector3 off = tip.bounds.center - zone.bounds.center;
+			return inArea ? Math.Abs(off.x) < 15f && Math.Abs(off.y) < 10f : !zone.bounds.Intersects(tip.bounds);
 		}, 300));
 		Press("Minigame click");
 	}
@@ -266,22 +399,49 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
+	public void TheCarAlarmPanelIsSilencedByTimedClicksAndSetOffByAMistimedOne()
+	{
+		ReachHideout();
+		Learn("hackerSkill");
+		CarController locked = Face<CarAlarm>("LockedCar").carScript;
+		Press("Interact");
+		ClickMinigame game = Running<ClickMinigame>();
+		for (int i = 0; i < 3; i++) ClickInArea(game);
+		Assert.False(locked.hasAlarm);
+		Engine.RunFrames(60);
+		Assert.False(locked.alarmTrigger.activeSelf);
+
+		CarController old = Face<CarAlarm>("OldCar").carScript;
+		Press("Interact");
+		ClickInArea(Running<ClickMinigame>(), false);
+		Assert.True(old.alarmTriggered);
+		Assert.NotNull(GameObject.Find("CarAlarmAlert(Clone)"));
+	}
+
+	[Fact]
 	public void MatchingTheSymbolsAtTheHackermansTableUnlocksTheElectronicsOnIt()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("hackerSkill");
+		Learn("hackerSkill");
 		Pickupable laptop = GameObject.Find("Locked Laptop").GetComponent<Pickupable>();
 		HackermansTable table = Face<HackermansTable>("HackermansTable");
-		table.itemSensor.OnTriggerEnter(laptop.GetComponent<Collider>());
 		Assert.True(table.detectedLockedElectronic);
 		Press("Interact");
 		SymbolMinigame game = Running<SymbolMinigame>();
+		RandomSymbol first = game.randomizers[0], second = game.randomizers[1];
+		Assert.True(Engine.RunUntil(() => first.spawnedSymbol != null && first.spawnedSymbol.name == game.randomizedSymbols[0].name, 300));
+		UIClick(first, first.name);
+		Assert.True(first.isCorrect);
+		Assert.True(Engine.RunUntil(() => second.spawnedSymbol != null && second.spawnedSymbol.name != game.randomizedSymbols[1].name, 300));
+		UIClick(second, second.name);
+		Assert.Same(game.fail, game.sfxSource.lastOneShot);
+		Assert.False(first.isCorrect);
 		Assert.True(Engine.RunUntil(() =>
 		{
 			foreach (RandomSymbol symbol in game.randomizers)
 			{
 				if (!symbol.isCorrect && symbol.spawnedSymbol != null && symbol.spawnedSymbol.name == game.randomizedSymbols[symbol.symbolIndex].name)
-					symbol.OnClicked();
+					UIClick(symbol, symbol.name);
 			}
 			return laptop.assignedItem.itemName == "Laptop";
 		}, 60 * 30));
@@ -289,14 +449,20 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
-	public void DrillingTheCarsDoorLockOpensItAndSetsOffItsAlarm()
+	public void DrillingTheCarsDoorLockOpensItAndSetsOffItsAlarmButDrillingPastTheSpotSlips()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("carTheftSkill");
-		Hold(GameObject.Find("LockedCar").GetComponent<CarController>().requiredItem);
-		CarController car = Face<CarTrigger>("LockedCar").carScript;
+		Learn("carTheftSkill");
+		CarController car = GameObject.Find("LockedCar").GetComponent<CarController>();
+		Buy(car.requiredItem);
+		Face<CarTrigger>("LockedCar");
 		Press("Interact");
 		DrillMinigame game = Running<DrillMinigame>();
+		ReInput.SetButton("Use", true);
+		Assert.True(Engine.RunUntil(() => game.sfx.lastOneShot == game.failClip, 60 * 10));
+		ReInput.SetButton("Use", false);
+		Assert.True(Engine.RunUntil(() => game.drillObj.localPosition.x < -0.24f, 60));
+		Assert.True(car.isLocked);
 		ReInput.SetButton("Use", true);
 		Assert.True(Engine.RunUntil(() => game.drillObj.localPosition.x > game.xPosToClick, 60 * 10));
 		ReInput.SetButton("Use", false);
@@ -304,17 +470,21 @@ public class MinigameTests : GameTest
 		Assert.True(car.alarmTriggered);
 		Engine.RunFrames(60);
 		Assert.Null(Running<DrillMinigame>());
-		Assert.Equal(10f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+		Assert.Equal(10f, player.inventory.itemSlots[player.inventory.currentItemIndex].ReturnCurrentDamage());
 	}
 
 	[Fact]
 	public void HotwiringTheIgnitionStartsTheCarAndThePlayerDrivesOff()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("carTheftSkill");
+		Learn("carTheftSkill");
 		CarController car = Face<CarTrigger>("OldCar").carScript;
 		Press("Interact");
 		HotwireMinigame game = Running<HotwireMinigame>();
+		foreach (HotwireHole hole in game.holes.FindAll(h => !game.randomHoles.Contains(h)).GetRange(0, 3)) Click(hole);
+		Assert.True(Engine.RunUntil(() => game.resetting, 120));
+		Assert.True(car.requiresIgnitionHack);
+		Assert.True(Engine.RunUntil(() => !game.resetting, 120));
 		foreach (HotwireHole hole in game.randomHoles.ToArray()) Click(hole);
 		Assert.True(Engine.RunUntil(() => !car.requiresIgnitionHack, 60));
 		Assert.True(Engine.RunUntil(() => player.drivingCar, 120));
@@ -326,7 +496,7 @@ public class MinigameTests : GameTest
 	public void CuttingAlongTheWindowsEdgesDropsTheGlass()
 	{
 		ReachHideout();
-		Hold(Tools.glassKnifeItem);
+		Buy(Tools.glassKnifeItem);
 		CustomWindow window = Face<CustomWindow>("CustomWindow");
 		GameObject glass = window.GetComponent<Destroyable>().deactivate;
 		Press("Interact");
@@ -366,12 +536,17 @@ public class MinigameTests : GameTest
 		UnityEngine.Random.InitState(1);
 		ReachHideout();
 		Weapon tool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool");
-		Hold(tool.assignedItem);
+		Buy(tool.assignedItem);
 		RemoteHackTool screen = tool.FPP_Object.GetComponent<RemoteHackTool>();
 		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
 		Assert.True(Engine.RunUntil(() => screen.nearbyKeypads.Count == 2, 300));
 		while (screen.nearbyKeypads[screen.currentKeypadIndex] != keypad) Press("Next keypad");
 		Press("Use");
+		HackBar first = screen.bars[0];
+		Engine.RunFrames(10);
+		Assert.True(Engine.RunUntil(() => first.isActive && Math.Abs(first.movingBar.anchoredPosition.x - first.mainBar.anchoredPosition.x) > 10f, 300));
+		Press("Use");
+		Assert.True(screen.failAnim.gameObject.activeSelf);
 		foreach (HackBar bar in screen.bars)
 		{
 			Assert.True(Engine.RunUntil(() => bar.isActive && Math.Abs(bar.movingBar.anchoredPosition.x - bar.mainBar.anchoredPosition.x) < 1f, 300));
@@ -387,11 +562,10 @@ public class MinigameTests : GameTest
 	public void EachBlockedTurnWearsThePickUntilItBreaksAndTheDoorStaysLocked()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("masterLockpickSkill");
-		player.inventory.AddItem(Tools.bobbyPinItem);
-		player.inventory.AddItem(Tools.simpleLockpickItem, 97f);
-		player.inventory.currentItemIndex = 0;
-		player.inventory.ActivateCurrentSlot();
+		Buy(Tools.bobbyPinItem, Tools.simpleLockpickItem);
+		Learn("advancedLockpickSkill");
+		Learn("masterLockpickSkill");
+		Hold(Tools.bobbyPinItem);
 		Face<Openable>("MasterLockDoor");
 		Press("Interact");
 		MasterLockpickMinigame picking = Running<MasterLockpickMinigame>();
@@ -400,42 +574,55 @@ public class MinigameTests : GameTest
 		Assert.InRange(player.inventory.itemSlots[0].ReturnCurrentDamage(), 6f, 12f);
 		Press("Escape");
 
-		player.inventory.ChangeItemSlotNr(1);
+		Engine.RunFrames(30);
+		Hold(Tools.simpleLockpickItem);
+		int slot = player.inventory.currentItemIndex;
 		Openable door = Face<Openable>("SimpleLockDoor");
 		Press("Interact");
 		BasicLockpickMinigame game = Running<BasicLockpickMinigame>();
 		ReInput.SetAxis("Mouse X", game.unlockAngle > 0f ? 1f : -1f);
 		Engine.RunFrames(60);
 		ReInput.SetAxis("Mouse X", 0f);
-		ReInput.SetButton("Rotate lock", true);
-		Engine.RunFrames(60);
-		ReInput.SetButton("Rotate lock", false);
-		Assert.Null(player.inventory.itemSlots[1].assignedItem);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			PressAction("Rotate lock", 20, 5);
+			return player.inventory.itemSlots[slot].assignedItem == null;
+		}, 60 * 60));
 		Assert.True(door.isLocked);
+		Engine.RunFrames(60);
 		Assert.Null(Running<BasicLockpickMinigame>());
 		Assert.False(player.minigameActive);
 	}
 
 	[Fact]
-	public void SmashingThePadlockBreaksItOffAndFreesTheDoor()
+	public void SmashingThePadlockWithTheCrowbarShakesItInPlaceThenBreaksItOffAndWearsTheCrowbar()
 	{
 		ReachHideout();
+		PickUp(GameObject.Find("Crowbar").GetComponent<Pickupable>());
 		Padlock padlock = Face<Padlock>("Padlock");
 		Openable door = padlock.assignedDoors[0];
-		padlock.RPC_DealDamage(120f, player.Object.Id);
-		Assert.True(door.isLocked);
-		padlock.RPC_DealDamage(120f, player.Object.Id);
-		Engine.Frame();
-		Assert.True(padlock == null);
+		Vector3 hangs = padlock.transform.localPosition;
+		Press("Use");
+		Engine.RunFrames(45);
+		Assert.Equal(180f, padlock.health);
+		Assert.Equal(hangs, padlock.transform.localPosition);
+		Assert.Equal(5f, player.inventory.itemSlots[0].ReturnCurrentDamage());
+		Assert.True(Engine.RunUntil(() =>
+		{
+			Press("Use");
+			Engine.RunFrames(45);
+			return padlock == null;
+		}, 60 * 60));
 		Assert.False(door.isLocked);
 		Assert.NotNull(Running<AddForceDestroyed>());
+		Assert.Equal(50f, player.inventory.itemSlots[0].ReturnCurrentDamage());
 	}
 
 	[Fact]
 	public void WrongFusesAndCodesUseUpTheKeypadsTriesThenItLocksUpAndSoundsTheAlarm()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("hackerSkill");
+		Learn("hackerSkill");
 		Keypad keypad = Face<Keypad>("FrontDoorKeypad");
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
@@ -480,7 +667,7 @@ public class MinigameTests : GameTest
 	public void WhileTheEmergencyPowerRunsCuttingTheKeypadsFusesOpensNothingUntilTheUnitIsCut()
 	{
 		ReachHideout();
-		player.skillManager.LearnSkill("hackerSkill");
+		Learn("hackerSkill");
 		Keypad keypad = Face<Keypad>("BackDoorKeypad");
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
