@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using Micosmo.SensorToolkit;
 using Rewired;
 using UnityEngine;
@@ -60,8 +59,6 @@ public class MinigameTests : GameTest
 		UIClick(pc, "Checkout");
 		UIClick(pc, "Order");
 		Press("Escape");
-		Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<DropBox>() != null, 60 * 30)); // TEMP
-		UnityEngine.Object.FindObjectOfType<DropBox>().GetType().GetMethod("OnCollisionEnter", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(UnityEngine.Object.FindObjectOfType<DropBox>(), new object[] { new Collision { collider = GameObject.Find("Floor").GetComponent<Collider>() } }); // TEMP
 		Assert.True(Engine.RunUntil(() => Array.TrueForAll(tools, t => Lying(t) != null), 60 * 30));
 		Engine.RunFrames(60);
 		foreach (Item tool in tools) PickUp(Lying(tool));
@@ -120,11 +117,16 @@ public class MinigameTests : GameTest
 		Engine.Frame();
 	}
 
-	/// <summary>A mouse click on a thing of a minigame: Unity sends OnMouseDown to the behaviours of the collider under the pointer.</summary>
+	/// <summary>A mouse click on a thing of a minigame: the pointer over its middle as the main camera sees it, then the left button pressed and let go.</summary>
 	static void Click(Component target)
 	{
-		foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
-			b.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)?.Invoke(b, null);
+		Camera cam = Camera.main;
+		Vector3 at = cam.transform.InverseTransformPoint(target.GetComponent<Collider>().bounds.center);
+		float focal = Screen.height * 0.5f / (float)Math.Tan(cam.fieldOfView * Math.PI / 360.0);
+		Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x / at.z * focal, Screen.height * 0.5f + at.y / at.z * focal, 0f);
+		Input.SetMouseButton(0, true);
+		Engine.Frame();
+		Input.SetMouseButton(0, false);
 		Engine.Frame();
 	}
 
@@ -429,10 +431,11 @@ public class MinigameTests : GameTest
 		Press("Interact");
 		SymbolMinigame game = Running<SymbolMinigame>();
 		RandomSymbol first = game.randomizers[0], second = game.randomizers[1];
-		Assert.True(Engine.RunUntil(() => first.spawnedSymbol != null && first.spawnedSymbol.name == game.randomizedSymbols[0].name, 300));
+		bool Shows(RandomSymbol symbol) => symbol.spawnedSymbol != null && symbol.spawnedSymbol.name == game.randomizedSymbols[symbol.symbolIndex].name;
+		Assert.True(Engine.RunUntil(() => Shows(first) && !game.randomizers.TrueForAll(Shows), 300));
 		UIClick(first, first.name);
 		Assert.True(first.isCorrect);
-		Assert.True(Engine.RunUntil(() => second.spawnedSymbol != null && second.spawnedSymbol.name != game.randomizedSymbols[1].name, 300));
+		Assert.True(Engine.RunUntil(() => second.spawnedSymbol != null && !Shows(second), 300));
 		UIClick(second, second.name);
 		Assert.Same(game.fail, game.sfxSource.lastOneShot);
 		Assert.False(first.isCorrect);
@@ -440,8 +443,7 @@ public class MinigameTests : GameTest
 		{
 			foreach (RandomSymbol symbol in game.randomizers)
 			{
-				if (!symbol.isCorrect && symbol.spawnedSymbol != null && symbol.spawnedSymbol.name == game.randomizedSymbols[symbol.symbolIndex].name)
-					UIClick(symbol, symbol.name);
+				if (!symbol.isCorrect && Shows(symbol)) UIClick(symbol, symbol.name);
 			}
 			return laptop.assignedItem.itemName == "Laptop";
 		}, 60 * 30));
