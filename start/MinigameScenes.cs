@@ -25,7 +25,8 @@ public static partial class GameScenes
 			skill.skillID = skill.skillName = id;
 			player.skillManager.skills.Add(skill);
 		}
-		player.skillManager.skills[3].otherSkillRequired = player.skillManager.skills[1];
+		Skill hacker2 = player.skillManager.skills.Find(s => s.skillID == "hackerSkill2");
+		hacker2.otherSkillRequired = player.skillManager.skills.Find(s => s.skillID == "hackerSkill");
 		player.weaponManager.genericDustImpact = Prefab<NetworkObject>("Dust Impact").gameObject;
 
 		manager.simpleLockpickItem = ItemAsset("Simple Lockpick");
