@@ -45,12 +45,27 @@ public static partial class GameScenes
 		wm.quotaManager = Add<QuotaManager>("QuotaManager", world);
 		wm.difficultyManager = Add<DifficultyManager>("DifficultyManager", world);
 		wm.bonusManager = Add<BonusesManager>("BonusesManager", world);
+		BuildBonuses(wm.bonusManager);
 		wm.furnitureManager = Add<FurnitureManager>("FurnitureManager", world);
 		wm.victoryManager = Blanked(Add<VictoryManager>("VictoryManager", world));
 		wm.victoryManager.canvasObject.SetActive(false);
 		wm.challengesManager = Add<ChallengesManager>("ChallengesManager", world);
 		wm.challengesManager.challengesBoard = Blanked(Add<ChallengeBoard>("ChallengeBoard", world));
 		return wm;
+	}
+
+	/// <summary>The bonuses of the game world: a golden card's, put in the delivery box, and the military receiver's, standing in the hideout.</summary>
+	static void BuildBonuses(BonusesManager bonuses)
+	{
+		foreach (string name in new[] { "Golden card", "Police radio" })
+		{
+			BonusPenalty bonus = Add<BonusPenalty>(name, bonuses.gameObject);
+			bonus.bonusName = name;
+			bonus.bonusDesc = name + " desc";
+			bonuses.allBonuses.Add(Blanked(bonus));
+		}
+		bonuses.allBonuses[0].freeFastDelivery = true;
+		bonuses.allBonuses[1].reducePoliceSearchPointsBy = 1;
 	}
 
 	/// <summary>The virtual cursor that menus and screens of a scene switch on.</summary>
@@ -66,6 +81,11 @@ public static partial class GameScenes
 	{
 		WorldManager wm = BuildWorld("Floor", 40f, new Vector3(0f, 1f, 0f), 4);
 		wm.saveOnQuit = true;
+		// the saver keeps what the players placed (delivered furniture, moved over the network); the scene's own machines and items are built with it
+		wm.sceneSaver = Add<SaveSceneObjects>("SceneSaver", wm.gameObject);
+		wm.sceneSaver.saveKey = "HideoutObjects";
+		wm.sceneSaver.saveOnlyOfType = true;
+		wm.sceneSaver.toSaveType = "NetworkTransform";
 		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });
 		Blanked(wm);
 		BuildHideoutSnipers(wm);

@@ -234,6 +234,7 @@ public static partial class GameScenes
 		BuildSuburbHouse();
 		BuildSuburbSecurity();
 		BuildSuburbStreet();
+		BuildSuburbBakersLoot();
 	}
 
 	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>

@@ -193,7 +193,7 @@ public static partial class GameScenes
 		Blanked(machine);
 	}
 
-	/// <summary>The voucher machine, and a gift voucher lying in front of it.</summary>
+	/// <summary>The voucher machine, a gift voucher lying in front of it and an ability voucher in the corner behind.</summary>
 	static void BuildShopVoucherMachine()
 	{
 		VoucherMachine machine = ShopMachine<VoucherMachine>("Voucher machine", 3);
@@ -205,10 +205,13 @@ public static partial class GameScenes
 		machine.confetti = Engine.CreatePrefab("Confetti");
 		Blanked(machine);
 		machine.winSpawnPos.localPosition = new Vector3(0f, -1.2f, -0.6f);
-		Item voucher = ShopGoods("Gift voucher", 0);
-		voucher.isVoucher = true;
-		voucher.voucherID = "Gift";
-		ShopLying(voucher, new Vector3(ShopSpot(3).x, 0.25f, ShopSpot(3).z - 1.5f));
+		foreach (string kind in new[] { "Gift", "Ability" })
+		{
+			Item voucher = ShopGoods(kind + " voucher", 0);
+			voucher.isVoucher = true;
+			voucher.voucherID = kind;
+			ShopLying(voucher, kind == "Gift" ? new Vector3(ShopSpot(3).x, 0.25f, ShopSpot(3).z - 1.5f) : new Vector3(-8.5f, 0.25f, 5.2f));
+		}
 	}
 
 	/// <summary>Jewellery: real pieces look real, fakes get the fake material once spawned.</summary>
@@ -236,18 +239,35 @@ public static partial class GameScenes
 		return Blanked(lid);
 	}
 
-	/// <summary>The jewellery bench with a fake bracelet by it, the furnace with three gold necklaces in it, and the chest for fakes.</summary>
+	/// <summary>The space inside a box that its sensor watches: a trigger above the floor, under the lid.</summary>
+	static TriggerSensor ShopInside(GameObject box)
+	{
+		TriggerSensor inside = Add<TriggerSensor>("Inside", box);
+		BoxCollider space = inside.gameObject.AddComponent<BoxCollider>();
+		space.isTrigger = true;
+		space.size = new Vector3(0.55f, 0.45f, 0.55f);
+		return inside;
+	}
+
+	/// <summary>The jewellery bench with a fake bracelet by it and the jeweler's skill book in the corner, the furnace with three gold necklaces in it, and the chest for fakes.</summary>
 	static void BuildShopJewellery()
 	{
 		if (!Engine.Resources.ContainsKey("Alert NPC Local")) Engine.Resources["Alert NPC Local"] = Prefab<RangeSensor>("Alert NPC Local").gameObject;
 		JewelryTable bench = ShopMachine<JewelryTable>("Jewellery bench", 4);
 		ShopLying(ShopJewel("silver bracelet", 300), new Vector3(bench.transform.position.x, 0.25f, bench.transform.position.z - 1.5f), "fake");
+		Item book = ShopGoods("jewelerSkill book", 100);
+		book.isSkillBook = true;
+		book.skillLearnID = "jewelerSkill";
+		ShopLying(book, new Vector3(-8.5f, 0.25f, 9f));
 
 		JewelryFurnace furnace = Add<JewelryFurnace>("Furnace");
 		furnace.transform.position = ShopSpot(5);
 		furnace.gameObject.AddComponent<NetworkObject>();
 		furnace.door = ShopLid(furnace.gameObject);
-		furnace.itemSensor = Add<TriggerSensor>("Inside", furnace.gameObject);
+		furnace.itemSensor = ShopInside(furnace.gameObject);
+		// it smelts what is put in: it counts the things that can be picked up, not the player who stands at its door
+		furnace.itemSensor.EnableTagFilter = true;
+		furnace.itemSensor.AllowedTags.Add("Pickupable");
 		furnace.smokeVfx = Add<ParticleSystem>("Smoke", furnace.gameObject);
 		furnace.fireSfx = furnace.gameObject.AddComponent<AudioSource>();
 		furnace.goldBar = ShopGoods("gold bar", 1200).itemDropPrefab;
@@ -260,7 +280,7 @@ public static partial class GameScenes
 		chest.transform.position = ShopSpot(6);
 		chest.gameObject.AddComponent<NetworkObject>();
 		chest.openable = ShopLid(chest.gameObject);
-		chest.itemTrigger = Add<TriggerSensor>("Inside", chest.gameObject);
+		chest.itemTrigger = ShopInside(chest.gameObject);
 		chest.sfx = chest.gameObject.AddComponent<AudioSource>();
 		Blanked(chest);
 	}
@@ -392,6 +412,9 @@ public static partial class GameScenes
 	{
 		Radar radar = Add<Radar>("Radar", pc.gameObject);
 		radar.containerItemSensor = Add<TriggerSensor>("ReceiverRange", radar.gameObject);
+		BoxCollider range = radar.containerItemSensor.gameObject.AddComponent<BoxCollider>();
+		range.isTrigger = true;
+		range.size = new Vector3(8f, 4f, 8f);
 		radar.upgradeInstalledUI = Child("UpgradeInstalled", radar.gameObject, false);
 		radar.selectedUIRoot = Child("Selections", radar.gameObject).transform;
 		radar.selectedUIPrefab = Add<Image>("Selection", radar.gameObject);
@@ -399,6 +422,11 @@ public static partial class GameScenes
 		radar.objectMarker = Engine.CreatePrefab("RadarMarker");
 		radar.militaryReceiver = receiver;
 		Blanked(radar);
+		RadarScreen screen = Add<RadarScreen>("RadarScreen", radar.gameObject);
+		screen.center = radar.transform;
+		screen.iconPrefab = Prefab<IconHintData>("RadarIcon");
+		screen.iconPrefab.gameObject.AddComponent<Image>();
+		screen.iconPrefab.gameObject.AddComponent<RadarButton>();
 		Item ring = ShopGoods("Gold ring", 300);
 		ring.itemDropPrefab.AddComponent<RadarObject>().enabled = false;
 		ring.itemDropPrefab.AddComponent<RadarIcon>();
@@ -415,31 +443,51 @@ public static partial class GameScenes
 		Blanked(feeds);
 	}
 
-	/// <summary>A residence that the tips website sells information on: its record lives in the hideout.</summary>
-	static Posession ShopResidence()
+	/// <summary>A residence's record in the hideout, where the tips website finds it (its state is saved by its number).</summary>
+	static Posession ShopResidence(string number, string name)
 	{
-		Posession residence = Add<Posession>("Residence 021");
+		Posession residence = Add<Posession>("Residence " + number);
 		residence.gameObject.tag = "PosessionScript";
 		residence.gameObject.AddComponent<NetworkObject>();
-		residence.posessionNumber = "021";
-		residence.possesionName = "Baker's house";
-		residence.savePrefBehaviours = "021_behaviours";
-		residence.savePrefHints = "021_hints";
-		residence.unlockedBehavioursInfo = "The baker sleeps from ten to five";
-		residence.hints.Add(new PosessionHint { hintInfo = "The back door is never locked" });
-		residence.hints.Add(new PosessionHint { hintInfo = "The safe code is under the mat" });
-		residence.lootPrefs.Add("021_cake_stand");
-		residence.xpRewardForComplete = 10;
+		residence.posessionNumber = number;
+		residence.possesionName = name;
+		residence.savePrefBehaviours = number + "_behaviours";
+		residence.savePrefHints = number + "_hints";
 		return Blanked(residence);
 	}
 
+	/// <summary>The Suburb's residences: the house 010 (its loot and car), and the baker's house 021, whose cake stand lies by the house.</summary>
+	static List<Posession> ShopResidences()
+	{
+		Posession house = ShopResidence("010", "Dave's");
+		house.lootPrefs.Add("010_loot_vase");
+		house.carPrefs.Add("010_car");
+		Posession baker = ShopResidence("021", "Baker's house");
+		baker.unlockedBehavioursInfo = "The baker sleeps from ten to five";
+		baker.hints.Add(new PosessionHint { hintInfo = "The back door is never locked" });
+		baker.hints.Add(new PosessionHint { hintInfo = "The safe code is under the mat" });
+		baker.lootPrefs.Add("021_cake_stand");
+		baker.xpRewardForComplete = 10;
+		return ListOf(house, baker);
+	}
+
+	/// <summary>The baker's cake stand, lying in the Suburb beside the house.</summary>
+	static void BuildSuburbBakersLoot()
+	{
+		Item cake = Loot("Cake stand", new Vector3(6f, 0.25f, 22f), "021_cake_stand").assignedItem;
+		cake.isLoot = true;
+		cake.value = 250;
+	}
+
+	/// <summary>The tips website: a tab per location opens its list of residences; a residence's page sells its tips and pays its completion.</summary>
 	static void BuildShopTips(Computer pc, GameObject page)
 	{
-		Posession residence = ShopResidence();
 		TipsRoutines tips = Add<TipsRoutines>("TipsWebsite", page);
 		GameObject site = tips.gameObject;
 		tips.computerScript = pc;
 		tips.locationsPage = Child("Locations", site);
+		tips.locationPages.Add(Child(Location, tips.locationsPage));
+		MenuButton(Location, site, () => tips.ActivateLocationPage(Location));
 		tips.selectedPage = Child("Selected", site, false);
 		MenuButton("Back", tips.selectedPage, tips.ClickX);
 		tips.claimRewards = Child("ClaimRewards", tips.selectedPage, false);
@@ -454,11 +502,15 @@ public static partial class GameScenes
 		tips.personInfo.mainScript = Add<PosessionUI>("ResidenceInfo", Child("Info", site, false));
 		Blanked(tips.personInfo).gameObject.SetActive(false);
 		Blanked(tips);
-		PosessionButtonUI button = Add<PosessionButtonUI>(residence.possesionName, tips.locationsPage);
-		button.posessionNumber = residence.posessionNumber;
-		button.tips = tips;
-		button.gameObject.AddComponent<Button>().onClick.AddListener(button.SelectPosession);
-		Blanked(button);
+		tips.locationNameTxt.text = Location;
+		foreach (Posession residence in ShopResidences())
+		{
+			PosessionButtonUI button = Add<PosessionButtonUI>(residence.possesionName, tips.locationPages[0]);
+			button.posessionNumber = residence.posessionNumber;
+			button.tips = tips;
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.SelectPosession);
+			Blanked(button);
+		}
 	}
 
 	/// <summary>A piece of furniture: its asset, the networked prefab that stands in the hideout (saved by its ES3 prefab id) and its placement shadow.</summary>
@@ -473,6 +525,7 @@ public static partial class GameScenes
 		prefab.gameObject.AddComponent<FurnitureObject>().assignedFurniture = furniture;
 		prefab.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1.8f, 1f);
 		prefab.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+		prefab.gameObject.AddComponent<NetworkTransform>();
 		ES3ReferenceMgrBase.AddPrefab(prefab.gameObject.AddComponent<ES3Prefab>());
 		furniture.prefab = prefab;
 		FurnitureShadow shadow = Prefab<FurnitureShadow>(name + " Shadow");
@@ -498,6 +551,7 @@ public static partial class GameScenes
 		bench.bonusStamina = 15;
 		bench.bonusItemSlots = 1;
 		Furniture receiver = ShopFurniture("Military receiver", 350, 1);
+		receiver.activateBonus = "Police radio";
 		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair, receiver })
 		{
 			FurnitureButton button = Add<FurnitureButton>(furniture.furnitureName, site.listPage);
@@ -571,8 +625,10 @@ public static partial class GameScenes
 		store.uiObjectDisplay = Add<UIObject3D>("ItemPreview", store.itemInfo);
 		store.uiObjectDisplay.gameObject.AddComponent<Animation>();
 		for (int i = 0; i < 5; i++) store.rating.Add(Add<Image>("Star" + i, store.itemInfo));
-		Blanked(store);
+		store.fastDeliveryToggle = Add<Toggle>("Fast delivery", store.checkoutPage);
 		store.fastDeliveryToggle.isOn = false;
+		store.fastDeliveryToggle.onValueChanged.AddListener(on => store.CheckStuff());
+		Blanked(store);
 		foreach (var (name, price, stock) in new[] { ("Lockpick", 120, 5), ("Crowbar", 400, 2), ("Spy camera", 90, 4) })
 		{
 			Item item = ShopGoods(name, price);

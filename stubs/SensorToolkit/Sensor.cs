@@ -10,6 +10,10 @@ namespace Micosmo.SensorToolkit
 	{
 		public List<GameObject> IgnoreList = new List<GameObject>();
 
+		// The signal filter set in a scene: when on, only objects with one of the allowed tags are detected.
+		public bool EnableTagFilter;
+		public List<string> AllowedTags = new List<string>();
+
 		// Raised by Pulse for each object newly detected / no longer detected (a scene wires its handlers here).
 		public UnityEvent<GameObject> OnDetected = new UnityEvent<GameObject>();
 		public UnityEvent<GameObject> OnLostDetection = new UnityEvent<GameObject>();
@@ -23,7 +27,7 @@ namespace Micosmo.SensorToolkit
 
 		void Update() => Pulse();
 
-		public void Pulse() => SetDetections(Sense().Where(g => g && g.activeInHierarchy && !IgnoreList.Contains(g)).Distinct().ToList());
+		public void Pulse() => SetDetections(Sense().Where(g => g && g.activeInHierarchy && !IgnoreList.Contains(g) && (!EnableTagFilter || AllowedTags.Contains(g.tag))).Distinct().ToList());
 
 		public void Clear() => SetDetections(new List<GameObject>());
 

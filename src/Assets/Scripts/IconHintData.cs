@@ -1,7 +1,0 @@
-using InsaneSystems.Radar;
-using UnityEngine;
-
-public class IconHintData : MonoBehaviour
-{
-    public RadarObject selfRadarObject;
-}
