@@ -208,14 +208,34 @@ public class ShopTests : GameTest
 		Assert.True(shadow == null);
 	}
 
+	/// <summary>The host picks the Suburb on the pinboard and starts the job; the location loads.</summary>
+	static FPP_Player TravelToSuburb()
+	{
+		Pinboard.Instance.SelectLocation(GameScenes.Location);
+		Pinboard.Instance.BeginJobCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && WorldManager.Instance.localPlayer != null && WorldManager.Instance.isReadyToPlay(), 3000));
+		Engine.RunFrames(60);
+		return WorldManager.Instance.localPlayer;
+	}
+
+	/// <summary>The run's pinboard sends the crew home; the summary passes and the hideout loads.</summary>
+	static FPP_Player ReturnHome()
+	{
+		Pinboard.Instance.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && GameScenes.Reached(), 2000));
+		Engine.RunFrames(90);
+		return WorldManager.Instance.localPlayer;
+	}
+
 	[Fact]
-	public void TipsAreBoughtForAResidenceAndItsCompletionRewardIsClaimed()
+	public void TipsAreBoughtForAResidenceAndItsCompletionIsClaimedOnceItsLootIsTaken()
 	{
 		FPP_Player player = EnterHideout();
 		WorldManager wm = WorldManager.Instance;
 		Computer pc = UseComputer(player);
 		Click(pc, "Tips");
 		TipsRoutines tips = pc.GetComponentInChildren<TipsRoutines>();
+		Assert.Equal(new[] { "Dave's", "Baker's house" }, tips.locationPages[0].GetComponentsInChildren<PosessionButtonUI>().Select(b => b.name));
 		Click(tips, "Baker's house");
 		Posession residence = tips.currentPosession;
 		Assert.Equal("021", residence.posessionNumber);
@@ -223,25 +243,39 @@ public class ShopTests : GameTest
 		TipInstance routine = tips.spawnedTips[0];
 		Assert.True(routine.lockedObj.activeSelf);
 		Assert.Equal("₡100", routine.costTxt.text);
-		routine.Purchase();
-		Engine.Frame();
+		Click(routine, "Buy");
 		Assert.True(residence.unlockedNPCBehaviours);
 		Assert.Equal(400, wm.sharedMoney);
 		Assert.Equal("The baker sleeps from ten to five", tips.spawnedTips[0].unlockedTipTxt.text);
-		tips.spawnedTips[1].Purchase();
-		Engine.Frame();
+		Click(tips.spawnedTips[1], "Buy");
 		Assert.True(residence.unlockedHints);
 		Assert.Equal(350, wm.sharedMoney);
 		Assert.Equal(new[] { "The baker sleeps from ten to five", "The back door is never locked", "The safe code is under the mat" }, tips.spawnedTips.Select(t => t.unlockedTipTxt.text));
 
-		wm.pickedItemPrefsToReset.Add("021_cake_stand");
-		wm.RefreshLootForPosessions();
-		int quota = wm.quotaManager.currentQuota;
-		Click(tips, "Back");
+		// left from the residence's page, the site opens on its tabs; the location's tab shows its list again
+		Press("Escape");
+		Engine.RunFrames(60);
+		UseComputer(player);
+		Click(pc, "Tips");
+		Assert.False(tips.locationsPage.activeSelf || tips.selectedPage.activeSelf);
+		Click(tips, GameScenes.Location);
+		Assert.True(tips.locationsPage.activeSelf && tips.locationPages[0].activeSelf);
+		Press("Escape");
+		Engine.RunFrames(60);
+
+		player = TravelToSuburb();
+		PickUp(player, "Cake stand");
+		Assert.Contains("021_cake_stand", WorldManager.Instance.pickedItemPrefsToReset);
+		player = ReturnHome();
+		wm = WorldManager.Instance;
+		pc = UseComputer(player);
+		Click(pc, "Tips");
+		tips = pc.GetComponentInChildren<TipsRoutines>();
 		Click(tips, "Baker's house");
 		Assert.True(tips.claimRewards.activeSelf);
+		int quota = wm.quotaManager.currentQuota;
 		Click(tips, "Claim");
-		Assert.True(residence.rewardsClaimed);
+		Assert.True(tips.currentPosession.rewardsClaimed);
 		Assert.Equal(quota + 500, wm.quotaManager.currentQuota);
 		Assert.Equal(10, player.skillManager.currentExperience);
 		Assert.True(tips.rewardsClaimed.activeSelf);
@@ -267,6 +301,7 @@ public class ShopTests : GameTest
 		Assert.Equal(player.nickname, stats.nickTxt.text);
 		int residences = GameObject.FindGameObjectsWithTag("PosessionScript").Length;
 		Assert.Equal("completed locations: 0/" + residences, stats.completedLocationsTxt.text);
+		Assert.Equal("(0/2)", stats.bonusesCountTxt.text);
 	}
 
 	[Fact]
@@ -368,7 +403,7 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void AGiftVoucherInsertedInTheMachineGivesARandomPrize()
+	public void AGiftVoucherInsertedInTheMachineGivesARandomPrizeAndAnAbilityVoucherARandomAbility()
 	{
 		FPP_Player player = EnterHideout();
 		Face(player, Object.FindObjectsOfType<Pickupable>().First(p => p.name == "Gift voucher"));
@@ -390,6 +425,14 @@ public class ShopTests : GameTest
 		Engine.RunFrames(250);
 		Assert.True(machine.mainPage.activeSelf);
 		Assert.False(machine.blocked);
+
+		hand = PickUp(player, "Ability voucher");
+		Use(player, machine);
+		Assert.Null(hand.assignedItem);
+		SpecialAbility learned = Assert.Single(player.abilitiesManager.abilities, a => a.isUnlocked);
+		Assert.True(machine.winPage.activeSelf);
+		Assert.Equal(player.abilitiesManager.GetAbilityName(learned.abilityID), machine.whatWonTxt.text);
+		Assert.True(Told(player, "new ability unlocked: " + machine.whatWonTxt.text));
 	}
 
 	[Fact]
@@ -400,10 +443,15 @@ public class ShopTests : GameTest
 		Pickupable lying = Object.FindObjectsOfType<Pickupable>().First(p => p.name == "silver bracelet");
 		Jewelry looks = lying.GetComponent<Jewelry>();
 		Assert.Same(looks.fakeMat, lying.GetComponentInChildren<MeshRenderer>().sharedMaterials[0]);
+		ItemSlot book = PickUp(player, "jewelerSkill book");
+		player.skillManager.ReceiveXP(30);
+		Press("Use");
+		Assert.True(player.skillManager.CheckIfSkillLearned("jewelerSkill"));
+		Assert.Null(book.assignedItem);
+		Assert.True(Engine.RunUntil(player.CheckIfCanInteract, 120));
 		ItemSlot hand = PickUp(player, "silver bracelet");
 		Assert.Equal(new[] { "fake" }, hand.customPropertyPerItem);
 
-		player.skillManager.LearnSkill("jewelerSkill");
 		Use(player, Object.FindObjectOfType<JewelryTable>());
 		JewelryMinigame check = Object.FindObjectOfType<JewelryMinigame>();
 		Assert.True(player.minigameActive);
@@ -414,6 +462,9 @@ public class ShopTests : GameTest
 		Engine.RunFrames(80);
 		Assert.True(check == null);
 		Assert.False(player.minigameActive);
+		Use(player, Object.FindObjectOfType<JewelryTable>());
+		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
+		Assert.True(Told(player, "jewelry already verified"));
 
 		JewelryDisposalChest chest = Object.FindObjectOfType<JewelryDisposalChest>();
 		OpenOrClose(player, chest.openable);
@@ -422,7 +473,6 @@ public class ShopTests : GameTest
 		Press("Drop");
 		Assert.Null(hand.assignedItem);
 		Pickupable dropped = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "silver bracelet");
-		chest.itemTrigger.OnTriggerEnter(dropped.GetComponent<Collider>());
 		int quota = wm.quotaManager.currentQuota;
 		OpenOrClose(player, chest.openable);
 		Engine.RunFrames(30);
@@ -436,7 +486,6 @@ public class ShopTests : GameTest
 		FPP_Player player = EnterHideout();
 		JewelryFurnace furnace = Object.FindObjectOfType<JewelryFurnace>();
 		Pickupable[] gold = Object.FindObjectsOfType<Pickupable>().Where(p => p.name == "gold necklace").ToArray();
-		foreach (Pickupable piece in gold) furnace.itemSensor.OnTriggerEnter(piece.GetComponent<Collider>());
 		OpenOrClose(player, furnace.door);
 		OpenOrClose(player, furnace.door);
 		Assert.True(furnace.working);
@@ -598,8 +647,7 @@ public class ShopTests : GameTest
 		Click(pc, "Tips");
 		TipsRoutines tips = pc.GetComponentInChildren<TipsRoutines>();
 		Click(tips, "Baker's house");
-		tips.spawnedTips[0].Purchase();
-		Engine.Frame();
+		Click(tips.spawnedTips[0], "Buy");
 		Assert.False(tips.currentPosession.unlockedNPCBehaviours);
 		Press("Escape");
 		Engine.RunFrames(60);
@@ -614,21 +662,13 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void TheJewelleryBenchWantsTheSkillAndAPieceThatIsNotVerifiedYet()
+	public void TheJewelleryBenchWantsTheSkill()
 	{
 		FPP_Player player = EnterHideout();
-		JewelryTable bench = Object.FindObjectOfType<JewelryTable>();
-		ItemSlot hand = PickUp(player, "silver bracelet");
-		Use(player, bench);
+		PickUp(player, "silver bracelet");
+		Use(player, Object.FindObjectOfType<JewelryTable>());
 		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
 		Assert.True(player.currentObjectBlockInteract);
-
-		player.skillManager.LearnSkill("jewelerSkill");
-		hand.customPropertyPerItem[0] += "verified";
-		Use(player, bench);
-		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
-		Assert.False(player.minigameActive);
-		Assert.True(Told(player, "jewelry already verified"));
 	}
 
 	[Fact]
