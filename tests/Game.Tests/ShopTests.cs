@@ -23,6 +23,14 @@ public class ShopTests : GameTest
 		return WorldManager.Instance.localPlayer;
 	}
 
+	/// <summary>Starts the program as a player does: the menus bring them to the hideout (a new game, or the saved one).</summary>
+	static FPP_Player StartTheGame()
+	{
+		Load(0);
+		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		return WorldManager.Instance.localPlayer;
+	}
+
 	/// <summary>Stands the player on the floor a step in front of the thing (on its near side along z), looking at its middle.</summary>
 	static void Face(FPP_Player player, Component target)
 	{
@@ -141,7 +149,7 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void AnOrderIsPaidLowersTheStockAndComesByDroneInABoxThatBreaksOpen()
+	public void AnOrderIsPaidWithItsFastDeliveryLowersTheStockAndComesByDroneInABoxThatBreaksOpen()
 	{
 		FPP_Player player = EnterHideout();
 		WorldManager wm = WorldManager.Instance;
@@ -153,8 +161,13 @@ public class ShopTests : GameTest
 		Click(store, "Add to cart");
 		Click(store, "Checkout");
 		Assert.Equal(240, store.cartValue);
+		PointerClick(store.fastDeliveryToggle.gameObject, PointerEventData.InputButton.Left);
+		Assert.Equal(260, store.cartValue);
+		Assert.Equal("total: ₡260", store.totalCostTxt.text);
 		Click(store, "Order");
-		Assert.Equal(500 - 240, wm.sharedMoney);
+		Assert.Equal(500 - 260, wm.sharedMoney);
+		DroneDeliverySystem delivery = Object.FindObjectOfType<DroneDeliverySystem>();
+		Assert.True(Vector3.Distance(delivery.fastDeliverySpawn.position, Object.FindObjectOfType<DeliveryDrone>().transform.position) < 1f);
 		Assert.Equal(3, store.shopButtons[0].amountInStock);
 		Assert.Equal(3, ES3.Load("Lockpick_stockAmount", 0, new ES3Settings(ES3.Location.Cache)));
 		Assert.True(store.thanksOrderPage.activeSelf);
@@ -169,27 +182,35 @@ public class ShopTests : GameTest
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 900));
 	}
 
-	[Fact]
-	public void FurnitureIsOrderedDeliveredCarriedTurnedAndPlaced()
+	/// <summary>Orders the named furniture on the computer's furniture website and leaves the computer.</summary>
+	static void OrderFurniture(FPP_Player player, string name)
 	{
-		FPP_Player player = EnterHideout();
-		WeaponManager hands = player.weaponManager;
 		Computer pc = UseComputer(player);
 		Click(pc, "Furniture");
 		FurnitureWebsite site = pc.GetComponentInChildren<FurnitureWebsite>();
-		Click(site, "Armchair");
+		Click(site, name);
 		Click(site, "Order");
-		Assert.Equal(500 - 250, WorldManager.Instance.sharedMoney);
 		Assert.True(site.thankYouPage.activeSelf);
 		Press("Escape");
+	}
 
-		FurnitureObject chair = Delivered<FurnitureObject>("Armchair");
-		Assert.Equal("Furniture", chair.tag);
+	[Fact]
+	public void FurnitureIsDeliveredPlacedAndBackAfterARestartWithItsBonusesAndAReceiverByTheComputerShowsItemsOnTheRadar()
+	{
+		FPP_Player player = StartTheGame();
+		SkipHideoutIntro();
+		Engine.RunFrames(90);
+		WeaponManager hands = player.weaponManager;
+		OrderFurniture(player, "Military receiver");
+		Assert.Equal(500 - 350, WorldManager.Instance.sharedMoney);
+		FurnitureObject receiver = Delivered<FurnitureObject>("Military receiver");
+		Assert.Equal("Furniture", receiver.tag);
 		Engine.RunFrames(40);
-		Face(player, chair);
+		Face(player, receiver);
 		Press("Interact", 90);
 		Assert.True(hands.furnitureMode);
-		Assert.True(chair == null);
+		Assert.True(receiver == null);
+		player.SetPlayerPosition(new Vector3(-15f, 0.1f, 4f), Vector3.zero); // carried beside the computer
 		Engine.RunFrames(5);
 		ReInput.SetButton("Rotate furniture left", true);
 		Engine.RunFrames(30);
@@ -202,10 +223,42 @@ public class ShopTests : GameTest
 		Quaternion turn = shadow.transform.rotation;
 		Press("Interact");
 		Assert.False(hands.furnitureMode);
-		FurnitureObject placed = Object.FindObjectsOfType<FurnitureObject>().Single(f => f.name == "Armchair(Clone)");
-		Assert.Equal(spot, placed.transform.position);
-		Assert.Equal(turn, placed.transform.rotation);
 		Assert.True(shadow == null);
+		Engine.RunFrames(40);
+		OrderFurniture(player, "Weight bench");
+		Assert.Equal(0, WorldManager.Instance.sharedMoney);
+		Vector3 benchSpot = Delivered<FurnitureObject>("Weight bench").transform.position;
+		Assert.Equal(100f, player.maxStamina);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 900)); // no quitting while the drone is about
+		Assert.True(GameScenes.QuitToMenu());
+		Engine.Reset();
+		GameScenes.Register();
+		player = StartTheGame();
+		Engine.RunFrames(120);
+		FurnitureObject[] placed = Object.FindObjectsOfType<FurnitureObject>().Where(f => f.name.EndsWith("(Clone)")).OrderBy(f => f.name).ToArray();
+		Assert.Equal(new[] { "Military receiver(Clone)", "Weight bench(Clone)" }, placed.Select(f => f.name));
+		Assert.Equal((spot, turn), (placed[0].transform.position, placed[0].transform.rotation));
+		Assert.Equal(benchSpot, placed[1].transform.position);
+		Assert.Equal(115f, player.maxStamina);
+		Assert.Equal(6, player.inventory.itemSlots.Count);
+
+		Radar radar = Radar.Instance;
+		Assert.True(radar.receiverIsNearby);
+		Assert.True(radar.upgradeInstalledUI.activeSelf);
+		Computer pc = UseComputer(player);
+		PlayerStats stats = pc.GetComponentInChildren<PlayerStats>();
+		Assert.Equal("(1/2)", stats.bonusesCountTxt.text);
+		Assert.Equal("Police radio", Assert.Single(stats.bonusSpawns).GetComponent<BonusUI>().bonusNameTxt.text);
+		Pickupable ring = Object.FindObjectsOfType<Pickupable>().First(p => p.name == "Gold ring");
+		IconHintData[] icons = radar.GetComponentsInChildren<IconHintData>();
+		Assert.Equal(new[] { ring.gameObject, player.gameObject }.OrderBy(g => g.name), icons.Select(i => i.selfRadarObject.gameObject).OrderBy(g => g.name));
+		IconHintData icon = icons.Single(i => i.selfRadarObject.gameObject == ring.gameObject);
+		PointerClick(icon.gameObject, PointerEventData.InputButton.Left);
+		Assert.Equal(ring.transform.position, GameObject.Find("RadarMarker(Clone)").transform.position);
+		Assert.Single(radar.selectedUIRoot.GetComponentsInChildren<Image>());
+		PointerClick(icon.gameObject, PointerEventData.InputButton.Right);
+		Assert.Null(GameObject.Find("RadarMarker(Clone)"));
+		Assert.Empty(radar.selectedUIRoot.GetComponentsInChildren<Image>());
 	}
 
 	/// <summary>The host picks the Suburb on the pinboard and starts the job; the location loads.</summary>
@@ -302,34 +355,6 @@ public class ShopTests : GameTest
 		int residences = GameObject.FindGameObjectsWithTag("PosessionScript").Length;
 		Assert.Equal("completed locations: 0/" + residences, stats.completedLocationsTxt.text);
 		Assert.Equal("(0/2)", stats.bonusesCountTxt.text);
-	}
-
-	[Fact]
-	public void WithAMilitaryReceiverNearbyTheRadarShowsItemsThatAClickFlagsForEveryone()
-	{
-		Load(Array.IndexOf(GameScenes.Build, "PlayerHideout"));
-		Assert.True(Engine.RunUntil(GameScenes.Reached, 600));
-		Radar radar = Radar.Instance;
-		GameObject receiver = Spawn(radar.militaryReceiver.prefab.gameObject, radar.transform.position + Vector3.right);
-		radar.containerItemSensor.OnTriggerEnter(receiver.GetComponent<Collider>());
-		Engine.RunFrames(120);
-		Assert.True(radar.receiverIsNearby);
-		Assert.True(radar.upgradeInstalledUI.activeSelf);
-		Pickupable ring = Object.FindObjectsOfType<Pickupable>().First(p => p.name == "Gold ring");
-		RadarObject shown = ring.GetComponent<RadarObject>();
-		Assert.True(shown.enabled);
-
-		// the radar package draws an icon for each shown object; the game's scripts on it answer clicks
-		GameObject icon = new GameObject("Icon", typeof(RectTransform), typeof(IconHintData), typeof(RadarButton));
-		icon.transform.SetParent(radar.transform, false);
-		icon.GetComponent<IconHintData>().selfRadarObject = shown;
-		PointerClick(icon, PointerEventData.InputButton.Left);
-		GameObject marker = GameObject.Find("RadarMarker(Clone)");
-		Assert.Equal(ring.transform.position, marker.transform.position);
-		Assert.Single(radar.selectedUIRoot.GetComponentsInChildren<Image>());
-		PointerClick(icon, PointerEventData.InputButton.Right);
-		Assert.Null(GameObject.Find("RadarMarker(Clone)"));
-		Assert.Empty(radar.selectedUIRoot.GetComponentsInChildren<Image>());
 	}
 
 	[Fact]
@@ -584,11 +609,9 @@ public class ShopTests : GameTest
 	[Fact]
 	public void ADlcThroneAndWebsiteStayLockedUntilTheDlcIsOwned()
 	{
-		Load(0);
-		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
+		FPP_Player player = StartTheGame();
 		SkipHideoutIntro();
 		Engine.RunFrames(90);
-		FPP_Player player = WorldManager.Instance.localPlayer;
 		Computer pc = UseComputer(player);
 		WebsiteButton club = pc.GetComponentsInChildren<WebsiteButton>().Single(b => b.name == "Collector's club");
 		Assert.True(club.lockedObj.activeSelf);
@@ -669,24 +692,5 @@ public class ShopTests : GameTest
 		Use(player, Object.FindObjectOfType<JewelryTable>());
 		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
 		Assert.True(player.currentObjectBlockInteract);
-	}
-
-	[Fact]
-	public void FurnitureInTheHideoutIsSavedWhenLeavingAndGivesItsBonusesOnReturn()
-	{
-		FPP_Player player = EnterHideout();
-		WorldManager wm = WorldManager.Instance;
-		Assert.Equal(100f, player.maxStamina);
-		Assert.Equal(5, player.inventory.itemSlots.Count);
-		Furniture bench = Computer.Instance.GetComponentsInChildren<FurnitureButton>(true).Single(b => b.name == "Weight bench").furniture;
-		Spawn(bench.prefab.gameObject, new Vector3(5f, 1f, 5f));
-		Engine.Frame();
-		wm.RPC_TriggerLoad("PlayerHideout");
-		Assert.True(Engine.RunUntil(() => GameScenes.Reached() && WorldManager.Instance != wm, 900));
-		Engine.RunFrames(30);
-		player = WorldManager.Instance.localPlayer;
-		Assert.Equal(new[] { bench.prefab.GetComponent<ES3Internal.ES3Prefab>().prefabId }, WorldManager.Instance.furnitureManager.activeFurniture);
-		Assert.Equal(115f, player.maxStamina);
-		Assert.Equal(6, player.inventory.itemSlots.Count);
 	}
 }
