@@ -484,7 +484,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.False(arrow.activeSelf);
 		Assert.Equal(1, Player.skillManager.skillPoints);
 
-		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.isSkillBook);
+		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.skillLearnID == "hackerSkill");
 		LookAt(book);
 		Press("Interact");
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(book.assignedItem));

@@ -116,7 +116,7 @@ public class RunTests : GameTest
 
 		WM.returnHomeTimer = 1f; // the rest of the minute passes
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 120));
-		Assert.Equal("0/1", SummaryManager.Instance.lootTxt.text);
+		Assert.Equal("0/2", SummaryManager.Instance.lootTxt.text);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
 		Assert.Equal(2, WM.quotaManager.daysRemaining);
@@ -457,10 +457,10 @@ public class RunTests : GameTest
 	public void AResidenceRemembersItsRaisedSecurityAndAnOwnerWhoSeesThePlayerFailsTheJob()
 	{
 		Hideout();
-		var save = new ES3Settings(ES3.Location.Cache);
-		ES3.Save("010_job0_accepted", true, save);
-		ES3.Save("010_security", 1, save); // the police came last time
-		ES3.Save("010_securityQuota", 1, save);
+		ES3.Save("010_job0_accepted", true, new ES3Settings(ES3.Location.Cache));
+		Posession record = Find<Posession>("Residence 010"); // the hideout's record of the house, saved when the crew leaves
+		record.currentSecurityLevel = 1; // the police came last time
+		record.quotaTierSecurity = 1;
 		Travel();
 		Engine.RunFrames(90);
 		Openable back = Find<Openable>("Back door");
