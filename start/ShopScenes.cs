@@ -530,6 +530,9 @@ public static partial class GameScenes
 		furniture.prefab = prefab;
 		FurnitureShadow shadow = Prefab<FurnitureShadow>(name + " Shadow");
 		shadow.sensor = Add<TriggerSensor>("Sensor", shadow.gameObject);
+		BoxCollider room = shadow.sensor.gameObject.AddComponent<BoxCollider>();
+		room.isTrigger = true;
+		room.size = new Vector3(1f, 1.8f, 1f);
 		shadow.rotation = Vector3.up;
 		shadow.rotationSpeed = 1f;
 		furniture.shadow = Blanked(shadow).gameObject;

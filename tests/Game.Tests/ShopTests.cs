@@ -211,6 +211,7 @@ public class ShopTests : GameTest
 		Assert.True(hands.furnitureMode);
 		Assert.True(receiver == null);
 		player.SetPlayerPosition(new Vector3(-15f, 0.1f, 4f), Vector3.zero); // carried beside the computer
+		player.cameraTransform.localRotation = Quaternion.identity;
 		Engine.RunFrames(5);
 		ReInput.SetButton("Rotate furniture left", true);
 		Engine.RunFrames(30);
