@@ -219,6 +219,7 @@ public static partial class GameScenes
 	{
 		Item jewel = ShopGoods(name, value);
 		jewel.isJewelry = true;
+		jewel.itemDropPrefab.GetComponent<BoxCollider>().size = new Vector3(0.15f, 0.15f, 0.15f);
 		Jewelry looks = Blanked(jewel.itemDropPrefab.AddComponent<Jewelry>());
 		Add<MeshRenderer>("Mesh", jewel.itemDropPrefab).sharedMaterials = new[] { looks.realMat };
 		return jewel;
@@ -274,7 +275,7 @@ public static partial class GameScenes
 		furnace.silverBar = ShopGoods("silver bar", 600).itemDropPrefab;
 		Blanked(furnace);
 		Item gold = ShopJewel("gold necklace", 400);
-		for (int i = 0; i < 3; i++) ShopLying(gold, furnace.transform.position + new Vector3(0.15f * i - 0.15f, -0.15f, 0f));
+		for (int i = 0; i < 3; i++) ShopLying(gold, furnace.transform.position + new Vector3(0.18f * i - 0.18f, -0.15f, 0f));
 
 		JewelryDisposalChest chest = Add<JewelryDisposalChest>("Chest for fakes");
 		chest.transform.position = ShopSpot(6);
