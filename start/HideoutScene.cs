@@ -98,5 +98,6 @@ public static partial class GameScenes
 		BuildHideoutExtras(wm);
 		BuildHideoutMinigames(wm);
 		BuildHideoutItems();
+		BuildHideoutRoutinesBook();
 	}
 }
