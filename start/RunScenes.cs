@@ -265,6 +265,7 @@ public static partial class GameScenes
 		BuildSuburbHouse();
 		BuildSuburbSecurity();
 		BuildSuburbStreet();
+		BuildSuburbBakersLoot();
 		BuildSuburbRandomLoot();
 		BuildSuburbFarStrip();
 		BuildSuburbShed();
