@@ -267,6 +267,7 @@ public static partial class GameScenes
 		BuildSuburbStreet();
 		BuildSuburbBakersLoot();
 		BuildSuburbRandomLoot();
+		BuildSuburbBackRoomFinds(wm);
 		BuildSuburbFarStrip();
 		BuildSuburbShed();
 	}
@@ -286,6 +287,14 @@ public static partial class GameScenes
 		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
 		shelf.chanceToActivate = 50;
 		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+	}
+
+	/// <summary>What else lies on the back room's floor: a golden statue, a fuel can for the car and the master key.</summary>
+	static void BuildSuburbBackRoomFinds(WorldManager wm)
+	{
+		Loot("Golden statue", new Vector3(-8f, 0.25f, -40f));
+		Loot("Fuel can", new Vector3(-12f, 0.25f, -40f));
+		Object.Instantiate(wm.PlayerPrefab.GetComponent<FPP_Player>().masterKey.itemDropPrefab, new Vector3(-16f, 0.25f, -40f), Quaternion.identity).name = "Master Key";
 	}
 
 	/// <summary>A thing put away under its activator until the activator shows it.</summary>
@@ -329,12 +338,14 @@ public static partial class GameScenes
 		plant.gameObject.AddComponent<NetworkObject>();
 		plant.gameObject.AddComponent<TriggerSensor>();
 		plant.transform.position = new Vector3(0f, 0.5f, 25f);
+		Trigger(plant.gameObject, new Vector3(1f, 1f, 1f));
 		plant.requiredItem = RunItem("Package");
 		plant.job = job;
 		plant.marker = Child("Package marker", plant.gameObject);
 		JobObject jobObjects = Add<JobObject>("Package job objects", house.gameObject);
 		jobObjects.jobToActivate = job;
 		jobObjects.objectsToActivate.Add(plant.marker);
+		jobObjects.objectsToActivate.Add(Loot("Package", new Vector3(12f, 0.25f, -40f)).gameObject);
 		JobInstance breakJob = Add<JobInstance>("Job: break the window", house.gameObject);
 		breakJob.jobDesc = "break the window";
 		breakJob.rewardIsMoney = true;
@@ -343,10 +354,8 @@ public static partial class GameScenes
 
 		PosessionTrigger area = Add<PosessionTrigger>("Posession area 010");
 		area.possesion = house;
-		area.transform.position = new Vector3(0f, 0f, 20f);
-		BoxCollider areaBox = area.gameObject.AddComponent<BoxCollider>();
-		areaBox.isTrigger = true;
-		areaBox.size = new Vector3(8f, 3f, 8f);
+		area.transform.position = new Vector3(-8f, 1f, 14f); // the grounds: the residence's row of things (RunSpot 0 to 11) and the garage behind it
+		Trigger(area.gameObject, new Vector3(48f, 3f, 20f));
 
 		Openable front = Station<Openable>("Front door", 0, new Vector3(1f, 2f, 0.1f));
 		front.openByRotation = true;
@@ -459,6 +468,7 @@ public static partial class GameScenes
 		laser.gameObject.AddComponent<NetworkObject>();
 		laser.transform.position = RunSpot(10);
 		laser.sensor = Add<TriggerSensor>("Beam sensor", laser.gameObject);
+		Trigger(laser.sensor.gameObject, new Vector3(2f, 0.05f, 0.05f));
 		laser.sensor.OnDetected.AddListener(g => laser.Detected());
 		Blanked(laser);
 		keypad.assignedLaserAlarms.Add(laser);
@@ -490,6 +500,8 @@ public static partial class GameScenes
 		car.carTrunk = Add<CarTrunk>("Trunk", car.gameObject);
 		car.carTrunk.carScript = car;
 		car.carTrunk.sensor = Add<TriggerSensor>("Trunk space", car.carTrunk.gameObject);
+		car.carTrunk.transform.localPosition = new Vector3(0f, 0.95f, 2f); // behind the car, clear of the ground it stands on
+		Trigger(car.carTrunk.sensor.gameObject, new Vector3(1.6f, 1f, 1.2f));
 		car.carTrunk.sensor.OnDetected.AddListener(g => car.carTrunk.DetectedNewLoot());
 		Blanked(car);
 		CarTrigger door = Add<CarTrigger>("Driver door", car.gameObject);
@@ -502,6 +514,8 @@ public static partial class GameScenes
 		buyer.gameObject.AddComponent<NetworkObject>();
 		buyer.transform.position = RunSpot(13) + new Vector3(0f, -1f, 3f);
 		buyer.sensor = Add<TriggerSensor>("Sell zone", buyer.gameObject);
+		buyer.sensor.transform.position = new Vector3(18f, 1f, 12.9f); // the buyer's lot, where the car is parked
+		Trigger(buyer.sensor.gameObject, new Vector3(4f, 2f, 2f));
 		Blanked(buyer);
 		Station<CarSellPoint>("Car sell point", 13, new Vector3(0.5f, 0.5f, 0.5f)).carSellTrigger = buyer;
 

@@ -64,12 +64,40 @@ public class RunTests : GameTest
 	/// <summary>A message the player got (queued or on screen).</summary>
 	static bool Said(string text) => Player.queuedMessageList.Any(m => m.message.Contains(text)) || Player.messageTxt.text.Contains(text);
 
-	/// <summary>A collider enters a trigger: the physics engine's message to the trigger's components.</summary>
-	static void Enter(Component trigger, Collider other) => trigger.GetType().GetMethod("OnTriggerEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).Invoke(trigger, new object[] { other });
+	/// <summary>The player picks up the named thing lying in the scene; it comes into the hand.</summary>
+	static void PickUp(string name) => PickUp(Find<Pickupable>(name));
 
-	static void Click(UnityEngine.UI.Button button) => button.onClick.Invoke();
+	static void PickUp(Pickupable thing)
+	{
+		string name = thing.assignedItem.itemName;
+		Face(thing);
+		Tap("Interact");
+		Assert.True(Engine.RunUntil(() => Player.CheckIfCanInteract(), 120)); // the hands have taken it
+		Assert.Equal(name, Player.inventory.itemSlots[Player.inventory.currentItemIndex].assignedItem.itemName);
+	}
+
+	/// <summary>The player stands a step from a spot (on the side <paramref name="from"/> points to), looks down at it and drops what is in hand there.</summary>
+	static void DropAt(Vector3 spot, Vector3 from)
+	{
+		Vector3 stand = new Vector3(spot.x + from.x * 1.2f, 0.1f, spot.z + from.z * 1.2f);
+		Engine.RunUntil(() =>
+		{
+			Player.transform.position = stand;
+			Player.transform.rotation = Quaternion.LookRotation(-from);
+			Player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(Player.cameraTransform.position.y - spot.y, 1.2) * 180.0 / System.Math.PI), 0f, 0f);
+			return false;
+		}, 10);
+		Tap("Drop");
+		Engine.RunFrames(30);
+	}
+
+	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
+	static void Click(UnityEngine.UI.Button button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 	static void Tap(string action) => PressAction(action, 1, 2);
+
+	/// <summary>The copy of an item that the player dropped.</summary>
+	static Pickupable Dropped(string item) => Object.FindObjectsOfType<Pickupable>().Single(p => p.name == item + "(Clone)");
 
 	static void Hold(string action, float seconds) => PressAction(action, Mathf.CeilToInt(seconds * 60f), 2);
 
@@ -123,7 +151,7 @@ public class RunTests : GameTest
 
 		WM.returnHomeTimer = 1f; // the rest of the minute passes
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 120));
-		Assert.Equal("0/3", SummaryManager.Instance.lootTxt.text); // the vase, the loot stand's piece and the baker's cake stand
+		Assert.Equal("0/4", SummaryManager.Instance.lootTxt.text); // the vase, the loot stand's piece, the golden statue and the baker's cake stand
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
 		Assert.Equal(2, WM.quotaManager.daysRemaining);
@@ -140,9 +168,9 @@ public class RunTests : GameTest
 		PlantPackageTrigger spot = Object.FindObjectOfType<PlantPackageTrigger>();
 		Assert.True(Engine.RunUntil(() => spot.marker.activeSelf, 120));
 
-		Pickupable package = Drop("Package", spot.transform.position);
-		spot.GetComponent<TriggerSensor>().OnTriggerEnter(package.GetComponent<Collider>());
-		Engine.RunFrames(20);
+		PickUp("Package"); // it lies in the back room once the job is accepted
+		DropAt(new Vector3(spot.transform.position.x, 0.1f, spot.transform.position.z), new Vector3(0f, 0f, -1f));
+		Pickupable package = Dropped("Package");
 		Assert.True(job.isCompleted);
 		Assert.False(job.isAccepted);
 		Assert.Equal(300, WM.quotaManager.currentQuota);
@@ -156,8 +184,9 @@ public class RunTests : GameTest
 	public void TheBeeperGivesATimedJobThatPaysWhenDoneInTime()
 	{
 		Heist();
+		WM.RPC_AddXP(25 + 75); // the beeper's jobs need level 3
+		Assert.True(Engine.RunUntil(() => Player.skillManager.currentLevel == 3, 10));
 		Random.InitState(3);
-		Player.skillManager.currentLevel = 3; // the beeper's jobs need level 3
 		TimedJobsManager manager = TimedJobsManager.Instance;
 		Face(Object.FindObjectOfType<TimedJobsActivator>());
 		for (int i = 0; i < 6 && !manager.timedJobActive; i++) Hold("Interact", 1.6f); // a job needing a person finds no one here
@@ -166,19 +195,9 @@ public class RunTests : GameTest
 		Assert.NotNull(manager.spawnedMarker);
 		Assert.True(Said("timed job accepted"));
 
-		switch (manager.currentJobDesc)
-		{
-			case "Steal marked item in time":
-				Face(manager.currentObjectOfInterest);
-				Tap("Interact");
-				break;
-			case "Unlock marked lock":
-				manager.currentObjectOfInterest.GetComponent<Openable>().RPC_Unlocked(true);
-				break;
-			default:
-				manager.currentObjectOfInterest.GetComponent<Destroyable>().RPC_DealDamage(100f, Player.Object.Id);
-				break;
-		}
+		Assert.Equal("Steal marked item in time", manager.currentJobDesc); // the beeper's pick after the seed above
+		Face(manager.currentObjectOfInterest);
+		Tap("Interact");
 		Assert.True(Engine.RunUntil(() => !manager.timedJobActive, 60));
 		Engine.Frame();
 		Assert.Equal(250, WM.quotaManager.currentQuota);
@@ -190,10 +209,22 @@ public class RunTests : GameTest
 	[Fact]
 	public void LootSentOverFromTheDeliveryBoxFillsTheQuotaAndFinalizingPaysTheCut()
 	{
-		Hideout();
+		Heist();
+		PickUp("Golden statue"); // the hot item
+		Tap("next item");
+		PickUp("Vase");
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Assert.Equal("Golden statue", WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem].itemName);
 		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
-		Item hot = WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem];
-		Pickupable[] loot = { Drop(hot.itemName, box.transform.position), Drop("Vase", box.transform.position) };
+		Vector3 bottom = new Vector3(box.transform.position.x, 0.1f, box.transform.position.z);
+		DropAt(bottom, new Vector3(0f, 0f, 1f));
+		Tap("next item");
+		DropAt(bottom, new Vector3(0f, 0f, 1f));
+		Pickupable[] loot = { Dropped("Golden statue"), Dropped("Vase") };
 		Face(Object.FindObjectOfType<LootLever>());
 		Tap("Interact");
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
@@ -201,11 +232,11 @@ public class RunTests : GameTest
 		Assert.All(loot, item => Assert.True(item == null));
 		Assert.True(Said("delivered items worth: $2000"));
 
-		int credits = WM.sharedMoney;
+		int credits = WM.sharedMoney, days = WM.quotaManager.daysRemaining;
 		Face(Object.FindObjectOfType<FinalizeButton>());
 		Hold("Interact", 1.2f);
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentTier == 2, 120));
-		int cut = Mathf.RoundToInt(3 * (1000 / 10) + 2000 * 0.25f) + 1000 / 4; // and the hideout's money printer pays a quarter of the quota
+		int cut = Mathf.RoundToInt(days * (1000 / 10) + 2000 * 0.25f) + 1000 / 4; // and the hideout's money printer pays a quarter of the quota
 		Engine.RunFrames(2);
 		Assert.Equal(credits + cut, WM.sharedMoney);
 		Assert.Equal(0, WM.quotaManager.currentQuota);
@@ -261,9 +292,11 @@ public class RunTests : GameTest
 	{
 		Heist();
 		CarController car = Object.FindObjectOfType<CarController>();
-		Pickupable loot = Drop("Golden statue", car.carTrunk.transform.position);
-		car.carTrunk.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
-		Player.inventory.AddItem(GameScenes.RunItem("Fuel can"));
+		PickUp("Golden statue");
+		Vector3 trunk = car.carTrunk.transform.position;
+		DropAt(new Vector3(trunk.x, 0.1f, trunk.z), new Vector3(0f, 0f, 1f)); // into the open trunk, from behind the car
+		Pickupable loot = Dropped("Golden statue");
+		PickUp("Fuel can");
 		Face(car.GetComponentInChildren<CarTrigger>());
 		Tap("Relock");
 		Assert.Equal(100f, car.fuelLeft);
@@ -296,11 +329,11 @@ public class RunTests : GameTest
 	{
 		Heist();
 		CarController car = Object.FindObjectOfType<CarController>();
-		Pickupable loot = Drop("Golden statue", car.carTrunk.transform.position);
-		car.carTrunk.sensor.OnTriggerEnter(loot.GetComponent<Collider>());
-		CarSellPoint sellPoint = Object.FindObjectOfType<CarSellPoint>();
-		car.transform.position = sellPoint.carSellTrigger.transform.position; // parked in the buyer's zone
-		sellPoint.carSellTrigger.sensor.OnTriggerEnter(car.GetComponentInChildren<CarTrigger>().GetComponent<Collider>());
+		PickUp("Golden statue");
+		Vector3 trunk = car.carTrunk.transform.position;
+		DropAt(new Vector3(trunk.x, 0.1f, trunk.z), new Vector3(0f, 0f, 1f)); // into the open trunk, from behind the car
+		Pickupable loot = Dropped("Golden statue");
+		CarSellPoint sellPoint = Object.FindObjectOfType<CarSellPoint>(); // the car stands in the buyer's lot
 		Face(sellPoint);
 		Hold("Interact", 1.1f);
 		Assert.Equal(2000 + 800, WM.quotaManager.currentQuota);
@@ -323,12 +356,20 @@ public class RunTests : GameTest
 		Assert.False(box.isLocked);
 		Assert.Equal(credits - 250, WM.sharedMoney);
 
-		Pickupable loot = Drop("Golden statue", box.transform.position);
-		loot.RPC_SetDamage(20f);
+		PickUp("Golden statue");
+		Player.SetPlayerPosition(new Vector3(-8f, 0.1f, -38f), Vector3.zero); // in the back room, facing its empty middle
+		Engine.RunFrames(2);
+		Tap("Drop"); // let fall from the hand, it gets chipped
+		Engine.RunFrames(60);
+		float damage = Dropped("Golden statue").currentDamage;
+		Assert.True(damage > 0f);
+		PickUp(Dropped("Golden statue"));
+		DropAt(box.transform.position - new Vector3(0f, 0.35f, 0f), new Vector3(0f, 0f, 1f)); // onto the box's floor
+		Pickupable loot = Dropped("Golden statue");
 		Assert.True(Engine.RunUntil(() => loot == null, 60 * 16));
 		Pickupable sent = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Golden statue");
 		Assert.Equal(GameObject.FindGameObjectWithTag("SpawnLootTruck").transform.position, sent.transform.position);
-		Assert.Equal(20f, sent.currentDamage);
+		Assert.Equal(damage, sent.currentDamage);
 		Assert.True(Said("loot sent to truck"));
 	}
 
@@ -350,7 +391,7 @@ public class RunTests : GameTest
 
 		Openable back = Find<Openable>("Back door");
 		Assert.True(back.isLocked);
-		Player.inventory.AddItem(Player.masterKey);
+		PickUp("Master Key"); // it lies in the back room
 		Face(back);
 		Tap("Interact");
 		Assert.False(back.isLocked);
@@ -364,14 +405,13 @@ public class RunTests : GameTest
 	{
 		Heist();
 		SecurityCamera camera = Object.FindObjectOfType<SecurityCamera>();
-		Enter(Object.FindObjectOfType<PosessionTrigger>(), Player.GetComponentInChildren<PlayerPosessionCollider>().GetComponent<Collider>());
-		Assert.Equal("010", Player.currentPosessionNumber);
 		Vector3 inView = camera.transform.position + new Vector3(-1f, -1.5f, -4f);
 		Engine.RunUntil(() =>
 		{
 			Player.transform.position = inView;
 			return false;
 		}, 30);
+		Assert.Equal("010", Player.currentPosessionNumber); // the residence's grounds took the player in
 		Assert.True(camera.playerInCameraRange);
 		Assert.False(camera.isMarked);
 
@@ -530,8 +570,11 @@ public class RunTests : GameTest
 		Keypad keypad = Object.FindObjectOfType<Keypad>();
 		LaserAlarm laser = Object.FindObjectOfType<LaserAlarm>();
 		Assert.True(Engine.RunUntil(() => laser.assignedKeypad == keypad, 120));
-		laser.sensor.OnTriggerEnter(Player.GetComponent<Collider>());
-		laser.sensor.OnTriggerExit(Player.GetComponent<Collider>());
+		Player.SetPlayerPosition(laser.transform.position + new Vector3(0f, -1.5f, -1.5f), Vector3.zero); // in front of the beam, facing it
+		Engine.RunFrames(2);
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Engine.RunUntil(() => Player.transform.position.z > laser.transform.position.z + 1f, 180)); // walks through it
+		Input.SetAxis("Vertical", 0f);
 		Assert.False(laser.beamObj.activeSelf);
 		Assert.True(keypad.alarmSource.isPlaying);
 		Assert.True(Said("alarm triggered"));
@@ -653,3 +696,4 @@ public class RunTests : GameTest
 		Assert.Equal(400, WM.quotaManager.currentQuota);
 	}
 }
+
