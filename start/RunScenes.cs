@@ -289,12 +289,17 @@ public static partial class GameScenes
 		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
 	}
 
-	/// <summary>What else lies on the back room's floor: a golden statue, a fuel can for the car and the master key.</summary>
+	/// <summary>What else lies on the back room's floor: a golden statue, a fuel can for the car, the master key, and a ring and two necklaces, one of them fake.</summary>
 	static void BuildSuburbBackRoomFinds(WorldManager wm)
 	{
 		Loot("Golden statue", new Vector3(-8f, 0.25f, -40f));
 		Loot("Fuel can", new Vector3(-12f, 0.25f, -40f));
 		Object.Instantiate(wm.PlayerPrefab.GetComponent<FPP_Player>().masterKey.itemDropPrefab, new Vector3(-16f, 0.25f, -40f), Quaternion.identity).name = "Master Key";
+		Loot("Ring", new Vector3(-20f, 0.25f, -40f));
+		Loot("Necklace", new Vector3(-24f, 0.25f, -40f));
+		Pickupable fake = Loot("Necklace", new Vector3(-28f, 0.25f, -40f));
+		fake.name = "Fake necklace";
+		fake.customProperty = "fake";
 	}
 
 	/// <summary>A thing put away under its activator until the activator shows it.</summary>

@@ -42,6 +42,16 @@ public class RunTests : GameTest
 		Engine.RunFrames(60); // the crew gets out of the truck
 	}
 
+	/// <summary>The host opens the run's pinboard and starts the way home; the summary takes the crew back to the hideout.</summary>
+	static void GoHome()
+	{
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		runInfo.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+	}
+
 	/// <summary>The player stands in front of a thing (on the side its forward points to) and looks at it.</summary>
 	static void Face(Component target, float distance = 1f)
 	{
@@ -56,10 +66,8 @@ public class RunTests : GameTest
 		Assert.Same(target.gameObject, Player.currentDetected);
 	}
 
-	static Vector3 HideoutSpot(int i) => GameScenes.HideoutSpot(i);
-
-	/// <summary>A thing lying where the player dropped it.</summary>
-	static Pickupable Drop(string item, Vector3 at) => WM.Runner.Spawn(GameScenes.RunItem(item).itemDropPrefab, at, Quaternion.identity).GetComponent<Pickupable>();
+	/// <summary>The hideout's floor under one of its spots.</summary>
+	static Vector3 Floor(int spot) => new Vector3(GameScenes.HideoutSpot(spot).x, 0.1f, GameScenes.HideoutSpot(spot).z);
 
 	/// <summary>A message the player got (queued or on screen).</summary>
 	static bool Said(string text) => Player.queuedMessageList.Any(m => m.message.Contains(text)) || Player.messageTxt.text.Contains(text);
@@ -151,7 +159,7 @@ public class RunTests : GameTest
 
 		WM.returnHomeTimer = 1f; // the rest of the minute passes
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 120));
-		Assert.Equal("0/4", SummaryManager.Instance.lootTxt.text); // the vase, the loot stand's piece, the golden statue and the baker's cake stand
+		Assert.Equal("0/7", SummaryManager.Instance.lootTxt.text); // the vase, the loot stand's piece, the back room's statue, ring and two necklaces, and the baker's cake stand
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
 		Assert.Equal(2, WM.quotaManager.daysRemaining);
@@ -213,11 +221,7 @@ public class RunTests : GameTest
 		PickUp("Golden statue"); // the hot item
 		Tap("next item");
 		PickUp("Vase");
-		Pinboard runInfo = Pinboard.Instance;
-		Face(runInfo.GetComponentInChildren<PinboardActivator>());
-		Tap("Interact");
-		runInfo.BeginReturnCooldown();
-		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		GoHome();
 		Assert.Equal("Golden statue", WM.quotaManager.randomHotItems[WM.quotaManager.currentHotItem].itemName);
 		DeliveryBox box = Object.FindObjectOfType<DeliveryBox>();
 		Vector3 bottom = new Vector3(box.transform.position.x, 0.1f, box.transform.position.z);
@@ -247,10 +251,18 @@ public class RunTests : GameTest
 	[Fact]
 	public void ACompletedRequestListPaysTheQuotaAndIsSaved()
 	{
-		Hideout();
+		Heist();
+		PickUp("Ring");
+		Tap("next item");
+		PickUp("Necklace");
+		GoHome();
+		DropAt(Floor(6), new Vector3(0f, 0f, 1f));
+		Tap("next item");
+		DropAt(Floor(7), new Vector3(0f, 0f, 1f));
+		Pickupable[] jewellery = { Dropped("Ring"), Dropped("Necklace") };
 		ItemRequestUI list = Object.FindObjectOfType<ItemRequestUI>();
-		Pickupable[] jewellery = { Drop("Ring", HideoutSpot(6)), Drop("Necklace", HideoutSpot(7)) };
-		list.GetComponentInParent<RequestPage>().RefreshActiveCategory();
+		Face(Computer.Instance);
+		Tap("Interact"); // the computer shows the lists with what is here
 		Assert.All(list.GetComponentsInChildren<RequestedItemUI>(), row => Assert.True(row.hasItem));
 		int xp = Player.skillManager.currentExperience;
 
@@ -482,17 +494,24 @@ public class RunTests : GameTest
 	[Fact]
 	public void AListIsDeliveredOnlyWhenWholeAndFakeJewelleryCostsCredits()
 	{
-		Hideout();
+		Heist();
+		PickUp("Ring");
+		GoHome();
+		DropAt(Floor(6), new Vector3(0f, 0f, 1f));
+		Pickupable ring = Dropped("Ring");
 		ItemRequestUI list = Object.FindObjectOfType<ItemRequestUI>();
-		UnityEngine.UI.Button deliver = list.GetComponentInChildren<UnityEngine.UI.Button>();
-		Pickupable ring = Drop("Ring", HideoutSpot(6));
-		Click(deliver);
+		Click(list.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.False(list.isCompleted);
 		Assert.True(ring != null);
 		Assert.Equal(0, WM.quotaManager.currentQuota);
 
-		Drop("Necklace", HideoutSpot(7)).RPC_SetCustomProperty("fake");
-		Click(deliver);
+		PickUp(ring); // and takes it along on the next job, where a fake necklace lies
+		Travel();
+		Tap("next item");
+		PickUp(Find<Pickupable>("Fake necklace"));
+		GoHome();
+		list = Object.FindObjectOfType<ItemRequestUI>();
+		Click(list.GetComponentInChildren<UnityEngine.UI.Button>());
 		Engine.RunFrames(2);
 		Assert.True(list.isCompleted);
 		Assert.Equal(600, WM.quotaManager.currentQuota);
@@ -622,11 +641,7 @@ public class RunTests : GameTest
 		Tap("Interact");
 		Assert.Contains("010_loot_silver", WM.pickedItemPrefsToReset);
 
-		Pinboard runInfo = Pinboard.Instance;
-		Face(runInfo.GetComponentInChildren<PinboardActivator>());
-		Tap("Interact");
-		runInfo.BeginReturnCooldown();
-		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		GoHome();
 		Travel();
 		stand = Object.FindObjectOfType<ItemActivator>();
 		Assert.True(Engine.RunUntil(() => stand.betterItemActivate.activeSelf, 120));
@@ -677,11 +692,7 @@ public class RunTests : GameTest
 		Engine.RunFrames(5);
 		Assert.Contains(truck.sensor.Detections, g => g.name.StartsWith("Vase"));
 
-		Pinboard runInfo = Pinboard.Instance;
-		Face(runInfo.GetComponentInChildren<PinboardActivator>());
-		Tap("Interact");
-		runInfo.BeginReturnCooldown();
-		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		GoHome();
 		truck = WM.truckItemsSaver;
 		Assert.True(Engine.RunUntil(() => truck.sensor.Detections.Any(g => g.name.StartsWith("Vase")), 120));
 
