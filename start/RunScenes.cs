@@ -209,6 +209,7 @@ public static partial class GameScenes
 		ChallengeBoard board = manager.challengesBoard;
 		board.challengeUI = Add<ChallengeUI>("ChallengeUI", Child("List", board.gameObject));
 		board.challengeUI.mainScript = board;
+		board.challengeUI.claimRewardObj = MenuButton("Claim", board.challengeUI.gameObject, board.challengeUI.ClaimReward).gameObject;
 		Blanked(board.challengeUI).gameObject.SetActive(false);
 	}
 

@@ -102,6 +102,19 @@ public class RunTests : GameTest
 	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
 	static void Click(UnityEngine.UI.Button button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
+	/// <summary>A mouse click on a thing the main camera sees: the pointer over its middle, then the left button pressed and let go.</summary>
+	static void MouseClick(Component target)
+	{
+		Camera cam = Camera.main;
+		Vector3 at = cam.transform.InverseTransformPoint(target.GetComponent<Collider>().bounds.center);
+		float focal = Screen.height * 0.5f / (float)System.Math.Tan(cam.fieldOfView * System.Math.PI / 360.0);
+		Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x / at.z * focal, Screen.height * 0.5f + at.y / at.z * focal, 0f);
+		Input.SetMouseButton(0, true);
+		Engine.Frame();
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
+	}
+
 	static void Tap(string action) => PressAction(action, 1, 2);
 
 	/// <summary>The copy of an item that the player dropped.</summary>
@@ -285,13 +298,18 @@ public class RunTests : GameTest
 		Assert.Equal(3, board.spawnedChallenges.Count);
 		Assert.All(WM.challengesManager.challenges, c => Assert.True(c.isActive));
 
-		WM.challengesManager.RPC_AdvanceChallenge("lock_unlocked");
+		Travel(); // a lock is unlocked on the next job: the Suburb's back door, with the master key found there
+		PickUp("Master Key");
+		Face(Find<Openable>("Back door"));
+		Tap("Interact");
+		GoHome();
+		board = WM.challengesManager.challengesBoard;
 		ChallengeUI done = board.spawnedChallenges.Single(ui => ui.assignedChallenge.challengeAdvanceID == "lock_unlocked");
 		Engine.RunFrames(20);
 		Assert.True(done.claimRewardObj.activeSelf);
 		Assert.Contains("lock_unlocked <sprite=0>", done.challengeTxt.text);
 		int credits = WM.sharedMoney;
-		done.ClaimReward();
+		Click(done.claimRewardObj.GetComponent<UnityEngine.UI.Button>());
 		Engine.RunFrames(2);
 		Assert.Equal(credits + 250, WM.sharedMoney);
 		Assert.Equal(2, Player.skillManager.currentLevel); // 25 XP lift a new player to level 2
@@ -601,7 +619,10 @@ public class RunTests : GameTest
 		Engine.RunFrames(310);
 		Assert.True(laser.isActive);
 
-		keypad.RPC_Unlocked();
+		Face(keypad);
+		Tap("Relock"); // the player types the house's code into the keypad
+		KeypadMinigame pad = Object.FindObjectOfType<KeypadMinigame>();
+		foreach (char digit in keypad.code) MouseClick(pad.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
 		Assert.True(keypad.isUnlocked);
 		Assert.True(Object.FindObjectOfType<SecurityCamera>().isDisabled);
 		Assert.False(Object.FindObjectOfType<MotionSensor>().sensorLight.enabled);
