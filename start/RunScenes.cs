@@ -90,7 +90,11 @@ public static partial class GameScenes
 		pinboard.screenMoveTo.Add(Child("PinboardView", pinboard.gameObject).transform);
 		pinboard.fadeDifficultyGroup = Add<CanvasGroup>("Difficulty", pinboard.gameObject).gameObject.AddComponent<FadeCanvasGroup>();
 		pinboard.refreshLayoutDif = pinboard.fadeDifficultyGroup.gameObject.AddComponent<RefreshLayoutUI>();
+		pinboard.nextDifButton = MenuButton("Harder", pinboard.fadeDifficultyGroup.gameObject, () => pinboard.ChangeDifficulty(1)).gameObject;
+		pinboard.prevDifButton = MenuButton("Easier", pinboard.fadeDifficultyGroup.gameObject, () => pinboard.ChangeDifficulty(-1)).gameObject;
+		pinboard.confirmDifButton = MenuButton("Apply", pinboard.fadeDifficultyGroup.gameObject, pinboard.ApplyDifficulty).gameObject;
 		Blanked(pinboard);
+		MenuButton("Start job", pinboard.summaryButtons, pinboard.BeginJobCooldown);
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
 		pinboard.controlsCanvas.SetActive(false);
@@ -107,6 +111,7 @@ public static partial class GameScenes
 			button.pinboard = pinboard;
 			button.isLocked = location.locationName == "Mansion";
 			button.unlockID = location.locationName + "_unlocked";
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicked);
 			Blanked(button);
 		}
 	}
@@ -549,6 +554,7 @@ public static partial class GameScenes
 		pinboard.runInfoImages.Add(Add<Image>("Image", pinboard.gameObject));
 		pinboard.screenMoveTo.Add(Child("View", pinboard.gameObject).transform);
 		Blanked(pinboard);
+		MenuButton("Return home", pinboard.runInfoButtons, pinboard.BeginReturnCooldown);
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
 		pinboard.controlsCanvas.SetActive(false);

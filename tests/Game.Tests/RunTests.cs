@@ -33,22 +33,35 @@ public class RunTests : GameTest
 	/// <summary>From the hideout, the host picks a location (the suburb unless told) on the pinboard and starts the job; the location loads.</summary>
 	static void Travel(string location = GameScenes.Location)
 	{
-		Pinboard pinboard = Pinboard.Instance;
-		Assert.True(Engine.RunUntil(() => pinboard.player != null, 60));
-		Engine.Frame(); // the location buttons load once the pinboard has found the player
-		pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location).Clicked();
-		pinboard.BeginJobCooldown();
+		Pinboard pinboard = OpenPinboard();
+		Click(Named(location));
+		Click(pinboard.summaryButtons.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.True(Engine.RunUntil(() => ActiveScene == location && Ready(), 3000));
 		Engine.RunFrames(60); // the crew gets out of the truck
 	}
 
-	/// <summary>The host opens the run's pinboard and starts the way home; the summary takes the crew back to the hideout.</summary>
+	/// <summary>The player uses the hideout's pinboard (once it has found the player and loaded its location buttons), unless it is open already.</summary>
+	static Pinboard OpenPinboard()
+	{
+		Pinboard pinboard = Pinboard.Instance;
+		Assert.True(Engine.RunUntil(() => pinboard.player != null, 60));
+		Engine.Frame();
+		if (pinboard.pinboardActive) return pinboard;
+		Face(pinboard.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		return pinboard;
+	}
+
+	/// <summary>A location's button on the hideout's pinboard.</summary>
+	static LocationButton Named(string location) => Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location);
+
+	/// <summary>The host opens the run's pinboard and clicks to go home; the summary takes the crew back to the hideout.</summary>
 	static void GoHome()
 	{
 		Pinboard runInfo = Pinboard.Instance;
 		Face(runInfo.GetComponentInChildren<PinboardActivator>());
 		Tap("Interact");
-		runInfo.BeginReturnCooldown();
+		Click(runInfo.runInfoButtons.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
 	}
 
@@ -100,7 +113,7 @@ public class RunTests : GameTest
 	}
 
 	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
-	static void Click(UnityEngine.UI.Button button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+	static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 	/// <summary>A mouse click on a thing the main camera sees: the pointer over its middle, then the left button pressed and let go.</summary>
 	static void MouseClick(Component target)
@@ -133,11 +146,11 @@ public class RunTests : GameTest
 		Assert.True(pinboard.cameraObj.gameObject.activeSelf);
 		Assert.True(pinboard.usedByAnotherPlayer);
 
-		pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Location).Clicked();
+		Click(Named(GameScenes.Location));
 		Assert.True(pinboard.allPages.Single(p => p.name == "Location Info And Confirm").activeSelf);
 		Engine.RunFrames(60);
 		Assert.Equal(GameScenes.Location, pinboard.selectedMapNameTxt.text);
-		pinboard.BeginJobCooldown();
+		Click(pinboard.summaryButtons.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Ready(), 3000));
 		Assert.True(WM.difficultyManager.difficultyLocked);
 
@@ -149,7 +162,7 @@ public class RunTests : GameTest
 		Tap("Interact");
 		Assert.True(runInfo.pinboardActive);
 		Assert.True(runInfo.cameraObj.gameObject.activeSelf);
-		runInfo.BeginReturnCooldown();
+		Click(runInfo.runInfoButtons.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.True(Engine.RunUntil(() => SummaryManager.Instance.canvasObj.activeSelf, 700));
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 1000));
 		Assert.Equal(2, WM.currentDay);
@@ -473,22 +486,23 @@ public class RunTests : GameTest
 	public void ALockedLocationIsBoughtWithCreditsOnceThereAreEnough()
 	{
 		Hideout();
-		LocationButton mansion = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == "Mansion");
+		OpenPinboard();
+		LocationButton mansion = Named("Mansion");
 		Assert.True(mansion.lockedObj.activeSelf);
-		mansion.Clicked();
+		Click(mansion);
 		Assert.True(mansion.isLocked);
 		Assert.Equal(500, WM.sharedMoney);
 		Assert.True(Said("not enough credits"));
 
 		WM.RPC_AddMoney(600);
 		Engine.Frame();
-		mansion.Clicked();
+		Click(mansion);
 		Engine.Frame();
 		Assert.False(mansion.isLocked);
 		Assert.True(mansion.normalObj.activeSelf);
 		Assert.Equal(100, WM.sharedMoney);
 		Assert.True(ES3.KeyExists("Mansion_unlocked", new ES3Settings(ES3.Location.Cache)));
-		mansion.Clicked();
+		Click(mansion);
 		Assert.Equal(1, WM.currentLocationIndex);
 	}
 
@@ -636,9 +650,9 @@ public class RunTests : GameTest
 	{
 		Random.InitState(11);
 		Hideout();
-		Pinboard pinboard = Pinboard.Instance;
-		pinboard.ChangeDifficulty(1);
-		pinboard.ApplyDifficulty();
+		Pinboard pinboard = OpenPinboard();
+		Click(pinboard.nextDifButton.transform);
+		Click(pinboard.confirmDifButton.transform);
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
 		Travel();
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
