@@ -5,6 +5,7 @@ using Fusion;
 using Micosmo.SensorToolkit;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class GameScenes
@@ -53,6 +54,7 @@ public static partial class GameScenes
 
 		RepairBench bench = Furniture<RepairBench>("RepairBench", 1);
 		bench.sensor = Add<TriggerSensor>("BenchTop", bench.gameObject);
+		TriggerBox(bench.sensor.gameObject, new Vector3(0f, 0.6f, 0f), new Vector3(0.8f, 0.4f, 0.8f));
 
 		WeedRack rack = Blanked(Furniture<WeedRack>("WeedRack", 2));
 		rack.requiredWeedSeeds = HideoutItem("weed seeds", 50);
@@ -73,6 +75,44 @@ public static partial class GameScenes
 		Furniture<MoneyPrinter>("MoneyPrinter", 6);
 		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
 		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
+		TriggerBox(chest.sensor.gameObject, new Vector3(0f, 0.5f, 0f), new Vector3(0.8f, 0.6f, 0.8f));
+	}
+
+	/// <summary>A trigger volume on the object, its centre off the object's by the given offset.</summary>
+	static void TriggerBox(GameObject owner, Vector3 center, Vector3 size)
+	{
+		BoxCollider box = owner.AddComponent<BoxCollider>();
+		box.isTrigger = true;
+		box.center = center;
+		box.size = size;
+	}
+
+	/// <summary>A skill book: "Use" with it in hand learns its skill.</summary>
+	static Item SkillBook(string skillID, int value)
+	{
+		Item book = HideoutItem(skillID + " book", value);
+		book.isSkillBook = true;
+		book.skillLearnID = skillID;
+		return book;
+	}
+
+	/// <summary>What the computer store sells for the hideout and the runs: the weed rack's seeds, skill books, and the police jammer
+	/// (placed at a location, it disrupts the police's network).</summary>
+	static void BuildStoreGoods(Computer pc, ComputerStore store)
+	{
+		Item jammer = HideoutItem("Police jammer", 300);
+		jammer.itemDropPrefab.AddComponent<PoliceJammer>();
+		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer })
+		{
+			ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
+			button.store = store;
+			button.assignedItem = item;
+			button.maxStockAmount = 3;
+			button.displayPrefab = item.itemDropPrefab;
+			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
+			store.shopButtons.Add(button);
+			pc.itemScripts.Add(item);
+		}
 	}
 
 	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card, the stats texts.</summary>
@@ -102,7 +142,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>The tutorial's run: learn the hacker skill from the book, walk to the truck, done. Each step locks features of the
-	/// computer and the pinboard; the task list shows on the HUD; an arrow shows the way to the truck in the second step.</summary>
+	/// computer and the pinboard; the task list shows on the HUD; an arrow shows the way to the truck, and its zone is there, in the second step.</summary>
 	static void BuildTutorial(WorldManager wm)
 	{
 		TutorialJobs tutorial = Add<TutorialJobs>("TutorialJobs");
@@ -138,9 +178,7 @@ public static partial class GameScenes
 		Step("truck", "walk to the truck").blockStore = true;
 		Step("end", "tutorial completed").endOfTutorial = true;
 
-		Pickupable book = SceneItem(HideoutItem("hackerSkill book", 100), new Vector3(4f, 1.5f, 6f));
-		book.assignedItem.isSkillBook = true;
-		book.assignedItem.skillLearnID = "hackerSkill";
+		SceneItem(SkillBook("hackerSkill", 100), new Vector3(4f, 1.5f, 6f));
 
 		TutorialTrigger zone = Add<TutorialTrigger>("TruckZone");
 		zone.transform.position = new Vector3(12f, 1f, -12f);
@@ -151,9 +189,12 @@ public static partial class GameScenes
 		zone.onPlayerEnter = zone.showMessage = true;
 		zone.messageToShow = "this is your truck";
 
+		// the truck's zone and the arrow are there in the truck step only, so a walk past the truck earlier leaves the zone's message for that step
 		TutorialObject arrow = Add<TutorialObject>("TruckArrow");
 		arrow.requiredJobID.Add("truck");
 		arrow.objects.Add(Child("Arrow", arrow.gameObject, false));
+		arrow.objects.Add(zone.gameObject);
+		zone.gameObject.SetActive(false);
 
 		GameObject hud = Child("TutorialHUD", null);
 		hud.AddComponent<Canvas>();
@@ -176,11 +217,11 @@ public static partial class GameScenes
 		return pickup;
 	}
 
-	/// <summary>A piece of furniture placed in the hideout, in a row along the far wall (slot 0, 1, ...).</summary>
+	/// <summary>A piece of furniture standing on the hideout's floor, in a row along the far wall (slot 0, 1, ...).</summary>
 	static T Furniture<T>(string name, int slot) where T : Component
 	{
 		GameObject go = Child(name, null);
-		go.transform.position = new Vector3(-8f + slot * 2f, 1.5f, 12f);
+		go.transform.position = new Vector3(-8f + slot * 2f, 0.4f, 12f);
 		go.AddComponent<NetworkObject>();
 		FurnitureObject furniture = go.AddComponent<FurnitureObject>();
 		furniture.assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
@@ -204,6 +245,7 @@ public static partial class GameScenes
 		}
 		SkillOf("hackerSkill");
 		SkillOf("weedKeeperSkill");
+		SkillOf("interrogatorSkill");
 		SkillOf("masterLockpickSkill").otherSkillRequired = SkillOf("advancedLockpickSkill");
 
 		RadialMenuManager radial = player.radialMenuManager;
@@ -220,18 +262,21 @@ public static partial class GameScenes
 			ability.resetPerQuota = true;
 			player.abilitiesManager.abilities.Add(ability);
 			selector.buttons.Add(new AbilityButton { assignedAbility = ability });
-			menu.UltimateRadialButtonList.Add(new UltimateRadialMenu.UltimateRadialButton());
+			var button = new UltimateRadialMenu.UltimateRadialButton();
+			button.unityEvent.AddListener(WithArgument(menu, id, player.abilitiesManager.ActivateAbility));
+			button.unityEvent.AddListener(radial.Clicked);
+			menu.UltimateRadialButtonList.Add(button);
 		}
 		player.abilitiesManager.abilities[0].onActivateDisableNoise = true;
 		player.abilitiesManager.abilities[1].markLootOver500 = true;
 
 		BuildTutorialsPage(player.mainCanvas.gameObject);
+		BuildPlayerNpcParts(player);
 
 		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", root);
 		MinigameManager minigames = player.minigameManager;
 		minigames.player = player;
 		minigames.terminalMinigame ??= TerminalMinigamePrefab();
-		minigames.clickMinigame ??= ClickMinigamePrefab();
 		minigames.weedMinigame ??= WeedMinigamePrefab();
 	}
 
@@ -280,24 +325,49 @@ public static partial class GameScenes
 		hint.keysToReplace.Add(new MinigameKey { key = "{key1}", keyToReplaceWith = "Escape" });
 		terminal.hideoutItemButton = Add<HideoutItemButton>("HideoutItem", terminal.pages[1]);
 		terminal.hideoutItemButton.terminal = terminal;
+		terminal.hideoutItemButton.gameObject.AddComponent<Button>().onClick.AddListener(terminal.hideoutItemButton.Click);
 		terminal.hideoutItemButton.gameObject.SetActive(false);
 		Blanked(terminal.hideoutItemButton);
+		// the menu bar over the pages: the furniture upgrades, the storage (the hideout's items, then the selected one on page 6), lost tools, credit exchange
+		GameObject menu = Child("Menu", root);
+		PageButton(terminal, menu, "Upgrades", 0);
+		PageButton(terminal, menu, "Storage", 1).onClick.AddListener(terminal.GetHideoutItems);
+		terminal.lostToolsButton = PageButton(terminal, menu, "Lost tools", 2);
+		PageButton(terminal, menu, "Exchange", 3);
+		MenuButton("Retrieve", terminal.pages[6], terminal.RetrieveItem);
+		terminal.refundButton = MenuButton("Refund", terminal.pages[2], terminal.RefundLostTools);
+		terminal.exchangeButtons = Child("ExchangeButtons", terminal.pages[3]);
+		for (int option = 0; option < 2; option++)
+		{
+			Button exchange = MenuButton("Exchange " + (option + 1), terminal.exchangeButtons);
+			exchange.onClick.AddListener(WithArgument(exchange, option, terminal.ExchangeCredits));
+		}
 		return Blanked(terminal).gameObject;
 	}
 
-	static GameObject ClickMinigamePrefab()
+	/// <summary>A button of the terminal's menu bar that opens one of its pages.</summary>
+	static Button PageButton(TerminalMinigame terminal, GameObject menu, string name, int page)
 	{
-		ClickMinigame click = Prefab<ClickMinigame>("ClickMinigame");
-		GameObject root = click.gameObject;
-		click.clickArea = Add<ClickArea>("ClickArea", root);
-		click.clickArea.gameObject.AddComponent<RectTransform>();
-		click.clickArea.triggerSensor = click.clickArea.gameObject.AddComponent<TriggerSensor2D>();
-		click.clickUI = Blanked(Add<ClickUI>("ClickUI", root));
-		click.clickUI.gameObject.SetActive(false);
-		for (int i = 0; i < 3; i++) click.lockIcons.Add(new Sprite { name = "Lock" + i });
-		click.arrowRotate = Child("Arrow", root).AddComponent<RectTransform>();
-		Add<BoxCollider>("Tip", click.arrowRotate.gameObject);
-		return Blanked(click).gameObject;
+		Button button = MenuButton(name, menu);
+		button.onClick.AddListener(WithArgument(button, page, terminal.OpenPage));
+		return button;
+	}
+
+	/// <summary>A call with its argument, as a scene keeps a persistent call (a copy of the prefab calls its own copy).</summary>
+	static UnityAction WithArgument(Component on, int argument, UnityAction<int> method)
+	{
+		CallArgument call = on.gameObject.AddComponent<CallArgument>();
+		call.number = argument;
+		call.withNumber.AddListener(method);
+		return call.Invoke;
+	}
+
+	static UnityAction WithArgument(Component on, string argument, UnityAction<string> method)
+	{
+		CallArgument call = on.gameObject.AddComponent<CallArgument>();
+		call.text = argument;
+		call.withText.AddListener(method);
+		return call.Invoke;
 	}
 
 	static GameObject WeedMinigamePrefab()
@@ -307,5 +377,20 @@ public static partial class GameScenes
 		weed.imageToMatch.rectTransform.sizeDelta = new Vector2(100f, 100f);
 		weed.weedImage.rectTransform.sizeDelta = Vector2.zero;
 		return weed.gameObject;
+	}
+}
+
+/// <summary>A persistent call's argument, stored with the call as a scene stores it: Invoke calls the method with it.</summary>
+public sealed class CallArgument : MonoBehaviour
+{
+	public int number;
+	public string text;
+	public UnityEvent<int> withNumber = new UnityEvent<int>();
+	public UnityEvent<string> withText = new UnityEvent<string>();
+
+	public void Invoke()
+	{
+		withNumber.Invoke(number);
+		withText.Invoke(text);
 	}
 }

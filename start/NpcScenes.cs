@@ -106,7 +106,7 @@ public static partial class GameScenes
 	static List<DifficultyPreset> DifficultyPresets() => ListOf(
 		new DifficultyPreset { difName = "Casual", descriptions = new List<string>(), npcSightAngle = 60f, hearDistanceMultiplier = 0.75f, npcSpotMultiplier = 0.75f, npcHearMultiplier = 0.75f, minWantedLevel = 1, maxWantedLevel = 2 },
 		new DifficultyPreset { difName = "Normal", descriptions = new List<string>(), npcSightAngle = 75f, minWantedLevel = 1, maxWantedLevel = 3 },
-		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3 });
+		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3, spawnPoliceDrones = true, policemanWander = true });
 
 	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and its voices.</summary>
 	static NPC BuildNpc(GameObject root, string firstName)
@@ -165,7 +165,8 @@ public static partial class GameScenes
 		return behaviour;
 	}
 
-	/// <summary>The police of the location: cars that come from the edge of the map with a policeman each, the dispatch radio and the search area on the minimap.</summary>
+	/// <summary>The police of the location: cars that come from the edge of the map with a policeman each, the dispatch radio, the search area on the minimap,
+	/// and the drone, helicopter and wandering policeman (start/NpcExtras.cs).</summary>
 	static PoliceManager BuildPolice(GameObject world)
 	{
 		PoliceManager police = Add<PoliceManager>("PoliceManager", world);
@@ -193,6 +194,7 @@ public static partial class GameScenes
 		car.policemen.Add(cop.GetComponent<NetworkObject>());
 		Blanked(car);
 		police.policeCar = car.GetComponent<NetworkObject>();
+		BuildPoliceAir(police, world);
 		Blanked(police);
 		police.minimapSearchArea.gameObject.SetActive(false);
 		return police;

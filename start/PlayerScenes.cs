@@ -100,6 +100,7 @@ public static partial class GameScenes
 		Weapon weapon = Add<Weapon>(name, weapons.gameObject);
 		weapon.assignedItem = ItemAsset(name);
 		weapon.assignedItem.isWeapon = true;
+		weapon.assignedItem.value = 200;
 		weapon.attacks = 0;
 		weapon.FPP_Object = Child(name + " Hands", weapon.gameObject, false);
 		weapons.weapons.Add(weapon);

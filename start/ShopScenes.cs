@@ -588,6 +588,7 @@ public static partial class GameScenes
 			store.shopButtons.Add(button);
 			pc.itemScripts.Add(item);
 		}
+		BuildStoreGoods(pc, store);
 		return store.shopButtons.Find(b => b.name == "Crowbar");
 	}
 

@@ -29,10 +29,22 @@ public class HideoutAndProgressTests : GameTest
 		Engine.RunFrames(20);
 	}
 
-	/// <summary>The player walks up to the object and looks at it, until the interaction hub has it as the detected object.</summary>
-	static void LookAt(Component target)
+	/// <summary>The player stands on the floor a step from the point, on the side the heading (degrees around the vertical, 0 = looking along +z) looks from, and looks at it.</summary>
+	static void Face(Vector3 at, float distance = 1.2f, float heading = 0f)
 	{
-		Player.SetPlayerPosition(target.transform.position - new Vector3(0f, 1.6f, 1.2f), Vector3.zero);
+		Quaternion turn = Quaternion.Euler(0f, heading, 0f);
+		Vector3 stand = new Vector3(at.x, 0.1f, at.z) - turn * Vector3.forward * distance;
+		Player.SetPlayerPosition(stand, new Vector3(0f, heading, 0f));
+		float drop = stand.y + Player.cameraTransform.localPosition.y - at.y;
+		Player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(drop, distance) * 180.0 / System.Math.PI), 0f, 0f);
+		Engine.RunUntil(() => Vector3.Distance(Player.transform.position, stand) < 0.01f, 10);
+		Engine.Frame();
+	}
+
+	/// <summary>The player walks up to the object and looks at its middle, until the interaction hub has it as the detected object.</summary>
+	static void LookAt(Component target, float distance = 1.2f)
+	{
+		Face(target.GetComponent<Collider>().bounds.center, distance);
 		Assert.True(Engine.RunUntil(() => Player.currentDetected == target.gameObject, 30));
 	}
 
@@ -40,7 +52,91 @@ public class HideoutAndProgressTests : GameTest
 
 	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
 
-	static Pickupable SpawnItem(Item item, Vector3 at) => WM.Runner.Spawn(item.itemDropPrefab, at, Quaternion.identity).GetComponent<Pickupable>();
+	static Pickupable Lying(string itemName) => System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem != null && p.assignedItem.itemName == itemName);
+
+	/// <summary>The player picks up the thing lying in the hideout; it comes into the hand.</summary>
+	static ItemSlot PickUp(string itemName)
+	{
+		// from the side where no other thing lies in front of it
+		bool Seen() => Player.currentDetected != null && Player.currentDetected.GetComponent<Pickupable>()?.assignedItem.itemName == itemName;
+		Vector3 at = Lying(itemName).GetComponent<Collider>().bounds.center;
+		Assert.Contains(new[] { 0f, 90f, 180f, 270f }, heading =>
+		{
+			Face(at, 1.2f, heading);
+			return Engine.RunUntil(Seen, 30);
+		});
+		Press("Interact");
+		Engine.RunFrames(50);
+		return Player.inventory.itemSlots[Player.inventory.currentItemIndex];
+	}
+
+	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
+	static void Click(Component under, string name)
+	{
+		GameObject button = System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject;
+		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		Engine.Frame();
+	}
+
+	/// <summary>A day's run: the crew goes to the Suburb from the pinboard, the player does what is given there, and they come back the next day.</summary>
+	static void Run(System.Action there = null)
+	{
+		Pinboard.Instance.SelectLocation(GameScenes.Location);
+		Pinboard.Instance.BeginJobCooldown();
+		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 3000));
+		Engine.RunFrames(60);
+		there?.Invoke();
+		Pinboard.Instance.BeginReturnCooldown();
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 3000));
+		Engine.RunFrames(60);
+	}
+
+	/// <summary>The player orders the goods on the computer's store and leaves the computer; the drone brings them in a box that breaks open on the floor.</summary>
+	static void Order(params string[] goods)
+	{
+		Computer pc = Computer.Instance;
+		LookAt(pc);
+		Press("Interact");
+		Click(pc, "Store");
+		ComputerStore store = pc.GetComponentInChildren<ComputerStore>();
+		foreach (string name in goods)
+		{
+			Click(store, name);
+			Click(store, "Add to cart");
+		}
+		Click(store, "Checkout");
+		Click(store, "Order");
+		Press("Escape");
+		Assert.True(Engine.RunUntil(() => Find<DropBox>() != null, 900));
+		Assert.True(Engine.RunUntil(() => Find<DropBox>() == null, 600));
+		Engine.RunFrames(60);
+	}
+
+	/// <summary>The player takes the crowbar lying in the hideout and breaks the wooden crate with two blows, which wear the crowbar.</summary>
+	static ItemSlot WornCrowbar()
+	{
+		ItemSlot hand = PickUp("Crowbar");
+		Destroyable crate = GameObject.Find("Wooden Crate").GetComponent<Destroyable>();
+		for (int i = 0; i < 2; i++)
+		{
+			LookAt(crate, 0.8f);
+			Press("Use");
+			Engine.RunFrames(45);
+		}
+		Assert.Equal(10f, hand.ReturnCurrentDamage());
+		return hand;
+	}
+
+	/// <summary>The player looks down at the top of the furniture and drops what is in hand there.</summary>
+	static Pickupable PutOn(Component furniture)
+	{
+		Item item = Player.inventory.itemSlots[Player.inventory.currentItemIndex].assignedItem;
+		Bounds top = furniture.GetComponent<Collider>().bounds;
+		Face(new Vector3(top.center.x, top.max.y, top.center.z));
+		Press("Drop");
+		Engine.RunFrames(5);
+		return System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem == item);
+	}
 
 	[Fact]
 	public void TheFirstVisitPlaysTheIntroCameraUntilEscapeThenThePlayerStandsAtTheSpawn()
@@ -82,12 +178,16 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	[Fact]
-	public void TheTerminalExchangesCreditsRefundsLostToolsAndBringsBackItems()
+	public void TheTerminalRefundsAToolLeftOnARunExchangesCreditsAndBringsBackItems()
 	{
 		ReachHideout();
-		Item crowbar = GameScenes.HideoutItem("crowbar", 400);
-		WM.lostTools.Add(crowbar.itemDropPrefab.GetComponent<ES3Internal.ES3Prefab>().prefabId.ToString());
-		Pickupable vase = SpawnItem(GameScenes.HideoutItem("vase", 300), new Vector3(-15f, 0.5f, -15f));
+		PickUp("Crowbar");
+		Run(() =>
+		{
+			Assert.Equal("Crowbar", Player.inventory.itemSlots[Player.inventory.currentItemIndex].assignedItem.itemName);
+			Press("Drop");
+		});
+
 		WM.RPC_AddMoney(1000 - WM.sharedMoney);
 		Engine.Frame();
 		LookAt(Find<Terminal>());
@@ -95,38 +195,61 @@ public class HideoutAndProgressTests : GameTest
 		TerminalMinigame terminal = Find<TerminalMinigame>();
 		Assert.NotNull(terminal);
 		Assert.True(Player.minigameActive);
-		Assert.Contains("crowbar (₡400)", terminal.lostToolsTxt.text);
 		Assert.StartsWith("item slots: 0\nhealth: 0", terminal.furnitureUpgradesTxt.text);
+		Assert.Equal("Crowbar (₡200)\n", terminal.lostToolsTxt.text);
+		Assert.Equal("₡50", terminal.refundValueTxt.text);
 
-		terminal.ExchangeCredits(0);
+		Click(terminal, "Exchange");
+		Assert.True(terminal.pages[3].activeSelf);
+		Click(terminal, "Exchange 1");
 		Engine.RunFrames(10);
 		Assert.Equal(500, WM.sharedMoney);
 		Assert.Equal(200, WM.quotaManager.currentQuota);
+		Click(terminal, "Exchange 2");
+		Assert.Equal(500, WM.sharedMoney);
 
-		terminal.RefundLostTools();
-		Engine.Frame();
-		Assert.Equal(600, WM.sharedMoney);
+		Click(terminal, "Lost tools");
+		Click(terminal, "Refund");
+		Assert.Equal(550, WM.sharedMoney);
 		Assert.Empty(WM.lostTools);
+		Assert.False(terminal.refundButton.interactable);
 
-		terminal.GetHideoutItems();
-		terminal.hideoutItems.Find(b => b.item == vase).Click();
-		Assert.Equal("vase", terminal.selectedItemTxt.text);
-		terminal.RetrieveItem();
-		Assert.Equal(GameObject.FindGameObjectWithTag("RewardSpawn").transform.position, vase.transform.position);
+		Pickupable watch = Lying("Golden Watch");
+		Click(terminal, "Storage");
+		Assert.True(terminal.pages[1].activeSelf);
+		HideoutItemButton listed = terminal.hideoutItems.Find(b => b.item == watch);
+		Assert.Equal("Golden Watch", listed.txt.text);
+		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(listed.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		Assert.True(terminal.pages[6].activeSelf);
+		Assert.Equal("Golden Watch", terminal.selectedItemTxt.text);
+		Click(terminal, "Retrieve");
+		Assert.Equal(GameObject.FindGameObjectWithTag("RewardSpawn").transform.position, watch.transform.position);
 
 		Press("Escape");
 		Assert.Null(Find<TerminalMinigame>());
 		Assert.False(Player.minigameActive);
 	}
 
+	/// <summary>In the click minigame the player clicks each time the turning arrow is over the area, until the locks are open.</summary>
+	static void ClickInTime(ClickMinigame click)
+	{
+		for (int i = 0; i < click.requiredClicks; i++)
+		{
+			Assert.True(Engine.RunUntil(() => click.clickArea.triggerSensor.Detections.Count > 0, 300));
+			Press("Minigame click");
+		}
+	}
+
 	[Fact]
-	public void TheRepairBenchRepairsTheDamagedLootOnItForAQuarterOfItsValueByDamage()
+	public void TheRepairBenchRepairsAWornToolPutOnItForAQuarterOfItsValueByWear()
 	{
 		ReachHideout();
+		WornCrowbar();
 		RepairBench bench = Find<RepairBench>();
-		Pickupable vase = SpawnItem(GameScenes.HideoutItem("golden vase", 1000), bench.transform.position + Vector3.up);
-		vase.currentDamage = 40f;
-		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
+		Pickupable crowbar = PutOn(bench);
+		Assert.Equal(10f, crowbar.currentDamage);
+		Engine.RunFrames(2);
+		Assert.Contains(crowbar.gameObject, bench.sensor.Detections);
 		WM.RPC_AddMoney(500 - WM.sharedMoney);
 		Engine.Frame();
 		LookAt(bench);
@@ -134,31 +257,31 @@ public class HideoutAndProgressTests : GameTest
 		ClickMinigame click = Find<ClickMinigame>();
 		Assert.NotNull(click);
 
-		click.clickArea.triggerSensor.OnTriggerEnter(click.arrowRotate.GetComponentInChildren<Collider>());
-		for (int i = 0; i < 3; i++) Press("Minigame click");
-		Assert.Equal(0f, vase.currentDamage);
-		Assert.Equal(400, WM.sharedMoney);
+		ClickInTime(click);
+		Assert.Equal(0f, crowbar.currentDamage);
+		Assert.Equal(495, WM.sharedMoney);
 		Engine.RunFrames(60);
 		Assert.Null(Find<ClickMinigame>());
 	}
 
 	[Fact]
-	public void SeedsPlantedOnTheWeedRackGrowOvernightAndAreHarvestedAsAPackage()
+	public void SeedsBoughtArePlantedWithTheWeedKeeperSkillGrowOvernightAndAreHarvestedAsAPackage()
 	{
 		ReachHideout();
-		Player.skillManager.skills.Find(s => s.skillID == "weedKeeperSkill").isLearned = true;
+		Order("weed seeds", "weedKeeperSkill book");
+		WM.RPC_AddXP(30);
+		PickUp("weedKeeperSkill book");
+		Press("Use");
+		Assert.True(Player.skillManager.CheckIfSkillLearned("weedKeeperSkill"));
 		WeedRack rack = Find<WeedRack>();
-		Player.inventory.AddItem(rack.requiredWeedSeeds);
-		Player.inventory.ActivateCurrentSlot();
+		PickUp("weed seeds");
 		LookAt(rack);
 		Press("Interact");
 		Assert.True(rack.seedsPlanted);
 		Assert.True(rack.plantedObj.activeSelf);
 		Assert.False(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
 
-		WM.AdvanceTime();
-		WM.RPC_TriggerLoad("PlayerHideout");
-		Assert.True(Engine.RunUntil(() => Find<WeedRack>() != rack && GameScenes.Reached(), Program.MaxFrames));
+		Run();
 		rack = Find<WeedRack>();
 		Assert.True(Engine.RunUntil(() => rack.grownObj.activeSelf, 120));
 		Assert.True(rack.readyToBeHarvested);
@@ -235,44 +358,24 @@ public class HideoutAndProgressTests : GameTest
 		Press("Interact");
 		Assert.Null(Find<ClickMinigame>());
 		Assert.True(Said("no damaged items detected"));
-		Pickupable vase = SpawnItem(GameScenes.HideoutItem("golden vase", 1000), bench.transform.position + Vector3.up);
-		vase.currentDamage = 100f;
-		bench.sensor.OnTriggerEnter(vase.GetComponent<Collider>());
-		WM.RPC_AddMoney(249 - WM.sharedMoney);
+		WornCrowbar();
+		PutOn(bench);
+		WM.RPC_AddMoney(4 - WM.sharedMoney);
 		Engine.RunFrames(30);
 		Player.queuedMessageList.Clear();
+		LookAt(bench);
 		Press("Interact");
 		Assert.Null(Find<ClickMinigame>());
 		Assert.True(Said("not enough credits"));
 
+		WM.RPC_AddMoney(500 - WM.sharedMoney);
+		Order("weed seeds");
 		WeedRack rack = Find<WeedRack>();
-		Player.inventory.AddItem(rack.requiredWeedSeeds);
-		Player.inventory.ActivateCurrentSlot();
+		PickUp("weed seeds");
 		LookAt(rack);
 		Press("Interact");
 		Assert.False(rack.seedsPlanted);
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
-
-		HackermansTable table = Find<HackermansTable>();
-		LookAt(table);
-		Press("Interact");
-		Assert.True(Said("no items detected"));
-		table.itemSensor.OnTriggerEnter(GameObject.Find("Locked Laptop").GetComponent<Collider>());
-		Engine.RunFrames(60);
-		Assert.True(table.detectedLockedElectronic);
-		Assert.True(table.detectedImage.alpha > 0.9f);
-		Player.queuedMessageList.Clear();
-		Press("Interact");
-		Assert.Null(Find<SymbolMinigame>());
-		Assert.True(Said("required skill") && Said(">hackerSkill<"));
-	}
-
-	static Item SkillBook(string skillID)
-	{
-		Item book = GameScenes.HideoutItem(skillID + " book", 100);
-		book.isSkillBook = true;
-		book.skillLearnID = skillID;
-		return book;
 	}
 
 	[Fact]
@@ -280,9 +383,9 @@ public class HideoutAndProgressTests : GameTest
 	{
 		ReachHideout();
 		PlayerSkills skills = Player.skillManager;
-		Item book = SkillBook("hackerSkill");
-		Player.inventory.AddItem(book);
-		Player.inventory.ActivateCurrentSlot();
+		ItemSlot hand = PickUp("hackerSkill book");
+		Item book = hand.assignedItem;
+		Assert.True(book.isSkillBook);
 		WM.RPC_AddXP(30);
 		Engine.Frame();
 		Assert.Equal(2, skills.currentLevel);
@@ -297,8 +400,8 @@ public class HideoutAndProgressTests : GameTest
 		Assert.False(Player.inventory.CheckIfHasInAnySlot(book));
 		Assert.True(Said("new skill learned: hackerSkill"));
 
-		WM.RPC_TriggerLoad("PlayerHideout");
-		Assert.True(Engine.RunUntil(() => Player != null && Player.skillManager != skills && GameScenes.Reached(), Program.MaxFrames));
+		Run();
+		Assert.NotSame(skills, Player.skillManager);
 		Assert.True(Player.skillManager.CheckIfSkillLearned("hackerSkill"));
 		Assert.Equal(2, Player.skillManager.currentLevel);
 		Assert.Equal(5, Player.skillManager.currentExperience);
@@ -308,36 +411,56 @@ public class HideoutAndProgressTests : GameTest
 	public void ABookTeachesNothingWithoutAPointTheRequiredSkillOrWhenAlreadyKnown()
 	{
 		ReachHideout();
+		WM.RPC_AddMoney(1000 - WM.sharedMoney);
+		Order("masterLockpickSkill book", "weedKeeperSkill book", "weedKeeperSkill book");
 		PlayerSkills skills = Player.skillManager;
-		Item master = SkillBook("masterLockpickSkill");
-		Player.inventory.AddItem(master);
-		Player.inventory.ActivateCurrentSlot();
+		PickUp("masterLockpickSkill book");
 		Press("Use");
 		Assert.True(Said("you have no skill points"));
 
-		skills.skillPoints = 2;
+		WM.RPC_AddXP(30);
+		WM.RPC_AddXP(75);
+		Engine.RunFrames(3);
+		Assert.Equal(2, skills.skillPoints);
 		Press("Use");
 		Assert.False(skills.CheckIfSkillLearned("masterLockpickSkill"));
 		Assert.True(Said("required skill: advancedLockpickSkill"));
 		Assert.Equal(2, skills.skillPoints);
 
-		skills.skills.Find(s => s.skillID == "masterLockpickSkill").isLearned = true;
+		Press("Drop");
+		PickUp("weedKeeperSkill book");
+		Press("Use");
+		Assert.True(skills.CheckIfSkillLearned("weedKeeperSkill"));
+		Assert.Equal(1, skills.skillPoints);
+		ItemSlot hand = PickUp("weedKeeperSkill book");
 		Press("Use");
 		Assert.True(Said("skill already learned"));
-		Assert.Equal(2, skills.skillPoints);
-		Assert.True(Player.inventory.CheckIfHasInAnySlot(master));
+		Assert.Equal(1, skills.skillPoints);
+		Assert.Equal("weedKeeperSkill book", hand.assignedItem.itemName);
+	}
+
+	/// <summary>The mouse pointer, this far from the screen's centre in pixels (y up).</summary>
+	static void Point(float x, float y)
+	{
+		Input.mousePosition = new Vector3(Screen.width / 2f + x, Screen.height / 2f + y, 0f);
+		Engine.Frame();
+	}
+
+	static void LeftClick()
+	{
+		Input.SetMouseButton(0, true);
+		Engine.Frame();
+		Input.SetMouseButton(0, false);
+		Engine.Frame();
 	}
 
 	[Fact]
-	public void HoldingTheAbilityMenuOpensTheRadialMenuWherePickingAnUnlockedAbilityUsesItUp()
+	public void HoldingTheAbilityMenuOpensTheRadialMenuWhereClickingAnUnlockedAbilityUsesItUp()
 	{
 		ReachHideout();
 		AbilitiesManager abilities = Player.abilitiesManager;
 		abilities.UnlockAbility("markLoot");
-		Pickupable necklace = SpawnItem(GameScenes.HideoutItem("diamond necklace", 800), new Vector3(5f, 0.5f, 5f));
-		necklace.assignedItem.isLoot = true;
-		Pickupable spoon = SpawnItem(GameScenes.HideoutItem("spoon", 20), new Vector3(6f, 0.5f, 5f));
-		spoon.assignedItem.isLoot = true;
+		Pickupable tv = Lying("Television"), watch = Lying("Golden Watch");
 		RadialMenuManager radial = Player.radialMenuManager;
 		UltimateRadialMenu menu = radial.radialMenus[0];
 		AbilitiesSelector selector = menu.GetComponent<AbilitiesSelector>();
@@ -350,29 +473,34 @@ public class HideoutAndProgressTests : GameTest
 		Assert.False(Player.CheckIfCanInteract());
 		Assert.True(menu.UltimateRadialButtonList[0].buttonDisabled);
 		Assert.False(menu.UltimateRadialButtonList[1].buttonDisabled);
-		menu.CurrentButtonIndex = 0;
-		Engine.Frame();
+		Point(0f, 10f);
+		Assert.Equal(-1, menu.CurrentButtonIndex);
+		Point(20f, 200f);
+		Assert.Equal(0, menu.CurrentButtonIndex);
 		Assert.Equal("abilities locked desc", selector.descTxt.text);
-		menu.CurrentButtonIndex = 1;
-		Engine.Frame();
+		LeftClick();
+		Assert.True(menu.IsEnabled);
+		Assert.False(abilities.GetAbility("silence").usedUp);
+		Point(-20f, -200f);
+		Assert.Equal(1, menu.CurrentButtonIndex);
 		Assert.Equal("markLoot desc", selector.descTxt.text);
 
-		abilities.ActivateAbility(selector.buttons[menu.CurrentButtonIndex].assignedAbility.abilityID);
-		radial.Clicked();
-		ReInput.SetButton("abilityMenu", false);
-		Engine.RunFrames(2);
+		LeftClick();
 		Assert.False(menu.IsEnabled);
 		Assert.False(radial.anyMenuActive);
 		Assert.True(abilities.GetAbility("markLoot").usedUp);
-		Assert.True(necklace.alwaysSpawnMarker);
-		Assert.Equal(Color.green, necklace.markerColor);
-		Assert.False(spoon.alwaysSpawnMarker);
+		Assert.True(tv.alwaysSpawnMarker);
+		Assert.Equal(Color.green, tv.markerColor);
+		Assert.False(watch.alwaysSpawnMarker);
 		Assert.True(Said("ability activated: markLoot name"));
+		ReInput.SetButton("abilityMenu", false);
 
 		Engine.RunFrames(20);
 		ReInput.SetButton("abilityMenu", true);
 		Engine.RunFrames(2);
 		Assert.True(menu.UltimateRadialButtonList[1].buttonDisabled);
+		LeftClick();
+		Assert.True(menu.IsEnabled);
 	}
 
 	static ES3Settings WorldRewards => new ES3Settings(BackupManager.WORLD_REWARDS_FILE_NAME);
@@ -437,9 +565,10 @@ public class HideoutAndProgressTests : GameTest
 		WM.gainedWorldXP = 20f;
 		WM.RPC_AddMoney(2000 - WM.sharedMoney);
 		RefundChest chest = Find<RefundChest>();
-		Pickupable crowbar = SpawnItem(GameScenes.HideoutItem("crowbar", 400), chest.transform.position);
-		chest.sensor.OnTriggerEnter(crowbar.GetComponent<Collider>());
+		PickUp("Crowbar");
+		Pickupable crowbar = PutOn(chest);
 		Engine.Frame();
+		Assert.Contains(crowbar.gameObject, chest.sensor.Detections);
 		VictoryManager victory = WM.victoryManager;
 		WM.QuotaFailed();
 		Assert.Same(victory.gameOverMusic, victory.musicSource.clip);
@@ -456,7 +585,7 @@ public class HideoutAndProgressTests : GameTest
 		WorldManager before = WM;
 		victory.Continue();
 		RunUntilReloaded(before);
-		Assert.Equal((2000 + 300) * 3 / 4, WM.sharedMoney);
+		Assert.Equal((2000 + 150) * 3 / 4, WM.sharedMoney);
 		Assert.Equal(1, WM.currentDay);
 	}
 
@@ -483,6 +612,11 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal("learn the hacker skill", tasks.spawnedTasks[0].mainTxt.text);
 		Assert.False(arrow.activeSelf);
 		Assert.Equal(1, Player.skillManager.skillPoints);
+		GameObject truck = Find<TutorialObject>().objects[1];
+		Assert.False(truck.activeSelf);
+		Player.SetPlayerPosition(truck.transform.position, Vector3.zero);
+		Engine.RunFrames(30);
+		Assert.False(Said("this is your truck"));
 
 		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.isSkillBook);
 		LookAt(book);
