@@ -96,13 +96,15 @@ public static partial class GameScenes
 		return book;
 	}
 
-	/// <summary>What the computer store sells for the hideout and the runs: the weed rack's seeds, skill books, and the police jammer
-	/// (placed at a location, it disrupts the police's network).</summary>
+	/// <summary>What the computer store sells for the hideout and the runs: the weed rack's seeds, skill books, zip ties (the player's)
+	/// and the police jammer (placed at a location, it disrupts the police's network).</summary>
 	static void BuildStoreGoods(Computer pc, ComputerStore store)
 	{
 		Item jammer = HideoutItem("Police jammer", 300);
 		jammer.itemDropPrefab.AddComponent<PoliceJammer>();
-		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer })
+		Item zipTies = HideoutItem("Zip Ties", 0);
+		zipTies.value = 40;
+		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer, zipTies })
 		{
 			ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
 			button.store = store;

@@ -65,6 +65,9 @@ public static partial class GameScenes
 		for (int hour = 0; hour < 24; hour++) if (hour != KitchenHour) everyHourButLunch.Add(hour);
 		NpcBehaviour(tenant, "living room", TenantHome, world).hours = everyHourButLunch;
 		NpcBehaviour(tenant, "kitchen", TenantKitchen, world).hours = ListOf(KitchenHour);
+		Pickupable key = SceneItem(HideoutItem("House key", 0), TenantKitchen + new Vector3(1f, 0.9f, 0f));
+		key.assignedItem.isKey = true;
+		tenant.worthwhileObjects.Add(key.gameObject);
 
 		Ladder ladder = Add<Ladder>("GarageLadder");
 		ladder.gameObject.AddComponent<NetworkObject>();

@@ -18,7 +18,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>In the hideout with the player spawned; the intro camera of the first visit is skipped with Esc.</summary>
-	static void ReachHideout()
+	internal static void ReachHideout()
 	{
 		OpenHideout();
 		HideoutIntro intro = Find<HideoutIntro>();
@@ -30,7 +30,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The player stands on the floor a step from the point, on the side the heading (degrees around the vertical, 0 = looking along +z) looks from, and looks at it.</summary>
-	static void Face(Vector3 at, float distance = 1.2f, float heading = 0f)
+	internal static void Face(Vector3 at, float distance = 1.2f, float heading = 0f)
 	{
 		Quaternion turn = Quaternion.Euler(0f, heading, 0f);
 		Vector3 stand = new Vector3(at.x, 0.1f, at.z) - turn * Vector3.forward * distance;
@@ -55,7 +55,7 @@ public class HideoutAndProgressTests : GameTest
 	static Pickupable Lying(string itemName) => System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem != null && p.assignedItem.itemName == itemName);
 
 	/// <summary>The player picks up the thing lying in the hideout; it comes into the hand.</summary>
-	static ItemSlot PickUp(string itemName)
+	internal static ItemSlot PickUp(string itemName)
 	{
 		// from the side where no other thing lies in front of it
 		bool Seen() => Player.currentDetected != null && Player.currentDetected.GetComponent<Pickupable>()?.assignedItem.itemName == itemName;
@@ -92,7 +92,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The player orders the goods on the computer's store and leaves the computer; the drone brings them in a box that breaks open on the floor.</summary>
-	static void Order(params string[] goods)
+	internal static void Order(params string[] goods)
 	{
 		Computer pc = Computer.Instance;
 		LookAt(pc);
@@ -231,7 +231,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>In the click minigame the player clicks each time the turning arrow is over the area, until the locks are open.</summary>
-	static void ClickInTime(ClickMinigame click)
+	internal static void ClickInTime(ClickMinigame click)
 	{
 		for (int i = 0; i < click.requiredClicks; i++)
 		{
@@ -324,6 +324,21 @@ public class HideoutAndProgressTests : GameTest
 		Press("Interact");
 		Assert.Equal(15f, Player.damage);
 		Assert.True(Said("candy bowl used today"));
+	}
+
+	[Fact]
+	public void APoliceJammerBoughtForARunAndPlacedAtTheLocationDisruptsThePoliceNetwork()
+	{
+		ReachHideout();
+		Order("Police jammer");
+		PickUp("Police jammer");
+		Run(() =>
+		{
+			Engine.RunFrames(30);
+			Assert.False(WM.policeManager.disruptedNetwork);
+			Press("Drop");
+			Assert.True(Engine.RunUntil(() => WM.policeManager.disruptedNetwork, 60));
+		});
 	}
 
 	[Fact]

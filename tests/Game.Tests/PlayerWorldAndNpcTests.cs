@@ -27,6 +27,8 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
 	}
 
+	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
+
 	/// <summary>The player steps to a place, facing the given heading (degrees around the vertical).</summary>
 	static void StandAt(Vector3 place, float heading)
 	{
@@ -84,27 +86,65 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantKitchen) < 1f);
 	}
 
-	[Fact]
-	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractOnlyWithZipTiesInHand()
+	static ItemSlot InHand => Player.inventory.itemSlots[Player.inventory.currentItemIndex];
+
+	/// <summary>The player turns to the next item of the inventory until the named one is in hand.</summary>
+	static void TakeOut(string itemName) => Assert.True(Engine.RunUntil(() =>
 	{
-		NPC dave = EnterResidence();
-		dave.hitboxList.First(h => h.dmgMultiplier > 1f).DealDamage(50f);
-		Assert.True(dave.knockedDown);
-		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 1.5f), 180f);
+		if (InHand.assignedItem?.itemName == itemName) return true;
+		PressAction("next item", 1, 10);
+		return false;
+	}, 100));
+
+	[Fact]
+	public void ATenantKnockedDownIsZipTiedWithTiesInHandAndOnceAwakeInterrogatedWithTheSkillAndAClickMinigame()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.Order("interrogatorSkill book", "Zip Ties");
+		WM.RPC_AddXP(30);
+		HideoutAndProgressTests.PickUp("interrogatorSkill book");
+		PressAction("Use", 1, 2);
+		Assert.True(Player.skillManager.CheckIfSkillLearned("interrogatorSkill"));
+		HideoutAndProgressTests.PickUp("Crowbar");
+		HideoutAndProgressTests.PickUp("Zip Ties");
+		WM.RPC_TriggerLoad("Residence");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		NPC dave = Tenant;
+		Assert.True(Player.skillManager.CheckIfSkillLearned("interrogatorSkill"));
+
+		TakeOut("Crowbar");
+		HideoutAndProgressTests.Face(dave.hitboxList.First(h => h.dmgMultiplier > 1f).GetComponent<Collider>().bounds.center, 0.9f);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			PressAction("Use", 1, 45);
+			return dave.knockedDown;
+		}, 10 * 46));
+		Player.SetPlayerPosition(dave.transform.position + new Vector3(0f, 0f, -1.2f), Vector3.zero);
+		Player.cameraTransform.localRotation = Quaternion.Euler(45f, 0f, 0f);
 		ReInput.SetButton("Interact", true);
 		Engine.RunFrames(2 * Second);
 		ReInput.SetButton("Interact", false);
 		Assert.False(dave.isTiedUp);
 
-		Player.inventory.AddItem(Player.zipTies);
-		Player.inventory.ActivateCurrentSlot();
-		Engine.Frame();
+		TakeOut("Zip Ties");
 		ReInput.SetButton("Interact", true);
 		Assert.True(Engine.RunUntil(() => dave.isTiedUp, 3 * Second));
 		ReInput.SetButton("Interact", false);
 		Assert.InRange(dave.breakTiesTimer, 90f, 120f);
-		Engine.RunFrames(Second);
+		Assert.Equal(50f, InHand.ReturnCurrentDamage());
+
+		Assert.True(Engine.RunUntil(() => !dave.knockedDown, 90 * Second));
 		Assert.True(dave.isTiedUp);
+		Player.cameraTransform.localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		Engine.RunFrames(5);
+		HideoutAndProgressTests.Face(dave.hitboxList.First(h => h.dmgMultiplier <= 1f).GetComponent<Collider>().bounds.center, 1f);
+		ReInput.SetButton("Interact", true);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<ClickMinigame>() != null, 3 * Second));
+		ReInput.SetButton("Interact", false);
+		HideoutAndProgressTests.ClickInTime(Object.FindObjectOfType<ClickMinigame>());
+		Assert.True(dave.wasInterrogated);
+		ExclamationMarker marker = Object.FindObjectOfType<ExclamationMarker>();
+		Assert.True(marker != null ? marker.display == "key" && Said("points of interest nearby have been marked") : Said("you didnt find out anything worthwhile"));
 	}
 
 	[Fact]
@@ -235,6 +275,42 @@ public class PlayerWorldAndNpcTests : GameTest
 		StandAt(GameScenes.TenantHome + new Vector3(6f, 0f, 1f), 270f);
 		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
 		Assert.InRange(dave.angleToPlayer, 75f, 85f);
+	}
+
+	[Fact]
+	public void OnHardACallBringsTheDroneThenTheHelicopterThatShootsAPlayerOnTheMoveAndTheHudShowsTheStars()
+	{
+		EnterHideout();
+		WM.difficultyManager.currentPreset = 2;
+		WM.RPC_TriggerLoad("Residence");
+		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		PoliceUI stars = Player.GetComponentInChildren<PoliceUI>();
+		Engine.RunFrames(2 * Second);
+		Assert.True(Police.wanderingPoliceman.gameObject.activeInHierarchy);
+		Assert.Equal(0, stars.starsFilled.Count(s => s.activeSelf));
+
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 10 * Second));
+		Assert.Equal(2, Police.currentChaseLevel);
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone != null, 5 * Second));
+		Assert.Equal(2, stars.starsFilled.Count(s => s.activeSelf));
+		Assert.True(Vector3.Distance(Police.spawnedDrone.transform.position, Police.droneSpawn.position) < 5f);
+
+		Assert.True(Engine.RunUntil(() => Police.spawnedHelicopter != null, 20 * Second));
+		Assert.Equal(3, Police.currentChaseLevel);
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone == null, 2 * Second));
+		Assert.Equal(3, stars.starsFilled.Count(s => s.activeSelf));
+		PoliceHelicopter heli = Police.spawnedHelicopter.GetComponent<PoliceHelicopter>();
+		Assert.True(Engine.RunUntil(() => heli.sightMeter > 30f, 20 * Second));
+		Assert.Equal(0f, Player.damage);
+		bool hit = false;
+		for (int i = 0; i < 20 && !hit; i++)
+		{
+			Input.SetAxis("Horizontal", i % 2 == 0 ? 1f : -1f);
+			hit = Engine.RunUntil(() => Player.damage > 0f || Player.isDead, Second);
+		}
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(hit);
 	}
 
 	[Fact]
