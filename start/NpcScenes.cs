@@ -40,6 +40,8 @@ public static partial class GameScenes
 		wm.policeManager = BuildPolice(world);
 		wm.gameModes.sequenceOnMapBounds = Voices("map bounds warning");
 		wm.gameModes.sequenceOnMapBoundsDeath = Voices("map bounds sniper");
+		wm.setLocationSecurityPref = "residence_security";
+		wm.spawnPoints[0].lobbyCamPosOnLeave = Child("LeaveCamera", world).transform;
 		Blanked(wm);
 		Blanked(Add<DroneDeliverySystem>("DroneDelivery")).gameObject.tag = "DroneDelivery";
 
@@ -72,7 +74,9 @@ public static partial class GameScenes
 		Ladder ladder = Add<Ladder>("GarageLadder");
 		ladder.gameObject.AddComponent<NetworkObject>();
 		ladder.transform.position = LadderFoot + new Vector3(0f, 2f, 0f);
-		ladder.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.6f, 4f, 0.2f);
+		BoxCollider rails = ladder.gameObject.AddComponent<BoxCollider>();
+		rails.size = new Vector3(0.6f, 5f, 0.2f);
+		rails.center = new Vector3(0f, 0.5f, 0f);
 		ladder.startClimbPosition = Child("ClimbStart", ladder.gameObject).transform;
 		ladder.startClimbPosition.position = LadderFoot + new Vector3(0f, 0f, -0.5f);
 		ladder.endClimbPosition = Child("ClimbEnd", ladder.gameObject).transform;
@@ -96,6 +100,7 @@ public static partial class GameScenes
 		summary.truckItems = Add<SaveTruckItems>("TruckItems", summary.gameObject);
 		summary.truckItems.sensor = summary.truckItems.gameObject.AddComponent<TriggerSensor>();
 		summary.canvasObj.SetActive(false);
+		BuildResidenceGarage();
 	}
 
 	static void Trigger(GameObject owner, Vector3 size)
@@ -151,6 +156,7 @@ public static partial class GameScenes
 		Blanked(npc.worthwhileMarker.AddComponent<ExclamationMarker>());
 		Blanked(npc);
 		npc.weaponObject.SetActive(false);
+		BuildNpcMarkers(npc);
 		return npc;
 	}
 
@@ -234,7 +240,11 @@ public static partial class GameScenes
 		RagdollBody ragdoll = Prefab<RagdollBody>("Ragdoll");
 		ragdoll.gameObject.AddComponent<NetworkObject>();
 		ragdoll.pelvis = Add<Rigidbody>("Pelvis", ragdoll.gameObject);
+		ragdoll.pelvis.transform.localPosition = new Vector3(0f, 1f, 0f);
+		ragdoll.pelvis.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.35f, 0.25f, 0.2f);
 		ragdoll.head = Add<Rigidbody>("Head", ragdoll.pelvis.gameObject);
+		ragdoll.head.transform.localPosition = new Vector3(0f, 0.6f, 0f);
+		ragdoll.head.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
 		ragdoll.cameraFollow = ragdoll.head.transform;
 		player.ragdollPrefab = ragdoll.gameObject;
 		SpectateManager spectate = Prefab<SpectateManager>("DeathCamera");
@@ -255,6 +265,7 @@ public static partial class GameScenes
 		BoundsSniper sniper = Prefab<BoundsSniper>("BoundsSniper");
 		sniper.gameObject.AddComponent<NetworkObject>();
 		player.boundsSniper = Blanked(sniper).gameObject;
+		BuildPlayerBodyParts(player);
 	}
 
 	/// <summary>The hideout's snipers, on the hill over it: they shoot the players once the quota is failed.</summary>
@@ -282,7 +293,7 @@ public static partial class GameScenes
 		item.isWeapon = true;
 		DroneController drone = Prefab<DroneController>("Drone");
 		drone.gameObject.AddComponent<NetworkObject>();
-		drone.gameObject.AddComponent<Rigidbody>();
+		drone.gameObject.AddComponent<Rigidbody>().useGravity = false;
 		drone.camTransform = Add<Camera>("DroneCamera", drone.gameObject).transform;
 		drone.sensor = Add<RaySensor>("SpotSensor", drone.camTransform.gameObject);
 		drone.sensor.Length = 30f;

@@ -2,6 +2,7 @@
 // (a house with its doors, alarms, car and loot), which the pinboard loads and whose summary sends the players home.
 using System.Collections.Generic;
 using Enviro;
+using ES3Internal;
 using Fusion;
 using Micosmo.SensorToolkit;
 using TMPro;
@@ -12,6 +13,8 @@ using UnityEngine.UI;
 public static partial class GameScenes
 {
 	public const string Location = "Suburb";
+	/// <summary>The heist location with a resident, police and a ladder, offered on the hideout's pinboard beside the Suburb.</summary>
+	public const string Residence = "Residence";
 	static readonly Dictionary<string, Item> s_RunItems = new Dictionary<string, Item>();
 
 	/// <summary>An item of the game (one asset for every scene) and its world prefab, found by name.</summary>
@@ -24,14 +27,23 @@ public static partial class GameScenes
 		{
 			case "Golden statue": item.value = 800; item.isLoot = true; break;
 			case "Vase": item.value = 400; item.isLoot = true; break;
+			case "Silver vase": item.value = 300; item.isLoot = true; break;
+			case "Diamond": item.value = 1500; item.isLoot = item.isVIPItem = true; break;
 			case "Ring": case "Necklace": item.value = 150; item.isLoot = true; item.isJewelry = true; break;
 			case "Golden card": item.isGoldenCard = true; break;
 			case "Fuel can": item.isCarFuel = true; break;
+		}
+		if (item.isLoot)
+		{
+			item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
+			item.itemHoldingPrefab.AddComponent<CarriedLoot>();
+			Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
 		}
 		Pickupable pick = Prefab<NetworkObject>(name).gameObject.AddComponent<Pickupable>();
 		pick.assignedItem = item;
 		pick.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		pick.gameObject.AddComponent<Rigidbody>();
+		ES3ReferenceMgrBase.AddPrefab(pick.gameObject.AddComponent<ES3Prefab>());
 		item.itemDropPrefab = pick.gameObject;
 		return s_RunItems[name] = item;
 	}
@@ -58,12 +70,14 @@ public static partial class GameScenes
 		wm.loadManager.cam.tag = "MainCamera";
 		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.locations.Add(RunLocation("Mansion", "mansion"));
+		wm.locations.Add(RunLocation(Residence, "residence", Residence));
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		wm.gameModes.quotaFailSequences.AddRange(Voices("boss quota failed"));
 		RunChallenges(wm.challengesManager);
 		BuildRunComputer();
 
 		BuildDeliveryBox(wm);
+		BuildHideoutTruck(wm);
 		Pinboard pinboard = Add<Pinboard>("Pinboard");
 		pinboard.gameObject.tag = "Pinboard";
 		pinboard.gameObject.AddComponent<NetworkObject>();
@@ -91,7 +105,7 @@ public static partial class GameScenes
 			LocationButton button = Add<LocationButton>(location.locationName, pinboard.locationCategoryPages[0]);
 			button.locationName = location.locationName;
 			button.pinboard = pinboard;
-			button.isLocked = location.locationName != Location;
+			button.isLocked = location.locationName == "Mansion";
 			button.unlockID = location.locationName + "_unlocked";
 			Blanked(button);
 		}
@@ -108,6 +122,8 @@ public static partial class GameScenes
 		box.transform.position = HideoutSpot(1) + new Vector3(0f, -1f, 2f);
 		box.quotaManager = wm.quotaManager;
 		box.itemsSensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Trigger(box.itemsSensor.gameObject, new Vector3(0.8f, 0.8f, 0.8f));
+		Child("ItemsSpawn", box.gameObject).tag = "DeliveryBoxSpawn";
 		Blanked(box);
 		LootLever lever = Add<LootLever>("Loot lever");
 		lever.gameObject.AddComponent<NetworkObject>();
@@ -121,6 +137,20 @@ public static partial class GameScenes
 		finalize.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.1f);
 		finalize.deliveryBox = box;
 		Blanked(finalize);
+	}
+
+	/// <summary>The hideout's truck (the one the customization paints) with its cargo space, whose loot the magic lever pulls into the delivery box.</summary>
+	static void BuildHideoutTruck(WorldManager wm)
+	{
+		GameObject body = Object.FindObjectOfType<TruckCustomization>().gameObject;
+		wm.truckItemsSaver = body.AddComponent<SaveTruckItems>();
+		wm.truckItemsSaver.sensor = Add<TriggerSensor>("Cargo", body);
+		Trigger(wm.truckItemsSaver.sensor.gameObject, new Vector3(2f, 3f, 4f));
+		MagicLever lever = Add<MagicLever>("Magic lever");
+		lever.gameObject.AddComponent<NetworkObject>();
+		lever.transform.position = new Vector3(-9f, 1.6f, -16f);
+		lever.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.5f, 0.2f);
+		Blanked(lever).anim.clip = new AnimationClip { name = "Pull", length = 1f };
 	}
 
 	/// <summary>The collector's request lists on the hideout's computer.</summary>
@@ -154,12 +184,12 @@ public static partial class GameScenes
 		Blanked(page);
 	}
 
-	static Location RunLocation(string name, string pref) => new Location
+	static Location RunLocation(string name, string pref, string scene = Location) => new Location
 	{
 		locationName = name,
 		locationDesc = name + " desc",
 		securityPref = pref + "_security",
-		sceneLoad = Location,
+		sceneLoad = scene,
 		locationImages = ListOf(new Sprite { name = name }),
 		spawnPointImages = new List<Sprite>(),
 		spawnPointNames = new List<string>(),
@@ -194,9 +224,9 @@ public static partial class GameScenes
 		wm.locations.Add(RunLocation(Location, "suburb"));
 		wm.spawnPoints[0].lobbyCamPosOnLeave = Child("LeaveCamera", world).transform;
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
-		int[] goldenCardChance = { 0, 15, 80 };
+		int[] goldenCardChance = { 0, 15, 80 }, vipChance = { 0, 5, 100 };
 		string[] names = { "Casual", "Normal", "Hard" };
-		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i] });
+		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i] });
 		RunChallenges(wm.challengesManager);
 		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
 		Blanked(wm);
@@ -207,6 +237,7 @@ public static partial class GameScenes
 		SaveTruckItems truck = Add<SaveTruckItems>("Truck");
 		truck.gameObject.AddComponent<NetworkObject>();
 		truck.sensor = Add<TriggerSensor>("TruckSensor", truck.gameObject);
+		Trigger(truck.sensor.gameObject, new Vector3(2f, 3f, 4f));
 		wm.truckObj = truck.transform;
 		wm.truckItemsSaver = truck;
 		Child("LootSpawn", truck.gameObject).tag = "SpawnLootTruck";
@@ -234,6 +265,33 @@ public static partial class GameScenes
 		BuildSuburbHouse();
 		BuildSuburbSecurity();
 		BuildSuburbStreet();
+		BuildSuburbRandomLoot();
+		BuildSuburbFarStrip();
+	}
+
+	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
+	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or an upgrade module.</summary>
+	static void BuildSuburbRandomLoot()
+	{
+		ItemActivator stand = Add<ItemActivator>("Loot stand");
+		stand.gameObject.AddComponent<NetworkObject>();
+		stand.transform.position = new Vector3(-4f, 0.9f, -40f);
+		stand.normalItemActivate = Hidden(Loot("Silver vase", stand.transform.position, "010_loot_silver"), stand);
+		stand.betterItemActivate = Hidden(Loot("Diamond", stand.transform.position, "010_vip_diamond"), stand);
+
+		RandomItemActivate shelf = Add<RandomItemActivate>("Magazine shelf");
+		shelf.gameObject.AddComponent<NetworkObject>();
+		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
+		shelf.chanceToActivate = 50;
+		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+	}
+
+	/// <summary>A thing put away under its activator until the activator shows it.</summary>
+	static GameObject Hidden(Component thing, Component activator)
+	{
+		thing.transform.SetParent(activator.transform, true);
+		thing.gameObject.SetActive(false);
+		return thing.gameObject;
 	}
 
 	/// <summary>Where a thing of the residence stands: in a row along x, at eye height, each one alone in front of the player who faces it.</summary>
@@ -313,6 +371,7 @@ public static partial class GameScenes
 		window.health = 50f;
 		window.deactivate = Child("Glass", window.gameObject);
 		window.spawnOnDestroy = NetworkPrefab("Glass shards");
+		window.impactObj = NetworkPrefab("Glass impact");
 		window.advanceJobOnDestroy = true;
 		window.challengeMessagesOnDestroyed.Add("window_broken");
 		window.gameObject.AddComponent<JobAdvance>().job = breakJob;
@@ -337,7 +396,7 @@ public static partial class GameScenes
 		extraLock.posessionNr = "010";
 		extraLock.objectsToActivateOnIncreased.Add(Child("Padlock", extraLock.gameObject, false));
 
-		Loot("Vase", RunSpot(5), "010_loot_vase");
+		Loot("Vase", new Vector3(RunSpot(5).x, 0.25f, RunSpot(5).z), "010_loot_vase");
 		RandomItemReward crate = Station<RandomItemReward>("Reward crate", 6, new Vector3(0.5f, 0.5f, 0.5f));
 		crate.gameObject.AddComponent<Pickupable>().assignedItem = RunItem("Reward crate");
 		crate.randomItemsInside.Add(RunItem("Skill magazine"));
@@ -445,6 +504,9 @@ public static partial class GameScenes
 
 		DropOffBox box = Station<DropOffBox>("Drop-off box", 14, new Vector3(0.8f, 0.8f, 0.8f));
 		box.sensor = Add<TriggerSensor>("Inside", box.gameObject);
+		Trigger(box.sensor.gameObject, new Vector3(0.8f, 0.8f, 0.8f));
+		Add<BoxCollider>("Floor", box.gameObject).size = new Vector3(0.8f, 0.05f, 0.8f);
+		box.transform.Find("Floor").localPosition = new Vector3(0f, -0.375f, 0f);
 		Blanked(box);
 
 		TimedJobsManager timedJobs = Add<TimedJobsManager>("TimedJobsManager");
@@ -454,7 +516,9 @@ public static partial class GameScenes
 		beeper.voices.Add(new AudioClip { name = "Boss" });
 		Blanked(beeper);
 
-		Pinboard pinboard = Station<Pinboard>("Run pinboard", 16, new Vector3(2f, 1.2f, 0.1f));
+		Pinboard pinboard = Add<Pinboard>("Run pinboard");
+		pinboard.gameObject.AddComponent<NetworkObject>();
+		pinboard.transform.position = RunSpot(16);
 		pinboard.displayOnlyRunInfo = true;
 		foreach (string page in new[] { "Main Page", "Run Info" }) pinboard.allPages.Add(Child(page, pinboard.gameObject));
 		pinboard.locationCategoryPages.Add(Child("Houses", pinboard.gameObject));
@@ -464,5 +528,9 @@ public static partial class GameScenes
 		Blanked(pinboard);
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
+		pinboard.controlsCanvas.SetActive(false);
+		PinboardActivator activator = Add<PinboardActivator>("PinboardActivator", pinboard.gameObject);
+		activator.pinboard = pinboard;
+		activator.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 0.1f);
 	}
 }

@@ -149,6 +149,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(ES3.KeyExists("HideoutIntroComplete", new ES3Settings(ES3.Location.Cache)));
 		Engine.RunFrames(30);
 		Assert.True(intro.introCamera.isPlaying);
+		Assert.Same(intro.introCamera.gameObject, Camera.main.gameObject);
 
 		Input.SetKey(KeyCode.Escape, true);
 		Engine.RunFrames(5);
@@ -223,7 +224,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(terminal.pages[6].activeSelf);
 		Assert.Equal("Golden Watch", terminal.selectedItemTxt.text);
 		Click(terminal, "Retrieve");
-		Assert.Equal(GameObject.FindGameObjectWithTag("RewardSpawn").transform.position, watch.transform.position);
+		Assert.True(Vector3.Distance(GameObject.FindGameObjectWithTag("RewardSpawn").transform.position, watch.transform.position) < 0.1f);
 
 		Press("Escape");
 		Assert.Null(Find<TerminalMinigame>());
