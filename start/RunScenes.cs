@@ -267,6 +267,7 @@ public static partial class GameScenes
 		BuildSuburbStreet();
 		BuildSuburbRandomLoot();
 		BuildSuburbFarStrip();
+		BuildSuburbShed();
 	}
 
 	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
