@@ -392,6 +392,16 @@ public class HideoutAndProgressTests : GameTest
 		Press("Interact");
 		Assert.False(rack.seedsPlanted);
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(rack.requiredWeedSeeds));
+
+		HackermansTable table = Find<HackermansTable>();
+		LookAt(table);
+		Engine.RunFrames(60);
+		Assert.True(table.detectedLockedElectronic);
+		Assert.True(table.detectedImage.alpha > 0.9f);
+		Player.queuedMessageList.Clear();
+		Press("Interact");
+		Assert.Null(Find<SymbolMinigame>());
+		Assert.True(Said("required skill") && Said(">hackerSkill<"));
 	}
 
 	[Fact]
@@ -471,50 +481,54 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	[Fact]
-	public void HoldingTheAbilityMenuOpensTheRadialMenuWhereClickingAnUnlockedAbilityUsesItUp()
+	public void AnAbilityFromTheVoucherIsPickedInTheRadialMenuWithThePointerAndAClickThatUsesItUp()
 	{
 		ReachHideout();
 		AbilitiesManager abilities = Player.abilitiesManager;
-		abilities.UnlockAbility("markLoot");
+		PickUp("Ability voucher");
+		LookAt(Find<VoucherMachine>());
+		Press("Interact");
+		SpecialAbility learned = Assert.Single(abilities.abilities, a => a.isUnlocked);
+		int index = abilities.abilities.IndexOf(learned);
 		Pickupable tv = Lying("Television"), watch = Lying("Golden Watch");
 		RadialMenuManager radial = Player.radialMenuManager;
 		UltimateRadialMenu menu = radial.radialMenus[0];
 		AbilitiesSelector selector = menu.GetComponent<AbilitiesSelector>();
-		Engine.Frame();
+		Engine.RunFrames(30);
 
+		// the first button is at the top, the second at the bottom
 		ReInput.SetButton("abilityMenu", true);
 		Engine.RunFrames(2);
 		Assert.True(menu.IsEnabled);
 		Assert.True(radial.anyMenuActive);
 		Assert.False(Player.CheckIfCanInteract());
-		Assert.True(menu.UltimateRadialButtonList[0].buttonDisabled);
-		Assert.False(menu.UltimateRadialButtonList[1].buttonDisabled);
+		Assert.True(menu.UltimateRadialButtonList[1 - index].buttonDisabled);
+		Assert.False(menu.UltimateRadialButtonList[index].buttonDisabled);
 		Point(0f, 10f);
 		Assert.Equal(-1, menu.CurrentButtonIndex);
-		Point(20f, 200f);
-		Assert.Equal(0, menu.CurrentButtonIndex);
+		Point(20f, index == 0 ? -200f : 200f);
+		Assert.Equal(1 - index, menu.CurrentButtonIndex);
 		Assert.Equal("abilities locked desc", selector.descTxt.text);
 		LeftClick();
 		Assert.True(menu.IsEnabled);
-		Assert.False(abilities.GetAbility("silence").usedUp);
-		Point(-20f, -200f);
-		Assert.Equal(1, menu.CurrentButtonIndex);
-		Assert.Equal("markLoot desc", selector.descTxt.text);
+		Assert.False(abilities.abilities[1 - index].usedUp);
+		Point(-20f, index == 0 ? 200f : -200f);
+		Assert.Equal(index, menu.CurrentButtonIndex);
+		Assert.Equal(learned.abilityDesc, selector.descTxt.text);
 
 		LeftClick();
 		Assert.False(menu.IsEnabled);
 		Assert.False(radial.anyMenuActive);
-		Assert.True(abilities.GetAbility("markLoot").usedUp);
-		Assert.True(tv.alwaysSpawnMarker);
-		Assert.Equal(Color.green, tv.markerColor);
+		Assert.True(learned.usedUp);
+		Assert.True(Said("ability activated: " + learned.abilityName));
+		Assert.Equal(learned.markLootOver500, tv.alwaysSpawnMarker);
 		Assert.False(watch.alwaysSpawnMarker);
-		Assert.True(Said("ability activated: markLoot name"));
 		ReInput.SetButton("abilityMenu", false);
 
 		Engine.RunFrames(20);
 		ReInput.SetButton("abilityMenu", true);
 		Engine.RunFrames(2);
-		Assert.True(menu.UltimateRadialButtonList[1].buttonDisabled);
+		Assert.True(menu.UltimateRadialButtonList[index].buttonDisabled);
 		LeftClick();
 		Assert.True(menu.IsEnabled);
 	}
@@ -634,7 +648,7 @@ public class HideoutAndProgressTests : GameTest
 		Engine.RunFrames(30);
 		Assert.False(Said("this is your truck"));
 
-		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.isSkillBook);
+		Pickupable book = System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem.skillLearnID == "hackerSkill");
 		LookAt(book);
 		Press("Interact");
 		Assert.True(Player.inventory.CheckIfHasInAnySlot(book.assignedItem));

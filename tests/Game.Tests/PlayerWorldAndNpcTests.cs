@@ -172,8 +172,8 @@ public class PlayerWorldAndNpcTests : GameTest
 		ReInput.SetButton("Interact", false);
 		HideoutAndProgressTests.ClickInTime(Object.FindObjectOfType<ClickMinigame>());
 		Assert.True(dave.wasInterrogated);
-		ExclamationMarker marker = Object.FindObjectOfType<ExclamationMarker>();
-		Assert.True(marker != null ? marker.display == "key" && Said("points of interest nearby have been marked") : Said("you didnt find out anything worthwhile"));
+		bool marked = Object.FindObjectsOfType<ExclamationMarker>().Any(m => m.display == "key");
+		Assert.True(Said(marked ? "points of interest nearby have been marked" : "you didnt find out anything worthwhile"));
 	}
 
 	[Fact]
