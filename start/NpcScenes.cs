@@ -136,6 +136,7 @@ public static partial class GameScenes
 		look.solver.spine = new[] { new IKSolverLookAt.LookAtBone { transform = spine } };
 
 		foreach (string sensor in new[] { "SightSensor", "AttackSensor", "DroneSensor" }) Add<RaySensor>(sensor, root).transform.localPosition = head.localPosition + spine.localPosition;
+		root.transform.Find("SightSensor").GetComponent<RaySensor>().DetectsOnLayers = 1 << 0 | 1 << PlayerLayer; // sees the world (Default) and the player, not Ignore Raycast
 		npc.doorSensor = Add<RaySensor>("DoorSensor", root);
 		npc.doorSensor.transform.localPosition = spine.localPosition;
 		npc.doorCloseSensor = Add<RangeSensor>("DoorCloseSensor", root);

@@ -9,11 +9,15 @@ using UnityEngine;
 
 public static partial class GameScenes
 {
+	/// <summary>The player prefab's layer, FPP player, which the game's cloak trades for Ignore Raycast while it lasts.</summary>
+	const int PlayerLayer = 7;
+
 	static GameObject PlayerPrefab()
 	{
 		s_Items.Clear();
 		NetworkObject body = Prefab<NetworkObject>("FPP_Player");
 		GameObject root = body.gameObject;
+		root.layer = PlayerLayer;
 		root.AddComponent<Rigidbody>();
 		root.AddComponent<CapsuleCollider>();
 		root.AddComponent<CharacterMovement>();

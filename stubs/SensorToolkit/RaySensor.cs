@@ -1,4 +1,4 @@
-// Stand-in for SensorToolkit 2's RaySensor: casts along its forward for Length against the live colliders' bounds; the nearest hit is the detection and the obstruction; trigger volumes are not hit, as by the game's physics queries.
+// Stand-in for SensorToolkit 2's RaySensor: casts along its forward for Length against the live colliders' bounds; the nearest hit is the detection and the obstruction; trigger volumes are not hit, as by the game's physics queries, nor colliders off the layers it detects on.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,6 +15,9 @@ namespace Micosmo.SensorToolkit
 	{
 		public float Length = 1f;
 
+		// The layers set in the scene that the ray hits (all unless the scene names some).
+		public LayerMask DetectsOnLayers = ~0;
+
 		readonly Dictionary<GameObject, RayHit> m_Hits = new Dictionary<GameObject, RayHit>();
 		RayHit m_Obstruction;
 
@@ -29,7 +32,7 @@ namespace Micosmo.SensorToolkit
 			float best = float.MaxValue;
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
-				if (!c.enabled || c.isTrigger || IgnoreList.Contains(c.gameObject)) continue;
+				if (!c.enabled || c.isTrigger || (DetectsOnLayers & (1 << c.gameObject.layer)) == 0 || IgnoreList.Contains(c.gameObject)) continue;
 				Bounds b = c.bounds;
 				// like a physics ray, a collider the ray starts inside is not hit
 				if (b.Contains(ray.origin) || !b.IntersectRay(ray, out float d) || d > Length || d >= best) continue;

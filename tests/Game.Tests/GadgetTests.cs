@@ -173,6 +173,7 @@ public class GadgetTests : GameTest
 	{
 		Hideout();
 		Take("Invisibility Cloak");
+		Travel(GameScenes.Residence);
 		InvisibilityTool cloak = Player.GetComponentInChildren<InvisibilityTool>();
 		Press("Use");
 		Assert.True(Player.isInvisible);
@@ -185,6 +186,15 @@ public class GadgetTests : GameTest
 		Press("Use");
 		Assert.True(Told("item on cooldown"));
 		Assert.InRange(cloak.cooldownTime, 230f, 240f);
+
+		// the tenant, who would see the player in his home, doesn't until the cloak runs out (by then he is in his kitchen)
+		NPC dave = Tenant;
+		Stand(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		Engine.RunFrames(Second);
+		Assert.False(dave.seesPlayer);
+		Assert.True(Engine.RunUntil(() => !Player.isInvisible, 60 * Second));
+		Stand(dave.transform.position + dave.transform.forward * 6f, dave.transform.eulerAngles.y + 180f);
+		Assert.True(Engine.RunUntil(() => dave.seesPlayer, Second));
 	}
 
 	[Fact]
