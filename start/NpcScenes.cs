@@ -68,6 +68,9 @@ public static partial class GameScenes
 		for (int hour = 0; hour < 24; hour++) if (hour != KitchenHour) everyHourButLunch.Add(hour);
 		NpcBehaviour(tenant, "living room", TenantHome, world).hours = everyHourButLunch;
 		NpcBehaviour(tenant, "kitchen", TenantKitchen, world).hours = ListOf(KitchenHour);
+		Pickupable key = SceneItem(HideoutItem("House key", 0), TenantKitchen + new Vector3(1f, 0.9f, 0f));
+		key.assignedItem.isKey = true;
+		tenant.worthwhileObjects.Add(key.gameObject);
 
 		Ladder ladder = Add<Ladder>("GarageLadder");
 		ladder.gameObject.AddComponent<NetworkObject>();
@@ -112,7 +115,7 @@ public static partial class GameScenes
 	static List<DifficultyPreset> DifficultyPresets() => ListOf(
 		new DifficultyPreset { difName = "Casual", descriptions = new List<string>(), npcSightAngle = 60f, hearDistanceMultiplier = 0.75f, npcSpotMultiplier = 0.75f, npcHearMultiplier = 0.75f, minWantedLevel = 1, maxWantedLevel = 2 },
 		new DifficultyPreset { difName = "Normal", descriptions = new List<string>(), npcSightAngle = 75f, minWantedLevel = 1, maxWantedLevel = 3 },
-		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3 });
+		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3, spawnPoliceDrones = true, policemanWander = true });
 
 	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and its voices.</summary>
 	static NPC BuildNpc(GameObject root, string firstName)
@@ -136,6 +139,7 @@ public static partial class GameScenes
 		look.solver.spine = new[] { new IKSolverLookAt.LookAtBone { transform = spine } };
 
 		foreach (string sensor in new[] { "SightSensor", "AttackSensor", "DroneSensor" }) Add<RaySensor>(sensor, root).transform.localPosition = head.localPosition + spine.localPosition;
+		root.transform.Find("SightSensor").GetComponent<RaySensor>().DetectsOnLayers = 1 << 0 | 1 << PlayerLayer; // sees the world (Default) and the player, not Ignore Raycast
 		npc.doorSensor = Add<RaySensor>("DoorSensor", root);
 		npc.doorSensor.transform.localPosition = spine.localPosition;
 		npc.doorCloseSensor = Add<RangeSensor>("DoorCloseSensor", root);
@@ -173,7 +177,8 @@ public static partial class GameScenes
 		return behaviour;
 	}
 
-	/// <summary>The police of the location: cars that come from the edge of the map with a policeman each, the dispatch radio and the search area on the minimap.</summary>
+	/// <summary>The police of the location: cars that come from the edge of the map with a policeman each, the dispatch radio, the search area on the minimap,
+	/// and the drone, helicopter and wandering policeman (start/NpcExtras.cs).</summary>
 	static PoliceManager BuildPolice(GameObject world)
 	{
 		PoliceManager police = Add<PoliceManager>("PoliceManager", world);
@@ -201,6 +206,7 @@ public static partial class GameScenes
 		car.policemen.Add(cop.GetComponent<NetworkObject>());
 		Blanked(car);
 		police.policeCar = car.GetComponent<NetworkObject>();
+		BuildPoliceAir(police, world);
 		Blanked(police);
 		police.minimapSearchArea.gameObject.SetActive(false);
 		return police;

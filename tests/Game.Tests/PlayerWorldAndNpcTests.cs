@@ -27,15 +27,23 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
 	}
 
+	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
+
 	/// <summary>From the hideout, the host picks the Suburb on the pinboard and starts the job; the crew gets out of the truck.</summary>
 	static void EnterSuburb()
 	{
 		EnterHideout();
 		SkipHideoutIntro();
+		Travel(GameScenes.Location);
+	}
+
+	/// <summary>From the hideout, the host picks the location on the pinboard and starts the job; the crew gets out of the truck.</summary>
+	static void Travel(string location)
+	{
 		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
-		Pinboard.Instance.SelectLocation(GameScenes.Location);
+		Pinboard.Instance.SelectLocation(location);
 		Pinboard.Instance.BeginJobCooldown();
-		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
+		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
 		Engine.RunFrames(Second);
 	}
 
@@ -68,7 +76,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void ATenantWhoSeesThePlayerInHisHomeTakesFrightRunsAwayAndCallsThePolice()
+	public void ATenantWhoSeesThePlayerInHisHomeRunsAwayAndCallsThePoliceWhoseCarBringsAPolicemanToSearchWhereHeWasSeen()
 	{
 		NPC dave = EnterResidence();
 		Engine.RunFrames(Second);
@@ -80,16 +88,7 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 10 * Second));
 		Assert.Equal(1, Police.currentChaseLevel);
 		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantHome) > 2f);
-	}
-
-	[Fact]
-	public void ACallToThePoliceRaisesTheWantedLevelAndSendsACarWhosePolicemanSearchesWhereThePlayerWasSeen()
-	{
-		EnterResidence();
-		Vector3 seen = Player.transform.position;
-		Police.RPC_UpdateLastPosition(seen);
-		Police.PoliceCalled(1);
-		Assert.Equal(1, Police.currentChaseLevel);
+		Vector3 seen = Police.lastSeenPosition;
 
 		Assert.True(Engine.RunUntil(() => Police.spawnedPolice.Count > 0, 5 * Second));
 		PoliceCar car = Police.spawnedPolice[0];
@@ -117,27 +116,64 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantKitchen) < 1f);
 	}
 
-	[Fact]
-	public void AKnockedDownTenantIsZipTiedByThePlayerHoldingInteractOnlyWithZipTiesInHand()
+	static ItemSlot InHand => Player.inventory.itemSlots[Player.inventory.currentItemIndex];
+
+	/// <summary>The player turns to the next item of the inventory until the named one is in hand.</summary>
+	static void TakeOut(string itemName) => Assert.True(Engine.RunUntil(() =>
 	{
-		NPC dave = EnterResidence();
-		dave.hitboxList.First(h => h.dmgMultiplier > 1f).DealDamage(50f);
-		Assert.True(dave.knockedDown);
-		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 1.5f), 180f);
+		if (InHand.assignedItem?.itemName == itemName) return true;
+		PressAction("next item", 1, 10);
+		return false;
+	}, 100));
+
+	[Fact]
+	public void ATenantKnockedDownIsZipTiedWithTiesInHandAndOnceAwakeInterrogatedWithTheSkillAndAClickMinigame()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.Order("interrogatorSkill book", "Zip Ties");
+		WM.RPC_AddXP(30);
+		HideoutAndProgressTests.PickUp("interrogatorSkill book");
+		PressAction("Use", 1, 2);
+		Assert.True(Player.skillManager.CheckIfSkillLearned("interrogatorSkill"));
+		HideoutAndProgressTests.PickUp("Crowbar");
+		HideoutAndProgressTests.PickUp("Zip Ties");
+		Travel(GameScenes.Residence);
+		NPC dave = Tenant;
+		Assert.True(Player.skillManager.CheckIfSkillLearned("interrogatorSkill"));
+
+		TakeOut("Crowbar");
+		HideoutAndProgressTests.Face(dave.hitboxList.First(h => h.dmgMultiplier > 1f).GetComponent<Collider>().bounds.center, 0.9f);
+		Assert.True(Engine.RunUntil(() =>
+		{
+			PressAction("Use", 1, 45);
+			return dave.knockedDown;
+		}, 10 * 46));
+		Player.SetPlayerPosition(dave.transform.position + new Vector3(0f, 0f, -1.2f), Vector3.zero);
+		Player.cameraTransform.localRotation = Quaternion.Euler(45f, 0f, 0f);
 		ReInput.SetButton("Interact", true);
 		Engine.RunFrames(2 * Second);
 		ReInput.SetButton("Interact", false);
 		Assert.False(dave.isTiedUp);
 
-		Player.inventory.AddItem(Player.zipTies);
-		Player.inventory.ActivateCurrentSlot();
-		Engine.Frame();
+		TakeOut("Zip Ties");
 		ReInput.SetButton("Interact", true);
 		Assert.True(Engine.RunUntil(() => dave.isTiedUp, 3 * Second));
 		ReInput.SetButton("Interact", false);
 		Assert.InRange(dave.breakTiesTimer, 90f, 120f);
-		Engine.RunFrames(Second);
+		Assert.Equal(50f, InHand.ReturnCurrentDamage());
+
+		Assert.True(Engine.RunUntil(() => !dave.knockedDown, 90 * Second));
 		Assert.True(dave.isTiedUp);
+		Player.cameraTransform.localRotation = Quaternion.Euler(-60f, 0f, 0f);
+		Engine.RunFrames(5);
+		HideoutAndProgressTests.Face(dave.hitboxList.First(h => h.dmgMultiplier <= 1f).GetComponent<Collider>().bounds.center, 1f);
+		ReInput.SetButton("Interact", true);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<ClickMinigame>() != null, 3 * Second));
+		ReInput.SetButton("Interact", false);
+		HideoutAndProgressTests.ClickInTime(Object.FindObjectOfType<ClickMinigame>());
+		Assert.True(dave.wasInterrogated);
+		bool marked = Object.FindObjectsOfType<ExclamationMarker>().Any(m => m.display == "key");
+		Assert.True(Said(marked ? "points of interest nearby have been marked" : "you didnt find out anything worthwhile"));
 	}
 
 	[Fact]
@@ -285,6 +321,45 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
+	public void OnHardACallBringsTheDroneThenTheHelicopterThatShootsAPlayerOnTheMoveAndTheHudShowsTheStars()
+	{
+		EnterHideout();
+		SkipHideoutIntro();
+		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
+		Pinboard.Instance.ChangeDifficulty(1);
+		Pinboard.Instance.ApplyDifficulty();
+		Travel(GameScenes.Residence);
+		Assert.Equal("Hard", WM.difficultyManager.GetCurrentPreset().difName);
+		PoliceUI stars = Player.GetComponentInChildren<PoliceUI>();
+		Engine.RunFrames(2 * Second);
+		Assert.True(Police.wanderingPoliceman.gameObject.activeInHierarchy);
+		Assert.Equal(0, stars.starsFilled.Count(s => s.activeSelf));
+
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 10 * Second));
+		Assert.Equal(2, Police.currentChaseLevel);
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone != null, 5 * Second));
+		Assert.Equal(2, stars.starsFilled.Count(s => s.activeSelf));
+		Assert.True(Vector3.Distance(Police.spawnedDrone.transform.position, Police.droneSpawn.position) < 5f);
+
+		Assert.True(Engine.RunUntil(() => Police.spawnedHelicopter != null, 20 * Second));
+		Assert.Equal(3, Police.currentChaseLevel);
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone == null, 2 * Second));
+		Assert.Equal(3, stars.starsFilled.Count(s => s.activeSelf));
+		PoliceHelicopter heli = Police.spawnedHelicopter.GetComponent<PoliceHelicopter>();
+		Assert.True(Engine.RunUntil(() => heli.sightMeter > 30f, 20 * Second));
+		Assert.Equal(0f, Player.damage);
+		bool hit = false;
+		for (int i = 0; i < 20 && !hit; i++)
+		{
+			Input.SetAxis("Horizontal", i % 2 == 0 ? 1f : -1f);
+			hit = Engine.RunUntil(() => Player.damage > 0f || Player.isDead, Second);
+		}
+		Input.SetAxis("Horizontal", 0f);
+		Assert.True(hit);
+	}
+
+	[Fact]
 	public void TheTenantIgnoresAPlayerHeSeesInTheStreetButNotOnceThePlayerIsOnHisGrounds()
 	{
 		NPC dave = EnterResidence();
@@ -372,7 +447,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void TheStalkerBookInTheHideoutTeachesMarkingAnNPCToSeeItsRoutines()
+	public void TheStalkerBookInTheHideoutTeachesMarkingAnNPCWhoseRoutinesAGhostWalksLeavingTimedMarkers()
 	{
 		EnterHideout();
 		SkipHideoutIntro();
@@ -386,8 +461,7 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Player.skillManager.canViewNPCRoutines);
 		Assert.Equal(0, Player.skillManager.skillPoints);
 
-		WM.RPC_TriggerLoad("Residence");
-		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		Travel(GameScenes.Residence);
 		NPC dave = Tenant;
 		Assert.True(Player.skillManager.canViewNPCRoutines);
 		StandAt(GameScenes.TenantHome + new Vector3(-1f, 0f, -1.5f), 0f);
@@ -395,6 +469,20 @@ public class PlayerWorldAndNpcTests : GameTest
 		LookAt(dave.hitboxList[0].gameObject, 1.2f);
 		Assert.True(dave.canViewRoutines);
 		Assert.True(Player.displayingMarkNPC);
+
+		WM.enviro.Time.SetTimeOfDay(GameScenes.KitchenHour - 0.5f);
+		Engine.Frame();
+		PressAction("MarkNPC", 1, 2);
+		Assert.True(Said("displaying routines: <color=#"));
+		RoutineAI ghost = Object.FindObjectOfType<RoutineAI>();
+		Assert.True(Vector3.Distance(ghost.transform.position, dave.transform.position) < 0.1f);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<RoutineMarker>().Length == 2, 5 * Second));
+		RoutineMarker[] markers = Object.FindObjectsOfType<RoutineMarker>().OrderBy(m => m.nrTxt.text).ToArray();
+		Assert.Equal(new[] { "12:00 - 13:00", "13:00 - 14:00" }, markers.Select(m => m.timeTxt.text));
+		Assert.True(Vector3.Distance(markers[1].transform.position, GameScenes.TenantKitchen) < 2.5f);
+		Assert.True(Vector3.Distance(dave.transform.position, GameScenes.TenantHome) < 0.5f);
+		Assert.True(Engine.RunUntil(() => ghost == null, 35 * Second));
+		Assert.Empty(Object.FindObjectsOfType<RoutineMarker>());
 	}
 
 	[Fact]
