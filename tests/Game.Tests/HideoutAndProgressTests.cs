@@ -234,9 +234,11 @@ public class HideoutAndProgressTests : GameTest
 	/// <summary>In the click minigame the player clicks each time the turning arrow is over the area, until the locks are open.</summary>
 	internal static void ClickInTime(ClickMinigame click)
 	{
+		Collider zone = click.clickArea.GetComponentInChildren<Collider>(), tip = click.arrowRotate.GetComponentInChildren<Collider>();
 		for (int i = 0; i < click.requiredClicks; i++)
 		{
-			Assert.True(Engine.RunUntil(() => click.clickArea.triggerSensor.Detections.Count > 0, 300));
+			// the sensor's detection is as old as the last physics step: wait for the tip to be well inside the area too
+			Assert.True(Engine.RunUntil(() => click.clickArea.triggerSensor.Detections.Count > 0 && Vector3.Distance(tip.bounds.center, zone.bounds.center) < 10f, 300));
 			Press("Minigame click");
 		}
 	}
