@@ -71,24 +71,51 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
-	static void Click(Component under, string name)
+	internal static void Click(Component under, string name)
 	{
 		GameObject button = System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject;
 		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 		Engine.Frame();
 	}
 
+	/// <summary>The player uses the pinboard of the scene (the hideout's, or the run's at a location) by its activator, unless it is open already.</summary>
+	internal static Pinboard OpenPinboard()
+	{
+		Pinboard pinboard = Pinboard.Instance;
+		Assert.True(Engine.RunUntil(() => pinboard.player != null, 60));
+		Engine.Frame();
+		if (!pinboard.pinboardActive)
+		{
+			LookAt(pinboard.GetComponentInChildren<PinboardActivator>());
+			Press("Interact");
+		}
+		return pinboard;
+	}
+
+	/// <summary>From the hideout, the host clicks the location (the Suburb unless told) on the pinboard and the start job button; the crew gets out of the truck there.</summary>
+	internal static void Travel(string location = GameScenes.Location)
+	{
+		Pinboard pinboard = OpenPinboard();
+		Click(pinboard, location);
+		Click(pinboard, "Start job");
+		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 3000));
+		Engine.RunFrames(60);
+	}
+
+	/// <summary>The host clicks to go home on the run's pinboard; the summary takes the crew back to the hideout the next day.</summary>
+	static void GoHome()
+	{
+		Click(OpenPinboard(), "Return home");
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 3000));
+		Engine.RunFrames(60);
+	}
+
 	/// <summary>A day's run: the crew goes to the Suburb from the pinboard, the player does what is given there, and they come back the next day.</summary>
 	static void Run(System.Action there = null)
 	{
-		Pinboard.Instance.SelectLocation(GameScenes.Location);
-		Pinboard.Instance.BeginJobCooldown();
-		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 3000));
-		Engine.RunFrames(60);
+		Travel();
 		there?.Invoke();
-		Pinboard.Instance.BeginReturnCooldown();
-		Assert.True(Engine.RunUntil(GameScenes.Reached, 3000));
-		Engine.RunFrames(60);
+		GoHome();
 	}
 
 	/// <summary>The player orders the goods on the computer's store and leaves the computer; the drone brings them in a box that breaks open on the floor.</summary>

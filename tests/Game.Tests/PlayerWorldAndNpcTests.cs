@@ -13,11 +13,13 @@ public class PlayerWorldAndNpcTests : GameTest
 	static PoliceManager Police => WM.policeManager;
 	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
 
-	/// <summary>The residence opened as a heist location: until the local player is spawned and the tenant loaded.</summary>
+	/// <summary>From the hideout, the host takes the crew to the residence by the pinboard; until the tenant is loaded.</summary>
 	static NPC EnterResidence()
 	{
-		SceneManager.LoadScene("Residence");
-		Assert.True(Engine.RunUntil(() => WM != null && Player != null && Player.spawnedAndReady && Tenant.isReady, 10 * Second));
+		EnterHideout();
+		SkipHideoutIntro();
+		Travel(GameScenes.Residence);
+		Assert.True(Engine.RunUntil(() => Tenant.isReady, 10 * Second));
 		return Tenant;
 	}
 
@@ -37,14 +39,14 @@ public class PlayerWorldAndNpcTests : GameTest
 		Travel(GameScenes.Location);
 	}
 
-	/// <summary>From the hideout, the host picks the location on the pinboard and starts the job; the crew gets out of the truck.</summary>
-	static void Travel(string location)
+	static void Travel(string location) => HideoutAndProgressTests.Travel(location);
+
+	/// <summary>The host clicks Harder and Apply on the hideout's pinboard: the Hard preset.</summary>
+	static void PickHard()
 	{
-		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
-		Pinboard.Instance.SelectLocation(location);
-		Pinboard.Instance.BeginJobCooldown();
-		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
-		Engine.RunFrames(Second);
+		Pinboard pinboard = HideoutAndProgressTests.OpenPinboard();
+		HideoutAndProgressTests.Click(pinboard, "Harder");
+		HideoutAndProgressTests.Click(pinboard, "Apply");
 	}
 
 	/// <summary>The player steps to a place, facing the given heading (degrees around the vertical).</summary>
@@ -309,10 +311,11 @@ public class PlayerWorldAndNpcTests : GameTest
 	public void TheHardPresetChosenInTheHideoutWidensTheTenantsSightAtTheLocation()
 	{
 		EnterHideout();
-		WM.difficultyManager.currentPreset = 2;
-		WM.RPC_TriggerLoad("Residence");
-		Assert.True(Engine.RunUntil(() => ActiveScene == "Residence" && Player != null && Player.spawnedAndReady && Tenant.isReady, 20 * Second));
+		SkipHideoutIntro();
+		PickHard();
+		Travel(GameScenes.Residence);
 		NPC dave = Tenant;
+		Assert.True(Engine.RunUntil(() => dave.isReady, 10 * Second));
 		Assert.Equal(2, WM.difficultyManager.currentPreset);
 
 		StandAt(GameScenes.TenantHome + new Vector3(6f, 0f, 1f), 270f);
@@ -325,9 +328,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	{
 		EnterHideout();
 		SkipHideoutIntro();
-		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
-		Pinboard.Instance.ChangeDifficulty(1);
-		Pinboard.Instance.ApplyDifficulty();
+		PickHard();
 		Travel(GameScenes.Residence);
 		Assert.Equal("Hard", WM.difficultyManager.GetCurrentPreset().difName);
 		PoliceUI stars = Player.GetComponentInChildren<PoliceUI>();
@@ -440,7 +441,7 @@ public class PlayerWorldAndNpcTests : GameTest
 		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
 		Assert.True(Engine.RunUntil(() => dave.currentAnger > 10f, 2 * Second));
 		NPC_Canvas canvas = dave.GetComponentInChildren<NPC_Canvas>();
-		Engine.RunFrames(Second / 2);
+		Engine.RunFrames(Second); // the bar eases from the size it had when last shown
 		Assert.True(canvas.angerUI.activeInHierarchy);
 		Assert.True(Vector3.Dot(canvas.canvasObj.transform.forward, Vector3.forward) > 0.9f);
 		Assert.InRange(((RectTransform)canvas.angerUI.transform).sizeDelta.x, 1.2f, 1.4f);
