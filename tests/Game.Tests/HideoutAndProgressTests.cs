@@ -118,6 +118,16 @@ public class HideoutAndProgressTests : GameTest
 		GoHome();
 	}
 
+	/// <summary>The host holds Interact on the finalize button with the quota short: it warns first, and a second hold fails the quota.</summary>
+	internal static void FailQuota()
+	{
+		LookAt(Find<FinalizeButton>());
+		PressAction("Interact", 72, 60);
+		Assert.True(Said("quota finalize warning"));
+		PressAction("Interact", 72, 2);
+		Assert.True(Engine.RunUntil(() => WM.quotaFailed, 120));
+	}
+
 	/// <summary>The player orders the goods on the computer's store and leaves the computer; the drone brings them in a box that breaks open on the floor.</summary>
 	internal static void Order(params string[] goods)
 	{
@@ -629,10 +639,10 @@ public class HideoutAndProgressTests : GameTest
 		Engine.Frame();
 		Assert.Contains(crowbar.gameObject, chest.sensor.Detections);
 		VictoryManager victory = WM.victoryManager;
-		WM.QuotaFailed();
+		FailQuota();
 		Assert.Same(victory.gameOverMusic, victory.musicSource.clip);
-		WM.GameOver();
-		Assert.True(victory.canvasObject.activeSelf);
+		Assert.True(Engine.RunUntil(() => victory.canvasObject.activeSelf, 1800)); // the snipers shoot the player, the last one alive
+		Assert.True(WM.allDeadFailure);
 		Assert.True(victory.deadBG.activeSelf);
 		Assert.False(victory.victoryBG.activeSelf);
 		Assert.Equal("game over", victory.titleTxts[0].text);

@@ -7,9 +7,9 @@ public class MiscTests : GameTest
 	[Fact]
 	public void AchievementsUnlockAndTheScoreComesBackWithItsRank()
 	{
-		SteamManager steam = GameScenes.Add<SteamManager>("SteamManager");
-		SteamLeaderboard board = steam.gameObject.AddComponent<SteamLeaderboard>();
-		Engine.Frame();
+		Load(1); // the main menu brings up Steam
+		Assert.True(Engine.RunUntil(() => SteamManager.Instance != null, 60));
+		SteamLeaderboard board = SteamManager.Instance.GetComponent<SteamLeaderboard>();
 		SteamAchievementManager.UnlockAchievement("DIE");
 		board.UploadScore(300, "Normal");
 		Engine.RunUntil(() => board.receivedRankAndScore, 10);

@@ -210,11 +210,12 @@ public class PlayerWorldAndNpcTests : GameTest
 	public void OnceTheQuotaIsFailedTheHideoutSnipersShootThePlayerInSight()
 	{
 		EnterHideout();
+		SkipHideoutIntro();
 		NPC_Sniper sniper = Object.FindObjectOfType<NPC_Sniper>();
 		Engine.RunFrames(8 * Second);
 		Assert.Equal(0f, Player.damage);
 
-		WM.QuotaFailed();
+		HideoutAndProgressTests.FailQuota();
 		Assert.True(Engine.RunUntil(() => Player.isDead, 15 * Second));
 		Assert.Same(Player, sniper.nearestPlayer);
 		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
