@@ -117,7 +117,7 @@ public static partial class GameScenes
 		new DifficultyPreset { difName = "Normal", descriptions = new List<string>(), npcSightAngle = 75f, minWantedLevel = 1, maxWantedLevel = 3 },
 		new DifficultyPreset { difName = "Hard", descriptions = new List<string>(), npcSightAngle = 85f, hearDistanceMultiplier = 1.5f, npcSpotMultiplier = 1.5f, npcHearMultiplier = 1.5f, minWantedLevel = 2, maxWantedLevel = 3, spawnPoliceDrones = true, policemanWander = true });
 
-	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon and its voices.</summary>
+	/// <summary>An NPC as its prefab holds it: the AI agent, the head and spine bones, the sensors that LoadNPC looks up, the floating canvas, the minimap icon, its voices and the attack clips whose hit strikes the player.</summary>
 	static NPC BuildNpc(GameObject root, string firstName)
 	{
 		root.tag = "NPC";
@@ -159,6 +159,10 @@ public static partial class GameScenes
 		Blanked(npc.worthwhileMarker.AddComponent<ExclamationMarker>());
 		Blanked(npc);
 		npc.weaponObject.SetActive(false);
+		NpcAttackClip swing = root.AddComponent<NpcAttackClip>();
+		swing.npc = npc;
+		swing.hit = Child("AttackHit", root, false);
+		swing.hit.AddComponent<AttackSensor>().npc = npc;
 		BuildNpcMarkers(npc);
 		return npc;
 	}
@@ -203,6 +207,7 @@ public static partial class GameScenes
 		car.policemanSpawnPosition.localPosition = new Vector3(2f, 0f, 0f);
 		NPC cop = BuildNpc(Engine.CreatePrefab("Policeman"), "Officer");
 		cop.isPolice = true;
+		cop.hasWeapon = true; // armed, the policeman fights where a tenant flees
 		car.policemen.Add(cop.GetComponent<NetworkObject>());
 		Blanked(car);
 		police.policeCar = car.GetComponent<NetworkObject>();
@@ -330,5 +335,21 @@ public static partial class GameScenes
 		Weapon gamepad = Add<Weapon>("Drone Gamepad", player.weaponManager.gameObject);
 		gamepad.canAttack = false;
 		player.weaponManager.weapons.Add(gamepad);
+	}
+}
+
+/// <summary>An NPC's attack clips: while its melee attack lasts, each swing (as long as an attack at speed 1) turns on the hit object at its hit time, as the clip's keyframe does.</summary>
+public sealed class NpcAttackClip : MonoBehaviour
+{
+	public NPC npc;
+	public GameObject hit;
+	public float hitTime = 0.3f, swingTime = 0.5f;
+	float m_Swing;
+
+	void Update()
+	{
+		m_Swing = npc.meleeAttack ? m_Swing + Time.deltaTime * npc.attackSpeed : 0f;
+		if (m_Swing >= swingTime) m_Swing -= swingTime;
+		hit.SetActive(m_Swing >= hitTime);
 	}
 }

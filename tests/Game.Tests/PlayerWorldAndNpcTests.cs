@@ -183,14 +183,12 @@ public class PlayerWorldAndNpcTests : GameTest
 	{
 		EnterResidence();
 		int money = (int)WM.sharedMoneySecured, day = WM.currentDay;
-		Player.RPC_DealDamage(40f);
-		Assert.Equal(40f, Player.damage);
-		Engine.RunFrames(Second);
+		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f); // seen by the tenant, who calls the police
+		Assert.True(Engine.RunUntil(() => Player.damage > 0f, 40 * Second));
+		Assert.InRange(Player.damage, 15f, 20f); // a blow of the policeman, who holds no weapon item
 		Assert.False(Player.isDead);
 
-		Player.RPC_DealDamage(70f);
-		Engine.Frame();
-		Assert.True(Player.isDead);
+		Assert.True(Engine.RunUntil(() => Player.isDead, 20 * Second));
 		RagdollBody body = Object.FindObjectOfType<RagdollBody>();
 		Assert.Same(body, body.GetComponentInChildren<RessurectTrigger>().body); // where a teammate would hold Interact to revive
 		Assert.False(Player.cameraObject.activeSelf);
