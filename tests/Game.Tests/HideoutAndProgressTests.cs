@@ -384,11 +384,30 @@ public class HideoutAndProgressTests : GameTest
 	[Fact]
 	public void TheMoneyPrinterPaysAQuarterOfTheQuotaWhenTheTierChanges()
 	{
-		OpenHideout();
-		Engine.RunFrames(70);
-		int money = WM.sharedMoney;
-		WM.quotaManager.currentTier++;
-		WM.quotaManager.requiredQuotaSecured = 1500;
+		ReachHideout();
+		WM.RPC_AddMoney(2000 - WM.sharedMoney);
+		Engine.Frame();
+		// the quota of 1000 is met: credits exchanged twice at the terminal, and the golden watch sent over from the delivery box
+		LookAt(Find<Terminal>());
+		Press("Interact");
+		TerminalMinigame terminal = Find<TerminalMinigame>();
+		Click(terminal, "Exchange");
+		Click(terminal, "Exchange 2");
+		Click(terminal, "Exchange 2");
+		Press("Escape");
+		PickUp("Golden Watch");
+		Vector3 box = Find<DeliveryBox>().transform.position;
+		Face(new Vector3(box.x, 0.1f, box.z));
+		Press("Drop");
+		Engine.RunFrames(30);
+		LookAt(Find<LootLever>());
+		Press("Interact");
+		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota == 800 + 250, 600));
+
+		LookAt(Find<FinalizeButton>());
+		PressAction("Interact", 72, 0);
+		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentTier == 2, 120));
+		int money = (int)WM.sharedMoneySecured; // with the crew's cut, which is paid with the new tier
 		Engine.RunFrames(5);
 		Assert.Equal(money + 250, WM.sharedMoney);
 		Engine.RunFrames(5);
