@@ -119,7 +119,7 @@ public static partial class GameScenes
 		}
 	}
 
-	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card, the stats texts.</summary>
+	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card (a button), the stats texts and the continue button.</summary>
 	static void BuildVictoryScreen(VictoryManager victory)
 	{
 		victory.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "Click" };
@@ -135,6 +135,7 @@ public static partial class GameScenes
 		victory.victoryRewardUI = Blanked(Add<VictoryRewardUI>("RewardCard", victory.rewardsObj));
 		victory.victoryRewardUI.victoryManager = victory;
 		victory.victoryRewardUI.gameObject.AddComponent<Animation>();
+		victory.victoryRewardUI.gameObject.AddComponent<Button>().onClick.AddListener(victory.victoryRewardUI.SelectReward);
 		victory.victoryRewardUI.gameObject.SetActive(false);
 		TextMeshProUGUI stats = Add<TextMeshProUGUI>("GlobalScore", victory.canvasObject);
 		stats.gameObject.AddComponent<CanvasGroup>();
@@ -142,6 +143,7 @@ public static partial class GameScenes
 		victory.globalScoreTexts.Add(stats);
 		victory.titleTxts.Add(Add<TextMeshProUGUI>("Title", victory.canvasObject));
 		victory.headerBGs.Add(Add<Image>("Header", victory.canvasObject));
+		victory.continueButton.AddComponent<Button>().onClick.AddListener(victory.Continue);
 		foreach (GameObject hidden in new[] { victory.continueButton, victory.selectRewardObj, victory.rewardsObj, victory.victoryPP, victory.deadPP, victory.victoryBG, victory.deadBG }) hidden.SetActive(false);
 	}
 

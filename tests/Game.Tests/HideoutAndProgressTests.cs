@@ -71,10 +71,11 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
-	internal static void Click(Component under, string name)
+	internal static void Click(Component under, string name) => Click(System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject);
+
+	static void Click(GameObject target)
 	{
-		GameObject button = System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject;
-		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 		Engine.Frame();
 	}
 
@@ -257,7 +258,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(terminal.pages[1].activeSelf);
 		HideoutItemButton listed = terminal.hideoutItems.Find(b => b.item == watch);
 		Assert.Equal("Golden Watch", listed.txt.text);
-		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(listed.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+		Click(listed.gameObject);
 		Assert.True(terminal.pages[6].activeSelf);
 		Assert.Equal("Golden Watch", terminal.selectedItemTxt.text);
 		Click(terminal, "Retrieve");
@@ -624,7 +625,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal(2, WM.worldLevel);
 		Assert.Equal(3, victory.spawnedUIs.Count);
 		Assert.DoesNotContain(victory.spawnedUIs, ui => ui.assignedReward.rewardPref == "fasterDroneReward");
-		victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == "keepCreditsReward").SelectReward();
+		Click(victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == "keepCreditsReward").gameObject);
 		Assert.Empty(victory.spawnedUIs);
 		Assert.True(victory.CheckIfRewardUnlocked("keepCreditsReward"));
 		Assert.True(ES3.Load("keepCreditsReward", false, WorldRewards));
@@ -636,7 +637,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Contains("rewards unlocked: 1/4", victory.globalScoreTexts[0].text);
 
 		WorldManager before = WM;
-		victory.Continue();
+		Click(victory.continueButton);
 		RunUntilReloaded(before);
 		Assert.False(WM.victoryManager.canvasObject.activeSelf);
 		Assert.Equal(2, WM.worldLevel);
@@ -671,7 +672,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal(20f, WM.currentWorldXP);
 		Assert.Empty(victory.spawnedUIs);
 		WorldManager before = WM;
-		victory.Continue();
+		Click(victory.continueButton);
 		RunUntilReloaded(before);
 		Assert.Equal((2000 + 150) * 3 / 4, WM.sharedMoney);
 		Assert.Equal(1, WM.currentDay);
@@ -683,7 +684,7 @@ public class HideoutAndProgressTests : GameTest
 		Load(1);
 		GameObject page = Find<MainMenu>().pages.Find(p => p.name == "TRY TUTORIAL");
 		Assert.True(Engine.RunUntil(() => page.activeSelf, 600));
-		page.transform.Find("Play tutorial").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+		Click(page.transform, "Play tutorial");
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
 		Assert.True(ES3.FileExists("TutorialSaveBeta.es3"));
 		TutorialJobs tutorial = WM.tutorialJobs;
