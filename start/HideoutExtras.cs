@@ -276,7 +276,7 @@ public static partial class GameScenes
 		player.abilitiesManager.abilities[0].onActivateDisableNoise = true;
 		player.abilitiesManager.abilities[1].markLootOver500 = true;
 
-		BuildTutorialsPage(player.mainCanvas.gameObject);
+		BuildTutorialsPage(player.pauseMenu);
 		BuildPlayerNpcParts(player);
 
 		if (player.minigameManager == null) player.minigameManager = Add<MinigameManager>("Minigames", root);
@@ -286,14 +286,18 @@ public static partial class GameScenes
 		minigames.weedMinigame ??= WeedMinigamePrefab();
 	}
 
-	/// <summary>The tutorials page of the HUD (opened from the pause menu): the categories with their tutorials, and the selected one shown.</summary>
-	static void BuildTutorialsPage(GameObject hud)
+	/// <summary>The tutorials page of the pause menu, which its main page's Tutorials button opens: the categories with their tutorials (buttons), and the selected one shown.</summary>
+	static void BuildTutorialsPage(PauseMenu pause)
 	{
-		TutorialsPageUI page = Add<TutorialsPageUI>("TutorialsPage", hud);
+		TutorialsPageUI page = Add<TutorialsPageUI>("TutorialsPage", pause.gameObject);
+		pause.pages.Add(page.gameObject);
+		Button open = MenuButton("Tutorials", pause.pages[0]);
+		open.onClick.AddListener(WithArgument(open, pause.pages.Count - 1, pause.ActivatePage));
 		page.tutorialCategoryObj = Child("Category", page.gameObject);
 		Add<TextMeshProUGUI>("Name", page.tutorialCategoryObj);
 		page.tutorialButton = Blanked(Add<TutorialButtonUI>("TutorialButton", page.gameObject));
 		page.tutorialButton.pageScript = page;
+		page.tutorialButton.gameObject.AddComponent<Button>().onClick.AddListener(page.tutorialButton.Click);
 		page.tutorialButton.gameObject.SetActive(false);
 		page.tutorialDescTxts.Add(Add<TextMeshProUGUI>("Desc", page.gameObject));
 		Blanked(page);

@@ -742,20 +742,24 @@ public class HideoutAndProgressTests : GameTest
 			["terminal hint"] = "Leave with {key1}",
 		});
 		ReachHideout();
-		TutorialsPageUI page = Player.GetComponentInChildren<TutorialsPageUI>(true);
-		page.gameObject.SetActive(true);
-		Engine.Frame();
+		Press("Escape");
+		Assert.True(Player.pauseActive);
+		Click(Player.pauseMenu, "Tutorials");
+		TutorialsPageUI page = Player.GetComponentInChildren<TutorialsPageUI>();
 		Assert.Equal(3, page.tutorialButtons.Count);
 		Assert.Equal(new[] { "items", "moving", "lockpicking" }, page.tutorialButtons.ConvertAll(b => b.tutorialNameTxt.text));
 		Assert.Equal("items", page.tutorialNameTxt.text);
 		Assert.Equal("Press E to pick up, G to drop", page.tutorialDescTxts[0].text);
 		Assert.True(page.tutorialWithImgObj.activeSelf);
 
-		page.tutorialButtons[2].Click();
+		Click(page.tutorialButtons[2].gameObject);
 		Assert.Equal("lockpicking", page.tutorialNameTxt.text);
 		Assert.Equal("lockpicking desc", page.tutorialDescTxts[0].text);
 		Assert.False(page.tutorialWithImgObj.activeSelf);
 		Assert.True(page.tutorialNoImgObj.activeSelf);
+		Press("Escape"); // back to the pause menu's main page
+		Press("Escape");
+		Assert.False(Player.pauseActive);
 
 		LookAt(Find<Terminal>());
 		Press("Interact");
