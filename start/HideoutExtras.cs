@@ -106,17 +106,7 @@ public static partial class GameScenes
 		jammer.itemDropPrefab.AddComponent<PoliceJammer>();
 		Item zipTies = HideoutItem("Zip Ties", 0);
 		zipTies.value = 40;
-		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer, zipTies })
-		{
-			ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
-			button.store = store;
-			button.assignedItem = item;
-			button.maxStockAmount = 3;
-			button.displayPrefab = item.itemDropPrefab;
-			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
-			store.shopButtons.Add(button);
-			pc.itemScripts.Add(item);
-		}
+		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer, zipTies }) StoreButton(pc, store, item, 3);
 	}
 
 	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card, the stats texts.</summary>

@@ -442,15 +442,7 @@ public static partial class GameScenes
 			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1) })
 		{
 			item.value = price;
-			ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
-			button.store = store;
-			button.assignedItem = item;
-			button.maxStockAmount = stock;
-			button.displayPrefab = item.itemDropPrefab;
-			button.reviews.Add(new ItemReview { stars = 5, review = "Does the job" });
-			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
-			store.shopButtons.Add(button);
-			pc.itemScripts.Add(item);
+			StoreButton(pc, store, item, stock).reviews.Add(new ItemReview { stars = 5, review = "Does the job" });
 		}
 	}
 

@@ -638,19 +638,25 @@ public static partial class GameScenes
 			Item item = ShopGoods(name, price);
 			if (name == "Spy camera") item.itemDropPrefab.AddComponent<SpyCamera>().cameraObj = Child("Lens", item.itemDropPrefab, false);
 			if (name == "Crowbar") Add<MeshRenderer>("Model", item.itemDropPrefab).gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "Crowbar" };
-			ShopButton button = Blanked(Add<ShopButton>(name, store.mainPage));
-			button.store = store;
-			button.assignedItem = item;
-			button.maxStockAmount = stock;
-			button.displayPrefab = item.itemDropPrefab;
-			button.reviews.Add(new ItemReview { stars = 4, review = "Opens anything" });
-			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
-			store.shopButtons.Add(button);
-			pc.itemScripts.Add(item);
+			StoreButton(pc, store, item, stock).reviews.Add(new ItemReview { stars = 4, review = "Opens anything" });
 		}
 		BuildStoreGoods(pc, store);
 		BuildMinigameStore(pc, store);
 		return store.shopButtons.Find(b => b.name == "Crowbar");
+	}
+
+	/// <summary>An item sold on the store's main page with its stock; the computer knows the item.</summary>
+	static ShopButton StoreButton(Computer pc, ComputerStore store, Item item, int stock)
+	{
+		ShopButton button = Blanked(Add<ShopButton>(item.itemName, store.mainPage));
+		button.store = store;
+		button.assignedItem = item;
+		button.maxStockAmount = stock;
+		button.displayPrefab = item.itemDropPrefab;
+		button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicky);
+		store.shopButtons.Add(button);
+		pc.itemScripts.Add(item);
+		return button;
 	}
 
 	static void BuildShopStats(GameObject pc)
