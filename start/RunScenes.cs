@@ -28,6 +28,7 @@ public static partial class GameScenes
 			case "Golden statue": item.value = 800; item.isLoot = true; break;
 			case "Vase": item.value = 400; item.isLoot = true; break;
 			case "Silver vase": item.value = 300; item.isLoot = true; break;
+			case "Cake stand": item.value = 250; item.isLoot = true; break;
 			case "Diamond": item.value = 1500; item.isLoot = item.isVIPItem = true; break;
 			case "Ring": case "Necklace": item.value = 150; item.isLoot = true; item.isJewelry = true; break;
 			case "Golden card": item.isGoldenCard = true; break;

@@ -475,9 +475,7 @@ public static partial class GameScenes
 	/// <summary>The baker's cake stand, lying in the Suburb beside the house.</summary>
 	static void BuildSuburbBakersLoot()
 	{
-		Item cake = Loot("Cake stand", new Vector3(6f, 0.25f, 22f), "021_cake_stand").assignedItem;
-		cake.isLoot = true;
-		cake.value = 250;
+		Loot("Cake stand", new Vector3(6f, 0.25f, 22f), "021_cake_stand");
 	}
 
 	/// <summary>The tips website: a tab per location opens its list of residences; a residence's page sells its tips and pays its completion.</summary>

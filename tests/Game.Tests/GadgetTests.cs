@@ -25,11 +25,15 @@ public class GadgetTests : GameTest
 		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, Second));
 	}
 
-	/// <summary>From the hideout, the pinboard sends the crew to the location; it loads with the player's inventory.</summary>
+	/// <summary>From the hideout, the player uses the pinboard, clicks the location and starts the job; it loads with the player's inventory.</summary>
 	static void Travel(string location)
 	{
-		Pinboard.Instance.SelectLocation(location);
-		Pinboard.Instance.BeginJobCooldown();
+		Pinboard pinboard = Pinboard.Instance;
+		LookAt(pinboard.GetComponentInChildren<PinboardActivator>().GetComponent<Collider>().bounds.center, 1f);
+		Press("Interact");
+		Assert.True(pinboard.pinboardActive);
+		Click(pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == location));
+		Click(pinboard.summaryButtons.GetComponentInChildren<UnityEngine.UI.Button>());
 		Assert.True(Engine.RunUntil(() => ActiveScene == location && Player != null && Player.spawnedAndReady && WM.isReadyToPlay(), 50 * Second));
 		Engine.RunFrames(Second);
 	}
@@ -63,6 +67,9 @@ public class GadgetTests : GameTest
 	}
 
 	static void Press(string action) => PressAction(action, 2, 2);
+
+	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
+	static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
 
 	static void Hold(string action, float seconds) => PressAction(action, Mathf.RoundToInt(seconds * Second), 2);
 

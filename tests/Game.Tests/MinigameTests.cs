@@ -132,12 +132,15 @@ public class MinigameTests : GameTest
 
 	static T Running<T>() where T : MonoBehaviour => UnityEngine.Object.FindObjectOfType<T>();
 
-	/// <summary>From the hideout, the host picks the suburb on the pinboard and starts the job; the location loads with the player's items.</summary>
+	/// <summary>From the hideout, the host uses the pinboard, clicks the suburb and starts the job; the location loads with the player's items.</summary>
 	void TravelToTheSuburb()
 	{
 		Assert.True(Engine.RunUntil(() => Pinboard.Instance.player != null, 60));
-		Pinboard.Instance.SelectLocation(GameScenes.Location);
-		Pinboard.Instance.BeginJobCooldown();
+		Pinboard pinboard = Face<PinboardActivator>("PinboardActivator").pinboard;
+		Press("Interact");
+		Assert.True(pinboard.pinboardActive);
+		UIClick(pinboard, GameScenes.Location);
+		UIClick(pinboard.summaryButtons.transform, "Start job");
 		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && WM != null && WM.localPlayer != null && WM.localPlayer.spawnedAndReady && WM.isReadyToPlay(), 3000));
 		Engine.RunFrames(120);
 		player = WM.localPlayer;

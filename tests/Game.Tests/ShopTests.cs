@@ -246,23 +246,33 @@ public class ShopTests : GameTest
 		Assert.Empty(radar.selectedUIRoot.GetComponentsInChildren<Image>());
 	}
 
-	/// <summary>The host picks the Suburb on the pinboard and starts the job; the location loads.</summary>
-	static FPP_Player TravelToSuburb()
+	/// <summary>The host uses the pinboard, clicks the Suburb and starts the job; the location loads.</summary>
+	static FPP_Player TravelToSuburb(FPP_Player player)
 	{
-		Pinboard.Instance.SelectLocation(GameScenes.Location);
-		Pinboard.Instance.BeginJobCooldown();
+		UsePinboard(player);
+		Click(Pinboard.Instance, GameScenes.Location);
+		Click(Pinboard.Instance.summaryButtons.transform, "Start job");
 		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && WorldManager.Instance.localPlayer != null && WorldManager.Instance.isReadyToPlay(), 3000));
 		Engine.RunFrames(60);
 		return WorldManager.Instance.localPlayer;
 	}
 
-	/// <summary>The run's pinboard sends the crew home; the summary passes and the hideout loads.</summary>
-	static FPP_Player ReturnHome()
+	/// <summary>The host uses the run's pinboard and clicks to go home; the summary passes and the hideout loads.</summary>
+	static FPP_Player ReturnHome(FPP_Player player)
 	{
-		Pinboard.Instance.BeginReturnCooldown();
+		UsePinboard(player);
+		Click(Pinboard.Instance.runInfoButtons.transform, "Return home");
 		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && GameScenes.Reached(), 2000));
 		Engine.RunFrames(90);
 		return WorldManager.Instance.localPlayer;
+	}
+
+	/// <summary>The player walks up to the scene's pinboard and uses it.</summary>
+	static void UsePinboard(FPP_Player player)
+	{
+		Face(player, Pinboard.Instance.GetComponentInChildren<PinboardActivator>());
+		Press("Interact");
+		Assert.True(Pinboard.Instance.pinboardActive);
 	}
 
 	[Fact]
@@ -301,10 +311,10 @@ public class ShopTests : GameTest
 		Press("Escape");
 		Engine.RunFrames(60);
 
-		player = TravelToSuburb();
+		player = TravelToSuburb(player);
 		PickUp(player, "Cake stand");
 		Assert.Contains("021_cake_stand", WorldManager.Instance.pickedItemPrefsToReset);
-		player = ReturnHome();
+		player = ReturnHome(player);
 		wm = WorldManager.Instance;
 		pc = UseComputer(player);
 		Click(pc, "Tips");
