@@ -61,9 +61,14 @@ public static partial class GameScenes
 		info.isInfo = true;
 		info.transform.position = ResidenceCenter;
 		Trigger(info.gameObject, ResidenceSize);
+		JobInstance job = Add<JobInstance>("Job: plant the package", home.gameObject); // the house's first job, saved by its number as the Suburb's side of the house saves it
+		job.jobDesc = "plant the package";
+		job.failOnMessage.Add("owner saw player");
+		home.jobs.Add(job);
 
 		NPC tenant = BuildNpc(Child("NPC Dave", null), "Dave");
 		tenant.transform.position = TenantHome;
+		tenant.messageOnSawPlayer = "owner saw player";
 		var everyHourButLunch = new List<int>();
 		for (int hour = 0; hour < 24; hour++) if (hour != KitchenHour) everyHourButLunch.Add(hour);
 		NpcBehaviour(tenant, "living room", TenantHome, world).hours = everyHourButLunch;

@@ -332,6 +332,7 @@ public class MenuAndSaveTests : GameTest
 	public void ChangingSceneSavesThePlayerAndTheWorldAndTheNewSceneLoadsThem()
 	{
 		PlayToHideout();
+		SkipHideoutIntro();
 		WM.RPC_AddMoney(300);
 		WM.RPC_AddXP(30);
 		WM.localPlayer.damage = 20f;
@@ -339,8 +340,15 @@ public class MenuAndSaveTests : GameTest
 		Assert.Equal(2, WM.localPlayer.skillManager.currentLevel);
 		FPP_Player before = WM.localPlayer;
 
-		WM.RPC_TriggerLoad("PlayerHideout");
-		Assert.True(Engine.RunUntil(() => before == null && GameScenes.Reached(), 60 * 10));
+		// the player uses the pinboard, clicks the Suburb and starts the job
+		PinboardActivator pinboard = Object.FindObjectOfType<PinboardActivator>();
+		Vector3 at = pinboard.transform.position;
+		before.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
+		Assert.True(Engine.RunUntil(() => before.currentDetected == pinboard.gameObject, 60));
+		Tap("Interact");
+		Click(pinboard.pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Location).GetComponent<Button>());
+		Press("Start job");
+		Assert.True(Engine.RunUntil(() => before == null && ActiveScene == GameScenes.Location && WM.localPlayer != null && WM.localPlayer.spawnedAndReady, 60 * 50));
 		FPP_Player player = WM.localPlayer;
 		Assert.Equal(800, (int)WM.sharedMoneySecured);
 		Assert.Equal(2, player.skillManager.currentLevel);

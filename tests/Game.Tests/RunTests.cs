@@ -552,27 +552,6 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void AResidenceRemembersItsRaisedSecurityAndAnOwnerWhoSeesThePlayerFailsTheJob()
-	{
-		Hideout();
-		ES3.Save("010_job0_accepted", true, new ES3Settings(ES3.Location.Cache));
-		Posession record = Find<Posession>("Residence 010"); // the hideout's record of the house, saved when the crew leaves
-		record.currentSecurityLevel = 1; // the police came last time
-		record.quotaTierSecurity = 1;
-		Travel();
-		Engine.RunFrames(90);
-		Openable back = Find<Openable>("Back door");
-		Assert.Equal("Bobby Pin", back.requiredLockpickItem.itemName);
-		Assert.True(GameObject.Find("Extra locks 010").transform.GetChild(0).gameObject.activeSelf);
-
-		JobInstance job = Find<JobInstance>("Job: plant the package");
-		WM.RPC_MessageFromNPC("owner saw player");
-		Assert.True(job.isFailed);
-		Assert.False(job.isAccepted);
-		Assert.True(Said("job failed: plant the package"));
-	}
-
-	[Fact]
 	public void LightsGarageAndAWindowBrokenForAJobWithTheCrowbarBroughtFromTheHideout()
 	{
 		Hideout();
@@ -684,17 +663,23 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void TheResidenceOnThePinboardHasATenantWhoseFrightRaisesItsSecurityAndThePoliceAlertForTheNextRun()
+	public void TheResidencesTenantWhoSeesThePlayerFailsTheJobAndHisFrightRaisesTheHousesSecurityAndThePoliceAlertForTheNextRuns()
 	{
 		Hideout();
-		LocationButton residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		ES3.Save(GameScenes.ResidenceNumber + "_job0_accepted", true, new ES3Settings(ES3.Location.Cache)); // what the job board (not in the game's code) saves
+		LocationButton residence = Named(GameScenes.Residence);
 		Assert.True(residence.normalObj.activeSelf);
 		Travel(GameScenes.Residence);
 		NPC tenant = Object.FindObjectsOfType<NPC>().Single(n => !n.isPolice);
 		Posession home = tenant.assignedPosession;
+		JobInstance job = Assert.Single(home.jobs);
+		Assert.True(job.isAccepted);
 		Assert.Equal(0, home.currentSecurityLevel);
 		Player.SetPlayerPosition(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), new Vector3(0f, 180f, 0f));
 		Assert.True(Engine.RunUntil(() => tenant.runAway, 600));
+		Assert.True(job.isFailed);
+		Assert.False(job.isAccepted);
+		Assert.True(Said("job failed: plant the package"));
 		Assert.Equal(1, home.currentSecurityLevel);
 		Assert.True(Engine.RunUntil(() => WM.policeManager.currentChaseLevel > 0, 600));
 
@@ -704,8 +689,14 @@ public class RunTests : GameTest
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
 		Assert.Equal(1, ES3.Load(GameScenes.ResidenceNumber + "_security", 0, new ES3Settings(ES3.Location.Cache)));
 		Engine.RunFrames(2);
-		residence = Pinboard.Instance.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Residence);
+		residence = Named(GameScenes.Residence);
 		Assert.True(residence.policeAlertImg.enabled);
+
+		Travel(); // the same house in the Suburb is locked tighter
+		Engine.RunFrames(90);
+		Openable back = Find<Openable>("Back door");
+		Assert.Equal("Bobby Pin", back.requiredLockpickItem.itemName);
+		Assert.True(GameObject.Find("Extra locks 010").transform.GetChild(0).gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using InsaneSystems.Radar;
 using Rewired;
 using UnityEngine;
@@ -64,9 +63,6 @@ public class ShopTests : GameTest
 		Engine.RunFrames(60);
 		return thing;
 	}
-
-	/// <summary>Brings a networked thing into the hideout, as loading a saved hideout does.</summary>
-	static GameObject Spawn(GameObject prefab, Vector3 at) => WorldManager.Instance.Runner.Spawn(prefab, at, Quaternion.identity).gameObject;
 
 	static void PointerClick(GameObject target, PointerEventData.InputButton button)
 	{
@@ -356,9 +352,20 @@ public class ShopTests : GameTest
 	public void TheSpyCameraPageCyclesTheFeedsOfThePlacedCameras()
 	{
 		FPP_Player player = EnterHideout();
-		Computer pc = Computer.Instance;
-		GameObject camera = pc.GetComponentsInChildren<ShopButton>(true).First(b => b.name == "Spy camera").assignedItem.itemDropPrefab;
-		SpyCamera[] cams = { Spawn(camera, new Vector3(3f, 2f, 3f)).GetComponent<SpyCamera>(), Spawn(camera, new Vector3(-3f, 2f, 3f)).GetComponent<SpyCamera>() };
+		Computer pc = UseComputer(player);
+		Click(pc, "Store");
+		ComputerStore store = pc.GetComponentInChildren<ComputerStore>();
+		Click(store, "Spy camera");
+		Click(store, "Add to cart");
+		Click(store, "Add to cart");
+		Click(store, "Checkout");
+		Click(store, "Order");
+		Press("Escape");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() == null, 300));
+		Engine.RunFrames(60);
+		SpyCamera[] cams = Object.FindObjectsOfType<SpyCamera>(); // the two delivered, lying where the box broke open
+		Assert.Equal(2, cams.Length);
 		UseComputer(player);
 		Click(pc, "Cameras");
 		SpyCameraManager feeds = pc.GetComponentInChildren<SpyCameraManager>();
@@ -385,10 +392,10 @@ public class ShopTests : GameTest
 		FPP_Player player = EnterHideout();
 		WorldManager wm = WorldManager.Instance;
 		SlotMachine machine = Object.FindObjectOfType<SlotMachine>();
-		// a machine that has lost long enough lines its reels up on the next spin
-		typeof(SlotMachine).GetField("increaseWinChance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(machine, 95);
 		int before = wm.sharedMoney;
-		Use(player, machine);
+		Face(player, machine);
+		UnityEngine.Random.InitState(12); // a lucky pull: the machine's draw lines its reels up
+		Press("Interact");
 		Assert.True(machine.checkWin);
 		Assert.Equal(19, machine.remainingUses);
 		Assert.Equal(19, ES3.Load("SlotMachineUses", 0, new ES3Settings(ES3.Location.Cache)));
