@@ -277,6 +277,7 @@ public class MenuAndSaveTests : GameTest
 	public void EscapeOpensAndClosesThePauseMenuAndItsQuitButtonLeavesForTheMenu()
 	{
 		PlayToHideout();
+		SkipHideoutIntro();
 		FPP_Player player = WM.localPlayer;
 		PauseMenu pause = player.pauseMenu;
 		Tap("Escape");
@@ -293,13 +294,23 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(player.pauseCanvas.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 
-		WM.loadingItemsCounter = 1;
+		// the player orders a lockpick on the computer: no quitting while the drone delivers it
+		Computer pc = Computer.Instance;
+		Vector3 at = pc.GetComponent<Collider>().bounds.center;
+		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(1.7 - at.y, 1.0) * 180.0 / System.Math.PI), 0f, 0f);
+		Assert.True(Engine.RunUntil(() => player.currentDetected == pc.gameObject, 60));
+		Tap("Interact");
+		foreach (string button in new[] { "Store", "Lockpick", "Add to cart", "Checkout", "Order" }) Press(button);
 		Tap("Escape");
+		Assert.True(Engine.RunUntil(player.CheckIfCanInteract, 60));
+		Tap("Escape");
+		Assert.True(player.pauseActive);
 		Click(pause.quitGameButton);
 		Engine.RunFrames(5);
 		Assert.Equal("PlayerHideout", ActiveScene);
-		WM.loadingItemsCounter = 0;
 		Tap("Escape");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 60 * 30));
 		Tap("Escape");
 		Click(pause.quitGameButton);
 		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
