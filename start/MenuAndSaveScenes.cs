@@ -14,7 +14,7 @@ public static partial class GameScenes
 	/// <summary>The test plays the active scene itself: the scripted player stops until the next scene.</summary>
 	public static void TakeOver() => s_Player = null;
 
-	/// <summary>The menu's settings page (with its defaults and the key-binding screen) and benchmark button, and its canvas laid out on the screen for the virtual cursor.</summary>
+	/// <summary>The menu's settings page (with its defaults, the key-binding screen and its way back) and benchmark button, and its canvas laid out on the screen for the virtual cursor.</summary>
 	static void BuildMenuExtras(MainMenu menu)
 	{
 		menu.raycaster = menu.mainCanvas.AddComponent<GraphicRaycaster>();
@@ -27,6 +27,7 @@ public static partial class GameScenes
 
 		GameObject page = Child("SETTINGS", menu.mainCanvas, false);
 		menu.pages.Add(page);
+		MenuButton("Back", page, () => menu.ActivatePage("MAIN"));
 		SettingsUI ui = Add<SettingsUI>("SettingsUI", page);
 		ui.pages.Add(Child("Graphics", ui.gameObject));
 		ui.selectedButtonImgs.Add(Add<Image>("GraphicsSelected", ui.gameObject));

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 public static partial class GameScenes
 {
-	/// <summary>The menu's other languages, its refund, save-folder and stats buttons, its camera and its canvas' scale.</summary>
+	/// <summary>The menu's other languages, its refund, save-folder and stats buttons (the stats page with its way back), its camera and its canvas' scale.</summary>
 	static void BuildMenuPages(MainMenu menu)
 	{
 		GameObject languages = menu.pages.Find(p => p.name == "SELECT LANGUAGE");
@@ -20,6 +20,7 @@ public static partial class GameScenes
 		MenuButton("Open save folder", main, menu.OpenPersistentDataPath);
 		MenuButton("Stats", main, () => menu.ActivatePage("STATS"));
 		GameObject stats = MenuPage(menu, "STATS");
+		MenuButton("Back", stats, () => menu.ActivatePage("MAIN"));
 		MenuModeStats mode = Add<MenuModeStats>("Standard mode", stats);
 		mode.menu = menu;
 		mode.refreshLayout = stats.AddComponent<RefreshLayoutUI>();

@@ -364,6 +364,7 @@ public static partial class GameScenes
 			link.reqLevel = sub == tools;
 			link.reqAmount = 2;
 			Blanked(link);
+			MenuButton("Back", sub, () => site.ActivatePage("MainPage"));
 		}
 
 		site.walkAnimNames.AddRange(new[] { "walk normal", "walk sneaky", "walk proud" });

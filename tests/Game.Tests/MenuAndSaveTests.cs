@@ -39,6 +39,16 @@ public class MenuAndSaveTests : GameTest
 
 	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
 
+	/// <summary>A first start's way to the main page: the language, offline play and the first save slot (a new game in standard mode when it is empty).</summary>
+	static void ToMainPage(MainMenu menu)
+	{
+		Press("English");
+		Press("Offline");
+		Click(Card(0));
+		if (Page(menu) == "NEW GAME") Press("Standard mode");
+		Assert.Equal("MAIN", Page(menu));
+	}
+
 	/// <summary>The player's left click on a button or toggle.</summary>
 	static void Click(IPointerClickHandler target) => target.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
 
@@ -156,7 +166,7 @@ public class MenuAndSaveTests : GameTest
 	public void ASettingChangedInTheSettingsPageIsSavedAndTheNextStartSkipsTheLogos()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Settings");
 		SettingsUI settings = Object.FindObjectOfType<SettingsUI>();
 		Assert.False(settings.skipIntroLogosToggle.isOn);
@@ -164,7 +174,7 @@ public class MenuAndSaveTests : GameTest
 		settings.fovSlider.value = 75f;
 		Engine.RunFrames(10);
 		Assert.True(GameSettings.Instance.gameSettingsData.skipIntroLogos);
-		menu.ActivatePage("MAIN");
+		Press("Back");
 		Assert.True(File.Exists(Path.Combine(DataPath, "gameSettings.data")));
 
 		Engine.Reset();
@@ -179,7 +189,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheSettingsTurnThePostProcessingTheCameraAndTheUIScaleAndTheirDefaultsComeBack()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Settings");
 		SettingsUI ui = Object.FindObjectOfType<SettingsUI>();
 		GameSettings.Instance.volume.profile.TryGetSettings(out ColorGrading grading);
@@ -226,7 +236,8 @@ public class MenuAndSaveTests : GameTest
 		MainMenu menu = AtMenu();
 		Press("English");
 		Press("Online");
-		menu.ActivatePage("MAIN");
+		Click(Card(0));
+		Press("Standard mode");
 		ReInput.ConnectController("Xbox Wireless Controller");
 		Engine.RunFrames(3);
 		Press("Open keyboard");
@@ -322,7 +333,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheBenchmarkMeasuresTheFrameRateDuringTheCameraFlightThenReturnsToTheMenu()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Benchmark");
 		Assert.True(Engine.RunUntil(() => ActiveScene == "Benchmark", 5));
 		Engine.Frame();
@@ -377,7 +388,7 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
 		Assert.True(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
 
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Play");
 		Press("Skip tutorial");
 		Engine.Frame();
@@ -413,7 +424,8 @@ public class MenuAndSaveTests : GameTest
 		ES3.Save("TeamMoney", 1250, "GameSave1.es3");
 		ES3.Save("Level", 3, "GameSave1.es3");
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("CHANGE SAVE SLOT");
+		Press("English");
+		Press("Offline");
 		Assert.True(Slot(0).emptyObj.activeSelf);
 		Assert.False(Card(0, "Delete").gameObject.activeInHierarchy);
 		Assert.Contains("credits: ₡1250", Slot(1).modeDescTxt.text);
@@ -421,7 +433,7 @@ public class MenuAndSaveTests : GameTest
 		Click(Card(1));
 		Assert.Equal("MAIN", Page(menu));
 
-		menu.ActivatePage("CHANGE SAVE SLOT");
+		Press("Change save slot");
 		Click(Card(1, "Delete"));
 		Click(Card(1));
 		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
@@ -445,7 +457,7 @@ public class MenuAndSaveTests : GameTest
 		try
 		{
 			MainMenu menu = AtMenu();
-			menu.ActivatePage("MAIN");
+			ToMainPage(menu);
 			Press("Stats");
 			Engine.RunFrames(3);
 			Assert.Equal("Standard mode", Object.FindObjectOfType<MenuModeStats>().nameTxt.text);
@@ -455,7 +467,7 @@ public class MenuAndSaveTests : GameTest
 			SteamLeaderboard board = SteamManager.Instance.GetComponent<SteamLeaderboard>();
 			board.UploadScore(4200, "CRIME_SCORE");
 			Assert.True(Engine.RunUntil(() => board.receivedRankAndScore, 10));
-			menu.ActivatePage("MAIN");
+			Press("Back");
 			Press("Stats");
 			Engine.RunFrames(3);
 			Assert.Contains("User Rank: 1, Score: 4200", log);
@@ -470,7 +482,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheRefundButtonOpensSteamsHelpPageAndQuitsTheGame()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Refund");
 		Assert.Equal("https://help.steampowered.com/", Application.lastOpenedURL);
 		Assert.True(Application.isQuitting);

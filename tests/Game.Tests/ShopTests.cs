@@ -580,7 +580,8 @@ public class ShopTests : GameTest
 		Assert.Equal("walk sneaky", site.walkAnimTxt.text);
 		Assert.Equal("<sprite=0>", site.currentIconTxt.text);
 
-		site.ActivatePage("MainPage");
+		Click(site, "Back");
+		Assert.True(site.pages[0].activeSelf);
 		Click(site, "Truck");
 		TruckCustomization truck = site.truckCustomizationManager;
 		site.customColorToggle.isOn = true;
