@@ -42,6 +42,7 @@ public static partial class GameScenes
 		browser.lobbyButton = Add<LobbyButton>("LobbyButton", Child("Content", lobbies));
 		browser.lobbyButton.menu = menu;
 		browser.lobbyButton.gameModes = menu.gameModesPrefab;
+		browser.lobbyButton.gameObject.AddComponent<Button>().onClick.AddListener(browser.lobbyButton.ClickJoin);
 		Blanked(browser.lobbyButton).gameObject.SetActive(false);
 		browser.refreshButton = MenuButton("Refresh", lobbies, browser.RefreshLobbyList);
 		Blanked(browser);

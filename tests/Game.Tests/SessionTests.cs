@@ -69,7 +69,7 @@ public class SessionTests : GameTest
 		Assert.False(menu.joinViaCodeButton.interactable);
 		menu.inviteCodeField.text = "K7QZ2MXA-us";
 		Assert.True(menu.joinViaCodeButton.interactable);
-		menu.joinViaCodeButton.onClick.Invoke();
+		Click(menu.joinViaCodeButton);
 
 		Assert.True(Engine.RunUntil(() => NetworkManager.Instance.runner.IsRunning, 60));
 		SessionInfo session = NetworkManager.Instance.runner.SessionInfo;
@@ -97,7 +97,7 @@ public class SessionTests : GameTest
 		Assert.Equal(new[] { "abcd1234-eu" }, listed.Select(b => b.roomNameTxt.text));
 		Assert.Equal("EU", listed[0].regionTxt.text);
 		Assert.Equal("1/4", listed[0].playersCountTxt.text);
-		listed[0].ClickJoin();
+		Click(listed[0].GetComponent<Button>());
 		Assert.True(Engine.RunUntil(() => NetworkManager.Instance.runner.IsRunning, 60));
 		Assert.Equal("abcd1234-eu", NetworkManager.Instance.runner.SessionInfo.Name);
 		WaitForPage("DISCONNECTED REASON");
