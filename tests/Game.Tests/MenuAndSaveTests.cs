@@ -170,7 +170,7 @@ public class MenuAndSaveTests : GameTest
 		Press("Settings");
 		SettingsUI settings = Object.FindObjectOfType<SettingsUI>();
 		Assert.False(settings.skipIntroLogosToggle.isOn);
-		settings.skipIntroLogosToggle.isOn = true;
+		Click(settings.skipIntroLogosToggle);
 		settings.fovSlider.value = 75f;
 		Engine.RunFrames(10);
 		Assert.True(GameSettings.Instance.gameSettingsData.skipIntroLogos);
@@ -497,7 +497,12 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(GameSettings.Instance.usingController);
 		Assert.False(menu.controllerUI.activeSelf);
 
-		GameSettings.Instance.gameSettingsData.disableController = true;
+		ToMainPage(menu);
+		Press("Settings");
+		Click(Object.FindObjectOfType<SettingsUI>().disableControllerToggle);
+		Engine.RunFrames(10);
+		Assert.True(GameSettings.Instance.gameSettingsData.disableController);
+		Press("Back");
 		ReInput.ConnectController("Xbox Wireless Controller");
 		ReInput.SetAxis("Left Joystick X", 1f);
 		Engine.RunFrames(3);

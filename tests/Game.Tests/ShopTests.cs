@@ -584,7 +584,7 @@ public class ShopTests : GameTest
 		Assert.True(site.pages[0].activeSelf);
 		Click(site, "Truck");
 		TruckCustomization truck = site.truckCustomizationManager;
-		site.customColorToggle.isOn = true;
+		PointerClick(site.customColorToggle.gameObject, PointerEventData.InputButton.Left);
 		(site.r_slider.value, site.g_slider.value, site.b_slider.value) = (200f, 20f, 40f);
 		Click(site, "Apply colour");
 		Assert.All(truck.truckRenderers, body => Assert.Same(truck.customMat, body.sharedMaterial));
