@@ -39,6 +39,16 @@ public class MenuAndSaveTests : GameTest
 
 	static string Page(MainMenu menu) => menu.pages.Find(p => p.activeSelf)?.name;
 
+	/// <summary>A first start's way to the main page: the language, offline play and the first save slot (a new game in standard mode when it is empty).</summary>
+	static void ToMainPage(MainMenu menu)
+	{
+		Press("English");
+		Press("Offline");
+		Click(Card(0));
+		if (Page(menu) == "NEW GAME") Press("Standard mode");
+		Assert.Equal("MAIN", Page(menu));
+	}
+
 	/// <summary>The player's left click on a button or toggle.</summary>
 	static void Click(IPointerClickHandler target) => target.OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left });
 
@@ -156,15 +166,15 @@ public class MenuAndSaveTests : GameTest
 	public void ASettingChangedInTheSettingsPageIsSavedAndTheNextStartSkipsTheLogos()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Settings");
 		SettingsUI settings = Object.FindObjectOfType<SettingsUI>();
 		Assert.False(settings.skipIntroLogosToggle.isOn);
-		settings.skipIntroLogosToggle.isOn = true;
+		Click(settings.skipIntroLogosToggle);
 		settings.fovSlider.value = 75f;
 		Engine.RunFrames(10);
 		Assert.True(GameSettings.Instance.gameSettingsData.skipIntroLogos);
-		menu.ActivatePage("MAIN");
+		Press("Back");
 		Assert.True(File.Exists(Path.Combine(DataPath, "gameSettings.data")));
 
 		Engine.Reset();
@@ -179,7 +189,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheSettingsTurnThePostProcessingTheCameraAndTheUIScaleAndTheirDefaultsComeBack()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Settings");
 		SettingsUI ui = Object.FindObjectOfType<SettingsUI>();
 		GameSettings.Instance.volume.profile.TryGetSettings(out ColorGrading grading);
@@ -226,7 +236,8 @@ public class MenuAndSaveTests : GameTest
 		MainMenu menu = AtMenu();
 		Press("English");
 		Press("Online");
-		menu.ActivatePage("MAIN");
+		Click(Card(0));
+		Press("Standard mode");
 		ReInput.ConnectController("Xbox Wireless Controller");
 		Engine.RunFrames(3);
 		Press("Open keyboard");
@@ -277,6 +288,7 @@ public class MenuAndSaveTests : GameTest
 	public void EscapeOpensAndClosesThePauseMenuAndItsQuitButtonLeavesForTheMenu()
 	{
 		PlayToHideout();
+		SkipHideoutIntro();
 		FPP_Player player = WM.localPlayer;
 		PauseMenu pause = player.pauseMenu;
 		Tap("Escape");
@@ -293,13 +305,23 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(player.pauseCanvas.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
 
-		WM.loadingItemsCounter = 1;
+		// the player orders a lockpick on the computer: no quitting while the drone delivers it
+		Computer pc = Computer.Instance;
+		Vector3 at = pc.GetComponent<Collider>().bounds.center;
+		player.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
+		player.cameraTransform.localRotation = Quaternion.Euler((float)(System.Math.Atan2(1.7 - at.y, 1.0) * 180.0 / System.Math.PI), 0f, 0f);
+		Assert.True(Engine.RunUntil(() => player.currentDetected == pc.gameObject, 60));
+		Tap("Interact");
+		foreach (string button in new[] { "Store", "Lockpick", "Add to cart", "Checkout", "Order" }) Press(button);
 		Tap("Escape");
+		Assert.True(Engine.RunUntil(player.CheckIfCanInteract, 60));
+		Tap("Escape");
+		Assert.True(player.pauseActive);
 		Click(pause.quitGameButton);
 		Engine.RunFrames(5);
 		Assert.Equal("PlayerHideout", ActiveScene);
-		WM.loadingItemsCounter = 0;
 		Tap("Escape");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DeliveryDrone>() == null, 60 * 30));
 		Tap("Escape");
 		Click(pause.quitGameButton);
 		Assert.True(Engine.RunUntil(() => ActiveScene == "MainMenu", 60));
@@ -311,7 +333,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheBenchmarkMeasuresTheFrameRateDuringTheCameraFlightThenReturnsToTheMenu()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Benchmark");
 		Assert.True(Engine.RunUntil(() => ActiveScene == "Benchmark", 5));
 		Engine.Frame();
@@ -332,6 +354,7 @@ public class MenuAndSaveTests : GameTest
 	public void ChangingSceneSavesThePlayerAndTheWorldAndTheNewSceneLoadsThem()
 	{
 		PlayToHideout();
+		SkipHideoutIntro();
 		WM.RPC_AddMoney(300);
 		WM.RPC_AddXP(30);
 		WM.localPlayer.damage = 20f;
@@ -339,8 +362,15 @@ public class MenuAndSaveTests : GameTest
 		Assert.Equal(2, WM.localPlayer.skillManager.currentLevel);
 		FPP_Player before = WM.localPlayer;
 
-		WM.RPC_TriggerLoad("PlayerHideout");
-		Assert.True(Engine.RunUntil(() => before == null && GameScenes.Reached(), 60 * 10));
+		// the player uses the pinboard, clicks the Suburb and starts the job
+		PinboardActivator pinboard = Object.FindObjectOfType<PinboardActivator>();
+		Vector3 at = pinboard.transform.position;
+		before.SetPlayerPosition(new Vector3(at.x, 0.1f, at.z - 1f), Vector3.zero);
+		Assert.True(Engine.RunUntil(() => before.currentDetected == pinboard.gameObject, 60));
+		Tap("Interact");
+		Click(pinboard.pinboard.GetComponentsInChildren<LocationButton>().Single(b => b.locationName == GameScenes.Location).GetComponent<Button>());
+		Press("Start job");
+		Assert.True(Engine.RunUntil(() => before == null && ActiveScene == GameScenes.Location && WM.localPlayer != null && WM.localPlayer.spawnedAndReady, 60 * 50));
 		FPP_Player player = WM.localPlayer;
 		Assert.Equal(800, (int)WM.sharedMoneySecured);
 		Assert.Equal(2, player.skillManager.currentLevel);
@@ -358,7 +388,7 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(File.Exists(Path.Combine(DataPath, "GameSave1.es3")));
 		Assert.True(File.Exists(Path.Combine(DataPath, "GameSave0.es3")));
 
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Play");
 		Press("Skip tutorial");
 		Engine.Frame();
@@ -394,7 +424,8 @@ public class MenuAndSaveTests : GameTest
 		ES3.Save("TeamMoney", 1250, "GameSave1.es3");
 		ES3.Save("Level", 3, "GameSave1.es3");
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("CHANGE SAVE SLOT");
+		Press("English");
+		Press("Offline");
 		Assert.True(Slot(0).emptyObj.activeSelf);
 		Assert.False(Card(0, "Delete").gameObject.activeInHierarchy);
 		Assert.Contains("credits: ₡1250", Slot(1).modeDescTxt.text);
@@ -402,7 +433,7 @@ public class MenuAndSaveTests : GameTest
 		Click(Card(1));
 		Assert.Equal("MAIN", Page(menu));
 
-		menu.ActivatePage("CHANGE SAVE SLOT");
+		Press("Change save slot");
 		Click(Card(1, "Delete"));
 		Click(Card(1));
 		Assert.Equal("CHANGE SAVE SLOT", Page(menu));
@@ -426,7 +457,7 @@ public class MenuAndSaveTests : GameTest
 		try
 		{
 			MainMenu menu = AtMenu();
-			menu.ActivatePage("MAIN");
+			ToMainPage(menu);
 			Press("Stats");
 			Engine.RunFrames(3);
 			Assert.Equal("Standard mode", Object.FindObjectOfType<MenuModeStats>().nameTxt.text);
@@ -436,7 +467,7 @@ public class MenuAndSaveTests : GameTest
 			SteamLeaderboard board = SteamManager.Instance.GetComponent<SteamLeaderboard>();
 			board.UploadScore(4200, "CRIME_SCORE");
 			Assert.True(Engine.RunUntil(() => board.receivedRankAndScore, 10));
-			menu.ActivatePage("MAIN");
+			Press("Back");
 			Press("Stats");
 			Engine.RunFrames(3);
 			Assert.Contains("User Rank: 1, Score: 4200", log);
@@ -451,7 +482,7 @@ public class MenuAndSaveTests : GameTest
 	public void TheRefundButtonOpensSteamsHelpPageAndQuitsTheGame()
 	{
 		MainMenu menu = AtMenu();
-		menu.ActivatePage("MAIN");
+		ToMainPage(menu);
 		Press("Refund");
 		Assert.Equal("https://help.steampowered.com/", Application.lastOpenedURL);
 		Assert.True(Application.isQuitting);
@@ -466,7 +497,12 @@ public class MenuAndSaveTests : GameTest
 		Assert.False(GameSettings.Instance.usingController);
 		Assert.False(menu.controllerUI.activeSelf);
 
-		GameSettings.Instance.gameSettingsData.disableController = true;
+		ToMainPage(menu);
+		Press("Settings");
+		Click(Object.FindObjectOfType<SettingsUI>().disableControllerToggle);
+		Engine.RunFrames(10);
+		Assert.True(GameSettings.Instance.gameSettingsData.disableController);
+		Press("Back");
 		ReInput.ConnectController("Xbox Wireless Controller");
 		ReInput.SetAxis("Left Joystick X", 1f);
 		Engine.RunFrames(3);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using InsaneSystems.Radar;
 using Rewired;
 using UnityEngine;
@@ -64,9 +63,6 @@ public class ShopTests : GameTest
 		Engine.RunFrames(60);
 		return thing;
 	}
-
-	/// <summary>Brings a networked thing into the hideout, as loading a saved hideout does.</summary>
-	static GameObject Spawn(GameObject prefab, Vector3 at) => WorldManager.Instance.Runner.Spawn(prefab, at, Quaternion.identity).gameObject;
 
 	static void PointerClick(GameObject target, PointerEventData.InputButton button)
 	{
@@ -246,23 +242,33 @@ public class ShopTests : GameTest
 		Assert.Empty(radar.selectedUIRoot.GetComponentsInChildren<Image>());
 	}
 
-	/// <summary>The host picks the Suburb on the pinboard and starts the job; the location loads.</summary>
-	static FPP_Player TravelToSuburb()
+	/// <summary>The host uses the pinboard, clicks the Suburb and starts the job; the location loads.</summary>
+	static FPP_Player TravelToSuburb(FPP_Player player)
 	{
-		Pinboard.Instance.SelectLocation(GameScenes.Location);
-		Pinboard.Instance.BeginJobCooldown();
+		UsePinboard(player);
+		Click(Pinboard.Instance, GameScenes.Location);
+		Click(Pinboard.Instance.summaryButtons.transform, "Start job");
 		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && WorldManager.Instance.localPlayer != null && WorldManager.Instance.isReadyToPlay(), 3000));
 		Engine.RunFrames(60);
 		return WorldManager.Instance.localPlayer;
 	}
 
-	/// <summary>The run's pinboard sends the crew home; the summary passes and the hideout loads.</summary>
-	static FPP_Player ReturnHome()
+	/// <summary>The host uses the run's pinboard and clicks to go home; the summary passes and the hideout loads.</summary>
+	static FPP_Player ReturnHome(FPP_Player player)
 	{
-		Pinboard.Instance.BeginReturnCooldown();
+		UsePinboard(player);
+		Click(Pinboard.Instance.runInfoButtons.transform, "Return home");
 		Assert.True(Engine.RunUntil(() => ActiveScene == "PlayerHideout" && GameScenes.Reached(), 2000));
 		Engine.RunFrames(90);
 		return WorldManager.Instance.localPlayer;
+	}
+
+	/// <summary>The player walks up to the scene's pinboard and uses it.</summary>
+	static void UsePinboard(FPP_Player player)
+	{
+		Face(player, Pinboard.Instance.GetComponentInChildren<PinboardActivator>());
+		Press("Interact");
+		Assert.True(Pinboard.Instance.pinboardActive);
 	}
 
 	[Fact]
@@ -301,10 +307,10 @@ public class ShopTests : GameTest
 		Press("Escape");
 		Engine.RunFrames(60);
 
-		player = TravelToSuburb();
+		player = TravelToSuburb(player);
 		PickUp(player, "Cake stand");
 		Assert.Contains("021_cake_stand", WorldManager.Instance.pickedItemPrefsToReset);
-		player = ReturnHome();
+		player = ReturnHome(player);
 		wm = WorldManager.Instance;
 		pc = UseComputer(player);
 		Click(pc, "Tips");
@@ -346,9 +352,20 @@ public class ShopTests : GameTest
 	public void TheSpyCameraPageCyclesTheFeedsOfThePlacedCameras()
 	{
 		FPP_Player player = EnterHideout();
-		Computer pc = Computer.Instance;
-		GameObject camera = pc.GetComponentsInChildren<ShopButton>(true).First(b => b.name == "Spy camera").assignedItem.itemDropPrefab;
-		SpyCamera[] cams = { Spawn(camera, new Vector3(3f, 2f, 3f)).GetComponent<SpyCamera>(), Spawn(camera, new Vector3(-3f, 2f, 3f)).GetComponent<SpyCamera>() };
+		Computer pc = UseComputer(player);
+		Click(pc, "Store");
+		ComputerStore store = pc.GetComponentInChildren<ComputerStore>();
+		Click(store, "Spy camera");
+		Click(store, "Add to cart");
+		Click(store, "Add to cart");
+		Click(store, "Checkout");
+		Click(store, "Order");
+		Press("Escape");
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() != null, 600));
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<DropBox>() == null, 300));
+		Engine.RunFrames(60);
+		SpyCamera[] cams = Object.FindObjectsOfType<SpyCamera>(); // the two delivered, lying where the box broke open
+		Assert.Equal(2, cams.Length);
 		UseComputer(player);
 		Click(pc, "Cameras");
 		SpyCameraManager feeds = pc.GetComponentInChildren<SpyCameraManager>();
@@ -375,10 +392,10 @@ public class ShopTests : GameTest
 		FPP_Player player = EnterHideout();
 		WorldManager wm = WorldManager.Instance;
 		SlotMachine machine = Object.FindObjectOfType<SlotMachine>();
-		// a machine that has lost long enough lines its reels up on the next spin
-		typeof(SlotMachine).GetField("increaseWinChance", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(machine, 95);
 		int before = wm.sharedMoney;
-		Use(player, machine);
+		Face(player, machine);
+		UnityEngine.Random.InitState(12); // a lucky pull: the machine's draw lines its reels up
+		Press("Interact");
 		Assert.True(machine.checkWin);
 		Assert.Equal(19, machine.remainingUses);
 		Assert.Equal(19, ES3.Load("SlotMachineUses", 0, new ES3Settings(ES3.Location.Cache)));
@@ -563,10 +580,11 @@ public class ShopTests : GameTest
 		Assert.Equal("walk sneaky", site.walkAnimTxt.text);
 		Assert.Equal("<sprite=0>", site.currentIconTxt.text);
 
-		site.ActivatePage("MainPage");
+		Click(site, "Back");
+		Assert.True(site.pages[0].activeSelf);
 		Click(site, "Truck");
 		TruckCustomization truck = site.truckCustomizationManager;
-		site.customColorToggle.isOn = true;
+		PointerClick(site.customColorToggle.gameObject, PointerEventData.InputButton.Left);
 		(site.r_slider.value, site.g_slider.value, site.b_slider.value) = (200f, 20f, 40f);
 		Click(site, "Apply colour");
 		Assert.All(truck.truckRenderers, body => Assert.Same(truck.customMat, body.sharedMaterial));
