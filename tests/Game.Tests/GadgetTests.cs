@@ -9,10 +9,6 @@ public class GadgetTests : GameTest
 {
 	const int Second = 60;
 
-	static WorldManager WM => WorldManager.Instance;
-
-	static FPP_Player Player => WM.localPlayer;
-
 	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
 
 	static ItemSlot InHand => Player.inventory.itemSlots[Player.inventory.currentItemIndex];
@@ -69,7 +65,7 @@ public class GadgetTests : GameTest
 	static void Press(string action) => PressAction(action, 2, 2);
 
 	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
-	static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
+	static void Click(Component button) => PointerClick(button.gameObject);
 
 	static void Hold(string action, float seconds) => PressAction(action, Mathf.RoundToInt(seconds * Second), 2);
 
@@ -85,8 +81,6 @@ public class GadgetTests : GameTest
 		Engine.RunFrames(15);
 		return stride;
 	}
-
-	static bool Told(string message) => Player.messageTxt.text == message || Player.queuedMessageList.Exists(m => m.message == message);
 
 	[Fact]
 	public void RunningIsFasterCrouchingSlowerAndAJumpAtTheFenceVaultsIt()

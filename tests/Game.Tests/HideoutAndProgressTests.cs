@@ -5,9 +5,6 @@ using Xunit;
 
 public class HideoutAndProgressTests : GameTest
 {
-	static WorldManager WM => WorldManager.Instance;
-	static FPP_Player Player => WorldManager.Instance.localPlayer;
-
 	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
 
 	/// <summary>The hideout scene opened as a load brings it up, until the player is spawned.</summary>
@@ -50,8 +47,6 @@ public class HideoutAndProgressTests : GameTest
 
 	static void Press(string action, int frames = 1) => PressAction(action, frames, 2);
 
-	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
-
 	static Pickupable Lying(string itemName) => System.Array.Find(Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem != null && p.assignedItem.itemName == itemName);
 
 	/// <summary>The player picks up the thing lying in the hideout; it comes into the hand.</summary>
@@ -71,13 +66,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
-	internal static void Click(Component under, string name) => Click(System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject);
-
-	static void Click(GameObject target)
-	{
-		UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(target, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
-		Engine.Frame();
-	}
+	internal static void Click(Component under, string name) => PointerClick(System.Array.Find(under.GetComponentsInChildren<UnityEngine.UI.Button>(true), b => b.name == name).gameObject);
 
 	/// <summary>The player uses the pinboard of the scene (the hideout's, or the run's at a location) by its activator, unless it is open already.</summary>
 	internal static Pinboard OpenPinboard()
@@ -258,7 +247,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(terminal.pages[1].activeSelf);
 		HideoutItemButton listed = terminal.hideoutItems.Find(b => b.item == watch);
 		Assert.Equal("Golden Watch", listed.txt.text);
-		Click(listed.gameObject);
+		PointerClick(listed.gameObject);
 		Assert.True(terminal.pages[6].activeSelf);
 		Assert.Equal("Golden Watch", terminal.selectedItemTxt.text);
 		Click(terminal, "Retrieve");
@@ -531,14 +520,6 @@ public class HideoutAndProgressTests : GameTest
 		Engine.Frame();
 	}
 
-	static void LeftClick()
-	{
-		Input.SetMouseButton(0, true);
-		Engine.Frame();
-		Input.SetMouseButton(0, false);
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void AnAbilityFromTheVoucherIsPickedInTheRadialMenuWithThePointerAndAClickThatUsesItUp()
 	{
@@ -625,7 +606,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal(2, WM.worldLevel);
 		Assert.Equal(3, victory.spawnedUIs.Count);
 		Assert.DoesNotContain(victory.spawnedUIs, ui => ui.assignedReward.rewardPref == "fasterDroneReward");
-		Click(victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == "keepCreditsReward").gameObject);
+		PointerClick(victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == "keepCreditsReward").gameObject);
 		Assert.Empty(victory.spawnedUIs);
 		Assert.True(victory.CheckIfRewardUnlocked("keepCreditsReward"));
 		Assert.True(ES3.Load("keepCreditsReward", false, WorldRewards));
@@ -637,7 +618,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Contains("rewards unlocked: 1/4", victory.globalScoreTexts[0].text);
 
 		WorldManager before = WM;
-		Click(victory.continueButton);
+		PointerClick(victory.continueButton);
 		RunUntilReloaded(before);
 		Assert.False(WM.victoryManager.canvasObject.activeSelf);
 		Assert.Equal(2, WM.worldLevel);
@@ -672,7 +653,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal(20f, WM.currentWorldXP);
 		Assert.Empty(victory.spawnedUIs);
 		WorldManager before = WM;
-		Click(victory.continueButton);
+		PointerClick(victory.continueButton);
 		RunUntilReloaded(before);
 		Assert.Equal((2000 + 150) * 3 / 4, WM.sharedMoney);
 		Assert.Equal(1, WM.currentDay);
@@ -752,7 +733,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.Equal("Press E to pick up, G to drop", page.tutorialDescTxts[0].text);
 		Assert.True(page.tutorialWithImgObj.activeSelf);
 
-		Click(page.tutorialButtons[2].gameObject);
+		PointerClick(page.tutorialButtons[2].gameObject);
 		Assert.Equal("lockpicking", page.tutorialNameTxt.text);
 		Assert.Equal("lockpicking desc", page.tutorialDescTxts[0].text);
 		Assert.False(page.tutorialWithImgObj.activeSelf);

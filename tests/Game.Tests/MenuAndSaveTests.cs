@@ -59,8 +59,6 @@ public class MenuAndSaveTests : GameTest
 		Engine.Frame();
 	}
 
-	static WorldManager WM => WorldManager.Instance;
-
 	static SaveSlotInfo Slot(int index) => Object.FindObjectsOfType<SaveSlotInfo>().Single(s => s.saveSlotIndex == index);
 
 	/// <summary>A button of a slot card by name (the card itself is "Card").</summary>

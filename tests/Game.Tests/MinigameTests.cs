@@ -2,7 +2,6 @@ using System;
 using Micosmo.SensorToolkit;
 using Rewired;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -21,8 +20,6 @@ public class MinigameTests : GameTest
 		player = WorldManager.Instance.localPlayer;
 	}
 
-	static WorldManager WM => WorldManager.Instance;
-
 	/// <summary>The thing lying in the scene whose item this is, if any.</summary>
 	static Pickupable Lying(Item item) => Array.Find(UnityEngine.Object.FindObjectsOfType<Pickupable>(), p => p.assignedItem == item);
 
@@ -39,8 +36,7 @@ public class MinigameTests : GameTest
 	static void UIClick(Component under, string name)
 	{
 		Button button = Array.Find(under.GetComponentsInChildren<Button>(true), b => b.name == name);
-		ExecuteEvents.ExecuteHierarchy(button.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
-		Engine.Frame();
+		PointerClick(button.gameObject);
 	}
 
 	/// <summary>Orders the tools on the computer store's page with money that the test gives, waits for the drone's box to land
@@ -114,19 +110,6 @@ public class MinigameTests : GameTest
 		Input.SetKey(key, true);
 		Engine.Frame();
 		Input.SetKey(key, false);
-		Engine.Frame();
-	}
-
-	/// <summary>A mouse click on a thing of a minigame: the pointer over its middle as the main camera sees it, then the left button pressed and let go.</summary>
-	static void Click(Component target)
-	{
-		Camera cam = Camera.main;
-		Vector3 at = cam.transform.InverseTransformPoint(target.GetComponent<Collider>().bounds.center);
-		float focal = Screen.height * 0.5f / (float)Math.Tan(cam.fieldOfView * Math.PI / 360.0);
-		Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x / at.z * focal, Screen.height * 0.5f + at.y / at.z * focal, 0f);
-		Input.SetMouseButton(0, true);
-		Engine.Frame();
-		Input.SetMouseButton(0, false);
 		Engine.Frame();
 	}
 
@@ -260,7 +243,7 @@ public class MinigameTests : GameTest
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Relock");
 		KeypadMinigame game = Running<KeypadMinigame>();
-		foreach (char digit in keypad.code) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+		foreach (char digit in keypad.code) MouseClick(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
 		Assert.True(keypad.isUnlocked);
 		Assert.False(keypad.assignedDoors[0].isLocked);
 		Assert.Null(GameObject.Find("Note"));
@@ -273,7 +256,7 @@ public class MinigameTests : GameTest
 		Press("Relock");
 		game = Running<KeypadMinigame>();
 		Assert.Equal("AdvancedKeypadMinigame(Clone)", game.name);
-		foreach (char digit in vault.code) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+		foreach (char digit in vault.code) MouseClick(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
 		Assert.True(vault.isUnlocked);
 		Assert.False(vault.assignedDoors[0].isLocked);
 	}
@@ -287,7 +270,7 @@ public class MinigameTests : GameTest
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
 		FuseMinigame game = Running<FuseMinigame>();
-		foreach (Fuse fuse in game.fuses.ToArray()) Click(fuse);
+		foreach (Fuse fuse in game.fuses.ToArray()) MouseClick(fuse);
 		Assert.True(keypad.isUnlocked);
 		Assert.False(keypad.assignedDoors[0].isLocked);
 		Assert.Equal(6, keypad.attemptsLeftForFuse);
@@ -304,11 +287,11 @@ public class MinigameTests : GameTest
 		Face<ElectronicSafe>("ElectronicSafe");
 		Press("Relock");
 		ElectronicSafeMinigame game = Running<ElectronicSafeMinigame>();
-		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
+		MouseClick(game.keypadButtonsInOrder.Find(k => k.enterKey));
 		Assert.Equal(2, safe.attemptsLeft);
 		Assert.True(Engine.RunUntil(() => !game.resetting, 60));
-		foreach (char digit in safe.code) Click(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
-		Click(game.keypadButtonsInOrder.Find(k => k.enterKey));
+		foreach (char digit in safe.code) MouseClick(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
+		MouseClick(game.keypadButtonsInOrder.Find(k => k.enterKey));
 		Assert.True(safe == null);
 		Assert.NotNull(GameObject.Find("ElectronicSafe"));
 		Engine.RunFrames(60);
@@ -339,10 +322,10 @@ public class MinigameTests : GameTest
 		Face<ElectronicSafe>("ElectronicSafe");
 		Press("Interact");
 		FuseMinigame game = Running<FuseMinigame>();
-		Click(game.fuses[1]);
+		MouseClick(game.fuses[1]);
 		Assert.Equal(3, safe.attemptsLeftForFuse);
 		Engine.RunFrames(60);
-		foreach (Fuse fuse in game.fuses.ToArray()) Click(fuse);
+		foreach (Fuse fuse in game.fuses.ToArray()) MouseClick(fuse);
 		Assert.True(safe == null);
 	}
 
@@ -486,11 +469,11 @@ public class MinigameTests : GameTest
 		CarController car = Face<CarTrigger>("OldCar").carScript;
 		Press("Interact");
 		HotwireMinigame game = Running<HotwireMinigame>();
-		foreach (HotwireHole hole in game.holes.FindAll(h => !game.randomHoles.Contains(h)).GetRange(0, 3)) Click(hole);
+		foreach (HotwireHole hole in game.holes.FindAll(h => !game.randomHoles.Contains(h)).GetRange(0, 3)) MouseClick(hole);
 		Assert.True(Engine.RunUntil(() => game.resetting, 120));
 		Assert.True(car.requiresIgnitionHack);
 		Assert.True(Engine.RunUntil(() => !game.resetting, 120));
-		foreach (HotwireHole hole in game.randomHoles.ToArray()) Click(hole);
+		foreach (HotwireHole hole in game.randomHoles.ToArray()) MouseClick(hole);
 		Assert.True(Engine.RunUntil(() => !car.requiresIgnitionHack, 60));
 		Assert.True(Engine.RunUntil(() => player.drivingCar, 120));
 		Assert.Same(car, WorldManager.Instance.carManager.currentCar);
@@ -632,7 +615,7 @@ public class MinigameTests : GameTest
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
 		FuseMinigame fuses = Running<FuseMinigame>();
-		Click(fuses.fuses[1]);
+		MouseClick(fuses.fuses[1]);
 		Assert.Equal(5, keypad.attemptsLeftForFuse);
 		Press("Escape");
 
@@ -643,7 +626,7 @@ public class MinigameTests : GameTest
 		for (int attempt = 0; attempt < 3; attempt++)
 		{
 			Assert.True(Engine.RunUntil(() => !game.resetting, 120));
-			foreach (char digit in wrong) Click(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
+			foreach (char digit in wrong) MouseClick(game.keypadButtonsInOrder.Find(b => b.key == digit.ToString()));
 		}
 		Assert.Equal(0, keypad.attemptsLeft);
 		Assert.True(keypad.alarmSource.isPlaying);
@@ -676,7 +659,7 @@ public class MinigameTests : GameTest
 		Keypad keypad = Face<Keypad>("BackDoorKeypad");
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
-		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) Click(fuse);
+		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) MouseClick(fuse);
 		Assert.True(keypad.isOnEmergencyPower);
 		Assert.True(keypad.blockFuseMinigame);
 		Assert.True(keypad.assignedDoors[0].isLocked);
@@ -684,7 +667,7 @@ public class MinigameTests : GameTest
 
 		Face<EmergencyPowerUnit>("EmergencyPowerUnit");
 		Press("Interact");
-		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) Click(fuse);
+		foreach (Fuse fuse in Running<FuseMinigame>().fuses.ToArray()) MouseClick(fuse);
 		Assert.False(keypad.emergencyPowerUnit.isWorking);
 		Engine.Frame();
 		Assert.True(keypad.isUnlocked);

@@ -8,8 +8,6 @@ public class PlayerWorldAndNpcTests : GameTest
 {
 	const int Second = 60;
 
-	static WorldManager WM => WorldManager.Instance;
-	static FPP_Player Player => WM.localPlayer;
 	static PoliceManager Police => WM.policeManager;
 	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
 
@@ -28,8 +26,6 @@ public class PlayerWorldAndNpcTests : GameTest
 		Load(0);
 		Assert.True(Engine.RunUntil(GameScenes.Reached, Program.MaxFrames));
 	}
-
-	static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
 
 	/// <summary>From the hideout, the host picks the Suburb on the pinboard and starts the job; the crew gets out of the truck.</summary>
 	static void EnterSuburb()

@@ -7,10 +7,6 @@ using Xunit;
 /// <summary>The run loop: the pinboard, the run's clock and summary, residences and their jobs, quota delivery, requests, challenges, cars, and the location's doors, alarms and loot.</summary>
 public class RunTests : GameTest
 {
-	static WorldManager WM => WorldManager.Instance;
-
-	static FPP_Player Player => WM.localPlayer;
-
 	static bool Ready() => WM != null && Player != null && Player.spawnedAndReady && WM.isReadyToPlay();
 
 	static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
@@ -82,9 +78,6 @@ public class RunTests : GameTest
 	/// <summary>The hideout's floor under one of its spots.</summary>
 	static Vector3 Floor(int spot) => new Vector3(GameScenes.HideoutSpot(spot).x, 0.1f, GameScenes.HideoutSpot(spot).z);
 
-	/// <summary>A message the player got (queued or on screen).</summary>
-	static bool Said(string text) => Player.queuedMessageList.Any(m => m.message.Contains(text)) || Player.messageTxt.text.Contains(text);
-
 	/// <summary>The player picks up the named thing lying in the scene; it comes into the hand.</summary>
 	static void PickUp(string name) => PickUp(Find<Pickupable>(name));
 
@@ -113,20 +106,7 @@ public class RunTests : GameTest
 	}
 
 	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
-	static void Click(Component button) => UnityEngine.EventSystems.ExecuteEvents.ExecuteHierarchy(button.gameObject, new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left }, UnityEngine.EventSystems.ExecuteEvents.pointerClickHandler);
-
-	/// <summary>A mouse click on a thing the main camera sees: the pointer over its middle, then the left button pressed and let go.</summary>
-	static void MouseClick(Component target)
-	{
-		Camera cam = Camera.main;
-		Vector3 at = cam.transform.InverseTransformPoint(target.GetComponent<Collider>().bounds.center);
-		float focal = Screen.height * 0.5f / (float)System.Math.Tan(cam.fieldOfView * System.Math.PI / 360.0);
-		Input.mousePosition = new Vector3(Screen.width * 0.5f + at.x / at.z * focal, Screen.height * 0.5f + at.y / at.z * focal, 0f);
-		Input.SetMouseButton(0, true);
-		Engine.Frame();
-		Input.SetMouseButton(0, false);
-		Engine.Frame();
-	}
+	static void Click(Component button) => PointerClick(button.gameObject);
 
 	static void Tap(string action) => PressAction(action, 1, 2);
 

@@ -7,7 +7,6 @@ using Rewired;
 using Steamworks;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -288,13 +287,13 @@ public class SessionTests : GameTest
 		LookAt(player, modes[0]);
 		Press("Interact");
 		Assert.False(board.competitionActive);
-		Assert.True(Told(player, "at least 2 players required"));
+		Assert.True(Told("at least 2 players required"));
 
 		WorldManager.Instance.enviro.Time.SetTimeOfDay(2f);
 		LookAt(player, modes[1]);
 		Press("Interact");
 		Assert.False(board.competitionActive);
-		Assert.True(Told(player, "competitions before midnight"));
+		Assert.True(Told("competitions before midnight"));
 		Assert.True(board.pagesUI[0].activeSelf);
 		Assert.All(board.competitionPlayerScores, s => Assert.Null(s.assignedPlayer));
 	}
@@ -360,13 +359,7 @@ public class SessionTests : GameTest
 	static Button Named(GameObject under, string name) => under.GetComponentsInChildren<Button>(true).First(b => b.name == name);
 
 	/// <summary>The player's left click on a button, as the event system delivers it.</summary>
-	static void Click(Selectable target)
-	{
-		ExecuteEvents.ExecuteHierarchy(target.gameObject, new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left }, ExecuteEvents.pointerClickHandler);
-		Engine.Frame();
-	}
-
-	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
+	static void Click(Selectable target) => PointerClick(target.gameObject);
 
 	/// <summary>The player stands two steps in front of a screen's button and looks at its middle.</summary>
 	static void LookAt(FPP_Player player, Component target)

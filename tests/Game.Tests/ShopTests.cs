@@ -43,7 +43,7 @@ public class ShopTests : GameTest
 	static void Press(string action, int frames = 1) => PressAction(action, frames);
 
 	/// <summary>The player's left click on the named button under the object, as the event system delivers it.</summary>
-	static void Click(Component under, string name) => PointerClick(under.GetComponentsInChildren<Button>(true).First(b => b.name == name).gameObject, PointerEventData.InputButton.Left);
+	static void Click(Component under, string name) => PointerClick(under.GetComponentsInChildren<Button>(true).First(b => b.name == name).gameObject);
 
 	static Computer UseComputer(FPP_Player player)
 	{
@@ -62,12 +62,6 @@ public class ShopTests : GameTest
 		T thing = Object.FindObjectsOfType<T>().Single(t => t.name == name + "(Clone)");
 		Engine.RunFrames(60);
 		return thing;
-	}
-
-	static void PointerClick(GameObject target, PointerEventData.InputButton button)
-	{
-		ExecuteEvents.ExecuteHierarchy(target, new PointerEventData(EventSystem.current) { button = button }, ExecuteEvents.pointerClickHandler);
-		Engine.Frame();
 	}
 
 	/// <summary>A short press on furniture uses it (a long one would carry it).</summary>
@@ -96,9 +90,6 @@ public class ShopTests : GameTest
 	static string[] Shown(IEnumerable<Component> parts) => parts.Where(p => p.gameObject.activeSelf).Select(p => p.name).ToArray();
 
 	static string[] Shown(IEnumerable<GameObject> parts) => Shown(parts.Select(p => p.transform));
-
-	/// <summary>The message is on the player's screen or waiting in the queue for it.</summary>
-	static bool Told(FPP_Player player, string message) => player.messageTxt.text == message || player.queuedMessageList.Exists(m => m.message == message);
 
 	[Fact]
 	public void TheComputerZoomsOntoItsScreensAndGivesThePlayerBackOnEscape()
@@ -139,7 +130,7 @@ public class ShopTests : GameTest
 		Click(store, "Add to cart");
 		Click(store, "Checkout");
 		Assert.Equal(240, store.cartValue);
-		PointerClick(store.fastDeliveryToggle.gameObject, PointerEventData.InputButton.Left);
+		PointerClick(store.fastDeliveryToggle.gameObject);
 		Assert.Equal(260, store.cartValue);
 		Assert.Equal("total: ₡260", store.totalCostTxt.text);
 		Click(store, "Order");
@@ -234,7 +225,7 @@ public class ShopTests : GameTest
 		IconHintData[] icons = radar.GetComponentsInChildren<IconHintData>();
 		Assert.Equal(new[] { ring.gameObject, player.gameObject }.OrderBy(g => g.name), icons.Select(i => i.selfRadarObject.gameObject).OrderBy(g => g.name));
 		IconHintData icon = icons.Single(i => i.selfRadarObject.gameObject == ring.gameObject);
-		PointerClick(icon.gameObject, PointerEventData.InputButton.Left);
+		PointerClick(icon.gameObject);
 		Assert.Equal(ring.transform.position, GameObject.Find("RadarMarker(Clone)").transform.position);
 		Assert.Single(radar.selectedUIRoot.GetComponentsInChildren<Image>());
 		PointerClick(icon.gameObject, PointerEventData.InputButton.Right);
@@ -462,7 +453,7 @@ public class ShopTests : GameTest
 		SpecialAbility learned = Assert.Single(player.abilitiesManager.abilities, a => a.isUnlocked);
 		Assert.True(machine.winPage.activeSelf);
 		Assert.Equal(player.abilitiesManager.GetAbilityName(learned.abilityID), machine.whatWonTxt.text);
-		Assert.True(Told(player, "new ability unlocked: " + machine.whatWonTxt.text));
+		Assert.True(Told("new ability unlocked: " + machine.whatWonTxt.text));
 	}
 
 	[Fact]
@@ -494,7 +485,7 @@ public class ShopTests : GameTest
 		Assert.False(player.minigameActive);
 		Use(player, Object.FindObjectOfType<JewelryTable>());
 		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
-		Assert.True(Told(player, "jewelry already verified"));
+		Assert.True(Told("jewelry already verified"));
 
 		JewelryDisposalChest chest = Object.FindObjectOfType<JewelryDisposalChest>();
 		OpenOrClose(player, chest.openable);
@@ -584,7 +575,7 @@ public class ShopTests : GameTest
 		Assert.True(site.pages[0].activeSelf);
 		Click(site, "Truck");
 		TruckCustomization truck = site.truckCustomizationManager;
-		PointerClick(site.customColorToggle.gameObject, PointerEventData.InputButton.Left);
+		PointerClick(site.customColorToggle.gameObject);
 		(site.r_slider.value, site.g_slider.value, site.b_slider.value) = (200f, 20f, 40f);
 		Click(site, "Apply colour");
 		Assert.All(truck.truckRenderers, body => Assert.Same(truck.customMat, body.sharedMaterial));
@@ -683,7 +674,7 @@ public class ShopTests : GameTest
 
 		SlotMachine slots = Object.FindObjectOfType<SlotMachine>();
 		Use(player, slots);
-		Assert.True(Told(player, "not enough credits"));
+		Assert.True(Told("not enough credits"));
 		Assert.False(slots.checkWin);
 		Assert.Equal(20, slots.remainingUses);
 		Assert.Equal(20, wm.sharedMoney);
