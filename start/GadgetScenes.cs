@@ -42,10 +42,7 @@ public static partial class GameScenes
 		taser.attackTimes = ListOf(0.8f);
 		taser.attackDamageToNPC = 50f;
 		taser.spawnBlood = false;
-		AttackClip clip = taser.FPP_Object.AddComponent<AttackClip>();
-		clip.hands = weapons.handAnimator;
-		clip.hit = Child("Hit", taser.FPP_Object, false);
-		clip.hit.AddComponent<TriggerAttack>().player = player;
+		Swing(taser, player);
 		Taser sparks = Blanked(taser.FPP_Object.AddComponent<Taser>());
 		sparks.manager = weapons;
 		sparks.networkObj = player.GetComponent<NetworkObject>();

@@ -17,10 +17,16 @@ public static partial class GameScenes
 		if (s_Items.TryGetValue(name, out Item item)) return item;
 		item = ItemAsset(name);
 		item.value = value;
-		item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
+		HeldModel(item);
+		return item;
+	}
+
+	/// <summary>The model that the hands hold while carrying the item, where the game loads it by the item's name.</summary>
+	static void HeldModel(Item item)
+	{
+		item.itemHoldingPrefab = Engine.CreatePrefab(item.itemName + " Held");
 		item.itemHoldingPrefab.AddComponent<CarriedLoot>();
 		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
-		return item;
 	}
 
 	static void BuildHideoutExtras(WorldManager wm)
@@ -56,7 +62,7 @@ public static partial class GameScenes
 
 		RepairBench bench = Furniture<RepairBench>("RepairBench", 1);
 		bench.sensor = Add<TriggerSensor>("BenchTop", bench.gameObject);
-		TriggerBox(bench.sensor.gameObject, new Vector3(0f, 0.6f, 0f), new Vector3(0.8f, 0.4f, 0.8f));
+		Trigger(bench.sensor.gameObject, new Vector3(0.8f, 0.4f, 0.8f), new Vector3(0f, 0.6f, 0f));
 
 		WeedRack rack = Blanked(Furniture<WeedRack>("WeedRack", 2));
 		rack.requiredWeedSeeds = HideoutItem("weed seeds", 50);
@@ -77,16 +83,7 @@ public static partial class GameScenes
 		Furniture<MoneyPrinter>("MoneyPrinter", 6);
 		RefundChest chest = Furniture<RefundChest>("RefundChest", 7);
 		chest.sensor = Add<TriggerSensor>("Inside", chest.gameObject);
-		TriggerBox(chest.sensor.gameObject, new Vector3(0f, 0.5f, 0f), new Vector3(0.8f, 0.6f, 0.8f));
-	}
-
-	/// <summary>A trigger volume on the object, its centre off the object's by the given offset.</summary>
-	static void TriggerBox(GameObject owner, Vector3 center, Vector3 size)
-	{
-		BoxCollider box = owner.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.center = center;
-		box.size = size;
+		Trigger(chest.sensor.gameObject, new Vector3(0.8f, 0.6f, 0.8f), new Vector3(0f, 0.5f, 0f));
 	}
 
 	/// <summary>A skill book: "Use" with it in hand learns its skill.</summary>
@@ -178,9 +175,7 @@ public static partial class GameScenes
 
 		TutorialTrigger zone = Add<TutorialTrigger>("TruckZone");
 		zone.transform.position = new Vector3(12f, 1f, -12f);
-		BoxCollider area = zone.gameObject.AddComponent<BoxCollider>();
-		area.size = new Vector3(3f, 3f, 3f);
-		area.isTrigger = true;
+		Trigger(zone.gameObject, new Vector3(3f, 3f, 3f));
 		zone.requiredJobID = "truck";
 		zone.onPlayerEnter = zone.showMessage = true;
 		zone.messageToShow = "this is your truck";

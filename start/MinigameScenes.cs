@@ -309,7 +309,7 @@ public static partial class GameScenes
 		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
 		electronic.mainObj = electronic.gameObject;
 		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
-		Inside(electronic.itemTrigger, new Vector3(0f, 0f, 0.3f));
+		Trigger(electronic.itemTrigger.gameObject, LootPlace, new Vector3(0f, 0f, 0.3f));
 		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));
 
 		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
@@ -328,7 +328,7 @@ public static partial class GameScenes
 		table.gameObject.AddComponent<FurnitureObject>().assignedFurniture = ScriptableObject.CreateInstance<Furniture>();
 		table.GetComponent<FurnitureObject>().assignedFurniture.furnitureName = "hackerman's table";
 		table.itemSensor = Add<TriggerSensor>("ItemSensor", table.gameObject);
-		Inside(table.itemSensor, new Vector3(0f, 0.6f, 0f));
+		Trigger(table.itemSensor.gameObject, LootPlace, new Vector3(0f, 0.6f, 0f));
 		table.itemSensor.OnDetected.AddListener(g => table.OnDetect());
 		table.itemSensor.OnLostDetection.AddListener(g => table.OnDetect());
 		Item laptop = ItemAsset("Locked Laptop");
@@ -356,27 +356,15 @@ public static partial class GameScenes
 		advanced.keypadName = "Vault";
 		advanced.isAdvancedKeypad = true;
 		string[] books = { "advancedLockpickSkill", "masterLockpickSkill", "carTheftSkill", "hackerSkill2" };
-		for (int i = 0; i < books.Length; i++)
-		{
-			Item book = HideoutItem(books[i] + " book", 100);
-			book.isSkillBook = true;
-			book.skillLearnID = books[i];
-			SceneItem(book, corner.transform.position + SecondRow + new Vector3(4.5f + i, 1.5f, 0f));
-		}
+		for (int i = 0; i < books.Length; i++) SceneItem(SkillBook(books[i], 100), corner.transform.position + SecondRow + new Vector3(4.5f + i, 1.5f, 0f));
 		foreach (Component thing in new Component[] { vault, advanced }) thing.transform.localPosition += SecondRow;
 	}
 
 	/// <summary>The practice corner's second row, behind the first: the vault's advanced keypad and a shelf of skill books.</summary>
 	static readonly Vector3 SecondRow = new Vector3(0f, 0f, 3f);
 
-	/// <summary>A sensor's trigger box around the place where the loot lies.</summary>
-	static void Inside(TriggerSensor sensor, Vector3 center)
-	{
-		BoxCollider box = sensor.gameObject.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.center = center;
-		box.size = new Vector3(0.6f, 0.4f, 0.4f);
-	}
+	/// <summary>The size of a sensor's trigger box around the place where the loot lies.</summary>
+	static readonly Vector3 LootPlace = new Vector3(0.6f, 0.4f, 0.4f);
 
 	/// <summary>A thing of the practice corner at its place along the wall, with a collider of the given size that the player looks at.</summary>
 	static T Place<T>(string name, GameObject corner, int place, float size) where T : Component

@@ -109,10 +109,12 @@ public static partial class GameScenes
 		BuildResidenceGarage();
 	}
 
-	static void Trigger(GameObject owner, Vector3 size)
+	/// <summary>A trigger volume on the object, its centre off the object's by the given offset.</summary>
+	static void Trigger(GameObject owner, Vector3 size, Vector3 center = default)
 	{
 		BoxCollider box = owner.AddComponent<BoxCollider>();
 		box.isTrigger = true;
+		box.center = center;
 		box.size = size;
 	}
 

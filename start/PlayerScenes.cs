@@ -52,10 +52,7 @@ public static partial class GameScenes
 		crowbar.canDodge = true;
 		crowbar.canThrowHard = true;
 		Child("Spin", crowbar.assignedItem.itemDropPrefab).AddComponent<ThrownRotate>().enabled = false;
-		AttackClip clip = crowbar.FPP_Object.AddComponent<AttackClip>();
-		clip.hands = weapons.handAnimator;
-		clip.hit = Child("Hit", crowbar.FPP_Object, false);
-		clip.hit.AddComponent<TriggerAttack>().player = player;
+		Swing(crowbar, player);
 
 		Weapon pistol = Tool(weapons, "Silenced Pistol");
 		pistol.oneClick = true;
@@ -89,6 +86,15 @@ public static partial class GameScenes
 		pistol.triggerEventOnUse.AddListener(pistol.FPP_Object.GetComponent<SilencedPistol>().TriggerAttack);
 		player.gameObject.AddComponent<PlayerEvents>().player = player;
 		BuildPlayerGadgets(player);
+	}
+
+	/// <summary>A melee weapon's attack clip on its hands: at each attack's time its hit strikes what it touches.</summary>
+	static void Swing(Weapon weapon, FPP_Player player)
+	{
+		AttackClip clip = weapon.FPP_Object.AddComponent<AttackClip>();
+		clip.hands = player.weaponManager.handAnimator;
+		clip.hit = Child("Hit", weapon.FPP_Object, false);
+		clip.hit.AddComponent<TriggerAttack>().player = player;
 	}
 
 	static void Aim(Component sensor, float height, float pitch)

@@ -58,12 +58,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>In the hideout, the routines skill's book lies on the floor of the back corner.</summary>
-	static void BuildHideoutRoutinesBook()
-	{
-		Pickupable book = SceneItem(HideoutItem(RoutinesSkill + " book", 100), RoutinesBookSpot);
-		book.assignedItem.isSkillBook = true;
-		book.assignedItem.skillLearnID = RoutinesSkill;
-	}
+	static void BuildHideoutRoutinesBook() => SceneItem(SkillBook(RoutinesSkill, 100), RoutinesBookSpot);
 
 	/// <summary>The residence's garage: its door, whose switch makes a noise that alerts the residence's NPCs in reach, and a marker over it.</summary>
 	static void BuildResidenceGarage()

@@ -34,12 +34,7 @@ public static partial class GameScenes
 			case "Golden card": item.isGoldenCard = true; break;
 			case "Fuel can": item.isCarFuel = true; break;
 		}
-		if (item.isLoot)
-		{
-			item.itemHoldingPrefab = Engine.CreatePrefab(name + " Held");
-			item.itemHoldingPrefab.AddComponent<CarriedLoot>();
-			Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
-		}
+		if (item.isLoot) HeldModel(item);
 		Pickupable pick = Prefab<NetworkObject>(name).gameObject.AddComponent<Pickupable>();
 		pick.assignedItem = item;
 		pick.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
@@ -96,14 +91,7 @@ public static partial class GameScenes
 		pinboard.confirmDifButton = MenuButton("Apply", pinboard.fadeDifficultyGroup.gameObject, pinboard.ApplyDifficulty).gameObject;
 		Blanked(pinboard);
 		MenuButton("Start job", pinboard.summaryButtons, pinboard.BeginJobCooldown);
-		pinboard.cameraObj.tag = "MainCamera";
-		pinboard.cameraObj.gameObject.SetActive(false);
-		pinboard.controlsCanvas.SetActive(false);
-
-		PinboardActivator activator = Add<PinboardActivator>("PinboardActivator", pinboard.gameObject);
-		activator.pinboard = pinboard;
-		activator.screenToActivate = 1;
-		activator.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 0.1f);
+		Usable(pinboard).screenToActivate = 1;
 
 		foreach (Location location in wm.locations)
 		{
@@ -556,11 +544,18 @@ public static partial class GameScenes
 		pinboard.screenMoveTo.Add(Child("View", pinboard.gameObject).transform);
 		Blanked(pinboard);
 		MenuButton("Return home", pinboard.runInfoButtons, pinboard.BeginReturnCooldown);
+		Usable(pinboard);
+	}
+
+	/// <summary>A pinboard's camera, off until the player uses the pinboard by its activator in front of it.</summary>
+	static PinboardActivator Usable(Pinboard pinboard)
+	{
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
 		pinboard.controlsCanvas.SetActive(false);
 		PinboardActivator activator = Add<PinboardActivator>("PinboardActivator", pinboard.gameObject);
 		activator.pinboard = pinboard;
 		activator.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1.2f, 0.1f);
+		return activator;
 	}
 }

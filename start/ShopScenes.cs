@@ -244,9 +244,7 @@ public static partial class GameScenes
 	static TriggerSensor ShopInside(GameObject box)
 	{
 		TriggerSensor inside = Add<TriggerSensor>("Inside", box);
-		BoxCollider space = inside.gameObject.AddComponent<BoxCollider>();
-		space.isTrigger = true;
-		space.size = new Vector3(0.55f, 0.45f, 0.55f);
+		Trigger(inside.gameObject, new Vector3(0.55f, 0.45f, 0.55f));
 		return inside;
 	}
 
@@ -414,9 +412,7 @@ public static partial class GameScenes
 	{
 		Radar radar = Add<Radar>("Radar", pc.gameObject);
 		radar.containerItemSensor = Add<TriggerSensor>("ReceiverRange", radar.gameObject);
-		BoxCollider range = radar.containerItemSensor.gameObject.AddComponent<BoxCollider>();
-		range.isTrigger = true;
-		range.size = new Vector3(8f, 4f, 8f);
+		Trigger(radar.containerItemSensor.gameObject, new Vector3(8f, 4f, 8f));
 		radar.upgradeInstalledUI = Child("UpgradeInstalled", radar.gameObject, false);
 		radar.selectedUIRoot = Child("Selections", radar.gameObject).transform;
 		radar.selectedUIPrefab = Add<Image>("Selection", radar.gameObject);
@@ -530,9 +526,7 @@ public static partial class GameScenes
 		furniture.prefab = prefab;
 		FurnitureShadow shadow = Prefab<FurnitureShadow>(name + " Shadow");
 		shadow.sensor = Add<TriggerSensor>("Sensor", shadow.gameObject);
-		BoxCollider room = shadow.sensor.gameObject.AddComponent<BoxCollider>();
-		room.isTrigger = true;
-		room.size = new Vector3(1f, 1.8f, 1f);
+		Trigger(shadow.sensor.gameObject, new Vector3(1f, 1.8f, 1f));
 		shadow.rotation = Vector3.up;
 		shadow.rotationSpeed = 1f;
 		furniture.shadow = Blanked(shadow).gameObject;
