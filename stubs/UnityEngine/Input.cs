@@ -42,8 +42,9 @@ namespace UnityEngine
 		/// <summary>Unity's part before Update: the left button pressed over a collider on the main camera's ray sends OnMouseDown to the behaviours of its object.</summary>
 		internal static void SendMouseEvents()
 		{
+			if (!GetMouseButtonDown(0)) return;
 			Camera cam = Camera.main;
-			if (!GetMouseButtonDown(0) || cam == null) return;
+			if (cam == null) return;
 			Ray ray = cam.ScreenPointToRay(mousePosition);
 			Collider under = null;
 			float nearest = float.MaxValue;
