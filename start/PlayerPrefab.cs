@@ -54,6 +54,10 @@ public static partial class GameScenes
 		hud.AddComponent<Canvas>();
 		player.interactUI = Blanked(Add<InteractUI>("InteractUI", hud));
 		player.interactUI.player = player;
+		player.badUIColor = new Color32(255, 90, 90, 255);
+		player.neutralUIColor = new Color32(255, 255, 255, 255);
+		player.lastDayBadColor = new Color32(255, 90, 90, 255);
+		player.lastDayGoodColor = new Color32(120, 220, 120, 255);
 		player.timeGroupRefresh = Add<RefreshLayoutUI>("TimeGroup", hud);
 		player.refreshPlayerInfo = Add<RefreshLayoutUI>("PlayerInfo", hud);
 
@@ -69,6 +73,7 @@ public static partial class GameScenes
 		WeaponManager weapons = Add<WeaponManager>("Hands", player.cameraObject);
 		player.weaponManager = weapons;
 		weapons.player = player;
+		weapons.ammoAmountColor = new Color32(255, 210, 80, 255);
 		weapons.handSway = weapons.gameObject.AddComponent<HandSway>();
 		weapons.handSway.player = player;
 		weapons.handSway.wallSensor = Sensor("WallSensor", weapons.gameObject);

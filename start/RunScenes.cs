@@ -115,6 +115,8 @@ public static partial class GameScenes
 		box.gameObject.AddComponent<NetworkObject>();
 		box.transform.position = HideoutSpot(1) + new Vector3(0f, -1f, 2f);
 		box.quotaManager = wm.quotaManager;
+		box.goodQuotaCol = box.goodDayCol = new Color32(120, 220, 120, 255);
+		box.badQuotaCol = new Color32(255, 90, 90, 255);
 		box.itemsSensor = Add<TriggerSensor>("Inside", box.gameObject);
 		Trigger(box.itemsSensor.gameObject, new Vector3(0.8f, 0.8f, 0.8f));
 		Child("ItemsSpawn", box.gameObject).tag = "DeliveryBoxSpawn";
@@ -203,6 +205,9 @@ public static partial class GameScenes
 		ChallengeBoard board = manager.challengesBoard;
 		board.challengeUI = Add<ChallengeUI>("ChallengeUI", Child("List", board.gameObject));
 		board.challengeUI.mainScript = board;
+		board.challengeUI.moneyRewardColor = new Color32(120, 220, 120, 255);
+		board.challengeUI.xpRewardColor = new Color32(120, 200, 255, 255);
+		board.challengeUI.itemRewardColor = new Color32(255, 180, 40, 255);
 		board.challengeUI.claimRewardObj = MenuButton("Claim", board.challengeUI.gameObject, board.challengeUI.ClaimReward).gameObject;
 		Blanked(board.challengeUI).gameObject.SetActive(false);
 	}
@@ -547,9 +552,12 @@ public static partial class GameScenes
 		Usable(pinboard);
 	}
 
-	/// <summary>A pinboard's camera, off until the player uses the pinboard by its activator in front of it.</summary>
+	/// <summary>A pinboard's camera, off until the player uses the pinboard by its activator in front of it; the colours of its texts.</summary>
 	static PinboardActivator Usable(Pinboard pinboard)
 	{
+		pinboard.goodTxtColor = pinboard.moneyCol = new Color32(120, 220, 120, 255);
+		pinboard.badTxtColor = pinboard.badQuotaCol = new Color32(255, 90, 90, 255);
+		pinboard.normalCol = new Color32(255, 255, 255, 255);
 		pinboard.cameraObj.tag = "MainCamera";
 		pinboard.cameraObj.gameObject.SetActive(false);
 		pinboard.controlsCanvas.SetActive(false);
