@@ -454,12 +454,25 @@ public static partial class GameScenes
 		return Blanked(residence);
 	}
 
+	/// <summary>A job of the residence as its locations hold it (by its place in the list), paid in money, taken on the tips website from the given player level.</summary>
+	static void ShopJob(Posession residence, string desc, int reward, int levelReq)
+	{
+		JobInstance job = Add<JobInstance>("Job: " + desc, residence.gameObject);
+		job.jobDesc = desc;
+		job.rewardIsMoney = true;
+		job.moneyReward = reward;
+		job.levelReq = levelReq;
+		residence.jobs.Add(job);
+	}
+
 	/// <summary>The Suburb's residences: the house 010 (its loot and car), and the baker's house 021, whose cake stand lies by the house.</summary>
 	static List<Posession> ShopResidences()
 	{
 		Posession house = ShopResidence("010", "Dave's");
 		house.lootPrefs.Add("010_loot_vase");
 		house.carPrefs.Add("010_car");
+		ShopJob(house, "plant the package", 300, 1);
+		ShopJob(house, "break the window", 150, 2);
 		Posession baker = ShopResidence("021", "Baker's house");
 		baker.unlockedBehavioursInfo = "The baker sleeps from ten to five";
 		baker.hints.Add(new PosessionHint { hintInfo = "The back door is never locked" });
@@ -475,7 +488,7 @@ public static partial class GameScenes
 		Loot("Cake stand", new Vector3(6f, 0.25f, 22f), "021_cake_stand");
 	}
 
-	/// <summary>The tips website: a tab per location opens its list of residences; a residence's page sells its tips and pays its completion.</summary>
+	/// <summary>The tips website: a tab per location opens its list of residences; a residence's page sells its tips, lists its jobs to take and pays its completion.</summary>
 	static void BuildShopTips(Computer pc, GameObject page)
 	{
 		TipsRoutines tips = Add<TipsRoutines>("TipsWebsite", page);
@@ -494,6 +507,12 @@ public static partial class GameScenes
 		tips.tipInstance.mainScript = tips;
 		tips.tipInstance.buyButton = MenuButton("Buy", tips.tipInstance.gameObject, tips.tipInstance.Purchase).gameObject;
 		Blanked(tips.tipInstance).gameObject.SetActive(false);
+		GameObject jobs = Child("Jobs", tips.refreshLayout.gameObject);
+		tips.jobsUI.Add(jobs);
+		tips.jobInfo = Add<JobInfoUI>("Job", jobs);
+		tips.jobInfo.refreshLayout = tips.refreshLayout;
+		tips.jobInfo.acceptButton = MenuButton("Accept", tips.jobInfo.gameObject, tips.jobInfo.AcceptJob).gameObject;
+		Blanked(tips.jobInfo).gameObject.SetActive(false);
 		tips.personInfo = Add<PersonInfoUI>("Person", tips.refreshLayout.gameObject);
 		tips.personInfo.mainScript = Add<PosessionUI>("ResidenceInfo", Child("Info", site, false));
 		Blanked(tips.personInfo).gameObject.SetActive(false);

@@ -41,6 +41,9 @@ public class TipsRoutines : MonoBehaviour
     public PersonInfoUI personInfo;
     public List<PersonInfoUI> spawnedPersonInfos;
 
+    public JobInfoUI jobInfo;
+    public List<JobInfoUI> spawnedJobInfos;
+
     private void OnEnable()
     {
         GetLocationScripts();
@@ -140,6 +143,7 @@ public class TipsRoutines : MonoBehaviour
         CheckFoundLoot();
         SpawnPersonInfo();
         SpawnTips();
+        SpawnJobs();
 
         refreshLayout.Refresh();
     }
@@ -389,6 +393,41 @@ public class TipsRoutines : MonoBehaviour
             instance2.Refresh();
             instance2.gameObject.SetActive(true);
             spawnedTips.Add(instance2);
+        }
+    }
+
+    public void SpawnJobs()
+    {
+        foreach (JobInfoUI info in spawnedJobInfos)
+        {
+            if (info != null)
+            {
+                Destroy(info.gameObject);
+            }
+        }
+        spawnedJobInfos.Clear();
+
+        foreach (JobInstance job in currentPosession.jobs)
+        {
+            JobInfoUI info = Instantiate(jobInfo, jobInfo.transform.parent);
+            info.mainScript = this;
+            info.AssignJob(job);
+
+            if (job.rewardIsMoney)
+            {
+                info.rewardTxt.text = "$" + job.GetMoneyReward().ToString();
+            }
+            else if (job.rewardIsRandomItem)
+            {
+                info.rewardTxt.text = LocalizationManager.GetTranslation(job.randomItem.itemName);
+            }
+            info.levelReqTxt.text = LocalizationManager.GetTranslation("required level") + ": " + job.levelReq.ToString();
+            info.retryCostTxt.text = "₡" + job.retryCost.ToString();
+            info.retryCostTxt.gameObject.SetActive(job.isFailed);
+            info.acceptButton.SetActive(!job.isAccepted && !job.isCompleted);
+
+            info.gameObject.SetActive(true);
+            spawnedJobInfos.Add(info);
         }
     }
 

@@ -16,6 +16,13 @@ public class JobInfoUI : MonoBehaviour
     public JobInstance assignedJob;
     public RefreshLayoutUI refreshLayout;
 
+    [Header("Tips website")]
+    public TipsRoutines mainScript;
+    public TextMeshProUGUI rewardTxt;
+    public TextMeshProUGUI levelReqTxt;
+    public TextMeshProUGUI retryCostTxt;
+    public GameObject acceptButton;
+
     private float refreshTimer;
     private bool refreshedCompleted;
 
@@ -59,6 +66,35 @@ public class JobInfoUI : MonoBehaviour
                 refreshLayout.RefreshImmediately();
             }
         }
+    }
+
+    public void AcceptJob()
+    {
+        FPP_Player player = mainScript.player;
+
+        if (player.skillManager.currentLevel < assignedJob.levelReq)
+        {
+            player.ShowMessage(LocalizationManager.GetTranslation("required level") + ": " + assignedJob.levelReq.ToString(), 3f, "bad");
+            return;
+        }
+
+        if (assignedJob.isFailed)
+        {
+            if (player.WM.sharedMoney < assignedJob.retryCost)
+            {
+                player.ShowMessage(LocalizationManager.GetTranslation("not enough credits"), 3f, "bad");
+                return;
+            }
+
+            player.WM.RPC_AddMoney(-assignedJob.retryCost);
+            player.sfxSource.PlayOneShot(mainScript.moneyClip, 0.6f);
+            assignedJob.isFailed = false;
+        }
+
+        assignedJob.isAccepted = true;
+        mainScript.currentPosession.SavePrefs();
+
+        mainScript.SpawnJobs();
     }
 
     void Update()
