@@ -115,6 +115,36 @@ public class RunTests : GameTest
 
 	static void Hold(string action, float seconds) => PressAction(action, Mathf.CeilToInt(seconds * 60f), 2);
 
+	/// <summary>The player uses the hideout's computer and opens a residence's page on its tips website.</summary>
+	static TipsRoutines TipsPage(string residence)
+	{
+		Face(Computer.Instance);
+		Tap("Interact");
+		Click(Computer.Instance.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "Tips"));
+		TipsRoutines tips = Computer.Instance.GetComponentInChildren<TipsRoutines>();
+		Click(tips.GetComponentsInChildren<PosessionButtonUI>(true).Single(b => b.name == residence));
+		return tips;
+	}
+
+	/// <summary>The row of a residence's job on the tips website's page.</summary>
+	static JobInfoUI JobRow(TipsRoutines tips, string job) => tips.spawnedJobInfos.Single(row => row.assignedJob.jobDesc == job);
+
+	/// <summary>The player leaves the computer.</summary>
+	static void LeaveComputer()
+	{
+		Tap("Escape");
+		Engine.RunFrames(60);
+	}
+
+	/// <summary>The player takes a residence's job with its row's button on the computer's tips website, then leaves the computer.</summary>
+	static void TakeJob(string residence, string job)
+	{
+		TipsRoutines tips = TipsPage(residence);
+		Click(JobRow(tips, job).acceptButton.transform);
+		Assert.True(JobRow(tips, job).assignedJob.isAccepted);
+		LeaveComputer();
+	}
+
 	[Fact]
 	public void ThePinboardSendsTheCrewToTheChosenLocationAndItsRunInfoBringsThemBack()
 	{
@@ -172,10 +202,10 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void PlantingThePackageCompletesTheAcceptedJobAndPaysTheQuota()
+	public void PlantingThePackageCompletesTheJobTakenOnTheTipsSitePaysTheQuotaAndCountsThere()
 	{
 		Hideout();
-		ES3.Save("010_job0_accepted", true, new ES3Settings(ES3.Location.Cache)); // what the job board (not in the game's code) saves
+		TakeJob("Dave's", "plant the package");
 		Travel();
 		JobInstance job = Find<JobInstance>("Job: plant the package");
 		Assert.True(job.isAccepted);
@@ -192,6 +222,13 @@ public class RunTests : GameTest
 		Assert.True(Said("job completed $300"));
 		Engine.RunFrames(70);
 		Assert.False(spot.marker.activeSelf);
+
+		GoHome(); // the tips website counts the job as done
+		TipsRoutines tips = TipsPage("Dave's");
+		Assert.Equal("completed jobs: 1/2", tips.completedJobsTxt.text);
+		JobInfoUI row = JobRow(tips, "plant the package");
+		Assert.True(row.completedTxt.gameObject.activeSelf);
+		Assert.False(row.acceptButton.activeSelf);
 	}
 
 	[Fact]
@@ -535,7 +572,8 @@ public class RunTests : GameTest
 	public void LightsGarageAndAWindowBrokenForAJobWithTheCrowbarBroughtFromTheHideout()
 	{
 		Hideout();
-		ES3.Save("010_job1_accepted", true, new ES3Settings(ES3.Location.Cache));
+		Player.skillManager.ReceiveXP(30); // the job is for level 2
+		TakeJob("Dave's", "break the window");
 		Face(Find<Pickupable>("Crowbar"));
 		Tap("Interact");
 		Travel();
@@ -646,7 +684,7 @@ public class RunTests : GameTest
 	public void TheResidencesTenantWhoSeesThePlayerFailsTheJobAndHisFrightRaisesTheHousesSecurityAndThePoliceAlertForTheNextRuns()
 	{
 		Hideout();
-		ES3.Save(GameScenes.ResidenceNumber + "_job0_accepted", true, new ES3Settings(ES3.Location.Cache)); // what the job board (not in the game's code) saves
+		TakeJob("Dave's", "plant the package");
 		LocationButton residence = Named(GameScenes.Residence);
 		Assert.True(residence.normalObj.activeSelf);
 		Travel(GameScenes.Residence);
@@ -671,6 +709,24 @@ public class RunTests : GameTest
 		Engine.RunFrames(2);
 		residence = Named(GameScenes.Residence);
 		Assert.True(residence.policeAlertImg.enabled);
+
+		TipsRoutines tips = TipsPage("Dave's"); // the failed job is taken again on the tips website for its retry cost
+		JobInfoUI row = JobRow(tips, "plant the package");
+		Assert.True(row.failedTxt.gameObject.activeSelf);
+		Assert.Equal(" [failed]", row.failedTxt.text);
+		Assert.Equal("₡50", row.retryCostTxt.text);
+		WM.RPC_AddMoney(40 - WM.sharedMoney);
+		Engine.Frame();
+		Click(row.acceptButton.transform);
+		Assert.True(Told("not enough credits"));
+		Assert.True(row.assignedJob.isFailed);
+		WM.RPC_AddMoney(60);
+		Engine.Frame();
+		Click(row.acceptButton.transform);
+		Assert.True(row.assignedJob.isAccepted);
+		Assert.False(row.assignedJob.isFailed);
+		Assert.Equal(50, WM.sharedMoney);
+		LeaveComputer();
 
 		Travel(); // the same house in the Suburb is locked tighter
 		Engine.RunFrames(90);

@@ -690,4 +690,29 @@ public class ShopTests : GameTest
 		Assert.Null(Object.FindObjectOfType<JewelryMinigame>());
 		Assert.True(player.currentObjectBlockInteract);
 	}
+
+	[Fact]
+	public void TheTipsSiteListsAResidencesJobsAndGivesOneOnlyFromItsRequiredLevel()
+	{
+		FPP_Player player = EnterHideout();
+		Computer pc = UseComputer(player);
+		Click(pc, "Tips");
+		TipsRoutines tips = pc.GetComponentInChildren<TipsRoutines>();
+		Click(tips, "Dave's");
+		Assert.Equal("completed jobs: 0/2", tips.completedJobsTxt.text);
+		Assert.Equal(new[] { "plant the package: $300, required level: 1", "break the window: $150, required level: 2" },
+			tips.spawnedJobInfos.Select(row => row.txt.text + ": " + row.rewardTxt.text + ", " + row.levelReqTxt.text));
+		JobInfoUI window = tips.spawnedJobInfos[1];
+		Click(window, "Accept");
+		Assert.True(Told("required level: 2"));
+		Assert.False(window.assignedJob.isAccepted);
+
+		player.skillManager.ReceiveXP(30);
+		Engine.Frame();
+		Click(window, "Accept");
+		Assert.True(tips.currentPosession.jobs[1].isAccepted);
+		Assert.True(ES3.Load("010_job1_accepted", false, new ES3Settings(ES3.Location.Cache)));
+		Assert.False(tips.spawnedJobInfos[1].acceptButton.activeSelf);
+		Assert.True(tips.spawnedJobInfos[0].acceptButton.activeSelf);
+	}
 }
