@@ -27,6 +27,8 @@ public static partial class GameScenes
 	public static readonly Vector3 RoofTop = new Vector3(-6f, 4.1f, 2f);
 	/// <summary>The strip past the edge of the map, whose trigger is tagged MapExit.</summary>
 	public static readonly Vector3 MapEdge = new Vector3(0f, 0.1f, -30f);
+	/// <summary>The crew's truck, behind the player's spawn and outside the grounds; the run pinboard stands beside it.</summary>
+	public static readonly Vector3 ResidenceTruck = new Vector3(0f, 0f, -12f);
 
 	static void BuildResidence()
 	{
@@ -105,7 +107,12 @@ public static partial class GameScenes
 		summary.allDeadAnim.clip = new AnimationClip { name = "AllDead" };
 		summary.truckItems = Add<SaveTruckItems>("TruckItems", summary.gameObject);
 		summary.truckItems.sensor = summary.truckItems.gameObject.AddComponent<TriggerSensor>();
+		summary.truckItems.transform.position = ResidenceTruck;
+		Trigger(summary.truckItems.gameObject, new Vector3(2f, 3f, 4f));
+		wm.truckItemsSaver = summary.truckItems; // the crew's truck, whose loot the run pinboard counts
 		summary.canvasObj.SetActive(false);
+		wm.locations.Add(RunLocation(Residence, "residence", Residence));
+		RunPinboard(ResidenceTruck + new Vector3(6f, 1.6f, 0f));
 		BuildResidenceGarage();
 	}
 

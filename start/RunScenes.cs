@@ -103,6 +103,7 @@ public static partial class GameScenes
 			button.gameObject.AddComponent<Button>().onClick.AddListener(button.Clicked);
 			Blanked(button);
 		}
+		ArrivalPoints(pinboard, wm.locations[0]);
 	}
 
 	/// <summary>Where the run's things stand in the hideout: in a row along x, at eye height.</summary>
@@ -265,6 +266,7 @@ public static partial class GameScenes
 		BuildSuburbBackRoomFinds(wm);
 		BuildSuburbFarStrip();
 		BuildSuburbShed();
+		BuildSuburbBackStreet(wm);
 	}
 
 	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
@@ -533,18 +535,87 @@ public static partial class GameScenes
 		beeper.voices.Add(new AudioClip { name = "Boss" });
 		Blanked(beeper);
 
+		RunPinboard(RunSpot(16));
+	}
+
+	/// <summary>A location's run pinboard: the run info, whose "Return home" countdown can be cancelled, and the map of the location's houses.</summary>
+	static void RunPinboard(Vector3 at)
+	{
 		Pinboard pinboard = Add<Pinboard>("Run pinboard");
 		pinboard.gameObject.AddComponent<NetworkObject>();
-		pinboard.transform.position = RunSpot(16);
+		pinboard.transform.position = at;
 		pinboard.displayOnlyRunInfo = true;
 		foreach (string page in new[] { "Main Page", "Run Info" }) pinboard.allPages.Add(Child(page, pinboard.gameObject));
 		pinboard.locationCategoryPages.Add(Child("Houses", pinboard.gameObject));
 		pinboard.locationCategoryBGs.Add(Add<Image>("HousesBG", pinboard.gameObject));
 		pinboard.runInfoImages.Add(Add<Image>("Image", pinboard.gameObject));
 		pinboard.screenMoveTo.Add(Child("View", pinboard.gameObject).transform);
+		pinboard.returnCountdownButtons = Child("Return countdown", pinboard.gameObject, false);
+		pinboard.returnCancelButton = MenuButton("Cancel", pinboard.returnCountdownButtons, pinboard.CancelReturnCooldown).gameObject;
+		RunMap(pinboard);
 		Blanked(pinboard);
 		MenuButton("Return home", pinboard.runInfoButtons, pinboard.BeginReturnCooldown);
 		Usable(pinboard);
+	}
+
+	/// <summary>The run info's map page, shown in place of its summary: one map per location, named as its scene, with the number of each house to click for its finds.</summary>
+	static void RunMap(Pinboard pinboard)
+	{
+		pinboard.mainSummaryObj = Child("Summary", pinboard.allPages[1]);
+		MenuButton("View map", pinboard.mainSummaryObj, () => pinboard.ViewMap(true));
+		pinboard.mapObj = Child("Map", pinboard.allPages[1], false);
+		MenuButton("Back", pinboard.mapObj, () => pinboard.ViewMap(false));
+		PinboardMap map = pinboard.maps = Add<PinboardMap>("Maps", pinboard.mapObj);
+		map.pinboard = pinboard;
+		map.refreshInfoLayout = map.gameObject.AddComponent<RefreshLayoutUI>();
+		foreach (string scene in new[] { Location, Residence })
+		{
+			GameObject page = Child(scene, map.gameObject);
+			map.allMaps.Add(page);
+			TextMeshProUGUI house = Add<TextMeshProUGUI>("House " + ResidenceNumber, page);
+			house.text = ResidenceNumber;
+			MapLocationClick click = house.gameObject.AddComponent<MapLocationClick>();
+			click.mapScript = map;
+			house.gameObject.AddComponent<Button>().onClick.AddListener(click.Click);
+		}
+		Blanked(map);
+	}
+
+	/// <summary>Where the truck stands on the Suburb's back street; the crew arrives 10 m behind it.</summary>
+	public static readonly Vector3 BackStreet = new Vector3(60f, 0f, 0f);
+
+	/// <summary>The Suburb's second way in, the back street, to pick on the hideout's pinboard: the truck and the crew arrive there; the drone and the leaving camera keep their routes.</summary>
+	static void BuildSuburbBackStreet(WorldManager wm)
+	{
+		LocationSpawnPoint front = wm.spawnPoints[0];
+		var back = new LocationSpawnPoint { truckSpawnPoint = Child("BackTruckSpawn", wm.gameObject).transform, playerSpawns = ListOf(Child("BackPlayerSpawn", wm.gameObject).transform), lobbyCamPosOnLeave = front.lobbyCamPosOnLeave };
+		back.truckSpawnPoint.position = BackStreet;
+		back.playerSpawns[0].position = BackStreet + new Vector3(0f, 1f, -10f);
+		wm.spawnPoints.Add(back);
+		DroneDeliverySystem drone = Object.FindObjectOfType<DroneDeliverySystem>();
+		foreach (LocationSpawnPoint point in wm.spawnPoints)
+		{
+			point.droneSpawn = drone.normalSpawnPosition;
+			point.droneFastSpawn = drone.fastDeliverySpawn;
+			point.droneDeliveryPoint = drone.deliveryPoint;
+			point.leavePoint = drone.leavePoint;
+		}
+	}
+
+	/// <summary>The Suburb's arrival points on the hideout pinboard's location page: a button each, and a mark that shows the chosen one.</summary>
+	static void ArrivalPoints(Pinboard pinboard, Location suburb)
+	{
+		suburb.canSelectSpawnPoint = true;
+		suburb.spawnPointNames = ListOf("front street", "back street");
+		suburb.spawnPointImages = ListOf(new Sprite { name = "Suburb arrival points" });
+		for (int i = 0; i < suburb.spawnPointNames.Count; i++)
+		{
+			int point = i;
+			TextMeshProUGUI mark = Add<TextMeshProUGUI>("Arrival point " + i, pinboard.allPages[2]);
+			mark.text = "X";
+			MenuButton(suburb.spawnPointNames[i], mark.gameObject, () => pinboard.SetSpawnPoint(point));
+			pinboard.startPointButtons.Add(mark);
+		}
 	}
 
 	/// <summary>A pinboard's camera, off until the player uses the pinboard by its activator in front of it.</summary>

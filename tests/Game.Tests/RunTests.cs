@@ -712,5 +712,68 @@ public class RunTests : GameTest
 		Assert.True(Engine.RunUntil(() => WM.quotaManager.currentQuota > 0, 600));
 		Assert.Equal(400, WM.quotaManager.currentQuota);
 	}
-}
 
+	[Fact]
+	public void TheHostPicksTheSuburbsBackStreetToArriveByAndTheRunPinboardsMapShowsTheHousesFinds()
+	{
+		Hideout();
+		Pinboard pinboard = OpenPinboard();
+		Click(Named(GameScenes.Location));
+		Engine.RunFrames(60);
+		Assert.Equal("arrival point: front street", pinboard.arrivalPointTxt.text);
+		Click(pinboard.startPointButtons[1].GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.Equal("arrival point: back street", pinboard.arrivalPointTxt.text);
+		Assert.True(pinboard.startPointButtons[1].enabled);
+		Assert.False(pinboard.startPointButtons[0].enabled);
+		Click(Named(GameScenes.Residence)); // a location with one way in hides the choice
+		Assert.False(pinboard.arrivalPointTxt.gameObject.activeSelf);
+		Assert.False(pinboard.startPointButtons[1].gameObject.activeSelf);
+		Assert.Equal(0, pinboard.currentStartPoint);
+		Click(Named(GameScenes.Location));
+		Assert.Equal("arrival point: front street", pinboard.arrivalPointTxt.text);
+		Click(pinboard.startPointButtons[1].GetComponentInChildren<UnityEngine.UI.Button>());
+		Click(pinboard.summaryButtons.GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.True(Engine.RunUntil(() => ActiveScene == GameScenes.Location && Ready(), 3000));
+		Engine.RunFrames(60);
+		Assert.Equal(1, WM.spawnPointIndex);
+		Assert.Equal(GameScenes.BackStreet, WM.truckObj.position);
+		Assert.InRange(Vector3.Distance(Player.transform.position, GameScenes.BackStreet + new Vector3(0f, 0f, -10f)), 0f, 1.5f);
+
+		PickUp("Vase");
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		Click(runInfo.mainSummaryObj.GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.True(runInfo.mapObj.activeSelf);
+		Assert.False(runInfo.mainSummaryObj.activeSelf);
+		Assert.True(runInfo.maps.allMaps.Single(m => m.name == GameScenes.Location).activeSelf);
+		Assert.False(runInfo.maps.allMaps.Single(m => m.name == GameScenes.Residence).activeSelf);
+		Click(runInfo.maps.GetComponentInChildren<MapLocationClick>());
+		Assert.Equal(GameScenes.ResidenceNumber, runInfo.maps.hoverLocationNameTxt.text);
+		Assert.Equal("loot: 1/1\nstolen cars: 0/1\ncompleted jobs: 0/2", runInfo.maps.hoverLocationInfoTxt.text);
+	}
+
+	[Fact]
+	public void AtTheResidenceTheRunPinboardsReturnCanBeCancelledAndThenTakesTheCrewHome()
+	{
+		Hideout();
+		Travel(GameScenes.Residence);
+		Pinboard runInfo = Pinboard.Instance;
+		Face(runInfo.GetComponentInChildren<PinboardActivator>());
+		Tap("Interact");
+		Click(runInfo.runInfoButtons.GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.True(runInfo.cooldownToReturn);
+		Assert.True(Said("return home in 10 sec"));
+		Click(runInfo.returnCancelButton.GetComponent<UnityEngine.UI.Button>());
+		Assert.False(runInfo.cooldownToReturn);
+		Assert.False(runInfo.returnCountdownButtons.activeSelf);
+		Assert.True(runInfo.runInfoButtons.activeSelf);
+		Assert.True(Said("return to hideout cancelled"));
+		Engine.RunFrames(700); // past the countdown's 10 s
+		Assert.Equal(GameScenes.Residence, ActiveScene);
+
+		Click(runInfo.runInfoButtons.GetComponentInChildren<UnityEngine.UI.Button>());
+		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
+		Assert.Equal(2, WM.currentDay);
+	}
+}
