@@ -30,6 +30,15 @@ namespace UnityEngine
 
 		static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
+		// Unity serializes a list or an array only of what it serializes alone: primitives, strings, enums, its objects, its own structs and [Serializable] classes and structs.
+		static bool HoldsSerializable(Type collection)
+		{
+			Type t = collection.IsArray ? collection.GetElementType() : collection.GetGenericArguments()[0];
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			string space = t.Namespace ?? "";
+			return t.IsSerializable ? !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && !space.StartsWith("System") : t.IsValueType && space == "UnityEngine";
+		}
+
 		internal static void FillDefaults(object target, int depth = 0)
 		{
 			if (depth > 7) return;
@@ -40,8 +49,8 @@ namespace UnityEngine
 				Type t = f.FieldType;
 				if (value != null) continue;
 				if (t == typeof(string)) f.SetValue(target, "");
-				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
-				else if (IsList(t)) f.SetValue(target, Activator.CreateInstance(t));
+				else if (t.IsArray) { if (HoldsSerializable(t)) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0)); }
+				else if (IsList(t)) { if (HoldsSerializable(t)) f.SetValue(target, Activator.CreateInstance(t)); }
 				else if (IsSerializableClass(t))
 				{
 					object inner = Activator.CreateInstance(t, true);
@@ -66,6 +75,7 @@ namespace UnityEngine
 					return calls.CopyFor(map);
 				case Array array:
 				{
+					if (!HoldsSerializable(array.GetType())) return null;
 					Type element = array.GetType().GetElementType();
 					Array copy = Array.CreateInstance(element, array.Length);
 					for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), element, map, depth + 1), i);
@@ -75,6 +85,7 @@ namespace UnityEngine
 			Type vt = value.GetType();
 			if (IsList(vt))
 			{
+				if (!HoldsSerializable(vt)) return null;
 				var list = (IList)Activator.CreateInstance(vt);
 				Type element = vt.GetGenericArguments()[0];
 				foreach (object item in (IList)value) list.Add(CopyValue(item, element, map, depth + 1));

@@ -109,6 +109,25 @@ public class SessionTests : GameTest
 	}
 
 	[Fact]
+	public void AfterAFailedSteamInviteReloadsTheMenuTheAutoRegionButtonDoesNothing()
+	{
+		CSteamID friends = HostedLobby("ijkl9012-eu", "eu", ELobbyType.k_ELobbyTypeFriendsOnly);
+		Load(0);
+		ClickOnPage("OFFLINE OR ONLINE", "Online");
+		WaitForPage("MAIN");
+		SteamAPI.Post(new GameLobbyJoinRequested_t { m_steamIDLobby = friends });
+		Assert.True(Engine.RunUntil(() => NetworkManager.Instance != null && NetworkManager.Instance.runner.IsRunning, 60));
+		ClickOnPage("DISCONNECTED REASON", "OK");
+		ClickOnPage("MAIN", "Region");
+		MainMenu menu = Object.FindObjectOfType<MainMenu>();
+		string region = menu.preferredRegion;
+		ClickOnPage("REGION", "Auto"); // the reloaded menu found no regions: its check gave up, a network manager being there
+		Assert.Null(menu.regions);
+		Assert.Equal(region, menu.preferredRegion);
+		Assert.True(menu.pages.Find(p => p.name == "REGION").activeSelf);
+	}
+
+	[Fact]
 	public void TheHostsLobbyShowsItsSteamNicknameGoesPublicGivesItsCodeAndClosesWhenTheGameStarts()
 	{
 		Lobby lobby = HostOnlineToLobby();
