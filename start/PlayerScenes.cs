@@ -23,7 +23,7 @@ public static partial class GameScenes
 		player.footstepManager.groundTypes.Add(new GroundSoundType { groundTag = "Concrete" });
 		Aim(player.groundSensor, 0.5f, 90f);
 		Aim(player.roofSensor, 1.8f, -90f);
-		Aim(player.lowLedgeSensor, 0.9f, 0f);
+		Aim(player.lowLedgeSensor, 0.35f, 0f);
 		Aim(player.highLedgeSensor, 1.9f, 0f);
 
 		PlayerInventory inventory = player.inventory;

@@ -1,4 +1,5 @@
-// Stand-in for Easy Character Movement's CharacterMovement: moves its character by its velocity each physics step, with gravity and ground under the feet.
+// Stand-in for Easy Character Movement's CharacterMovement: moves its character by its velocity each physics step, with gravity and ground under the feet; sideways it stops (or slides along) at solid colliders higher than a step.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace ECM.Components
@@ -11,6 +12,7 @@ namespace ECM.Components
 	public class CharacterMovement : MonoBehaviour
 	{
 		const float Gravity = 9.81f;
+		const float StepOffset = 0.3f;
 
 		Rigidbody m_Rigidbody;
 		Vector3 m_Velocity;
@@ -66,11 +68,26 @@ namespace ECM.Components
 				Bounds b = c.bounds;
 				Vector3 lo = b.min, hi = b.max;
 				if (position.x < lo.x || position.x > hi.x || position.z < lo.z || position.z > hi.z) continue;
-				if (hi.y > position.y + 0.3f || position.y - hi.y > scanDistance || (found && hi.y <= hitInfo.groundPoint.y)) continue;
+				if (hi.y > position.y + StepOffset || position.y - hi.y > scanDistance || (found && hi.y <= hitInfo.groundPoint.y)) continue;
 				hitInfo.groundPoint = new Vector3(position.x, hi.y, position.z);
 				found = true;
 			}
 			return found;
+		}
+
+		// The sideways move that the character's capsule (above a step's height) makes before the solid colliders of the scene in its way, axis by axis; the velocity into one met is lost.
+		Vector3 Sideways(Vector3 step, ref Vector3 v)
+		{
+			CapsuleCollider capsule = GetComponent<CapsuleCollider>();
+			if (Body == null || capsule == null || !capsule.enabled || capsule.isTrigger) return step;
+			Bounds b = capsule.bounds;
+			Vector3 min = new Vector3(b.min.x, Mathf.Max(b.min.y, transform.position.y + StepOffset), b.min.z);
+			var mine = new List<(Collider, Bounds)> { (capsule, new Bounds((min + b.max) * 0.5f, b.max - min)) };
+			var others = Collisions.Live().FindAll(o => !o.collider.transform.IsChildOf(transform));
+			bool stopX = false, stopZ = false;
+			Vector3 moved = Collisions.Sweep(others, Body, mine, step, (axis, d, c, hit) => { if (axis == 0) stopX = true; else stopZ = true; });
+			v = new Vector3(stopX ? 0f : v.x, v.y, stopZ ? 0f : v.z);
+			return moved;
 		}
 
 		void FixedUpdate()
@@ -79,7 +96,7 @@ namespace ECM.Components
 			float dt = Time.deltaTime;
 			Vector3 v = velocity, p = transform.position;
 			if (!isGrounded || v.y > 0f) v.y -= Gravity * dt;
-			p += v * dt;
+			p += Sideways(new Vector3(v.x, 0f, v.z) * dt, ref v) + new Vector3(0f, v.y * dt, 0f);
 			// with nothing under the feet, a standing character stays at its height and a jumping one comes back to where it took off
 			float ground = ComputeGroundHit(p, transform.rotation, out GroundHit hit) ? hit.groundPoint.y : isGrounded ? p.y : m_LastGroundY;
 			isGrounded = m_GroundDetection && v.y <= 0f && p.y <= ground + 0.01f;

@@ -9,20 +9,27 @@ namespace UnityEngine
 		const float Skin = 0.001f;
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
-		/// <summary>Moves the loose bodies and returns the enabled colliders with their bodies and bounds after the move (for the trigger step).</summary>
-		internal static List<(Collider collider, Rigidbody body, Bounds bounds)> Step()
+		/// <summary>The enabled colliders of the active objects, with their bodies and bounds; the loose bodies go into the list given.</summary>
+		internal static List<(Collider collider, Rigidbody body, Bounds bounds)> Live(List<Rigidbody> bodies = null)
 		{
 			var all = new List<(Collider collider, Rigidbody body, Bounds bounds)>();
-			var bodies = new List<Rigidbody>();
 			foreach (GameObject go in Engine.LiveObjects())
 			{
 				if (!go.activeInHierarchy) continue;
 				foreach (Component c in go.m_Components)
 				{
 					if (c is Collider col && col.enabled) all.Add((col, Attached(go), col.bounds));
-					else if (c is Rigidbody rb && !rb.isKinematic && !rb.m_MovedByCharacter) bodies.Add(rb);
+					else if (bodies != null && c is Rigidbody rb && !rb.isKinematic && !rb.m_MovedByCharacter) bodies.Add(rb);
 				}
 			}
+			return all;
+		}
+
+		/// <summary>Moves the loose bodies and returns the enabled colliders with their bodies and bounds after the move (for the trigger step).</summary>
+		internal static List<(Collider collider, Rigidbody body, Bounds bounds)> Step()
+		{
+			var bodies = new List<Rigidbody>();
+			var all = Live(bodies);
 			var now = new HashSet<(Collider, Collider)>();
 			var entered = new List<(Collider, Collider, Vector3)>();
 			foreach (Rigidbody body in bodies)
@@ -30,37 +37,20 @@ namespace UnityEngine
 				if (body.useGravity) body.velocity += s_Gravity * Time.deltaTime;
 				Vector3 moved = OutOf(all, body);
 				if (body.velocity == Vector3.zero && moved == Vector3.zero) continue;
-				Vector3 step = body.velocity * Time.deltaTime;
-				for (int axis = 0; axis < 3; axis++)
+				var mine = new List<(Collider, Bounds)>();
+				foreach ((Collider c, Rigidbody owner, Bounds b) in all)
 				{
-					float d = Axis(step, axis);
-					if (d == 0f) continue;
-					Collider mine = null, hit = null;
-					foreach ((Collider c, Rigidbody owner, Bounds b) in all)
-					{
-						if (owner != body || c.isTrigger) continue;
-						Bounds at = new Bounds(b.center + moved, b.size);
-						foreach ((Collider other, Rigidbody otherBody, Bounds ob) in all)
-						{
-							if (otherBody == body || other.isTrigger || !Beside(at, ob, axis)) continue;
-							float gap = d < 0f ? Axis(ob.max, axis) - Axis(at.min, axis) : Axis(ob.min, axis) - Axis(at.max, axis);
-							if (d < 0f ? gap <= Skin && gap > d : gap >= -Skin && gap < d)
-							{
-								d = gap;
-								mine = c;
-								hit = other;
-							}
-						}
-					}
-					moved += Along(axis, d);
-					if (hit == null) continue;
+					if (owner == body && !c.isTrigger) mine.Add((c, new Bounds(b.center + moved, b.size)));
+				}
+				moved += Sweep(all, body, mine, body.velocity * Time.deltaTime, (axis, d, c, hit) =>
+				{
 					Rigidbody hitBody = hit.attachedRigidbody;
 					Vector3 relative = body.velocity - (hitBody != null ? hitBody.velocity : Vector3.zero);
 					// a body that lands comes to rest; one that meets a side stops on that axis only
 					body.velocity = axis == 1 && d <= 0f ? Vector3.zero : body.velocity - Along(axis, Axis(body.velocity, axis));
-					now.Add((mine, hit));
-					if (!s_Touching.Contains((mine, hit))) entered.Add((mine, hit, relative));
-				}
+					now.Add((c, hit));
+					if (!s_Touching.Contains((c, hit))) entered.Add((c, hit, relative));
+				});
 				if (moved == Vector3.zero) continue;
 				body.transform.position += moved;
 				for (int i = 0; i < all.Count; i++)
@@ -75,6 +65,37 @@ namespace UnityEngine
 				Triggers.Send(other, "OnCollisionEnter", new Collision { collider = mine, relativeVelocity = relative });
 			}
 			return all;
+		}
+
+		/// <summary>Moves a body's solid colliders (at the bounds given) by the step, axis by axis, each axis stopping at the first solid collider of another body in the way;
+		/// for each axis stopped, calls hit with the axis, the distance moved on it, the collider of the body and the one met. Gives the move.</summary>
+		internal static Vector3 Sweep(List<(Collider collider, Rigidbody body, Bounds bounds)> all, Rigidbody body, List<(Collider, Bounds)> mine, Vector3 step, System.Action<int, float, Collider, Collider> hit)
+		{
+			Vector3 moved = Vector3.zero;
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float d = Axis(step, axis);
+				if (d == 0f) continue;
+				Collider me = null, met = null;
+				foreach ((Collider c, Bounds b) in mine)
+				{
+					Bounds at = new Bounds(b.center + moved, b.size);
+					foreach ((Collider other, Rigidbody otherBody, Bounds ob) in all)
+					{
+						if (otherBody == body || other.isTrigger || !Beside(at, ob, axis)) continue;
+						float gap = d < 0f ? Axis(ob.max, axis) - Axis(at.min, axis) : Axis(ob.min, axis) - Axis(at.max, axis);
+						if (d < 0f ? gap <= Skin && gap > d : gap >= -Skin && gap < d)
+						{
+							d = gap;
+							me = c;
+							met = other;
+						}
+					}
+				}
+				moved += Along(axis, d);
+				if (met != null) hit(axis, d, me, met);
+			}
+			return moved;
 		}
 
 		// A body put into a solid collider is pushed out of it the shortest way (upwards on a tie), as Unity's depenetration does; the character's body, whose contacts are not simulated, pushes nothing.

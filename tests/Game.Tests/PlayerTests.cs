@@ -94,6 +94,31 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
+	public void WalkingIntoTheGardenFenceOrALockedDoorStopsThePlayerAtItAndAslantSlidesAlongIt()
+	{
+		FPP_Player player = Hideout();
+		Bounds fence = Thing("Garden Fence").GetComponent<Collider>().bounds;
+		player.transform.SetPositionAndRotation(new Vector3(fence.min.x - 1.5f, 0.1f, fence.min.z + 0.1f), Quaternion.Euler(0f, 90f, 0f));
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(60);
+		Assert.InRange(player.transform.position.x + 0.5f, fence.min.x - 0.05f, fence.min.x); // the capsule's front against the fence, no jump, no vault
+		player.transform.rotation = Quaternion.Euler(0f, 45f, 0f);
+		Engine.RunFrames(15);
+		Input.SetAxis("Vertical", 0f);
+		Assert.InRange(player.transform.position.x + 0.5f, fence.min.x - 0.05f, fence.min.x);
+		Assert.True(player.transform.position.z > fence.min.z + 0.5f);
+
+		GameObject door = Thing("SimpleLockDoor");
+		Bounds closed = door.GetComponent<Collider>().bounds;
+		player.transform.SetPositionAndRotation(new Vector3(closed.center.x, 0.1f, closed.min.z - 2f), Quaternion.identity);
+		Input.SetAxis("Vertical", 1f);
+		Engine.RunFrames(60);
+		Input.SetAxis("Vertical", 0f);
+		Assert.True(door.GetComponent<Openable>().isLocked);
+		Assert.InRange(player.transform.position.z + 0.5f, closed.min.z - 0.05f, closed.min.z);
+	}
+
+	[Fact]
 	public void HoldingInteractOnTheMusicBoxFillsTheCrosshairThenPlaysIt()
 	{
 		FPP_Player player = Hideout();
