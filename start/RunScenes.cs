@@ -486,7 +486,7 @@ public static partial class GameScenes
 		CarController car = Add<CarController>("Car");
 		car.gameObject.AddComponent<NetworkObject>();
 		car.gameObject.AddComponent<Rigidbody>();
-		car.transform.position = RunSpot(12) + new Vector3(0f, -1f, 3f);
+		car.transform.position = RunSpot(12) + new Vector3(0f, -1f, -7f); // on the street, facing the buyer's lot ahead
 		car.drivetrain = car.gameObject.AddComponent<SCC_Drivetrain>();
 		car.carValue = 2000;
 		car.fuelLeft = 40f;
@@ -514,7 +514,7 @@ public static partial class GameScenes
 		buyer.gameObject.AddComponent<NetworkObject>();
 		buyer.transform.position = RunSpot(13) + new Vector3(0f, -1f, 3f);
 		buyer.sensor = Add<TriggerSensor>("Sell zone", buyer.gameObject);
-		buyer.sensor.transform.position = new Vector3(18f, 1f, 12.9f); // the buyer's lot, where the car is parked
+		buyer.sensor.transform.position = new Vector3(18f, 1f, 12.9f); // the buyer's lot, by the sell point
 		Trigger(buyer.sensor.gameObject, new Vector3(4f, 2f, 2f));
 		Blanked(buyer);
 		Station<CarSellPoint>("Car sell point", 13, new Vector3(0.5f, 0.5f, 0.5f)).carSellTrigger = buyer;

@@ -348,7 +348,7 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
-	public void ACarSoldAtTheBuyerPaysItsValueAndTheTrunkLootIntoTheQuota()
+	public void ACarDrivenByTheThrottleToTheBuyersLotSellsForItsValueAndTheTrunkLootIntoTheQuota()
 	{
 		Heist();
 		CarController car = Object.FindObjectOfType<CarController>();
@@ -356,8 +356,22 @@ public class RunTests : GameTest
 		Vector3 trunk = car.carTrunk.transform.position;
 		DropAt(new Vector3(trunk.x, 0.1f, trunk.z), new Vector3(0f, 0f, 1f)); // into the open trunk, from behind the car
 		Pickupable loot = Dropped("Golden statue");
-		CarSellPoint sellPoint = Object.FindObjectOfType<CarSellPoint>(); // the car stands in the buyer's lot
-		Face(sellPoint);
+		Face(car.GetComponentInChildren<CarTrigger>());
+		Hold("Interact", 1f);
+		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
+		TriggerSensor lot = Object.FindObjectOfType<CarSellTrigger>().sensor;
+		Assert.DoesNotContain(car.GetComponentInChildren<CarTrigger>().gameObject, lot.Detections);
+		Input.SetAxis("Vertical", 1f); // the throttle, up the street
+		Assert.True(Engine.RunUntil(() => car.transform.position.z > 10.5f, 5 * 60));
+		Assert.True(car.currentSpeed > 7.5f);
+		Input.SetAxis("Vertical", -1f); // the brake
+		Assert.True(Engine.RunUntil(() => car.currentSpeed < 1f, 2 * 60));
+		Input.SetAxis("Vertical", 0f);
+		Engine.RunFrames(30);
+		Assert.Contains(car.GetComponentInChildren<CarTrigger>().gameObject, lot.Detections);
+		Tap("Interact"); // gets out
+		Assert.False(WM.carManager.drivingCar);
+		Face(Object.FindObjectOfType<CarSellPoint>());
 		Hold("Interact", 1.1f);
 		Assert.Equal(2000 + 800, WM.quotaManager.currentQuota);
 		Assert.True(car == null);
