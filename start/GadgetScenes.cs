@@ -152,10 +152,10 @@ public static partial class GameScenes
 		return heat;
 	}
 
-	/// <summary>The hideout's back row: the gadgets lying on the floor, and a garden fence that the player vaults by jumping at it.</summary>
+	/// <summary>The hideout's back row: the gadgets lying on the floor (for a new save), and a garden fence that the player vaults by jumping at it.</summary>
 	static void BuildHideoutGadgets()
 	{
-		for (int i = 0; i < s_GadgetsLying.Length; i++)
+		if (NewHideout) for (int i = 0; i < s_GadgetsLying.Length; i++)
 		{
 			Vector3 at = new Vector3(3f + (i % 6) * 1.5f, 0.25f, i < 6 ? -16f : -18f);
 			Object.Instantiate(s_Items[s_GadgetsLying[i]].itemDropPrefab, at, Quaternion.identity).name = s_GadgetsLying[i];

@@ -79,13 +79,18 @@ public static partial class GameScenes
 		return cursor;
 	}
 
+	const string HideoutSaveKey = "HideoutObjects";
+
+	/// <summary>A new save: the hideout's saver has kept nothing yet, so the hideout's starting items are laid; afterwards the saver brings back what lay there.</summary>
+	static bool NewHideout => !ES3.KeyExists(HideoutSaveKey, new ES3Settings(ES3.Location.File));
+
 	static void BuildHideout()
 	{
 		WorldManager wm = BuildWorld("Floor", 40f, new Vector3(0f, 1f, 0f), 4);
 		wm.saveOnQuit = true;
-		// the saver keeps what the players placed (delivered furniture, moved over the network); the scene's own machines and items are built with it
+		// the saver keeps what the players placed and what lies there (moved over the network); the scene's own machines are built with it, its starting items only for a new save
 		wm.sceneSaver = Add<SaveSceneObjects>("SceneSaver", wm.gameObject);
-		wm.sceneSaver.saveKey = "HideoutObjects";
+		wm.sceneSaver.saveKey = HideoutSaveKey;
 		wm.sceneSaver.saveOnlyOfType = true;
 		wm.sceneSaver.toSaveType = "NetworkTransform";
 		foreach (string name in new[] { "Casual", "Normal", "Hard" }) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = name, descriptions = new List<string>() });

@@ -434,9 +434,10 @@ public static partial class GameScenes
 		}
 	}
 
-	/// <summary>An item lying in or on a thing of the corner.</summary>
+	/// <summary>An item lying in or on a thing of the corner (for a new save; afterwards the hideout's saver keeps it).</summary>
 	static void Loot(Item item, GameObject holder, Vector3 localPosition)
 	{
+		if (!NewHideout) return;
 		GameObject loot = Object.Instantiate(item.itemDropPrefab, holder.transform);
 		loot.name = item.itemName;
 		loot.transform.localPosition = localPosition;

@@ -127,7 +127,7 @@ public static partial class GameScenes
 		Engine.Resources["LootHandPrefabs/" + item.itemHoldingPrefab.name] = item.itemHoldingPrefab;
 	}
 
-	/// <summary>An item asset with its drop prefab: a small networked box that can be picked up, known to the save's prefab list.</summary>
+	/// <summary>An item asset with its drop prefab: a small networked box that can be picked up, known to the save's prefab list, moved over the network (so the hideout's saver keeps it).</summary>
 	static Item ItemAsset(string name)
 	{
 		Item item = ScriptableObject.CreateInstance<Item>();
@@ -137,17 +137,18 @@ public static partial class GameScenes
 		drop.assignedItem = item;
 		drop.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		drop.gameObject.AddComponent<Rigidbody>();
+		drop.gameObject.AddComponent<NetworkTransform>();
 		ES3ReferenceMgrBase.AddPrefab(drop.gameObject.AddComponent<ES3Prefab>());
 		item.itemDropPrefab = drop.gameObject;
 		s_Items[name] = item;
 		return item;
 	}
 
-	/// <summary>Behind the spawn points: the items lying on the floor in a row, a wooden crate and a music box on a shelf.</summary>
+	/// <summary>Behind the spawn points: the items lying on the floor in a row (for a new save), a wooden crate and a music box on a shelf.</summary>
 	static void BuildHideoutItems()
 	{
 		string[] lying = { "Golden Watch", "Television", "Crowbar", "Silenced Pistol", "Pistol Ammo", "First Aid Kit", "Credit Card Skimmer", "Credit Card" };
-		for (int i = 0; i < lying.Length; i++)
+		if (NewHideout) for (int i = 0; i < lying.Length; i++)
 		{
 			GameObject placed = Object.Instantiate(s_Items[lying[i]].itemDropPrefab, new Vector3(-6f + i * 1.5f, 0.25f, -4f), Quaternion.identity);
 			placed.name = lying[i];

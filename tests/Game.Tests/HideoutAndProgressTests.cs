@@ -93,7 +93,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The host clicks to go home on the run's pinboard; the summary takes the crew back to the hideout the next day.</summary>
-	static void GoHome()
+	internal static void GoHome()
 	{
 		Click(OpenPinboard(), "Return home");
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 3000));

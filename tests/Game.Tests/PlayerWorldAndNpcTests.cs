@@ -581,4 +581,26 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => Player.isDead, 2 * Second));
 		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
 	}
+
+	static Pickupable[] Lying(string itemName) => Object.FindObjectsOfType<Pickupable>().Where(p => p.assignedItem.itemName == itemName).ToArray();
+
+	[Fact]
+	public void WhatIsTakenFromTheHideoutIsNotBackAfterARunAndWhatIsDroppedThereLiesWhereItWasDropped()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.PickUp("Golden Watch");
+		StandAt(new Vector3(2f, 0.1f, 6f), 90f);
+		PressAction("Drop", 1, Second);
+		Vector3 dropped = Lying("Golden Watch").Single().transform.position;
+		HideoutAndProgressTests.PickUp("Crowbar");
+
+		Travel(GameScenes.Location);
+		HideoutAndProgressTests.GoHome();
+		Assert.True(Engine.RunUntil(() => Lying("Golden Watch").Length > 0, 2 * Second));
+		Engine.RunFrames(Second);
+		Assert.True(Vector3.Distance(dropped, Lying("Golden Watch").Single().transform.position) < 0.01f);
+		Assert.Empty(Lying("Crowbar"));
+		Assert.Single(Lying("Television"));
+		Assert.Contains(Player.inventory.itemSlots, s => s.assignedItem?.itemName == "Crowbar");
+	}
 }
