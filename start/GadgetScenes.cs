@@ -70,6 +70,7 @@ public static partial class GameScenes
 		bow.cameraForce = Recoil(crossbow, player);
 		bow.shotSensor = shot;
 		crossbow.triggerEventOnUse.AddListener(bow.TriggerShot);
+		DroneUpgrades(player, crossbow.ammoTypes.Find(darts => darts.diversion).shotPrefab);
 
 		Weapon blowtorch = Tool(weapons, "Blowtorch");
 		blowtorch.continousUse = true;
@@ -110,6 +111,24 @@ public static partial class GameScenes
 		InvisibilityTool invisibility = Blanked(cloak.FPP_Object.AddComponent<InvisibilityTool>());
 		invisibility.player = player;
 		invisibility.timeTxt.gameObject.SetActive(false);
+	}
+
+	/// <summary>The drone's upgrade modules, which the drone's manager knows by their IDs: loot held in the hand whose use installs it into the drone in the inventory.
+	/// The beeper lets the drone sound a noise (a diversion dart's) that draws the NPCs within earshot; the scanner (with its sweep on the drone's camera) marks what lies around the drone.</summary>
+	static void DroneUpgrades(FPP_Player player, GameObject noise)
+	{
+		Item drone = s_Items["Drone"];
+		DroneController flying = drone.droneSpawnPrefab.GetComponent<DroneController>();
+		flying.beeperAlertPrefab = noise.GetComponent<NetworkObject>();
+		flying.scannerEffect = flying.camTransform.gameObject.AddComponent<TerrainScannerDEMO.SensorDetector>();
+		foreach (string kind in new[] { "beeper", "scanner" })
+		{
+			Item module = HideoutItem("Drone " + kind + " module", 300);
+			module.isLoot = module.isItemUpgrade = true;
+			module.itemToUpgrade = drone;
+			module.upgradeID = "drone_" + kind;
+			player.droneManager.allUpgrades.Add(new DroneUpgrade { upgradeID = module.upgradeID, upgradeName = "drone " + kind, unlockBeeper = kind == "beeper", unlockScanner = kind == "scanner" });
+		}
 	}
 
 	/// <summary>An ammunition item, picked up as a pack of the given count for the weapons that fire it.</summary>

@@ -268,7 +268,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
-	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or an upgrade module.</summary>
+	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or a drone upgrade module (the player's items).</summary>
 	static void BuildSuburbRandomLoot()
 	{
 		ItemActivator stand = Add<ItemActivator>("Loot stand");
@@ -281,7 +281,8 @@ public static partial class GameScenes
 		shelf.gameObject.AddComponent<NetworkObject>();
 		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
 		shelf.chanceToActivate = 50;
-		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+		shelf.randoms.Add(Hidden(Loot("Lockpicking magazine", shelf.transform.position), shelf));
+		foreach (string kind in new[] { "beeper", "scanner" }) shelf.randoms.Add(Hidden(Object.Instantiate(s_Items["Drone " + kind + " module"].itemDropPrefab, shelf.transform.position, Quaternion.identity).GetComponent<Pickupable>(), shelf));
 	}
 
 	/// <summary>What else lies on the back room's floor: a golden statue, a fuel can for the car, the master key, and a ring and two necklaces, one of them fake.</summary>

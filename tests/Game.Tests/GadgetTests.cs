@@ -378,4 +378,32 @@ public class GadgetTests : GameTest
 		Assert.Equal("Crowbar", InHand.assignedItem.itemName);
 		Assert.True(Told("cant throw here"));
 	}
+
+	[Fact]
+	public void AScannerModuleFoundAtTheSuburbIsInstalledIntoTheDroneByUseAndTheDronesScanMarksTheCamera()
+	{
+		Random.InitState(1); // the shelf shows the scanner module
+		Hideout();
+		Take("Drone");
+		Travel(GameScenes.Location);
+		Take("Drone scanner module");
+		Press("next item");
+		Assert.Equal("Drone scanner module", InHand.assignedItem.itemName);
+		Press("Use");
+		Assert.True(Told("upgrade installed"));
+		Assert.Null(InHand.assignedItem);
+		Assert.True(Engine.RunUntil(Player.CheckIfCanInteract, Second));
+		Press("prev item");
+		Assert.Equal("Drone", InHand.assignedItem.itemName);
+
+		Stand(new Vector3(2f, 0.1f, 0f), 0f);
+		Press("Use");
+		DroneController drone = Object.FindObjectOfType<DroneController>();
+		Assert.True(drone.scannerInstalled);
+		Press("drone beeper");
+		Assert.False(Player.droneManager.beeperCooldown);
+		Press("drone scanner");
+		Assert.True(Player.droneManager.scannerCooldown);
+		Assert.True(Object.FindObjectOfType<SecurityCamera>().isMarked);
+	}
 }
