@@ -306,11 +306,30 @@ public static partial class GameScenes
 		back.keypadName = "Back door";
 		back.emergencyPowerUnit = Place<EmergencyPowerUnit>("EmergencyPowerUnit", corner, 8, 0.5f);
 
-		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
-		electronic.mainObj = electronic.gameObject;
-		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
+		// a closed safe: its walls, and in front its door hinged at the left edge (it swings out and round), which the electronic lock on it keeps shut until the code or the fuses remove the lock
+		GameObject box = Child("Electronic safe", corner);
+		box.transform.localPosition = new Vector3(9 * 2.2f, 1.7f, 0f);
+		foreach (var (center, size) in new[] { (new Vector3(0f, 0f, 0.6f), new Vector3(0.8f, 0.8f, 0.05f)), (new Vector3(-0.4f, 0f, 0.3f), new Vector3(0.05f, 0.8f, 0.6f)),
+			(new Vector3(0.4f, 0f, 0.3f), new Vector3(0.05f, 0.8f, 0.6f)), (new Vector3(0f, 0.4f, 0.3f), new Vector3(0.8f, 0.05f, 0.6f)), (new Vector3(0f, -0.4f, 0.3f), new Vector3(0.8f, 0.05f, 0.6f)) })
+		{
+			BoxCollider wall = box.AddComponent<BoxCollider>();
+			wall.center = center;
+			wall.size = size;
+		}
+		ElectronicSafe electronic = Add<ElectronicSafe>("ElectronicSafe", box);
+		electronic.transform.localPosition = new Vector3(-0.4f, 0f, 0f);
+		electronic.gameObject.AddComponent<NetworkObject>();
+		BoxCollider plate = electronic.gameObject.AddComponent<BoxCollider>();
+		plate.center = new Vector3(0.4f, 0f, 0f);
+		plate.size = new Vector3(0.8f, 0.8f, 0.05f);
+		Blanked(electronic).mainObj = box;
+		Openable safeDoor = Blanked(electronic.gameObject.AddComponent<Openable>());
+		safeDoor.windowEnterables = null;
+		safeDoor.openByRotation = true;
+		safeDoor.openedEulerAngles = new Vector3(0f, 170f, 0f); // wide open, out of the way of the safe's inside
+		electronic.itemTrigger = Child("ItemTrigger", box, false).AddComponent<TriggerSensor>();
 		Trigger(electronic.itemTrigger.gameObject, LootPlace, new Vector3(0f, 0f, 0.3f));
-		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));
+		Loot(ItemAsset("Cash"), box, new Vector3(0f, 0f, 0.3f));
 
 		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
 		safe.isPracticeSafe = true;

@@ -406,4 +406,40 @@ public class GadgetTests : GameTest
 		Assert.True(Player.droneManager.scannerCooldown);
 		Assert.True(Object.FindObjectOfType<SecurityCamera>().isMarked);
 	}
+
+	[Fact]
+	public void TheElectronicSafesDoorOpensOnceItsCodeIsEnteredAndNotBeforeAndOnlyThenIsTheCashTaken()
+	{
+		Hideout();
+		ElectronicSafe safe = Object.FindObjectOfType<ElectronicSafe>();
+		Openable door = safe.GetComponent<Openable>();
+		Pickupable cash = Object.FindObjectsOfType<Pickupable>().Single(p => p.assignedItem.itemName == "Cash");
+		Vector3 inside = cash.GetComponent<Collider>().bounds.center;
+		Assert.True(Engine.RunUntil(() => safe.itemTrigger.gameObject.activeSelf, 10 * Second));
+		Assert.True(Engine.RunUntil(() => !safe.itemTrigger.gameObject.activeSelf, 2 * Second));
+
+		Stand(inside + new Vector3(0f, -1.6f, 1.5f), 180f); // behind the safe, its back wall is in the way
+		LookAt(inside, 1.2f);
+		Assert.Same(safe.mainObj, Player.currentDetected);
+		Stand(inside + new Vector3(0f, -1.6f, -1.5f), 0f);
+		LookAt(inside, 1.2f);
+		Assert.Same(safe.gameObject, Player.currentDetected);
+		Press("Interact");
+		Assert.False(door.isOpen);
+		Assert.True(cash != null);
+
+		Press("Relock");
+		ElectronicSafeMinigame game = Object.FindObjectOfType<ElectronicSafeMinigame>();
+		foreach (char digit in safe.code) MouseClick(game.keypadButtonsInOrder.Find(k => k.key == digit.ToString()));
+		MouseClick(game.keypadButtonsInOrder.Find(k => k.enterKey));
+		Assert.True(safe == null);
+		Engine.RunFrames(Second);
+		LookAt(inside, 1.2f);
+		Press("Interact");
+		Assert.True(door.isOpen);
+		Engine.RunFrames(Second);
+		PressAction("Interact", 2, 50);
+		Assert.True(cash == null);
+		Assert.Contains(Player.inventory.itemSlots, s => s.assignedItem?.itemName == "Cash");
+	}
 }
