@@ -549,7 +549,9 @@ public static partial class GameScenes
 		bench.bonusItemSlots = 1;
 		Furniture receiver = ShopFurniture("Military receiver", 350, 1);
 		receiver.activateBonus = "Police radio";
-		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair, receiver })
+		Furniture beacon = ShopFurniture("Requests beacon", 200, 1); // carried in the truck, at a location it marks the items that the requests ask for
+		beacon.prefab.gameObject.AddComponent<RequestsBeacon>().itemMarker = Engine.CreatePrefab("Request marker");
+		foreach (Furniture furniture in new[] { ShopFurniture("Armchair", 250, 1), bench, dlcChair, receiver, beacon })
 		{
 			FurnitureButton button = Add<FurnitureButton>(furniture.furnitureName, site.listPage);
 			button.website = site;

@@ -603,4 +603,35 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.Single(Lying("Television"));
 		Assert.Contains(Player.inventory.itemSlots, s => s.assignedItem?.itemName == "Crowbar");
 	}
+
+	[Fact]
+	public void ARequestsBeaconOrderedOnTheFurnitureSiteIsPlacedInTheTruckAndRidesAlongToTheLocation()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		Computer pc = Computer.Instance;
+		LookAt(pc.gameObject, 1.2f);
+		PressAction("Interact", 1, 2);
+		HideoutAndProgressTests.Click(pc, "Furniture");
+		FurnitureWebsite site = pc.GetComponentInChildren<FurnitureWebsite>();
+		HideoutAndProgressTests.Click(site, "Requests beacon");
+		HideoutAndProgressTests.Click(site, "Order");
+		Assert.True(site.thankYouPage.activeSelf);
+		PressAction("Escape", 1, 2);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null && Object.FindObjectOfType<DropBox>() == null, 20 * Second));
+		Engine.RunFrames(Second);
+
+		LookAt(Object.FindObjectOfType<RequestsBeacon>().gameObject, 1.2f);
+		PressAction("Interact", 90, 2);
+		Assert.True(Player.weaponManager.furnitureMode);
+		StandAt(new Vector3(-17f, 0.1f, -19.5f), 0f); // at the back of the truck, looking ahead into it
+		Player.cameraTransform.localRotation = Quaternion.identity;
+		Engine.RunFrames(5);
+		PressAction("Interact", 1, 2);
+		Assert.False(Player.weaponManager.furnitureMode);
+		Engine.RunFrames(Second);
+		Assert.Contains(Object.FindObjectOfType<RequestsBeacon>().gameObject, WM.truckItemsSaver.sensor.GetDetections());
+
+		Travel(GameScenes.Location);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null, 2 * Second));
+	}
 }
