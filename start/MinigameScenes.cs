@@ -357,6 +357,10 @@ public static partial class GameScenes
 
 		PracticeCar("LockedCar", corner, 13).isLocked = true;
 		PracticeCar("OldCar", corner, 16);
+		CarController dented = PracticeCar("DentedCar", corner, 17); // open and started without a hack, its body dented: a car toolbox repairs it
+		dented.requiresIgnitionHack = dented.hasAlarm = false;
+		dented.carDamage = 40f;
+		dented.carToolbox = RunItem("Car toolbox");
 
 		CustomWindow window = Place<CustomWindow>("CustomWindow", corner, 14, 1f);
 		window.glassCutterItem = tools.glassKnifeItem;
@@ -439,14 +443,15 @@ public static partial class GameScenes
 	/// <summary>A minigame's tool of this build of the scenes that no minigame manager field holds, made once by name.</summary>
 	static Item MinigameTool(string name) => s_Items.TryGetValue(name, out Item item) ? item : ItemAsset(name);
 
-	/// <summary>The minigames' tools on the computer store's main page: the player's minigame manager's and hands' own item assets, so a bought tool starts its minigame.</summary>
+	/// <summary>The minigames' tools on the computer store's main page: the player's minigame manager's and hands' own item assets, so a bought tool starts its minigame;
+	/// and the car toolbox, the item that the cars (the hideout's dented one and the locations') take for a repair.</summary>
 	static void BuildMinigameStore(Computer pc, ComputerStore store)
 	{
 		FPP_Player player = Object.FindObjectOfType<WorldManager>().PlayerPrefab.GetComponent<FPP_Player>();
 		MinigameManager tools = player.minigameManager;
 		Item hackTool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool").assignedItem;
 		foreach (var (item, price, stock) in new[] { (tools.simpleLockpickItem, 60, 5), (tools.bobbyPinItem, 90, 5), (tools.glassKnifeItem, 150, 3),
-			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1) })
+			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1), (RunItem("Car toolbox"), 150, 2) })
 		{
 			item.value = price;
 			StoreButton(pc, store, item, stock).reviews.Add(new ItemReview { stars = 5, review = "Does the job" });

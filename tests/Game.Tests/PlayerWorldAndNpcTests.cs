@@ -634,4 +634,18 @@ public class PlayerWorldAndNpcTests : GameTest
 		Travel(GameScenes.Location);
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null, 2 * Second));
 	}
+
+	[Fact]
+	public void ACarToolboxBoughtAtTheStoreRepairsTheDentedCarOnRelockAndWearsByTheRepair()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.Order("Car toolbox");
+		Assert.Equal("Car toolbox", HideoutAndProgressTests.PickUp("Car toolbox").assignedItem.itemName);
+		CarController car = GameObject.Find("DentedCar").GetComponent<CarController>();
+		Assert.Equal(40f, car.carDamage);
+		LookAt(car.GetComponentInChildren<CarTrigger>().gameObject, 1.2f);
+		PressAction("Relock", 1, 2);
+		Assert.Equal(0f, car.carDamage);
+		Assert.Equal(40f, InHand.ReturnCurrentDamage());
+	}
 }
