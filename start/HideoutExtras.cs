@@ -106,12 +106,12 @@ public static partial class GameScenes
 		foreach (Item item in new[] { HideoutItem("weed seeds", 50), SkillBook("weedKeeperSkill", 150), SkillBook("interrogatorSkill", 200), SkillBook("masterLockpickSkill", 250), jammer, zipTies }) StoreButton(pc, store, item, 3);
 	}
 
-	/// <summary>The victory / game over screen's parts: the world rewards to choose from, the reward card (a button), the stats texts and the continue button.</summary>
+	/// <summary>The victory / game over screen's parts: the world rewards to choose from (the drop-off box that the Suburb offers among them), the reward card (a button), the stats texts and the continue button.</summary>
 	static void BuildVictoryScreen(VictoryManager victory)
 	{
 		victory.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "Click" };
 		victory.refreshLayout = victory.canvasObject.AddComponent<RefreshLayoutUI>();
-		foreach (string pref in new[] { "keepCreditsReward", "extraSlotReward", "cheaperToolsReward", "fasterDroneReward" })
+		foreach (string pref in new[] { "keepCreditsReward", "extraSlotReward", "cheaperToolsReward", "fasterDroneReward", "dropOffBoxReward" })
 		{
 			VictoryReward reward = Add<VictoryReward>(pref, victory.gameObject);
 			reward.rewardPref = pref;
@@ -119,6 +119,7 @@ public static partial class GameScenes
 			victory.rewards.Add(reward);
 		}
 		victory.rewards[3].requiredRewardToUnlock = "keepCreditsReward";
+		victory.rewards[4].requiredRewardToUnlock = "extraSlotReward"; // the locations' drop-off box, offered once the extra slot is won
 		victory.victoryRewardUI = Blanked(Add<VictoryRewardUI>("RewardCard", victory.rewardsObj));
 		victory.victoryRewardUI.victoryManager = victory;
 		victory.victoryRewardUI.gameObject.AddComponent<Animation>();

@@ -615,7 +615,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(victory.continueButton.activeSelf);
 		Assert.Equal(80f, WM.currentWorldXP);
 		Assert.Contains("global rank: #1", victory.globalScoreTexts[0].text);
-		Assert.Contains("rewards unlocked: 1/4", victory.globalScoreTexts[0].text);
+		Assert.Contains("rewards unlocked: 1/5", victory.globalScoreTexts[0].text);
 
 		WorldManager before = WM;
 		PointerClick(victory.continueButton);

@@ -648,4 +648,32 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.Equal(0f, car.carDamage);
 		Assert.Equal(40f, InHand.ReturnCurrentDamage());
 	}
+
+	[Fact]
+	public void AVictoryAfterTheExtraSlotRewardOffersTheDropOffBoxWhichThenStandsForSaleAtTheSuburb()
+	{
+		Load(1);
+		Engine.Frame();
+		HideoutAndProgressTests.ReachHideout();
+		foreach (string pick in new[] { "extraSlotReward", "dropOffBoxReward" })
+		{
+			WM.gainedWorldXP = 40f; // doubled by a victory: a world level up, which offers the rewards
+			WM.RPC_AddMoney(2000 - WM.sharedMoney); // the debt paid
+			VictoryManager victory = WM.victoryManager;
+			Engine.Frame();
+			victory.RPC_ActivateVictory();
+			Assert.True(Engine.RunUntil(() => victory.spawnedUIs.Count > 0, 10 * Second));
+			Assert.Equal(pick == "dropOffBoxReward", victory.spawnedUIs.Exists(ui => ui.assignedReward.rewardPref == "dropOffBoxReward"));
+			PointerClick(victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == pick).gameObject);
+			Assert.True(Engine.RunUntil(() => victory.continueButton.activeSelf, 10 * Second));
+			WorldManager before = WM;
+			PointerClick(victory.continueButton);
+			Assert.True(Engine.RunUntil(() => WM != before && GameScenes.Reached(), Program.MaxFrames));
+		}
+		SkipHideoutIntro();
+		Travel(GameScenes.Location);
+		DropOffBox box = Object.FindObjectOfType<DropOffBox>();
+		Assert.True(Engine.RunUntil(() => box.isLocked, 2 * Second));
+		Assert.True(box.gameObject.activeInHierarchy);
+	}
 }
