@@ -223,7 +223,7 @@ public static partial class GameScenes
 		string[] names = { "Casual", "Normal", "Hard" };
 		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i] });
 		RunChallenges(wm.challengesManager);
-		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
+		wm.policeManager = BuildPolice(world);
 		Blanked(wm);
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
@@ -460,6 +460,7 @@ public static partial class GameScenes
 		motion.posessionNumber = "010";
 		motion.highlight = motion.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
 		motion.sensor = Add<TriggerSensor>("Range", motion.gameObject);
+		Trigger(motion.sensor.gameObject, new Vector3(3f, 1.8f, 3f), new Vector3(0f, -0.4f, -2f)); // the room in front of it, above the floor
 		motion.sensor.OnDetected.AddListener(g => motion.DetectedPlayer(true));
 		Add<VolumetricLights.VolumetricLight>("Beam", motion.gameObject);
 		Blanked(motion).alarmSource.clip = Alarm();
@@ -476,6 +477,9 @@ public static partial class GameScenes
 
 		SmokeDetector smoke = Station<SmokeDetector>("Smoke detector", 11, new Vector3(0.2f, 0.1f, 0.2f));
 		Blanked(smoke);
+		TriggerSensor fumes = Add<TriggerSensor>("Sensing", smoke.gameObject); // what comes under it sets it off (the prefab's event calls TriggerAlarm)
+		Trigger(fumes.gameObject, new Vector3(3f, 1.8f, 3f), new Vector3(0f, -0.4f, -2f));
+		fumes.OnDetected.AddListener(g => smoke.TriggerAlarm());
 		keypad.assignedSmokeDetector = smoke;
 	}
 

@@ -676,4 +676,26 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => box.isLocked, 2 * Second));
 		Assert.True(box.gameObject.activeInHierarchy);
 	}
+
+	[Fact]
+	public void AtTheSuburbTheMotionSensorDetectsThePlayerMovingInFrontOfItAndTheSmokeDetectorSetsOffTheKeypadsAlarm()
+	{
+		EnterSuburb();
+		MotionSensor motion = Object.FindObjectOfType<MotionSensor>();
+		SmokeDetector smoke = Object.FindObjectOfType<SmokeDetector>();
+		Keypad keypad = Object.FindObjectOfType<Keypad>();
+		Assert.True(Engine.RunUntil(() => smoke.assignedKeypad == keypad, 2 * Second));
+		StandAt(motion.transform.position + new Vector3(-1.4f, -1.5f, -2f), 90f);
+		Assert.False(motion.alarmSource.isPlaying);
+		Walk(Second / 2);
+		Assert.True(Engine.RunUntil(() => motion.alarmSource.isPlaying, Second));
+		Assert.True(Said("you were detected by motion sensor"));
+		Assert.True(motion.isMarked);
+
+		Assert.False(keypad.alarmSource.isPlaying);
+		StandAt(smoke.transform.position + new Vector3(0f, -1.5f, -2f), 0f);
+		Assert.True(smoke.alarmTriggered);
+		Assert.True(Engine.RunUntil(() => keypad.alarmSource.isPlaying, Second));
+		Assert.True(Said("alarm triggered"));
+	}
 }
