@@ -221,7 +221,7 @@ public static partial class GameScenes
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		int[] goldenCardChance = { 0, 15, 80 }, vipChance = { 0, 5, 100 };
 		string[] names = { "Casual", "Normal", "Hard" };
-		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i] });
+		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i], policemanWander = i == 2 });
 		RunChallenges(wm.challengesManager);
 		wm.policeManager = BuildPolice(world);
 		Blanked(wm);

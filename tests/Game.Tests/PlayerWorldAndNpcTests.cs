@@ -698,4 +698,24 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => keypad.alarmSource.isPlaying, Second));
 		Assert.True(Said("alarm triggered"));
 	}
+
+	[Fact]
+	public void OnHardThePolicemanOnTheSuburbsBeatComesToCheckOutWhereTheMotionSensorRaisedTheAlarm()
+	{
+		EnterHideout();
+		SkipHideoutIntro();
+		PickHard();
+		Travel(GameScenes.Location);
+		NPC cop = Police.wanderingPoliceman;
+		Assert.True(Engine.RunUntil(() => cop.gameObject.activeInHierarchy, 5 * Second));
+		MotionSensor motion = Object.FindObjectOfType<MotionSensor>();
+		StandAt(motion.transform.position + new Vector3(-1.4f, -1.5f, -2f), 90f);
+		Walk(Second / 2);
+		Assert.True(Engine.RunUntil(() => motion.alarmSource.isPlaying, Second));
+		Vector3 alarm = Police.lastSeenPosition;
+		Assert.True(Engine.RunUntil(() => cop.checkOut, 2 * Second));
+		float away = Vector3.Distance(cop.transform.position, alarm);
+		Engine.RunFrames(3 * Second);
+		Assert.True(Vector3.Distance(cop.transform.position, alarm) < away - 3f);
+	}
 }
