@@ -306,11 +306,30 @@ public static partial class GameScenes
 		back.keypadName = "Back door";
 		back.emergencyPowerUnit = Place<EmergencyPowerUnit>("EmergencyPowerUnit", corner, 8, 0.5f);
 
-		ElectronicSafe electronic = Place<ElectronicSafe>("ElectronicSafe", corner, 9, 0.8f);
-		electronic.mainObj = electronic.gameObject;
-		electronic.itemTrigger = Child("ItemTrigger", electronic.gameObject, false).AddComponent<TriggerSensor>();
+		// a closed safe: its walls, and in front its door hinged at the left edge (it swings out and round), which the electronic lock on it keeps shut until the code or the fuses remove the lock
+		GameObject box = Child("Electronic safe", corner);
+		box.transform.localPosition = new Vector3(9 * 2.2f, 1.7f, 0f);
+		foreach (var (center, size) in new[] { (new Vector3(0f, 0f, 0.6f), new Vector3(0.8f, 0.8f, 0.05f)), (new Vector3(-0.4f, 0f, 0.3f), new Vector3(0.05f, 0.8f, 0.6f)),
+			(new Vector3(0.4f, 0f, 0.3f), new Vector3(0.05f, 0.8f, 0.6f)), (new Vector3(0f, 0.4f, 0.3f), new Vector3(0.8f, 0.05f, 0.6f)), (new Vector3(0f, -0.4f, 0.3f), new Vector3(0.8f, 0.05f, 0.6f)) })
+		{
+			BoxCollider wall = box.AddComponent<BoxCollider>();
+			wall.center = center;
+			wall.size = size;
+		}
+		ElectronicSafe electronic = Add<ElectronicSafe>("ElectronicSafe", box);
+		electronic.transform.localPosition = new Vector3(-0.4f, 0f, 0f);
+		electronic.gameObject.AddComponent<NetworkObject>();
+		BoxCollider plate = electronic.gameObject.AddComponent<BoxCollider>();
+		plate.center = new Vector3(0.4f, 0f, 0f);
+		plate.size = new Vector3(0.8f, 0.8f, 0.05f);
+		Blanked(electronic).mainObj = box;
+		Openable safeDoor = Blanked(electronic.gameObject.AddComponent<Openable>());
+		safeDoor.windowEnterables = null;
+		safeDoor.openByRotation = true;
+		safeDoor.openedEulerAngles = new Vector3(0f, 170f, 0f); // wide open, out of the way of the safe's inside
+		electronic.itemTrigger = Child("ItemTrigger", box, false).AddComponent<TriggerSensor>();
 		Trigger(electronic.itemTrigger.gameObject, LootPlace, new Vector3(0f, 0f, 0.3f));
-		Loot(ItemAsset("Cash"), electronic.gameObject, new Vector3(0f, 0f, 0.3f));
+		Loot(ItemAsset("Cash"), box, new Vector3(0f, 0f, 0.3f));
 
 		Safe safe = Place<Safe>("PracticeSafe", corner, 10, 0.8f);
 		safe.isPracticeSafe = true;
@@ -338,6 +357,10 @@ public static partial class GameScenes
 
 		PracticeCar("LockedCar", corner, 13).isLocked = true;
 		PracticeCar("OldCar", corner, 16);
+		CarController dented = PracticeCar("DentedCar", corner, 17); // open and started without a hack, its body dented: a car toolbox repairs it
+		dented.requiresIgnitionHack = dented.hasAlarm = false;
+		dented.carDamage = 40f;
+		dented.carToolbox = RunItem("Car toolbox");
 
 		CustomWindow window = Place<CustomWindow>("CustomWindow", corner, 14, 1f);
 		window.glassCutterItem = tools.glassKnifeItem;
@@ -420,23 +443,25 @@ public static partial class GameScenes
 	/// <summary>A minigame's tool of this build of the scenes that no minigame manager field holds, made once by name.</summary>
 	static Item MinigameTool(string name) => s_Items.TryGetValue(name, out Item item) ? item : ItemAsset(name);
 
-	/// <summary>The minigames' tools on the computer store's main page: the player's minigame manager's and hands' own item assets, so a bought tool starts its minigame.</summary>
+	/// <summary>The minigames' tools on the computer store's main page: the player's minigame manager's and hands' own item assets, so a bought tool starts its minigame;
+	/// and the car toolbox, the item that the cars (the hideout's dented one and the locations') take for a repair.</summary>
 	static void BuildMinigameStore(Computer pc, ComputerStore store)
 	{
 		FPP_Player player = Object.FindObjectOfType<WorldManager>().PlayerPrefab.GetComponent<FPP_Player>();
 		MinigameManager tools = player.minigameManager;
 		Item hackTool = player.weaponManager.weapons.Find(w => w.name == "Remote Hack Tool").assignedItem;
 		foreach (var (item, price, stock) in new[] { (tools.simpleLockpickItem, 60, 5), (tools.bobbyPinItem, 90, 5), (tools.glassKnifeItem, 150, 3),
-			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1) })
+			(MinigameTool("Car Drill"), 250, 2), (tools.safeMinigame.GetComponent<SafeMinigame>().stethoItem, 120, 2), (hackTool, 300, 1), (RunItem("Car toolbox"), 150, 2) })
 		{
 			item.value = price;
 			StoreButton(pc, store, item, stock).reviews.Add(new ItemReview { stars = 5, review = "Does the job" });
 		}
 	}
 
-	/// <summary>An item lying in or on a thing of the corner.</summary>
+	/// <summary>An item lying in or on a thing of the corner (for a new save; afterwards the hideout's saver keeps it).</summary>
 	static void Loot(Item item, GameObject holder, Vector3 localPosition)
 	{
+		if (!NewHideout) return;
 		GameObject loot = Object.Instantiate(item.itemDropPrefab, holder.transform);
 		loot.name = item.itemName;
 		loot.transform.localPosition = localPosition;

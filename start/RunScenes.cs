@@ -227,9 +227,9 @@ public static partial class GameScenes
 		wm.quotaManager.randomHotItems.Add(RunItem("Golden statue"));
 		int[] goldenCardChance = { 0, 15, 80 }, vipChance = { 0, 5, 100 };
 		string[] names = { "Casual", "Normal", "Hard" };
-		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i] });
+		for (int i = 0; i < 3; i++) wm.difficultyManager.presets.Add(new DifficultyPreset { difName = names[i], descriptions = new List<string>(), baseChanceForGoldenCards = goldenCardChance[i], baseChanceForVIPItems = vipChance[i], policemanWander = i == 2 });
 		RunChallenges(wm.challengesManager);
-		wm.policeManager = Blanked(Add<PoliceManager>("PoliceManager", world));
+		wm.policeManager = BuildPolice(world);
 		Blanked(wm);
 
 		DroneDeliverySystem delivery = Blanked(Add<DroneDeliverySystem>("DroneDelivery"));
@@ -275,7 +275,7 @@ public static partial class GameScenes
 	}
 
 	/// <summary>The house's random loot in the back room: a stand that shows its normal loot or, by the difficulty's VIP chance
-	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or an upgrade module.</summary>
+	/// (or once the normal loot is stolen), the VIP loot; and a shelf that may show one of a skill magazine or a drone upgrade module (the player's items).</summary>
 	static void BuildSuburbRandomLoot()
 	{
 		ItemActivator stand = Add<ItemActivator>("Loot stand");
@@ -288,7 +288,8 @@ public static partial class GameScenes
 		shelf.gameObject.AddComponent<NetworkObject>();
 		shelf.transform.position = new Vector3(4f, 0.9f, -40f);
 		shelf.chanceToActivate = 50;
-		foreach (string name in new[] { "Lockpicking magazine", "Upgrade module" }) shelf.randoms.Add(Hidden(Loot(name, shelf.transform.position), shelf));
+		shelf.randoms.Add(Hidden(Loot("Lockpicking magazine", shelf.transform.position), shelf));
+		foreach (string kind in new[] { "beeper", "scanner" }) shelf.randoms.Add(Hidden(Object.Instantiate(s_Items["Drone " + kind + " module"].itemDropPrefab, shelf.transform.position, Quaternion.identity).GetComponent<Pickupable>(), shelf));
 	}
 
 	/// <summary>What else lies on the back room's floor: a golden statue, a fuel can for the car, the master key, and a ring and two necklaces, one of them fake.</summary>
@@ -466,6 +467,7 @@ public static partial class GameScenes
 		motion.posessionNumber = "010";
 		motion.highlight = motion.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
 		motion.sensor = Add<TriggerSensor>("Range", motion.gameObject);
+		Trigger(motion.sensor.gameObject, new Vector3(3f, 1.8f, 3f), new Vector3(0f, -0.4f, -2f)); // the room in front of it, above the floor
 		motion.sensor.OnDetected.AddListener(g => motion.DetectedPlayer(true));
 		Add<VolumetricLights.VolumetricLight>("Beam", motion.gameObject);
 		Blanked(motion).alarmSource.clip = Alarm();
@@ -482,6 +484,9 @@ public static partial class GameScenes
 
 		SmokeDetector smoke = Station<SmokeDetector>("Smoke detector", 11, new Vector3(0.2f, 0.1f, 0.2f));
 		Blanked(smoke);
+		TriggerSensor fumes = Add<TriggerSensor>("Sensing", smoke.gameObject); // what comes under it sets it off (the prefab's event calls TriggerAlarm)
+		Trigger(fumes.gameObject, new Vector3(3f, 1.8f, 3f), new Vector3(0f, -0.4f, -2f));
+		fumes.OnDetected.AddListener(g => smoke.TriggerAlarm());
 		keypad.assignedSmokeDetector = smoke;
 	}
 

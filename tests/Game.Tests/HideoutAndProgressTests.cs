@@ -93,7 +93,7 @@ public class HideoutAndProgressTests : GameTest
 	}
 
 	/// <summary>The host clicks to go home on the run's pinboard; the summary takes the crew back to the hideout the next day.</summary>
-	static void GoHome()
+	internal static void GoHome()
 	{
 		Click(OpenPinboard(), "Return home");
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 3000));
@@ -615,7 +615,7 @@ public class HideoutAndProgressTests : GameTest
 		Assert.True(victory.continueButton.activeSelf);
 		Assert.Equal(80f, WM.currentWorldXP);
 		Assert.Contains("global rank: #1", victory.globalScoreTexts[0].text);
-		Assert.Contains("rewards unlocked: 1/4", victory.globalScoreTexts[0].text);
+		Assert.Contains("rewards unlocked: 1/5", victory.globalScoreTexts[0].text);
 
 		WorldManager before = WM;
 		PointerClick(victory.continueButton);

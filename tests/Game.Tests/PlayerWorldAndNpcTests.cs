@@ -581,4 +581,141 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Engine.RunUntil(() => Player.isDead, 2 * Second));
 		Assert.True(Engine.RunUntil(() => WM.allDeadFailure, 6 * Second));
 	}
+
+	static Pickupable[] Lying(string itemName) => Object.FindObjectsOfType<Pickupable>().Where(p => p.assignedItem.itemName == itemName).ToArray();
+
+	[Fact]
+	public void WhatIsTakenFromTheHideoutIsNotBackAfterARunAndWhatIsDroppedThereLiesWhereItWasDropped()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.PickUp("Golden Watch");
+		StandAt(new Vector3(2f, 0.1f, 6f), 90f);
+		PressAction("Drop", 1, Second);
+		Vector3 dropped = Lying("Golden Watch").Single().transform.position;
+		HideoutAndProgressTests.PickUp("Crowbar");
+
+		Travel(GameScenes.Location);
+		HideoutAndProgressTests.GoHome();
+		Assert.True(Engine.RunUntil(() => Lying("Golden Watch").Length > 0, 2 * Second));
+		Engine.RunFrames(Second);
+		Assert.True(Vector3.Distance(dropped, Lying("Golden Watch").Single().transform.position) < 0.01f);
+		Assert.Empty(Lying("Crowbar"));
+		Assert.Single(Lying("Television"));
+		Assert.Contains(Player.inventory.itemSlots, s => s.assignedItem?.itemName == "Crowbar");
+	}
+
+	[Fact]
+	public void ARequestsBeaconOrderedOnTheFurnitureSiteIsPlacedInTheTruckAndRidesAlongToTheLocation()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		Computer pc = Computer.Instance;
+		LookAt(pc.gameObject, 1.2f);
+		PressAction("Interact", 1, 2);
+		HideoutAndProgressTests.Click(pc, "Furniture");
+		FurnitureWebsite site = pc.GetComponentInChildren<FurnitureWebsite>();
+		HideoutAndProgressTests.Click(site, "Requests beacon");
+		HideoutAndProgressTests.Click(site, "Order");
+		Assert.True(site.thankYouPage.activeSelf);
+		PressAction("Escape", 1, 2);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null && Object.FindObjectOfType<DropBox>() == null, 20 * Second));
+		Engine.RunFrames(Second);
+
+		LookAt(Object.FindObjectOfType<RequestsBeacon>().gameObject, 1.2f);
+		PressAction("Interact", 90, 2);
+		Assert.True(Player.weaponManager.furnitureMode);
+		StandAt(new Vector3(-17f, 0.1f, -19.5f), 0f); // at the back of the truck, looking ahead into it
+		Player.cameraTransform.localRotation = Quaternion.identity;
+		Engine.RunFrames(5);
+		PressAction("Interact", 1, 2);
+		Assert.False(Player.weaponManager.furnitureMode);
+		Engine.RunFrames(Second);
+		Assert.Contains(Object.FindObjectOfType<RequestsBeacon>().gameObject, WM.truckItemsSaver.sensor.GetDetections());
+
+		Travel(GameScenes.Location);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null, 2 * Second));
+	}
+
+	[Fact]
+	public void ACarToolboxBoughtAtTheStoreRepairsTheDentedCarOnRelockAndWearsByTheRepair()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.Order("Car toolbox");
+		Assert.Equal("Car toolbox", HideoutAndProgressTests.PickUp("Car toolbox").assignedItem.itemName);
+		CarController car = GameObject.Find("DentedCar").GetComponent<CarController>();
+		Assert.Equal(40f, car.carDamage);
+		LookAt(car.GetComponentInChildren<CarTrigger>().gameObject, 1.2f);
+		PressAction("Relock", 1, 2);
+		Assert.Equal(0f, car.carDamage);
+		Assert.Equal(40f, InHand.ReturnCurrentDamage());
+	}
+
+	[Fact]
+	public void AVictoryAfterTheExtraSlotRewardOffersTheDropOffBoxWhichThenStandsForSaleAtTheSuburb()
+	{
+		Load(1);
+		Engine.Frame();
+		HideoutAndProgressTests.ReachHideout();
+		foreach (string pick in new[] { "extraSlotReward", "dropOffBoxReward" })
+		{
+			WM.gainedWorldXP = 40f; // doubled by a victory: a world level up, which offers the rewards
+			WM.RPC_AddMoney(2000 - WM.sharedMoney); // the debt paid
+			VictoryManager victory = WM.victoryManager;
+			Engine.Frame();
+			victory.RPC_ActivateVictory();
+			Assert.True(Engine.RunUntil(() => victory.spawnedUIs.Count > 0, 10 * Second));
+			Assert.Equal(pick == "dropOffBoxReward", victory.spawnedUIs.Exists(ui => ui.assignedReward.rewardPref == "dropOffBoxReward"));
+			PointerClick(victory.spawnedUIs.Find(ui => ui.assignedReward.rewardPref == pick).gameObject);
+			Assert.True(Engine.RunUntil(() => victory.continueButton.activeSelf, 10 * Second));
+			WorldManager before = WM;
+			PointerClick(victory.continueButton);
+			Assert.True(Engine.RunUntil(() => WM != before && GameScenes.Reached(), Program.MaxFrames));
+		}
+		SkipHideoutIntro();
+		Travel(GameScenes.Location);
+		DropOffBox box = Object.FindObjectOfType<DropOffBox>();
+		Assert.True(Engine.RunUntil(() => box.isLocked, 2 * Second));
+		Assert.True(box.gameObject.activeInHierarchy);
+	}
+
+	[Fact]
+	public void AtTheSuburbTheMotionSensorDetectsThePlayerMovingInFrontOfItAndTheSmokeDetectorSetsOffTheKeypadsAlarm()
+	{
+		EnterSuburb();
+		MotionSensor motion = Object.FindObjectOfType<MotionSensor>();
+		SmokeDetector smoke = Object.FindObjectOfType<SmokeDetector>();
+		Keypad keypad = Object.FindObjectOfType<Keypad>();
+		Assert.True(Engine.RunUntil(() => smoke.assignedKeypad == keypad, 2 * Second));
+		StandAt(motion.transform.position + new Vector3(-1.4f, -1.5f, -2f), 90f);
+		Assert.False(motion.alarmSource.isPlaying);
+		Walk(Second / 2);
+		Assert.True(Engine.RunUntil(() => motion.alarmSource.isPlaying, Second));
+		Assert.True(Said("you were detected by motion sensor"));
+		Assert.True(motion.isMarked);
+
+		Assert.False(keypad.alarmSource.isPlaying);
+		StandAt(smoke.transform.position + new Vector3(0f, -1.5f, -2f), 0f);
+		Assert.True(smoke.alarmTriggered);
+		Assert.True(Engine.RunUntil(() => keypad.alarmSource.isPlaying, Second));
+		Assert.True(Said("alarm triggered"));
+	}
+
+	[Fact]
+	public void OnHardThePolicemanOnTheSuburbsBeatComesToCheckOutWhereTheMotionSensorRaisedTheAlarm()
+	{
+		EnterHideout();
+		SkipHideoutIntro();
+		PickHard();
+		Travel(GameScenes.Location);
+		NPC cop = Police.wanderingPoliceman;
+		Assert.True(Engine.RunUntil(() => cop.gameObject.activeInHierarchy, 5 * Second));
+		MotionSensor motion = Object.FindObjectOfType<MotionSensor>();
+		StandAt(motion.transform.position + new Vector3(-1.4f, -1.5f, -2f), 90f);
+		Walk(Second / 2);
+		Assert.True(Engine.RunUntil(() => motion.alarmSource.isPlaying, Second));
+		Vector3 alarm = Police.lastSeenPosition;
+		Assert.True(Engine.RunUntil(() => cop.checkOut, 2 * Second));
+		float away = Vector3.Distance(cop.transform.position, alarm);
+		Engine.RunFrames(3 * Second);
+		Assert.True(Vector3.Distance(cop.transform.position, alarm) < away - 3f);
+	}
 }
