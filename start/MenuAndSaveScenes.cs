@@ -114,10 +114,25 @@ public static partial class GameScenes
 		Blanked(pause);
 	}
 
+	/// <summary>A first visit plays the hideout's intro camera: the player skips it with Escape.</summary>
+	public static void SkipHideoutIntro()
+	{
+		HideoutIntro intro = Object.FindObjectOfType<HideoutIntro>();
+		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
+		Input.SetKey(KeyCode.Escape, true);
+		Engine.RunFrames(2);
+		Input.SetKey(KeyCode.Escape, false);
+		Engine.RunFrames(30);
+	}
+
 	/// <summary>Ends the session as the player does: "Escape" opens the pause menu, its Quit button saves and goes back to the menu.</summary>
 	public static bool QuitToMenu()
 	{
-		FPP_Player player = WorldManager.Instance.localPlayer;
+		WorldManager wm = WorldManager.Instance;
+		FPP_Player player = wm.localPlayer;
+		// the hideout's saver first brings back what lay there (a quit before it would save an empty hideout), and a first visit's intro is skipped
+		Engine.RunUntil(() => wm.sceneSaver == null || !wm.sceneSaver.tryLoad && wm.loadingItemsCounter == 0, ReactionFrames * 4);
+		SkipHideoutIntro();
 		ReInput.SetButton("Escape", true);
 		bool paused = Engine.RunUntil(() => player.pauseActive, ReactionFrames);
 		ReInput.SetButton("Escape", false);

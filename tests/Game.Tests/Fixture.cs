@@ -35,15 +35,7 @@ public abstract class GameTest : IDisposable
 	}
 
 	/// <summary>A first visit plays the hideout's intro camera: the player skips it with Escape.</summary>
-	protected static void SkipHideoutIntro()
-	{
-		HideoutIntro intro = UnityEngine.Object.FindObjectOfType<HideoutIntro>();
-		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
-		Input.SetKey(KeyCode.Escape, true);
-		Engine.RunFrames(2);
-		Input.SetKey(KeyCode.Escape, false);
-		Engine.RunFrames(30);
-	}
+	protected static void SkipHideoutIntro() => GameScenes.SkipHideoutIntro();
 
 	protected static string ActiveScene => SceneManager.GetActiveScene().name;
 
