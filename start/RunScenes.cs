@@ -150,10 +150,11 @@ public static partial class GameScenes
 		Blanked(lever).anim.clip = new AnimationClip { name = "Pull", length = 1f };
 	}
 
-	/// <summary>The collector's request lists on the hideout's computer.</summary>
-	static void BuildRunComputer()
+	static void BuildRunComputer() => RunRequests(Object.FindObjectOfType<Computer>());
+
+	/// <summary>The collector's request lists on a computer: the hideout's, and the location's that a requests beacon reads.</summary>
+	static void RunRequests(Computer computer)
 	{
-		Computer computer = Object.FindObjectOfType<Computer>();
 		computer.gameObject.tag = "Computer";
 		RequestPage page = computer.requests;
 		page.computer = computer;
@@ -263,6 +264,11 @@ public static partial class GameScenes
 		Engine.Resources["Alert NPC Local"] = Engine.CreatePrefab("Alert NPC Local").AddComponent<RangeSensor>().gameObject;
 
 		Blanked(Add<StreetLamp>("StreetLamp"));
+		Computer pc = Add<Computer>("Computer");
+		pc.gameObject.AddComponent<NetworkObject>();
+		pc.requests = Add<RequestPage>("RequestsPage", pc.gameObject);
+		Blanked(Add<ComputerStore>("ComputerStore", Child("Store", pc.gameObject, false))); // its website, shut
+		RunRequests(Blanked(pc));
 		BuildSuburbHouse();
 		BuildSuburbSecurity();
 		BuildSuburbStreet();

@@ -605,7 +605,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	}
 
 	[Fact]
-	public void ARequestsBeaconOrderedOnTheFurnitureSiteIsPlacedInTheTruckAndRidesAlongToTheLocation()
+	public void ARequestsBeaconOrderedOnTheFurnitureSiteIsPlacedInTheTruckAndRidesAlongToTheLocationWhereItMarksTheRequestedItems()
 	{
 		HideoutAndProgressTests.ReachHideout();
 		Computer pc = Computer.Instance;
@@ -633,6 +633,9 @@ public class PlayerWorldAndNpcTests : GameTest
 
 		Travel(GameScenes.Location);
 		Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<RequestsBeacon>() != null, 2 * Second));
+		Transform ring = Lying("Ring").Single().transform; // the collector's jewellery request asks for it
+		Assert.True(Engine.RunUntil(() => ring.Find("Request marker(Clone)") != null, 5 * Second));
+		Assert.Equal(ring.position, ring.Find("Request marker(Clone)").position);
 	}
 
 	[Fact]

@@ -9,7 +9,7 @@ public class RunTests : GameTest
 {
 	static bool Ready() => WM != null && Player != null && Player.spawnedAndReady && WM.isReadyToPlay();
 
-	static T Find<T>(string name) where T : Component => GameObject.Find(name).GetComponent<T>();
+	static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(t => t.name == name); // a computer's request rows bear the items' names too
 
 	/// <summary>The player is in the hideout and the pinboard has found them.</summary>
 	static void Hideout()
