@@ -43,6 +43,20 @@ public abstract class GameTest : IDisposable
 
 	protected static FPP_Player Player => WM.localPlayer;
 
+	/// <summary>The player stands in front of a thing (on the side its forward points to) and looks at it.</summary>
+	protected static void Face(Component target, float distance = 1f)
+	{
+		Vector3 back = target.transform.forward;
+		Engine.RunUntil(() =>
+		{
+			Player.transform.position = target.transform.position + back * distance - Player.cameraTransform.localPosition;
+			Player.transform.rotation = Quaternion.LookRotation(-back);
+			Player.cameraTransform.localRotation = Quaternion.identity;
+			return Player.currentDetected == target.gameObject;
+		}, 60);
+		Assert.Same(target.gameObject, Player.currentDetected);
+	}
+
 	/// <summary>The message that the local player is shown, or has queued, contains the text.</summary>
 	protected static bool Said(string text) => Player.messageTxt.text.Contains(text) || Player.queuedMessageList.Exists(m => m.message.Contains(text));
 

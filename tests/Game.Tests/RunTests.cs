@@ -61,20 +61,6 @@ public class RunTests : GameTest
 		Assert.True(Engine.RunUntil(GameScenes.Reached, 2000));
 	}
 
-	/// <summary>The player stands in front of a thing (on the side its forward points to) and looks at it.</summary>
-	static void Face(Component target, float distance = 1f)
-	{
-		Vector3 back = target.transform.forward;
-		Engine.RunUntil(() =>
-		{
-			Player.transform.position = target.transform.position + back * distance - Player.cameraTransform.localPosition;
-			Player.transform.rotation = Quaternion.LookRotation(-back);
-			Player.cameraTransform.localRotation = Quaternion.identity;
-			return Player.currentDetected == target.gameObject;
-		}, 60);
-		Assert.Same(target.gameObject, Player.currentDetected);
-	}
-
 	/// <summary>The hideout's floor under one of its spots.</summary>
 	static Vector3 Floor(int spot) => new Vector3(GameScenes.HideoutSpot(spot).x, 0.1f, GameScenes.HideoutSpot(spot).z);
 
