@@ -80,7 +80,8 @@ public static partial class GameScenes
 		WanderingPolice beat = Add<WanderingPolice>("WanderingPolice");
 		beat.gameObject.AddComponent<NetworkObject>();
 		NPC cop = BuildNpc(Child("Officer on the beat", beat.gameObject), "Officer");
-		cop.isPolice = true;
+		cop.isWanderingPolice = true; // the beat's policeman keeps his routine; police cars bring the isPolice ones
+		cop.hasWeapon = true;
 		cop.possesionNumber = "";
 		cop.transform.position = PoliceBeat;
 		var everyHour = new List<int>();

@@ -9,7 +9,7 @@ public class PlayerWorldAndNpcTests : GameTest
 	const int Second = 60;
 
 	static PoliceManager Police => WM.policeManager;
-	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice);
+	static NPC Tenant => Object.FindObjectsOfType<NPC>().First(n => !n.isPolice && !n.isWanderingPolice);
 
 	/// <summary>From the hideout, the host takes the crew to the residence by the pinboard; until the tenant is loaded.</summary>
 	static NPC EnterResidence()
@@ -717,5 +717,35 @@ public class PlayerWorldAndNpcTests : GameTest
 		float away = Vector3.Distance(cop.transform.position, alarm);
 		Engine.RunFrames(3 * Second);
 		Assert.True(Vector3.Distance(cop.transform.position, alarm) < away - 3f);
+
+		Assert.True(Engine.RunUntil(() => cop.weaponActive, 10 * Second)); // he sees the player there and draws his baton
+		Assert.True(Vector3.Distance(Police.lastSeenPosition, Player.transform.position) < 0.5f);
+		Assert.Equal(0, Police.currentChaseLevel);
+		StandAt(Player.transform.position, 90f); // the player walks off down the street, the policeman running after him
+		Input.SetAxis("Vertical", 1f);
+		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 15 * Second));
+		Input.SetAxis("Vertical", 0f);
+		Assert.True(Said("policeman called backup"));
+		Assert.True(cop.runAtPlayer);
+		Assert.False(Player.isDead);
+
+		CarController car = Object.FindObjectOfType<CarController>();
+		Face(car.GetComponentInChildren<CarTrigger>());
+		PressAction("Interact", Second, 2);
+		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
+		Input.SetAxis("Vertical", 1f); // the throttle, up the street to the buyer's lot
+		Assert.True(Engine.RunUntil(() => car.transform.position.z > 10.5f, 5 * Second));
+		Input.SetAxis("Vertical", -1f); // the brake
+		Assert.True(Engine.RunUntil(() => car.currentSpeed < 1f, 2 * Second));
+		Input.SetAxis("Vertical", 0f);
+		Engine.RunFrames(Second / 2);
+		Assert.Contains(car.GetComponentInChildren<CarTrigger>().gameObject, Object.FindObjectOfType<CarSellTrigger>().sensor.Detections);
+		PressAction("Interact", 1, 2); // gets out
+		Assert.False(WM.carManager.drivingCar);
+		Face(Object.FindObjectOfType<CarSellPoint>());
+		PressAction("Interact", 66, 2);
+		Assert.True(Police.currentChaseLevel > 0);
+		Assert.True(Said("cant sell car during police chase"));
+		Assert.True(car != null);
 	}
 }
