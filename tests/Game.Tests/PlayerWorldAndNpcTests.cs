@@ -331,28 +331,37 @@ public class PlayerWorldAndNpcTests : GameTest
 		Assert.True(Police.wanderingPoliceman.gameObject.activeInHierarchy);
 		Assert.Equal(0, stars.starsFilled.Count(s => s.activeSelf));
 
-		StandAt(GameScenes.TenantHome + new Vector3(0f, 0f, 6f), 180f);
+		StandAt(GameScenes.TenantHome + new Vector3(6f, 0f, 4f), 236f); // in the tenant's sight, out of the beat officer's
 		Assert.True(Engine.RunUntil(() => Police.currentChaseLevel > 0, 10 * Second));
 		Assert.Equal(2, Police.currentChaseLevel);
+		StandAt(Player.transform.position, 180f); // the player runs off the grounds, the officer the call brings after him
+		ReInput.SetButton("Run", true);
+		Input.SetAxis("Vertical", 1f);
 		Assert.True(Engine.RunUntil(() => Police.spawnedDrone != null, 5 * Second));
 		Assert.Equal(2, stars.starsFilled.Count(s => s.activeSelf));
 		Assert.True(Vector3.Distance(Police.spawnedDrone.transform.position, Police.droneSpawn.position) < 5f);
 
-		Assert.True(Engine.RunUntil(() => Police.spawnedHelicopter != null, 20 * Second));
+		StandAt(Player.transform.position, 270f); // down the street, outrunning him
+		Assert.True(Engine.RunUntil(() => Police.spawnedHelicopter != null, 20 * Second)); // the officer called backup
 		Assert.Equal(3, Police.currentChaseLevel);
-		Assert.True(Engine.RunUntil(() => Police.spawnedDrone == null, 2 * Second));
+		Assert.True(Engine.RunUntil(() => Player.transform.position.x < -85f, 5 * Second));
+		StandAt(Player.transform.position, 0f); // up the far side of the ground
+		Assert.True(Engine.RunUntil(() => Player.transform.position.z > 55f, 8 * Second));
+		StandAt(Player.transform.position, 90f); // and back along its top, far from the street, till the drone is gone or a shot stops him
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone == null || Player.damage > 0f, 10 * Second));
+		Input.SetAxis("Vertical", 0f);
+		ReInput.SetButton("Run", false);
+		Assert.True(Engine.RunUntil(() => Police.spawnedDrone == null, 10 * Second));
 		Assert.Equal(3, stars.starsFilled.Count(s => s.activeSelf));
 		PoliceHelicopter heli = Police.spawnedHelicopter.GetComponent<PoliceHelicopter>();
 		Assert.True(Engine.RunUntil(() => heli.sightMeter > 30f, 20 * Second));
-		Assert.Equal(0f, Player.damage);
-		bool hit = false;
-		for (int i = 0; i < 20 && !hit; i++)
+		for (int i = 0; i < 20 && Player.damage == 0f; i++) // a player who stands still it does not shoot
 		{
 			Input.SetAxis("Horizontal", i % 2 == 0 ? 1f : -1f);
-			hit = Engine.RunUntil(() => Player.damage > 0f || Player.isDead, Second);
+			Engine.RunUntil(() => Player.damage > 0f, Second);
 		}
 		Input.SetAxis("Horizontal", 0f);
-		Assert.True(hit);
+		Assert.InRange(Player.damage, 75f, 90f); // the helicopter's shot, no baton's blow
 	}
 
 	[Fact]
