@@ -342,12 +342,8 @@ public static partial class GameScenes
 		house.gameObject.AddComponent<NetworkObject>();
 		house.lootPrefs.Add("010_loot_vase");
 		house.carPrefs.Add("010_car");
-		JobInstance job = Add<JobInstance>("Job: plant the package", house.gameObject);
-		job.jobDesc = "plant the package";
-		job.rewardIsMoney = true;
-		job.moneyReward = 300;
+		JobInstance job = ResidenceJob(house, "plant the package", 300, 1);
 		job.failOnMessage.Add("owner saw player");
-		house.jobs.Add(job);
 		PlantPackageTrigger plant = Add<PlantPackageTrigger>("Package spot");
 		plant.gameObject.AddComponent<NetworkObject>();
 		plant.gameObject.AddComponent<TriggerSensor>();
@@ -360,11 +356,7 @@ public static partial class GameScenes
 		jobObjects.jobToActivate = job;
 		jobObjects.objectsToActivate.Add(plant.marker);
 		jobObjects.objectsToActivate.Add(Loot("Package", new Vector3(12f, 0.25f, -40f)).gameObject);
-		JobInstance breakJob = Add<JobInstance>("Job: break the window", house.gameObject);
-		breakJob.jobDesc = "break the window";
-		breakJob.rewardIsMoney = true;
-		breakJob.moneyReward = 150;
-		house.jobs.Add(breakJob);
+		JobInstance breakJob = ResidenceJob(house, "break the window", 150, 2);
 
 		PosessionTrigger area = Add<PosessionTrigger>("Posession area 010");
 		area.possesion = house;

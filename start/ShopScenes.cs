@@ -454,8 +454,8 @@ public static partial class GameScenes
 		return Blanked(residence);
 	}
 
-	/// <summary>A job of the residence as its locations hold it (by its place in the list), paid in money, taken on the tips website from the given player level.</summary>
-	static void ShopJob(Posession residence, string desc, int reward, int levelReq)
+	/// <summary>A job of the residence (saved by its place in the list, the same in the hideout's record and at the location), paid in money, taken on the tips website from the given player level.</summary>
+	static JobInstance ResidenceJob(Posession residence, string desc, int reward, int levelReq)
 	{
 		JobInstance job = Add<JobInstance>("Job: " + desc, residence.gameObject);
 		job.jobDesc = desc;
@@ -463,6 +463,7 @@ public static partial class GameScenes
 		job.moneyReward = reward;
 		job.levelReq = levelReq;
 		residence.jobs.Add(job);
+		return job;
 	}
 
 	/// <summary>The Suburb's residences: the house 010 (its loot and car), and the baker's house 021, whose cake stand lies by the house.</summary>
@@ -471,8 +472,8 @@ public static partial class GameScenes
 		Posession house = ShopResidence("010", "Dave's");
 		house.lootPrefs.Add("010_loot_vase");
 		house.carPrefs.Add("010_car");
-		ShopJob(house, "plant the package", 300, 1);
-		ShopJob(house, "break the window", 150, 2);
+		ResidenceJob(house, "plant the package", 300, 1);
+		ResidenceJob(house, "break the window", 150, 2);
 		Posession baker = ShopResidence("021", "Baker's house");
 		baker.unlockedBehavioursInfo = "The baker sleeps from ten to five";
 		baker.hints.Add(new PosessionHint { hintInfo = "The back door is never locked" });
