@@ -127,7 +127,7 @@ public static partial class GameScenes
 			module.isLoot = module.isItemUpgrade = true;
 			module.itemToUpgrade = drone;
 			module.upgradeID = "drone_" + kind;
-			player.droneManager.allUpgrades.Add(new DroneUpgrade { upgradeID = module.upgradeID, upgradeName = "drone " + kind, unlockBeeper = kind == "beeper", unlockScanner = kind == "scanner" });
+			player.droneManager.allUpgrades.Add(new DroneUpgrade { upgradeID = module.upgradeID, upgradeName = "drone " + kind, upgradeDesc = "", unlockBeeper = kind == "beeper", unlockScanner = kind == "scanner" });
 		}
 	}
 

@@ -338,6 +338,8 @@ public static partial class GameScenes
 		marker.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
 		drone.markerPrefab = Blanked(marker).gameObject;
 		drone.markerColors.AddRange(new Color32[] { Color.red, Color.green, Color.blue });
+		drone.droneScannerIndicator = Prefab<Waypoint_Indicator>("Waypoint_Indicator"); // what the scanner marks, each replaced by the next scan
+		drone.droneScannerIndicator.gameObject.tag = "DroneWaypoint";
 		item.droneSpawnPrefab = drone.gameObject;
 
 		Weapon hands = Add<Weapon>("Drone", player.weaponManager.gameObject);

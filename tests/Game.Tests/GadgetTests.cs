@@ -400,11 +400,14 @@ public class GadgetTests : GameTest
 		Press("Use");
 		DroneController drone = Object.FindObjectOfType<DroneController>();
 		Assert.True(drone.scannerInstalled);
+		Assert.Equal("1. drone scanner\n", drone.upgradesListTxt.text);
 		Press("drone beeper");
 		Assert.False(Player.droneManager.beeperCooldown);
 		Press("drone scanner");
 		Assert.True(Player.droneManager.scannerCooldown);
-		Assert.True(Object.FindObjectOfType<SecurityCamera>().isMarked);
+		SecurityCamera camera = Object.FindObjectOfType<SecurityCamera>();
+		Assert.True(camera.isMarked);
+		Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<Waypoint_Indicator>().Any(w => w.textDescription == "Security camera" && w.transform.position == camera.transform.position), Second));
 	}
 
 	[Fact]
