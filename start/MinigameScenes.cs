@@ -179,13 +179,13 @@ public static partial class GameScenes
 		game.clickArea = Child("ClickArea", canvas).AddComponent<ClickArea>();
 		game.clickArea.gameObject.AddComponent<RectTransform>();
 		game.clickArea.triggerSensor = game.clickArea.gameObject.AddComponent<TriggerSensor2D>();
-		game.clickArea.gameObject.AddComponent<Rigidbody>().isKinematic = true;
-		BoxCollider zone = Add<BoxCollider>("Zone", game.clickArea.gameObject);
+		game.clickArea.gameObject.AddComponent<Rigidbody2D>().isKinematic = true;
+		BoxCollider2D zone = Add<BoxCollider2D>("Zone", game.clickArea.gameObject);
 		zone.isTrigger = true;
 		zone.transform.localPosition = new Vector3(0f, 100f, 0f);
-		zone.size = new Vector3(50f, 30f, 1f);
+		zone.size = new Vector2(50f, 30f);
 		game.arrowRotate = Child("Arrow", canvas).AddComponent<RectTransform>();
-		Add<BoxCollider>("Tip", game.arrowRotate.gameObject).transform.localPosition = new Vector3(0f, 100f, 0f);
+		Add<BoxCollider2D>("Tip", game.arrowRotate.gameObject).transform.localPosition = new Vector3(0f, 100f, 0f);
 		game.clickUI = Blank<ClickUI>("Lock", Child("Locks", canvas), false);
 		for (int i = 0; i < 3; i++) game.lockIcons.Add(new Sprite { name = "Lock icon" + i });
 		return Blanked(game).gameObject;

@@ -1,22 +1,21 @@
-// Stand-in for SensorToolkit 2's TriggerSensor: detects the colliders that entered its trigger and have not left it.
+// Stand-in for SensorToolkit 2's TriggerSensor and TriggerSensor2D: each detects the colliders that entered its trigger and have not left it, the 3D one by the 3D trigger messages, the 2D one by the 2D ones.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 namespace Micosmo.SensorToolkit
 {
-	public class TriggerSensor : Sensor
+	public abstract class TriggerSensing : Sensor
 	{
-		readonly List<Collider> m_Inside = new List<Collider>();
+		readonly List<Component> m_Inside = new List<Component>();
 
-		// Unity's trigger messages; the start or a test calls them when a collider enters or leaves the trigger.
-		public void OnTriggerEnter(Collider other)
+		protected void Enter(Component other)
 		{
 			if (!m_Inside.Contains(other)) m_Inside.Add(other);
 			Pulse();
 		}
 
-		public void OnTriggerExit(Collider other)
+		protected void Exit(Component other)
 		{
 			m_Inside.Remove(other);
 			Pulse();
@@ -30,6 +29,19 @@ namespace Micosmo.SensorToolkit
 		}
 	}
 
-	// The game only reads its detections; it senses like the 3D trigger sensor.
-	public class TriggerSensor2D : TriggerSensor { }
+	public class TriggerSensor : TriggerSensing
+	{
+		// Unity's trigger messages, which the engine's physics step sends when a collider enters or leaves the trigger.
+		public void OnTriggerEnter(Collider other) => Enter(other);
+
+		public void OnTriggerExit(Collider other) => Exit(other);
+	}
+
+	// 2D and 3D physics never meet: it senses the 2D colliders only.
+	public class TriggerSensor2D : TriggerSensing
+	{
+		public void OnTriggerEnter2D(Collider2D other) => Enter(other);
+
+		public void OnTriggerExit2D(Collider2D other) => Exit(other);
+	}
 }

@@ -261,7 +261,7 @@ public class HideoutAndProgressTests : GameTest
 	/// <summary>In the click minigame the player clicks each time the turning arrow is over the area, until the locks are open.</summary>
 	internal static void ClickInTime(ClickMinigame click)
 	{
-		Collider zone = click.clickArea.GetComponentInChildren<Collider>(), tip = click.arrowRotate.GetComponentInChildren<Collider>();
+		Collider2D zone = click.clickArea.GetComponentInChildren<Collider2D>(), tip = click.arrowRotate.GetComponentInChildren<Collider2D>();
 		for (int i = 0; i < click.requiredClicks; i++)
 		{
 			// the sensor's detection is as old as the last physics step: wait for the tip to be well inside the area too

@@ -363,7 +363,7 @@ public class MinigameTests : GameTest
 	/// <summary>Waits until the click minigame's arrow points into its area (or away from it), then clicks; the engine's trigger tells the area.</summary>
 	static void ClickInArea(ClickMinigame game, bool inArea = true)
 	{
-		Collider zone = game.clickArea.GetComponentInChildren<Collider>(), tip = game.arrowRotate.GetComponentInChildren<Collider>();
+		Collider2D zone = game.clickArea.GetComponentInChildren<Collider2D>(), tip = game.arrowRotate.GetComponentInChildren<Collider2D>();
 		Assert.True(Engine.RunUntil(() =>
 		{
 			Vector3 off = tip.bounds.center - zone.bounds.center;
@@ -637,14 +637,18 @@ public class MinigameTests : GameTest
 	}
 
 	[Fact]
-	public void AMistimedClickOnTheShutterSetsOffItsKeypadsAlarm()
+	public void AMistimedClickOnTheShutterSetsOffItsKeypadsAlarmWhereverTheDialsAreaStands()
 	{
 		ReachHideout();
 		Keypad keypad = GameObject.Find("FrontDoorKeypad").GetComponent<Keypad>();
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		WindowShutter shutter = Face<WindowShutterTrigger>("ShutterPanel").assignedShutter;
+		UnityEngine.Random.InitState(12); // the dial's area turns to its top, where the minigame below the hideout meets the hideout's floor
 		Press("Interact");
-		ClickInArea(Running<ClickMinigame>(), false);
+		ClickMinigame game = Running<ClickMinigame>();
+		Bounds area = game.clickArea.GetComponentInChildren<Collider2D>().bounds;
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<Collider>(), c => c.bounds.Intersects(area));
+		ClickInArea(game, false);
 		Assert.True(keypad.alarmSource.isPlaying);
 		Assert.True(shutter.isActive);
 		Engine.RunFrames(60);
