@@ -507,6 +507,7 @@ public static partial class GameScenes
 		car.exitPositions[0].Sphere.Radius = 0.5f;
 		car.roofSensor = Add<RaySensor>("Roof", car.gameObject);
 		car.alarmAlertNPCs = NetworkPrefab("Car alarm noise");
+		car.impactPrefab = NetworkPrefab("Car impact"); // the dent's effect where the car hits a wall
 		car.carTrunk = Add<CarTrunk>("Trunk", car.gameObject);
 		car.carTrunk.carScript = car;
 		car.carTrunk.sensor = Add<TriggerSensor>("Trunk space", car.carTrunk.gameObject);

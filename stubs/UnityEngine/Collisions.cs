@@ -1,4 +1,5 @@
-// Stand-in for the collision part of Unity's physics step: a loose body falls with gravity and moves by its velocity until one of its colliders' bounds meets a solid collider; then both get OnCollisionEnter.
+// Stand-in for the collision part of Unity's physics step: a loose body falls with gravity and moves by its velocity until one of its colliders' bounds meets a solid collider; then both get OnCollisionEnter,
+// with the contact where they met: on the face of the collider met, in the middle of where their bounds overlap, its normal pointing toward the one that gets it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -31,7 +32,7 @@ namespace UnityEngine
 			var bodies = new List<Rigidbody>();
 			var all = Live(bodies);
 			var now = new HashSet<(Collider, Collider)>();
-			var entered = new List<(Collider, Collider, Vector3)>();
+			var entered = new List<(Collider, Collider, Vector3, ContactPoint)>();
 			foreach (Rigidbody body in bodies)
 			{
 				if (body.useGravity) body.velocity += s_Gravity * Time.deltaTime;
@@ -42,14 +43,20 @@ namespace UnityEngine
 				{
 					if (owner == body && !c.isTrigger) mine.Add((c, new Bounds(b.center + moved, b.size)));
 				}
-				moved += Sweep(all, body, mine, body.velocity * Time.deltaTime, (axis, d, c, hit) =>
+				Vector3 velocity = body.velocity; // as the body comes, before a landing in this step stops it
+				moved += Sweep(all, body, mine, velocity * Time.deltaTime, (axis, d, c, hit) =>
 				{
 					Rigidbody hitBody = hit.attachedRigidbody;
-					Vector3 relative = body.velocity - (hitBody != null ? hitBody.velocity : Vector3.zero);
+					Vector3 relative = velocity - (hitBody != null ? hitBody.velocity : Vector3.zero);
+					// the contact: on the axis, the face of the collider met that the body came to; on the other two, the middle of the bounds' overlap
+					float way = Mathf.Sign(Axis(velocity, axis));
+					Bounds mb = c.bounds, hb = hit.bounds;
+					var contact = new ContactPoint { normal = Along(axis, -way) };
+					for (int k = 0; k < 3; k++) contact.point += Along(k, k == axis ? Axis(way > 0f ? hb.min : hb.max, k) : (Mathf.Max(Axis(mb.min, k), Axis(hb.min, k)) + Mathf.Min(Axis(mb.max, k), Axis(hb.max, k))) / 2f);
 					// a body that lands comes to rest; one that meets a side stops on that axis only
 					body.velocity = axis == 1 && d <= 0f ? Vector3.zero : body.velocity - Along(axis, Axis(body.velocity, axis));
 					now.Add((c, hit));
-					if (!s_Touching.Contains((c, hit))) entered.Add((c, hit, relative));
+					if (!s_Touching.Contains((c, hit))) entered.Add((c, hit, relative, contact));
 				});
 				if (moved == Vector3.zero) continue;
 				body.transform.position += moved;
@@ -59,10 +66,10 @@ namespace UnityEngine
 				}
 			}
 			s_Touching = now;
-			foreach ((Collider mine, Collider other, Vector3 relative) in entered)
+			foreach ((Collider mine, Collider other, Vector3 relative, ContactPoint contact) in entered)
 			{
-				Triggers.Send(mine, "OnCollisionEnter", new Collision { collider = other, relativeVelocity = relative });
-				Triggers.Send(other, "OnCollisionEnter", new Collision { collider = mine, relativeVelocity = relative });
+				Triggers.Send(mine, "OnCollisionEnter", new Collision { collider = other, relativeVelocity = relative, contacts = new[] { contact } });
+				Triggers.Send(other, "OnCollisionEnter", new Collision { collider = mine, relativeVelocity = relative, contacts = new[] { new ContactPoint { point = contact.point, normal = -contact.normal } } });
 			}
 			return all;
 		}

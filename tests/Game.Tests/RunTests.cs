@@ -371,6 +371,49 @@ public class RunTests : GameTest
 	}
 
 	[Fact]
+	public void ACarDrivenIntoTheBarnAtSpeedIsDentedAndTheBuyerPaysLessForIt()
+	{
+		Heist();
+		CarController car = Object.FindObjectOfType<CarController>();
+		CarTrigger door = car.GetComponentInChildren<CarTrigger>();
+		Face(door);
+		Hold("Interact", 1f);
+		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
+		Input.SetAxis("Vertical", 1f); // full throttle at the barn's east wall
+		Assert.True(Engine.RunUntil(() => Steer(car, new Vector3(-29f, 0f, 47f)) && car.carDamage > 0f, 20 * 60));
+		Assert.NotNull(GameObject.Find("Car impact(Clone)"));
+		float damage = car.carDamage;
+		Input.SetAxis("Horizontal", 0f);
+		Input.SetAxis("Vertical", -1f); // backs off the wall
+		Engine.RunFrames(2 * 60);
+		TriggerSensor lot = Object.FindObjectOfType<CarSellTrigger>().sensor;
+		Assert.True(Engine.RunUntil(() => // slowly east past the far strip, then down the street into the buyer's lot
+		{
+			Input.SetAxis("Vertical", car.currentSpeed < 15f ? 1f : 0f);
+			Vector3 at = car.transform.position;
+			return Steer(car, at.x < 12f ? new Vector3(12f, 0f, 44f) : new Vector3(18f, 0f, at.z - 10f)) && lot.Detections.Contains(door.gameObject);
+		}, 60 * 60));
+		Input.SetAxis("Horizontal", 0f);
+		Input.SetAxis("Vertical", -1f); // the brake
+		Assert.True(Engine.RunUntil(() => car.currentSpeed < 1f, 2 * 60));
+		Input.SetAxis("Vertical", 0f);
+		Tap("Interact"); // gets out
+		Face(Object.FindObjectOfType<CarSellPoint>());
+		Hold("Interact", 1.1f);
+		int price = Mathf.RoundToInt(2000 * (1f - damage * 0.005f));
+		Assert.True(price < 2000);
+		Assert.Equal(price, WM.quotaManager.currentQuota);
+		Assert.True(Said("car was sold for: $" + price));
+	}
+
+	/// <summary>The driver turns the wheel toward a point, as far as it turns.</summary>
+	static bool Steer(CarController car, Vector3 to)
+	{
+		Input.SetAxis("Horizontal", Mathf.Clamp(Vector3.SignedAngle(car.transform.forward, to - car.transform.position, Vector3.up) / 10f, -1f, 1f));
+		return true;
+	}
+
+	[Fact]
 	public void ACarDrivenByTheThrottleToTheBuyersLotSellsForItsValueAndTheTrunkLootIntoTheQuota()
 	{
 		Heist();
