@@ -380,7 +380,11 @@ public class RunTests : GameTest
 		Hold("Interact", 1f);
 		Assert.True(Engine.RunUntil(() => WM.carManager.drivingCar, 30));
 		Input.SetAxis("Vertical", 1f); // full throttle at the barn's east wall
-		Assert.True(Engine.RunUntil(() => Steer(car, new Vector3(-29f, 0f, 47f)) && car.carDamage > 0f, 20 * 60));
+		Assert.True(Engine.RunUntil(() =>
+		{
+			Steer(car, new Vector3(-29f, 0f, 47f));
+			return car.carDamage > 0f;
+		}, 20 * 60));
 		Assert.NotNull(GameObject.Find("Car impact(Clone)"));
 		float damage = car.carDamage;
 		Input.SetAxis("Horizontal", 0f);
@@ -391,7 +395,8 @@ public class RunTests : GameTest
 		{
 			Input.SetAxis("Vertical", car.currentSpeed < 15f ? 1f : 0f);
 			Vector3 at = car.transform.position;
-			return Steer(car, at.x < 12f ? new Vector3(12f, 0f, 44f) : new Vector3(18f, 0f, at.z - 10f)) && lot.Detections.Contains(door.gameObject);
+			Steer(car, at.x < 12f ? new Vector3(12f, 0f, 44f) : new Vector3(18f, 0f, at.z - 10f));
+			return lot.Detections.Contains(door.gameObject);
 		}, 60 * 60));
 		Input.SetAxis("Horizontal", 0f);
 		Input.SetAxis("Vertical", -1f); // the brake
@@ -407,11 +412,7 @@ public class RunTests : GameTest
 	}
 
 	/// <summary>The driver turns the wheel toward a point, as far as it turns.</summary>
-	static bool Steer(CarController car, Vector3 to)
-	{
-		Input.SetAxis("Horizontal", Mathf.Clamp(Vector3.SignedAngle(car.transform.forward, to - car.transform.position, Vector3.up) / 10f, -1f, 1f));
-		return true;
-	}
+	static void Steer(CarController car, Vector3 to) => Input.SetAxis("Horizontal", Mathf.Clamp(Vector3.SignedAngle(car.transform.forward, to - car.transform.position, Vector3.up) / 10f, -1f, 1f));
 
 	[Fact]
 	public void ACarDrivenByTheThrottleToTheBuyersLotSellsForItsValueAndTheTrunkLootIntoTheQuota()
