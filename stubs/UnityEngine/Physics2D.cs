@@ -6,11 +6,10 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		public Vector2 offset;
 
 		protected virtual Vector2 LocalSize => Vector2.one;
 
-		public Bounds bounds => new Bounds(transform.TransformPoint(offset), Vector3.Scale(transform.lossyScale, LocalSize));
+		public Bounds bounds => new Bounds(transform.position, Vector3.Scale(transform.lossyScale, LocalSize));
 
 		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 	}
