@@ -18,10 +18,11 @@ public class DeliveryBox : NetworkBehaviour
 	[Rpc(RpcSources.All, RpcTargets.StateAuthority)]
 	public void RPC_FinalizeDelivery()
 	{
-		if (this.calculating || this.boxCoverAnim.isPlaying || this.WM.quotaFailed)
+		if (this.calculating || this.finalizing || this.boxCoverAnim.isPlaying || this.WM.quotaFailed)
 		{
 			return;
 		}
+		this.finalizing = true;
 		base.StartCoroutine(this.Finalize());
 	}
 
@@ -33,6 +34,7 @@ public class DeliveryBox : NetworkBehaviour
 	public IEnumerator Finalize()
 	{
 		yield return new WaitForSeconds(0.75f);
+		this.finalizing = false;
 		if (this.WM.gameModes.GetGameMode().noTimeLimitAndDebt && this.quotaManager.currentQuota < this.quotaManager.requiredQuota)
 		{
 			yield break;
@@ -407,6 +409,8 @@ public class DeliveryBox : NetworkBehaviour
 	private float finalValue;
 
 	private bool calculating;
+
+	private bool finalizing;
 
 	private float updateTxtTimer;
 
