@@ -12,6 +12,7 @@ public class TipsRoutines : MonoBehaviour
     public GameObject selectedPage;
     public List<GameObject> locationPages;
     public TextMeshProUGUI locationNameTxt;
+    private string currentLocationPageName;
     public TextMeshProUGUI creditsTxt;
     public AudioClip moneyClip;
     public List<Posession> locationScripts;
@@ -82,7 +83,7 @@ public class TipsRoutines : MonoBehaviour
     {
         if (selectedPage.activeInHierarchy)
         {
-            ActivateLocationPage(locationNameTxt.text);
+            ActivateLocationPage(currentLocationPageName ?? locationNameTxt.text);
         }
         else
         {
@@ -92,6 +93,7 @@ public class TipsRoutines : MonoBehaviour
 
     public void ActivateLocationPage(string pageName)
     {
+        currentLocationPageName = pageName;
         foreach (GameObject page in locationPages)
         {
             if (page.transform.name == pageName)
