@@ -30,7 +30,7 @@ public class UIControllerButton : MonoBehaviour
             uiButton.gameObject.SetActive(gameSettings.usingController);
         }
 
-        if (rewiredPlayer.GetButtonDown(confirmButton) && !holdDown || rewiredPlayer.GetButtonTimedPressDown(confirmButton, 0.1f))
+        if (rewiredPlayer.GetButtonDown(confirmButton) && !holdDown || holdDown && rewiredPlayer.GetButtonTimedPressDown(confirmButton, 0.1f))
         {
             if (gameSettings.usingController)
             {
