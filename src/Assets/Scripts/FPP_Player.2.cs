@@ -131,7 +131,8 @@ public partial class FPP_Player : NetworkBehaviour
         {
             return;
         }
-        if (transform.position.y < 2 && !Object.HasInputAuthority) transform.position = new Vector3(transform.position.x, transform.position.y + 4, transform.position.z);
+        bool raised = transform.position.y < 2 && !Object.HasInputAuthority;
+        if (raised) transform.position = new Vector3(transform.position.x, transform.position.y + 4, transform.position.z);
         if (Object.HasInputAuthority)
         {
             transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.z);
@@ -161,7 +162,7 @@ public partial class FPP_Player : NetworkBehaviour
         }
         else
         {
-            transform.position = new Vector3(transform.position.x, transform.position.y - 4, transform.position.z);
+            if (raised) transform.position = new Vector3(transform.position.x, transform.position.y - 4, transform.position.z);
         }
     }
     [Rpc(RpcSources.All, RpcTargets.All)]
