@@ -270,6 +270,7 @@ public class MinigameTests : GameTest
 		Assert.True(Engine.RunUntil(() => keypad.codeGenerated, 300));
 		Press("Interact");
 		FuseMinigame game = Running<FuseMinigame>();
+		MouseClick(game.fuses[0]); // the loop clicks this one again once it is out: that is no wrong fuse
 		foreach (Fuse fuse in game.fuses.ToArray()) MouseClick(fuse);
 		Assert.True(keypad.isUnlocked);
 		Assert.False(keypad.assignedDoors[0].isLocked);

@@ -33,7 +33,7 @@ public class FuseMinigame : MonoBehaviour
 
     public void TakeOffFuse(Fuse fuse)
     {
-        if(resetting || quitDelay)
+        if(resetting || quitDelay || fuse.isTakenOff)
             return;
 
         fuse.isTakenOff = true;
