@@ -529,6 +529,7 @@ public class GameSettings : MonoBehaviour
 		else
 		{
 			gameSettingsData.refreshRateIndex = 0;
+			refreshRates.Add(Screen.currentResolution.refreshRateRatio);
 		}
 
 		RefreshRate refreshRate = refreshRates[gameSettingsData.refreshRateIndex];
