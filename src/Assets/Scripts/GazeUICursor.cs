@@ -111,7 +111,7 @@ public class GazeUICursor : MonoBehaviour
             uiCursor.position = worldPos;
 
             // Show cursor if hidden
-            if (hideCursorWhenNoHit && !uiCursor.gameObject.activeSelf)
+            if (!uiCursor.gameObject.activeSelf)
                 uiCursor.gameObject.SetActive(true);
 
             // Click
