@@ -28,7 +28,7 @@ public class GoldTrophy : NetworkBehaviour
         if(nicknameTxt.text != nickname)
         {
             nicknameTxt.text = nickname;
-            setNickname = true;
+            setNickname = !string.IsNullOrEmpty(nickname);
         }
     }
 }
