@@ -13,13 +13,18 @@ public class RandomItemReward : NetworkBehaviour
     [Rpc(RpcSources.All, RpcTargets.StateAuthority)]
     public void RPC_TriggerOpen()
     {
-        int r = Random.Range(0, randomItemsInside.Count);
-
         //if the the item required a playerpref to spawn, check if that playerpref is activated to spawn it
-        while (randomItemsInside[r].requiredPlayerPrefToSpawn != "" && PlayerPrefs.GetInt(randomItemsInside[r].requiredPlayerPrefToSpawn) == 0)
+        List<int> allowed = new List<int>();
+        for (int i = 0; i < randomItemsInside.Count; i++)
         {
-            r = Random.Range(0, randomItemsInside.Count);
+            if (randomItemsInside[i].requiredPlayerPrefToSpawn == "" || PlayerPrefs.GetInt(randomItemsInside[i].requiredPlayerPrefToSpawn) != 0)
+                allowed.Add(i);
         }
+
+        if (allowed.Count == 0)
+            return;
+
+        int r = allowed[Random.Range(0, allowed.Count)];
 
         Item newItem = randomItemsInside[r];
 
