@@ -225,6 +225,7 @@ public class PlayerSkills : MonoBehaviour
         viewAlarmsOnDoors = false;
         viewLootValue = false;
         toolRepairLimitIncreased = false;
+        decreasedLockpickDifficulty = false;
 
         for (int i = 0; i < skills.Count; i++)
         {
