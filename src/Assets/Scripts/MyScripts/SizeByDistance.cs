@@ -6,6 +6,7 @@ public class SizeByDistance : MonoBehaviour
     public float currentDistance;
 
     float checkTimer;
+    bool sizeCaptured;
 
     public float increaseMagnitude = 2.5f;
 
@@ -13,7 +14,11 @@ public class SizeByDistance : MonoBehaviour
 
     private void OnEnable()
     {
-        normalWorldSize = transform.lossyScale;
+        if (!sizeCaptured)
+        {
+            normalWorldSize = transform.lossyScale;
+            sizeCaptured = true;
+        }
     }
 
     void Update()
