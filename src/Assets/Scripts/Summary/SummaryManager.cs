@@ -121,7 +121,8 @@ public class SummaryManager : NetworkBehaviour
         }
 
         float ratingFinal = ratingCur;
-        ratingFinal /= ratingMax * ratingMulti;
+        if (ratingMax > 0)
+            ratingFinal /= ratingMax * ratingMulti;
         float bonusSecondsOLD = (ratingFinal * 75) + (5 * stolenVIPLoot) + (5 * stolenGoldenCards);
 
         if (p.policeAlertedInThisRun)
