@@ -38,7 +38,7 @@ public class LocationButton : MonoBehaviour
         var settings = new ES3Settings(ES3.Location.Cache);
         if (isLocked)
         {
-            if (ES3.KeyExists(unlockID))
+            if (ES3.KeyExists(unlockID, settings))
             {
                 isLocked = false;
             }
