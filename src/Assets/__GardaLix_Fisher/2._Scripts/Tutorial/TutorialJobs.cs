@@ -165,7 +165,7 @@ public class TutorialJobs : MonoBehaviour
             }
         }
 
-        if (advanceIfAllComplete && completingTasks >= tutorialJobs[nr].tasks.Count)
+        if (advanceIfAllComplete && completingTasks >= tutorialJobs[nr].tasks.Count && nr < tutorialJobs.Count - 1)
         {
             AdvanceJob();
         }
