@@ -358,10 +358,10 @@ public class Pinboard : NetworkBehaviour
         {
             runInfoLocationTxt.text = currentLocationName;
 
-            for (int i = 0; i < player.WM.locations[0].locationImages.Count; i++)
+            for (int i = 0; i < player.WM.locations[player.WM.currentLocationIndex].locationImages.Count; i++)
             {
-                runInfoImages[i].sprite = player.WM.locations[0].locationImages[i];
-                runInfoImages[i].rectTransform.sizeDelta = player.WM.locations[0].imageSize;
+                runInfoImages[i].sprite = player.WM.locations[player.WM.currentLocationIndex].locationImages[i];
+                runInfoImages[i].rectTransform.sizeDelta = player.WM.locations[player.WM.currentLocationIndex].imageSize;
             }
 
             int hoursLeft = 0;
