@@ -141,7 +141,7 @@ public class PlayerInventory : MonoBehaviour
             }
             for (int i = 0; i < itemSlots.Count; i++)
             {
-                if (ES3.KeyExists("ItemSlot" + i.ToString()))
+                if (ES3.KeyExists("ItemSlot" + i.ToString(), slotSettings))
                 {
                     SaveItemSlot savedItemSlot = new SaveItemSlot();
                     ES3.LoadInto("ItemSlot" + i.ToString(), savedItemSlot, slotSettings);
