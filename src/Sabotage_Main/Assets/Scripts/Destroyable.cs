@@ -29,6 +29,8 @@ public class Destroyable : NetworkBehaviour
 
     public List<string> challengeMessagesOnDestroyed;
 
+    private bool destroyedTriggered;
+
     [Rpc]
     public void RPC_DisableNoDestruction()
     {
@@ -157,8 +159,9 @@ public class Destroyable : NetworkBehaviour
 
         health -= dmg;
 
-        if (health <= 0)
+        if (health <= 0 && !destroyedTriggered)
         {
+            destroyedTriggered = true;
             RPC_Destroyed(playerID);
         }
 
