@@ -329,6 +329,12 @@ public class VictoryManager : Fusion.NetworkBehaviour
             rewardsToGive = 3;
         }
 
+        if (rewardsToGive == 0)
+        {
+            calculateWorldXPGain = true;
+            return;
+        }
+
         for (int i = 0; i < rewardsToGive; i++)
         {
             VictoryRewardUI ui = Instantiate(victoryRewardUI, victoryRewardUI.transform.parent);
