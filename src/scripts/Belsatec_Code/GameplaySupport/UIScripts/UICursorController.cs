@@ -351,7 +351,7 @@ public class UICursorController : MonoBehaviour
                 }
 
                 // Handle scrollbar hover changes
-                if (newScrollbar != null && activeScrollbar != newScrollbar)
+                if (activeScrollbar != newScrollbar && !isHoldingSubmit)
                 {
                     activeScrollbar = newScrollbar;
                 }
