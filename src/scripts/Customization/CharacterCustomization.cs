@@ -30,9 +30,19 @@ public class CharacterCustomization : NetworkBehaviour
     public bool loaded { get; set; }
     public bool loadOnStart;
 
+    private int appliedHead = -1, appliedTorso = -1, appliedPants = -1, appliedBoots = -1, appliedBag = -1, appliedExtras = -1;
+
     public override void Spawned()
     {
         Initialize();
+    }
+
+    public override void Render()
+    {
+        if (HasStateAuthority || !loaded) return;
+        if (appliedHead != currentHead || appliedTorso != currentTorso || appliedPants != currentPants ||
+            appliedBoots != currentBoots || appliedBag != currentBag || appliedExtras != currentExtras)
+            Apply();
     }
 
     private void Initialize()
@@ -123,6 +133,13 @@ public class CharacterCustomization : NetworkBehaviour
         ShowOnly(bags, currentBag);
 
         ShowOnly(extras, currentExtras);
+
+        appliedHead = currentHead;
+        appliedTorso = currentTorso;
+        appliedPants = currentPants;
+        appliedBoots = currentBoots;
+        appliedBag = currentBag;
+        appliedExtras = currentExtras;
     }
 
     private static void ShowOnly(List<GameObject> items, int index) {
