@@ -202,7 +202,7 @@ public class SecurityCamera : NetworkBehaviour
             {
                 playerDetected = true;
             }
-            else if (ray.GetNearestDetection() != null && ray.GetNearestDetection().GetComponent<CarTrigger>() && ray.GetNearestDetection().GetComponent<CarTrigger>().carScript.playerNickname == player.nickname && player.currentPosession.posessionNumber == posessionNumber)
+            else if (ray.GetNearestDetection() != null && ray.GetNearestDetection().GetComponent<CarTrigger>() && ray.GetNearestDetection().GetComponent<CarTrigger>().carScript.playerNickname == player.nickname && player.currentPosession != null && player.currentPosession.posessionNumber == posessionNumber)
             {
                 playerDetected = true;
             }
