@@ -13,7 +13,7 @@ public class SecurityObject : NetworkBehaviour
     IEnumerator Start()
     {
         WM = GameObject.FindGameObjectWithTag("WorldManager").GetComponent<WorldManager>();
-        while (!WM.isReadyToPlay() && !WM.allPlayersSpawned()) { yield return new WaitForSeconds(0.1f); }
+        while (!WM.isReadyToPlay() || !WM.allPlayersSpawned()) { yield return new WaitForSeconds(0.1f); }
         if (HasStateAuthority)
         {
             tryLoad = true;
