@@ -122,7 +122,7 @@ public class PoliceCar : NetworkBehaviour
         {
             nearestPlayerTimer = 0f;
 
-            List<GameObject> players = WM.allPlayers;
+            List<GameObject> players = new List<GameObject>(WM.allPlayers);
             for (int i = 0; i < players.Count; i++)
             {
                 if (players[i] == null || players[i].GetComponent<FPP_Player>().isDead)
