@@ -21,12 +21,12 @@ public class SetSizeToRect : MonoBehaviour
         float sizeY = setMeTo.sizeDelta.y;
         if (blockX == false)
         {
-            sizeX = toSet.sizeDelta.x;
+            sizeX = toSet.sizeDelta.x + extraSizeX;
         }
         if (blockY == false)
         {
-            sizeY = toSet.sizeDelta.y;
+            sizeY = toSet.sizeDelta.y + extraSizeY;
         }
-        setMeTo.sizeDelta = new Vector2(sizeX + extraSizeX, sizeY + extraSizeY);
+        setMeTo.sizeDelta = new Vector2(sizeX, sizeY);
     }
 }
