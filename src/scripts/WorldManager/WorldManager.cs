@@ -860,7 +860,7 @@ public class WorldManager : NetworkBehaviour
             t += Time.deltaTime;
             if (t > timeout)
             {
-                Debug.Log("Couldnt spawn player (" + Runner.IsRunning + "; " + Runner.IsConnectedToServer + "; " + Runner.IsSceneManagerBusy + ")");
+                Debug.Log("Couldnt spawn player (" + (Runner != null ? Runner.IsRunning + "; " + Runner.IsConnectedToServer + "; " + Runner.IsSceneManagerBusy : "no runner") + ")");
                 networkManager.overwriteReason = "ping too high";
                 Destroy(networkManager.gameObject);
                 yield break;
