@@ -56,7 +56,7 @@ public class Doorbell : NetworkBehaviour
         if (isReady == false)
             return;
 
-        if(delay == true && HasStateAuthority == true)
+        if(delay == true)
         {
             delayTimer += Time.deltaTime;
             if(delayTimer >= 1)
