@@ -118,6 +118,7 @@ public static partial class GameScenes
 	public static void SkipHideoutIntro()
 	{
 		HideoutIntro intro = Object.FindObjectOfType<HideoutIntro>();
+		if (intro == null) return;
 		Engine.RunUntil(() => !intro.enabled || intro.introCamera.gameObject.activeSelf, 60);
 		Input.SetKey(KeyCode.Escape, true);
 		Engine.RunFrames(2);
