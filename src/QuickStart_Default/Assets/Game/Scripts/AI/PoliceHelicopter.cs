@@ -111,7 +111,7 @@ public class PoliceHelicopter : NetworkBehaviour
         if (nearestPlayerTimer > .5f)
         {
             nearestPlayerTimer = 0;
-            List<GameObject> players = WM.allPlayers;
+            List<GameObject> players = new List<GameObject>(WM.allPlayers);
             for (int i = 0; i < players.Count; i++)
             {
                 if (players[i] == null || players[i].GetComponent<FPP_Player>().isDead)
