@@ -3,7 +3,7 @@ using Rewired;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Running, crouching and vaulting, throwing and aiming, and the gadgets and break-in tools (jobs C1, C3-C7): each tool is taken where it lies in the hideout
+/// <summary>Running, crouching and vaulting, throwing and aiming, and the gadgets and break-in tools: each tool is taken where it lies in the hideout
 /// and used with the player's own input, at home or at the location that the pinboard sends the crew to.</summary>
 public class GadgetTests : GameTest
 {

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The hideout's computer and its websites, the arcade machines, the jewellery chain and the wardrobe (jobs F1-F10, H1, H2).</summary>
+/// <summary>The hideout's computer and its websites, the arcade machines, the jewellery chain and the wardrobe.</summary>
 public class ShopTests : GameTest
 {
 	/// <summary>Opens the hideout as the game does when it loads it, waits for the local player and, on a first visit, skips the intro.</summary>
