@@ -411,7 +411,7 @@ public static partial class GameScenes
 		Blanked(garageSwitch);
 
 		SecurityObject extraLock = Add<SecurityObject>("Extra locks 010");
-		extraLock.posessionNr = "010";
+		extraLock.posessionNr = ResidenceNumber;
 		extraLock.objectsToActivateOnIncreased.Add(Child("Padlock", extraLock.gameObject, false));
 
 		Loot("Vase", new Vector3(RunSpot(5).x, 0.25f, RunSpot(5).z), "010_loot_vase");
@@ -437,13 +437,13 @@ public static partial class GameScenes
 	static void BuildSuburbSecurity()
 	{
 		Keypad keypad = Station<Keypad>("Keypad", 7, new Vector3(0.2f, 0.3f, 0.05f));
-		keypad.posessionNr = "010";
+		keypad.posessionNr = ResidenceNumber;
 		Blanked(keypad).alarmSource.clip = Alarm();
 		keypad.assignedDoorAlarms.Add(GameObject.Find("Back door").GetComponent<Openable>());
 		keypad.assignedDoorAlarms[0].alarmActive = true;
 
 		SecurityCamera camera = Station<SecurityCamera>("Security camera", 8, new Vector3(0.3f, 0.3f, 0.5f));
-		camera.posessionNumber = "010";
+		camera.posessionNumber = ResidenceNumber;
 		camera.cameraID = "010_camera";
 		camera.highlight = camera.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
 		camera.cameraLight = Add<Light>("Spot", camera.gameObject);
@@ -462,7 +462,7 @@ public static partial class GameScenes
 
 		MotionSensor motion = Station<MotionSensor>("Motion sensor", 9, new Vector3(0.2f, 0.2f, 0.2f));
 		motion.sensorID = "010_motion";
-		motion.posessionNumber = "010";
+		motion.posessionNumber = ResidenceNumber;
 		motion.highlight = motion.gameObject.AddComponent<HighlightPlus.HighlightEffect>();
 		motion.sensor = Add<TriggerSensor>("Range", motion.gameObject);
 		Trigger(motion.sensor.gameObject, new Vector3(3f, 1.8f, 3f), new Vector3(0f, -0.4f, -2f)); // the room in front of it, above the floor

@@ -469,7 +469,7 @@ public static partial class GameScenes
 	/// <summary>The Suburb's residences: the house 010 (its loot and car), and the baker's house 021, whose cake stand lies by the house.</summary>
 	static List<Posession> ShopResidences()
 	{
-		Posession house = ShopResidence("010", "Dave's");
+		Posession house = ShopResidence(ResidenceNumber, "Dave's");
 		house.lootPrefs.Add("010_loot_vase");
 		house.carPrefs.Add("010_car");
 		ResidenceJob(house, "plant the package", 300, 1);

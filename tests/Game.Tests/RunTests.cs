@@ -515,7 +515,7 @@ public class RunTests : GameTest
 			Player.transform.position = inView;
 			return false;
 		}, 30);
-		Assert.Equal("010", Player.currentPosessionNumber); // the residence's grounds took the player in
+		Assert.Equal(GameScenes.ResidenceNumber, Player.currentPosessionNumber); // the residence's grounds took the player in
 		Assert.True(camera.playerInCameraRange);
 		Assert.False(camera.isMarked);
 
