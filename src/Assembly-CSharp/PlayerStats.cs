@@ -133,9 +133,9 @@ public class PlayerStats : MonoBehaviour
 
         if ((bool)WM.gameModes.GetGameMode().noVictoryConditions)
         {
-            foreach (GameObject tol in gameWonTimesObj)
+            foreach (GameObject wonTimesObj in gameWonTimesObj)
             {
-                tol.SetActive(false);
+                wonTimesObj.SetActive(false);
             }
         }
         else
@@ -147,9 +147,9 @@ public class PlayerStats : MonoBehaviour
         gameModeTxt.text = I2.Loc.LocalizationManager.GetTranslation(WM.gameModes.GetGameMode().modeName);
         quotaTxt.text = "$" + quota.currentQuota + "/" + quota.requiredQuota;
         cutTxt.text = I2.Loc.LocalizationManager.GetTranslation("your cut") + " " + Mathf.RoundToInt(quota.yourCut) + "%";
-        foreach (GameObject tyg in daysObj)
+        foreach (GameObject dayObj in daysObj)
         {
-            tyg.SetActive(!WM.gameModes.GetGameMode().noTimeLimitAndDebt);
+            dayObj.SetActive(!WM.gameModes.GetGameMode().noTimeLimitAndDebt);
         }
         daysTxt.text = I2.Loc.LocalizationManager.GetTranslation("days left") + " " + quota.daysRemaining;
         string amount = quota.remainingDebt.ToString("#,0", new System.Globalization.CultureInfo("fr-FR"));
