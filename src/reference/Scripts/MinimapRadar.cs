@@ -101,7 +101,7 @@ namespace MinimapRadar
 			}
 			else
 			{
-				MinimapItemDisplay newDisplay = (Instantiate(mDisplayPrefab.gameObject) as GameObject).GetComponent<MinimapItemDisplay>();
+				MinimapItemDisplay newDisplay = Instantiate(mDisplayPrefab.gameObject).GetComponent<MinimapItemDisplay>();
 				newDisplay.transform.SetParent(mItemContainer);
 				return newDisplay;
 			}
