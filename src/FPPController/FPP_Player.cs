@@ -7,7 +7,7 @@ public partial class FPP_Player : NetworkBehaviour
     [Rpc(RpcSources.All, RpcTargets.StateAuthority)]
     public void RPC_RessurectPlayer(bool respawnAtSpawn = false, bool fullHealth = false)
     {
-        StartCoroutine(RessurectSequence());
+        StartCoroutine(RessurectSequence(respawnAtSpawn, fullHealth));
     }
 
     public void PlayerHealth()

@@ -56,6 +56,7 @@ namespace MinimapRadar
 
 		public static void UnregisterCenterItem(MRPlayer item)
 		{
+			RemoveDisplay(item);
 			if (sCenterItem == item)
 			{
 				sCenterItem = null;

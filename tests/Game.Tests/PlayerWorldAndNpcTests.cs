@@ -125,6 +125,21 @@ public class PlayerWorldAndNpcTests : GameTest
 	}, 100));
 
 	[Fact]
+	public void OneCrowbarSwingKnocksDownATenantWhoHasNotNoticedThePlayer()
+	{
+		HideoutAndProgressTests.ReachHideout();
+		HideoutAndProgressTests.PickUp("Crowbar");
+		Travel(GameScenes.Residence);
+		NPC dave = Tenant;
+		Assert.True(Engine.RunUntil(() => dave.isReady, 5 * Second));
+		TakeOut("Crowbar");
+		HideoutAndProgressTests.Face(dave.hitboxList.First(h => h.dmgMultiplier <= 1f).GetComponent<Collider>().bounds.center, 0.9f);
+		Assert.False(dave.seesPlayer);
+		PressAction("Use", 1, 45);
+		Assert.True(dave.knockedDown);
+	}
+
+	[Fact]
 	public void ATenantKnockedDownIsZipTiedWithTiesInHandAndOnceAwakeInterrogatedWithTheSkillAndAClickMinigame()
 	{
 		HideoutAndProgressTests.ReachHideout();

@@ -125,7 +125,6 @@ public partial class NPC : NetworkBehaviour
 
             if(bloodSpawner != null) bloodSpawner.TriggerSpawn();
             disturbance = 100;
-            currentAnger = maxAnger;
             if (!receiveCriticalDmg) isCrit = false;
 
             float dmgMulti = 1;
@@ -138,6 +137,7 @@ public partial class NPC : NetworkBehaviour
             {
                 dmgMulti *= lessUnawareDmgMulti;
             }
+            currentAnger = maxAnger;
 
             float critMulti = 1;
             if (isCrit)

@@ -374,14 +374,6 @@ public class PoliceDrone : NetworkBehaviour
     {
         HighlightUpdate();
 
-        if (!HasStateAuthority)
-        {
-            return;
-        }
-
-        GetNearestPlayer();
-        Sight();
-
         if (yellDelay)
         {
             yellDelayTimer += Time.deltaTime;
@@ -391,6 +383,14 @@ public class PoliceDrone : NetworkBehaviour
                 yellDelay = false;
             }
         }
+
+        if (!HasStateAuthority)
+        {
+            return;
+        }
+
+        GetNearestPlayer();
+        Sight();
 
         if (policeManager.currentChaseLevel <= 0 || policeManager.currentChaseLevel >= 3)
         {

@@ -38,19 +38,19 @@ public class Radio : NetworkBehaviour
 
             currentMusic = Random.Range(0, musicClips.Count);
 
-            RPC_Play();
+            RPC_Play(radioActive, currentMusic);
         }
     }
     #endregion
 
     #region Play
     [Rpc]
-    public void RPC_Play()
+    public void RPC_Play(bool active, int music)
     {
-        if (radioActive == true)
+        if (active == true)
         {
             radioSource.Stop();
-            radioSource.clip = musicClips[currentMusic];
+            radioSource.clip = musicClips[music];
             radioSource.Play();
         }
         else
@@ -78,7 +78,7 @@ public class Radio : NetworkBehaviour
                     {
                         currentMusic = Random.Range(0, musicClips.Count);
 
-                        RPC_Play();
+                        RPC_Play(radioActive, currentMusic);
                     }
                 }
             }

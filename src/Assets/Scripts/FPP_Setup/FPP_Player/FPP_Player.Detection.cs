@@ -204,11 +204,11 @@ public partial class FPP_Player : NetworkBehaviour
 				num *= 0.9f;
 				num2 *= 0.9f;
 			}
+			detectionDistance = Mathf.Round(num * WM.difficultyManager.GetCurrentPreset().detectDistanceMultiplier * 100f) / 100f;
 			if (detectionDistance > 75f)
 			{
 				detectionDistance = 75f;
 			}
-			detectionDistance = Mathf.Round(num * WM.difficultyManager.GetCurrentPreset().detectDistanceMultiplier * 100f) / 100f;
 			detectionSpeed = Mathf.Round(num2 * 100f) / 100f;
 		}
 	}
